@@ -1,0 +1,14 @@
+using System;
+using UnityEngine;
+
+public class CraftingSlotModel {
+	public string slotName;
+	public PlaceableItems itemInSlot;
+	public DateTime completionTime;
+	
+	public static CraftingSlotModel CreateNewItem(string sName, string itemN, string craftTime)
+	{
+		CraftingSlotModel itemModel = new CraftingSlotModel{slotName = sName, itemInSlot = GameDataManager.GetEnumForResource(itemN), completionTime = DateTime.Parse(craftTime) };
+		return itemModel;
+	}
+}

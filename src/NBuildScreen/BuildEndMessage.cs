@@ -1,0 +1,24 @@
+using NEventSystem;
+
+namespace NBuildScreen
+{
+    class BuildEndMessage : EventMessage
+    {
+        private int buildTime;
+
+        public BuildEndMessage(int buildTime) : base((int)GameMessageGameplay.BuildEnd, false)
+        {
+            this.buildTime = buildTime;
+        }
+
+        public override string ToString()
+        {
+            return "Build time";
+        }
+
+        public override string[] GetDetails()
+        {
+            return new string[] { string.Format("{0}", buildTime)};
+        }
+    }
+}

@@ -1,0 +1,45 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+namespace NCodexScreen
+{
+public class CodexScreen : MonoBehaviour 
+{
+    [SerializeField]
+    private Transform categoryPrefab;
+
+    [SerializeField]
+    private GameObject categoryParent;
+
+    [SerializeField]
+    private CodexBody body;
+
+	// Use this for initialization
+	void Start () 
+	{
+       // Categories and sections are created in the same loop so that button order i always
+       // matches section index i.
+       int i = 0;
+        
+       foreach( KeyValuePair< string, string > kvp in GameDataManager.Instance().codexDictionary )
+       {
+           GameObject tempObject = ( Instantiate( categoryPrefab ) as Transform ).gameObject;
+           tempObject.transform.parent = categoryParent.transform;            
+           tempObject.transform.localScale = Vector3.one;
+
+           CodexCategoryButton codexCategoryButton = tempObject.GetComponent< CodexCategoryButton >();
+           codexCategoryButton.Body = body;
+           codexCategoryButton.Order = i++;
+
+           tempObject.GetComponent< UILabel >().text = kvp.Key;
+           body.AddSection( kvp.Value );           
+       }
+	}
+
+    public void BackButton()
+    {
+        NSceneLoader.SceneLoader.Instance.LoadScene( "Build" );
+    }    
+}
+
+}

@@ -1,0 +1,86 @@
+namespace NEventSystem
+{
+    /// <summary>
+    /// Members take implicit values from zero in declaration order. Inserting or reordering one
+    /// renumbers every later member, so add new kinds at the end wherever values are stored or
+    /// compared as integers.
+    /// </summary>
+    public enum EEventType
+    {
+        /// <summary>
+        /// CHANGE_BUILDING_DIMENSIONS is zero, so a default value reads as this kind rather than as
+        /// no event.
+        /// </summary>
+        CHANGE_BUILDING_DIMENSIONS,
+        PLACE_BLOCK,
+        GRID_PRESS,
+        GRID_RELEASE,
+        GRID_DRAG,
+        REMOVE_BLOCK,
+        BUTTON_TOGGLE,
+        BLOCK_PRESS,
+        BLOCK_RELEASE,
+        AIMING_ANGLE_CHANGED,
+        LAUNCH_SPEED_CHANGED,
+        FIRE_PROJECTILES,
+        AIM_FIRE,
+        LOGIN,
+        START_PRACTICE,
+        START_PLAY,
+        STOP_PLAY_PRACTICE,
+        START_MATCH,
+        BUILDING,
+        DESTROY_BLOCK,
+        NEW_EVENT_SYSTEM,
+        DESTROY_EVENT_SYSTEM,   
+        COPY_BUILDING,
+        TIMELINE,
+        TAB_SELECTED,
+        GRID_CLICK,
+        GRID_HOLD_DRAG,
+        GRID_HOLD,
+        NOTIFICATION,
+        PINCH,
+        GRID_PINCH,
+        DRAG_DROP,
+        GRID_DROP,
+        ZOOM,
+        PLAYER_BUILDING_SET,
+        POST_DESTROY_BLOCK,
+        REVIVE_BLOCK,
+        AIMING_START,
+        AIMING_STOP,
+        PING,
+        PING_REPLY,
+        BLOCK_CHARGING,
+        BLOCK_CHARGED,
+        NETWORK_STATUS,
+        DAMAGE_BLOCK,
+        ZOOMED_OUT,
+        ZOOMED_IN,
+        SELF_DESTRUCT,
+        QUICKBUTTON_PRESSED,
+        FREEZE_BLOCKS,
+        WAKE_BLOCKS,
+        TARGET_FIRE,
+        HEAL_BLOCK,
+        LEVELING,
+        BUILDING_STATE,
+        BUILD_START,
+        BUILD_END,
+        BLOCK_BREAKDOWN,
+        END_GAME,
+        CORRUPT_DATA,
+        CORE_PLACED,
+        REMOTE_BUILDING_CREATED,
+        UPDATE_HEALTH,
+        HEALTH_RECORD,
+        HEARTBEAT,
+        REQUEST_RESEND,
+        CORE_DESTROYED,
+        LEAVE_MATCH,
+        MATCHMAKING_COMPLETE,
+        MATCHMAKE_SESSION_ENTERED,
+        MATCHMAKING_TICK
+    }
+}

@@ -1,0 +1,138 @@
+using System;
+using UnityEngine;
+using System.Collections.Generic;
+using NUtilities;
+
+namespace NEventSystem
+{
+    /// <summary>
+    /// Base message carried by EventSystem. The event type is fixed at construction; subclasses add
+    /// payload and may override the analytics hooks below.
+    /// </summary>
+    [Serializable]
+    public class EventMessage
+    {
+        public EventMessage(int eventType, bool remote = false)
+        {
+            this.eventType = eventType;
+            this.remote = remote;
+
+            // Must run after eventType is set, because the order is chosen from the type.
+            SetNetworkOrder();
+        }
+
+        public EventMessage(EEventType eventType, bool remote = false)
+        {
+            this.eventType = (int)eventType;
+            this.remote = remote;
+
+            SetNetworkOrder();
+        }
+
+        public int EventType
+        {
+            get { return eventType; }
+        }
+
+        public string Username
+        {
+            get { return username; }
+            set { username = value; }
+        }
+
+        public bool Remote
+        {
+            get { return remote; }
+            set { remote = value; }
+        }
+
+        public int EventSystemId
+        {
+            get { return eventSystemId; }
+            set { eventSystemId = value; }
+        }
+
+        public int NetworkOrder
+        {
+            get { return networkOrder; }
+            set { networkOrder = value; }
+        }
+
+        /// <summary>
+        /// Only the listed turn, hit, touch and item events consume a network order number. Every
+        /// other message keeps networkOrder 0. Each call advances the shared static counter, so
+        /// building such a message without sending it still uses up a number.
+        /// </summary>
+        void SetNetworkOrder()
+        {
+            if (eventType == (int)EEventType.TURN_COMPLETED ||
+                eventType == (int)EEventType.BATTLE_ADMIN_COMPLETED ||
+                eventType == (int)EEventType.CARD_BIT_HIT_FIRST ||
+                eventType == (int)EEventType.CARD_BIT_HIT_LAST ||
+                eventType == (int)EEventType.TOUCH_SELECT_CARD ||
+                eventType == (int)EEventType.RETURN_TOUCH_SELECT_CARD ||
+                eventType == (int)EEventType.USE_TOUCH_CONSUMABLE_TOWER ||
+                eventType == (int)EEventType.USE_TOUCH_CONSUMABLE_OPPONENT_TOWER ||
+                eventType == (int)EEventType.USE_TOUCH_CONSUMABLE_TOWER_BIT ||
+                eventType == (int)EEventType.USE_TOUCH_CONSUMABLE_OPPONENT_TOWER_BIT ||
+                eventType == (int)EEventType.USE_ENERGY_ITEM ||
+                eventType == (int)EEventType.USE_OPPONENT_ENERGY_ITEM)
+            {
+                networkOrder = EventSystem.GetAndIncrementLocalNetworkOrder();
+            }
+        }
+
+        public override string ToString()
+        {
+            // Casting to the enum prints the member name when one exists, or the plain number when
+            // it does not.
+            return String.Format("Event {0}", (EEventType)eventType);
+        }
+
+        /// <summary>
+        /// Used by Flurry for analytics. Flurry logs one Google Analytics event per entry in this
+        /// array.
+        /// </summary>
+        public virtual string[] GetDetails()
+        {
+            string[] details = new string[1];
+
+            if (NNetworkAccount.NetworkAccount.Instance != null)
+            {
+                details[0] = NNetworkAccount.NetworkAccount.Instance.Username;
+            }
+            else
+            {
+                details[0] = "Unknown user";
+            }
+
+            return details;
+        }
+
+        public virtual string GetCategory()
+        {
+            return "General";
+        }
+
+        /// <summary>
+        /// The username key is left out entirely when there is no NetworkAccount instance.
+        /// </summary>
+        public virtual Dictionary<string, string> ToDictionary()
+        {
+            Dictionary<string, string> dict = new Dictionary<string, string>();
+
+            if (NNetworkAccount.NetworkAccount.Instance != null)
+            {
+                dict["username"] = NNetworkAccount.NetworkAccount.Instance.Username;
+            }
+
+            return dict;
+        }
+
+        private int eventSystemId;
+        private int eventType;
+        private bool remote;
+        private int networkOrder;
+        private string username;
+    }
+}

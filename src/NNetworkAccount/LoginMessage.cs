@@ -1,0 +1,20 @@
+using AgoraGames.Hydra;
+using NEventSystem;
+using NSquad;
+using NUtilities;
+
+namespace NNetworkAccount
+{
+	class LoginMessage: EventMessage
+	{
+		public LoginMessage(string username) : base((int) NetworkAccount.ENetworkAccountEvents.LOGIN, false)
+		{
+			this.Username = username;
+		}
+
+		public override string ToString()
+		{
+			return "Login";
+		}
+	}
+}

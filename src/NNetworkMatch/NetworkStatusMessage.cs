@@ -1,0 +1,19 @@
+using NEventSystem;
+
+
+namespace NNetworkMatch
+{
+	class NetworkStatusMessage : EventMessage
+	{
+		private string networkStatus;
+
+		public NetworkStatusMessage (string status) : base((int) EEventType.SEND_NETWORK_STATUS)
+		{
+			networkStatus = status;
+		}
+
+		public string NetworkStatus{
+			get{return networkStatus;}
+		}
+	}
+}

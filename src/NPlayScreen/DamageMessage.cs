@@ -1,0 +1,25 @@
+using System;
+using NEventSystem;
+using NProjectile;
+
+namespace NPlayScreen
+{
+    [Serializable]
+    public class DamageMessage : EventMessage
+    {
+        private Projectile damageByProjectile;
+
+        /// <summary>
+        /// The projectile starts null; assign DamageByProjectile before sending the message.
+        /// </summary>
+        public DamageMessage() : base(44, false)
+        {
+        }
+
+        public Projectile DamageByProjectile
+        {
+            get { return damageByProjectile; }
+            set { damageByProjectile = value; }
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+namespace NUtilities
+{
+	/// <summary>
+	/// Keeps this object alive across scene loads.
+	/// </summary>
+	class Persistent : MonoBehaviour {
+		public void Start()
+	    {
+	        DontDestroyOnLoad(gameObject);
+	    }
+	}
+}
