@@ -1,0 +1,21 @@
+// The example that does the engine's part: it registers the scenes of the start path, loads
+// StartUp and runs the frame loop for a set simulated time, printing the log and each scene loaded.
+using System;
+using UnityEngine;
+
+namespace Host
+{
+	public static class Program
+	{
+		public static int Main(string[] args)
+		{
+			float seconds = args.Length > 0 ? float.Parse(args[0]) : 60;
+			Scenes.RegisterAll();
+			EngineHost.SceneLoaded += name => Console.WriteLine("== scene " + name);
+			EngineHost.LoadScene("StartUp");
+			EngineHost.RunSeconds(seconds);
+			Console.WriteLine("== ran " + Time.time.ToString("F1") + " s, " + Time.frameCount + " frames; scene " + Application.loadedLevelName);
+			return 0;
+		}
+	}
+}

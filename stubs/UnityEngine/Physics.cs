@@ -1,0 +1,104 @@
+// Stand-in for the Unity engine: colliders and rigid bodies hold their state; there is no physics
+// engine, so raycasts hit nothing.
+namespace UnityEngine
+{
+	public enum ForceMode { Force, Impulse, VelocityChange, Acceleration }
+	public enum ForceMode2D { Force, Impulse }
+
+	public class Collider : Component
+	{
+		public bool enabled { get; set; } = true;
+		public bool isTrigger { get; set; }
+		public Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
+		public Rigidbody attachedRigidbody { get { return GetComponent<Rigidbody>(); } }
+	}
+	public class BoxCollider : Collider { public Vector3 size { get; set; } = Vector3.one; public Vector3 center { get; set; } }
+	public class SphereCollider : Collider { public float radius { get; set; } = 0.5f; }
+	public class MeshCollider : Collider { }
+	public class Collider2D : Component
+	{
+		public bool enabled { get; set; } = true;
+		public bool isTrigger { get; set; }
+	}
+	public class BoxCollider2D : Collider2D { public Vector2 size { get; set; } = Vector2.one; public Vector2 offset { get; set; } }
+	public class CircleCollider2D : Collider2D { public float radius { get; set; } = 0.5f; }
+
+	public class Rigidbody : Component
+	{
+		public Vector3 velocity { get; set; }
+		public Vector3 angularVelocity { get; set; }
+		public bool isKinematic { get; set; }
+		public bool useGravity { get; set; } = true;
+		public float mass { get; set; } = 1;
+		public float drag { get; set; }
+		public void AddForce(Vector3 f) { AddForce(f, ForceMode.Force); }
+		public void AddForce(Vector3 f, ForceMode m) { velocity += f / mass; }
+		public void AddTorque(Vector3 t) { angularVelocity += t; }
+		public void Sleep() { velocity = Vector3.zero; }
+		public void WakeUp() { }
+		public void MovePosition(Vector3 p) { transform.position = p; }
+	}
+	public class Rigidbody2D : Component
+	{
+		public Vector2 velocity { get; set; }
+		public float gravityScale { get; set; } = 1;
+		public bool isKinematic { get; set; }
+		public float mass { get; set; } = 1;
+		public void AddForce(Vector2 f) { velocity += f / mass; }
+		public void AddForce(Vector2 f, ForceMode2D m) { velocity += f / mass; }
+	}
+
+	public struct ContactPoint { public Vector3 point { get; set; } public Vector3 normal { get; set; } }
+	public class Collision
+	{
+		public GameObject gameObject { get; set; }
+		public Collider collider { get; set; }
+		public Transform transform { get { return gameObject.transform; } }
+		public Vector3 relativeVelocity { get; set; }
+		public ContactPoint[] contacts { get; set; } = new ContactPoint[0];
+	}
+	public class Collision2D
+	{
+		public GameObject gameObject { get; set; }
+		public Collider2D collider { get; set; }
+	}
+
+	public struct RaycastHit
+	{
+		public Vector3 point { get; set; }
+		public Vector3 normal { get; set; }
+		public float distance { get; set; }
+		public Collider collider { get; set; }
+		public Transform transform { get { return collider != null ? collider.transform : null; } }
+	}
+	public struct RaycastHit2D
+	{
+		public Vector2 point { get; set; }
+		public Collider2D collider { get; set; }
+		public Transform transform { get { return collider != null ? collider.transform : null; } }
+		public static implicit operator bool(RaycastHit2D h) { return h.collider != null; }
+	}
+
+	public static class Physics
+	{
+		public static Vector3 gravity { get; set; } = new Vector3(0, -9.81f, 0);
+		public static bool Raycast(Ray ray, out RaycastHit hit) { hit = default(RaycastHit); return false; }
+		public static bool Raycast(Ray ray, out RaycastHit hit, float distance) { hit = default(RaycastHit); return false; }
+		public static bool Raycast(Ray ray, out RaycastHit hit, float distance, int mask) { hit = default(RaycastHit); return false; }
+		public static bool Raycast(Vector3 origin, Vector3 dir, out RaycastHit hit, float distance) { hit = default(RaycastHit); return false; }
+		public static bool Raycast(Vector3 origin, Vector3 dir, float distance) { return false; }
+		public static bool Raycast(Vector3 origin, Vector3 dir) { return false; }
+		public static RaycastHit[] RaycastAll(Ray ray) { return new RaycastHit[0]; }
+		public static RaycastHit[] RaycastAll(Ray ray, float distance) { return new RaycastHit[0]; }
+		public static Collider[] OverlapSphere(Vector3 p, float r) { return new Collider[0]; }
+	}
+	public static class Physics2D
+	{
+		public static Vector2 gravity { get; set; } = new Vector2(0, -9.81f);
+		public static RaycastHit2D Raycast(Vector2 origin, Vector2 dir) { return default(RaycastHit2D); }
+		public static RaycastHit2D Raycast(Vector2 origin, Vector2 dir, float distance) { return default(RaycastHit2D); }
+		public static RaycastHit2D Raycast(Vector2 origin, Vector2 dir, float distance, int mask) { return default(RaycastHit2D); }
+		public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 dir) { return new RaycastHit2D[0]; }
+		public static Collider2D OverlapPoint(Vector2 p) { return null; }
+	}
+}
