@@ -32,6 +32,8 @@ namespace UnityEngine
 		public static readonly List<Exception> Exceptions = new List<Exception>();
 		/// <summary>Called with each scene name as it loads.</summary>
 		public static event Action<string> SceneLoaded;
+		/// <summary>Raised by Reset, so stand-ins that keep state drop it.</summary>
+		public static event Action Resetting;
 
 		internal static void Register(GameObject go) { live.Add(go); }
 		internal static void Unregister(GameObject go) { live.Remove(go); }
@@ -288,6 +290,7 @@ namespace UnityEngine
 		/// <summary>Starts afresh: no objects, time zero, the data folder given (PlayerPrefs read anew).</summary>
 		public static void Reset(string dataFolder = null)
 		{
+			Resetting?.Invoke();
 			foreach (GameObject go in live.ToList()) if (!go.destroyed && go.transform.parent == null) go.DestroyNow();
 			live.Clear(); coroutines.Clear(); timers.Clear(); toDestroy.Clear(); scenes.Clear();
 			Resources.Registry.Clear(); Exceptions.Clear();
