@@ -5,7 +5,7 @@ using NEventSystem;
 using UnityEngine.SceneManagement;
 using AgoraGames.Hydra;
 using AgoraGames.Hydra.Models;
-using AgoraGames.Hydra.Client;
+using static AgoraGames.Hydra.Client;
 using AgoraGames.Hydra.Networking;
 
 namespace NNetworkMatch {
