@@ -76,9 +76,17 @@ namespace AgoraGames.Hydra
 			}
 		}
 
+		// A session whose process is gone ends (a restart, EngineHost.Reset, does the same).
 		static Client()
 		{
-			UnityEngine.EngineHost.Resetting += () => { instance = null; HydraServer.Forget(); };
+			UnityEngine.EngineHost.Resetting += () => { Drop(); HydraServer.Forget(); };
+			AppDomain.CurrentDomain.ProcessExit += (s, e) => Drop();
+		}
+
+		static void Drop()
+		{
+			if (instance != null) instance.EndSessionNow();
+			instance = null;
 		}
 
 		public bool IsInitialized { get { return true; } }

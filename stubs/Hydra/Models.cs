@@ -297,14 +297,20 @@ namespace AgoraGames.Hydra.Models
 
 		internal void OtherJoined(AccountRecord a)
 		{
-			if (PlayerJoined != null) PlayerJoined(new MatchPlayerNotificationArgs { Player = new MatchPlayer(a), Match = this });
-			if (RealtimeSession != null) RealtimeSession.Connected(a);
+			UnityEngine.EngineHost.Post(() =>
+			{
+				if (PlayerJoined != null) PlayerJoined(new MatchPlayerNotificationArgs { Player = new MatchPlayer(a), Match = this });
+				if (RealtimeSession != null) RealtimeSession.Connected(a);
+			});
 		}
 
 		internal void OtherLeft(AccountRecord a)
 		{
-			if (PlayerLeft != null) PlayerLeft(new MatchPlayerNotificationArgs { Player = new MatchPlayer(a), Match = this });
-			if (RealtimeSession != null) RealtimeSession.Disconnected(a);
+			UnityEngine.EngineHost.Post(() =>
+			{
+				if (PlayerLeft != null) PlayerLeft(new MatchPlayerNotificationArgs { Player = new MatchPlayer(a), Match = this });
+				if (RealtimeSession != null) RealtimeSession.Disconnected(a);
+			});
 		}
 	}
 
@@ -363,7 +369,10 @@ namespace AgoraGames.Hydra.Models
 			m.Players.Add(me.Id);
 			HydraServer.Save();
 			Finish(Match.Live(m));
-			if (Complete != null) Complete(this);
+			UnityEngine.EngineHost.Post(() =>
+			{
+				if (Complete != null) Complete(this);
+			});
 		}
 
 		void Finish(Match match)

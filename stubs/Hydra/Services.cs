@@ -189,7 +189,7 @@ namespace AgoraGames.Hydra.Services
 			BroadcastChannel channel = null;
 			HydraServer.Answer(() =>
 			{
-				string file = Path.Combine(AppContext.BaseDirectory, name + ".json");
+				string file = Path.Combine(AppContext.BaseDirectory, "Hydra", name + ".json");
 				if (!File.Exists(file)) return Request.Fail("No channel " + name, ErrorCode.NotFound);
 				using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(file)))
 				{
