@@ -1,8 +1,6 @@
 using UnityEngine;
 using NUtilities;
-using NBuildingSystem;
 using NNetworkAccount;
-using NUnits;
 using NGridBlocks;
 using NEventSystem;
 using NorraRel;
@@ -12,9 +10,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using NSceneLoader;
-using NMasterInterface;
 using NBuildVersion;
-using NSoundController;
 using Helpshift;
 
 public class GameDataManager : MonoBehaviour {

@@ -5,7 +5,6 @@ using NListeningComponent;
 using NSharedVisualization;
 using System.Collections.Generic;
 using NGameObjectPool;
-using NMessageManager;
 using NLevelingAction;
 using NBlockCharge;
 using NProjectileShooter;

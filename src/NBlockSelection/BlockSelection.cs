@@ -2,9 +2,7 @@ using UnityEngine;
 using NEventSystem;
 using NBlockSkin;
 using NGridBlocks;
-using NMultiplayerPlayScreen;
 using NNetworkAccount;
-using NNetworkAccountPlaceableItem;
 using NGridBuilding;
 
 namespace NBlockSelection

@@ -12,10 +12,8 @@ using NBuildingEditorInputHandler;
 using NDiscreteUICameraZoomer;
 using NBuildScreenUI;
 using NEventSystem;
-using NInventory;
 using NBuildingSaver;
 using NUtilities;
-using NBuildScreenEditorMenu;
 using NNetworkAccount;
 using NSceneLoader;
 

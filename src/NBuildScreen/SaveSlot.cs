@@ -5,7 +5,6 @@ using NUtilities;
 using NBuildingSaver;
 using NBuildingLoader;
 using NSceneLoader;
-using FortressFuryLib;
 using NNetworkAccount;
 
 namespace NBuildScreen

@@ -2,9 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using NRadioButtonHandler;
 using NPlayButton;
-using NHiddenBlockDisguiseManager;
 using NBuildScreenUI;
-using NTowerDepot;
 using NGridBuilding;
 using NBuildingMirror;
 using NBlockSelection;
@@ -16,8 +14,6 @@ using NSceneLoader;
 using NNetworkAccount;
 using NBuildScreen;
 using NBuildingLoader;
-using NNetworkGameState;
-using NInfoPopup;
 using NUtilities;
 
 namespace NBuildScreenUI {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using NBlockDisguise;
-using NGridCore;
 using NDisguiseButton;
 using NListeningComponent;
 using NEventSystem;

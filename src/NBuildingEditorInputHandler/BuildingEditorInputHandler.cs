@@ -1,12 +1,9 @@
 using UnityEngine;
 using System.Collections.Generic;
 using NBlockCreator;
-using NBuildingHealth;
 using NBuildScreenUI;
 using NCameraDragHandler;
-using NCommunication;
 using NEventSystem;
-using NGameplayMessages;
 using NGridBlocks;
 using NGridBuilding;
 using NGridBuildingVisualization;
@@ -16,7 +13,6 @@ using NRadioButtonHandler;
 using NUtilities;
 using NNotificationText;
 using NDiscreteUICameraZoomer;
-using NArtifactRoomCreator;
 
 /// <summary>
 /// Bridging class to handle the input from the user and call other components

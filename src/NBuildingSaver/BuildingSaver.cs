@@ -6,7 +6,6 @@ using NEventSystem;
 using NUtilities;
 using NGridBlocks;
 using NGridBuilding;
-using NGrid;
 using NNetworkAccount;
 
 namespace NBuildingSaver

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using NGrid;
 using NGridBlocks;
 using NEventSystem;
 using NUtilities;

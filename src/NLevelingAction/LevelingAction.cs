@@ -1,14 +1,8 @@
 using System.Collections.Generic;
 using UnityEngine;
 using NTimeline;
-using NMultiverseSystem;
-using NCommunication;
 using NGridBuilding;
-using CSProtocol;
-using PBAppHelpers;
 using NGridBlocks;
-using NTutorial;
-using CSQuests;
 using NUtilities;
 using NBlockHealth;
 

@@ -1,6 +1,5 @@
 using AgoraGames.Hydra;
 using NEventSystem;
-using NSquad;
 using NUtilities;
 
 namespace NNetworkAccount

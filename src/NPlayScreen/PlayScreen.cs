@@ -5,34 +5,23 @@ namespace NPlayScreen
 	using System;
 	using System.Collections.Generic;
 	using AgoraGames.Hydra;
-	using AgoraGames.Framework.Stat;
 	using NBlockHealth;
-	using NBlockMultiplier;
-	using NBlockStats;
 	using NBlockCreator;
-	using NBlockIndex;
 	using NBuildingMode;
 	using NCameraDragHandler;
 	using NDiscreteUICameraZoomer;
-	using NDragTarget;
-	using NDrawRotateHandler;
 	using NEventSystem;
-	using NFading;
 	using NGridBlocks;
 	using NGridBuilding;
 	using NGridCameraDragger;
-	using NGridRotator;
-	using NGridShader;
 	using NNetworkAccount;
 	using NNetworkMatch;
 	using NOpponentBuilding;
-	using NPenningAttack;
 	using PathologicalGames;
 	using NSelfDestructBlock;
 	using NSceneLoader;
 	using NSharedVisualization;
 	using NTimeline;
-	using NLocation;
 	using NorraRel;
 
 	public class PlayScreen : MonoBehaviour

@@ -7,7 +7,6 @@ using NGridBuilding;
 using NSceneLoader;
 using NAimingAngle;
 using NAimingLaunchSpeed;
-using NProjectileLauncher;
 using NTimeline;
 using NListeningComponent;
 using NBlockHealth;

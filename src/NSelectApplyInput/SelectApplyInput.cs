@@ -9,7 +9,6 @@ namespace NSelectApplyInput {
 	using NGridInput;
 	using NListeningComponent;
 	using NParticleSystems;// Laser support.
-	using NProjectiles;
 	using NSelectedBlock;// For the block selecting singleton.
 	using NSharedVisualization;// For firing the blocks.
 	using NTargetingInput;

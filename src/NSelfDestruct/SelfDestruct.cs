@@ -3,7 +3,6 @@ using NEventSystem;
 using UnityEngine;
 using NGridBuilding;
 using NListeningComponent;
-using NHealthComponent;
 using NMergeableBlock;
 using PathologicalGames;
 
