@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using AgoraGames.Hydra;
 using AgoraGames.Hydra.Models;
-using AgoraGames.Hydra.Services;
 using NGridBuilding;
 using NUtilities;
 using UnityEngine;
@@ -43,7 +42,8 @@ namespace NNetworkAccount
 		private string password;
 		private bool inSession;
 		// Values written but not yet answered by the server, so reads see them at once.
-		private Dictionary<string, string> written = new Dictionary<string, string>();
+		private Dictionary<string, object> written = new Dictionary<string, object>();
+		private int updatesUnanswered;
 		private Dictionary<PlaceableItems, int> lastItemsTaken;
 
 		void Awake()
@@ -106,7 +106,7 @@ namespace NNetworkAccount
 						return;
 					}
 					int crystals = GameDataManager.Instance() != null ? GameDataManager.Instance().startingCrystals : 0;
-					Store(new Commands(), Inventory + "Crystals", crystals.ToString(), () => callback(true));
+					Store(new Commands(), Inventory + "Crystals", crystals, () => callback(true));
 				});
 			});
 		}
@@ -119,7 +119,6 @@ namespace NNetworkAccount
 		private void StartSession(Action<bool> callback)
 		{
 			inSession = true;
-			written.Clear();
 			Username = Client.Instance.MyAccount.Identity.UserName;
 			UpdateUserData(() => callback(true));
 		}
@@ -183,20 +182,17 @@ namespace NNetworkAccount
 		#region Profile values
 		private string Get(string key)
 		{
-			string value;
-			if(written.TryGetValue(key, out value))
+			object stored;
+			if(!written.TryGetValue(key, out stored))
 			{
-				return value;
+				stored = Client.Instance.MyProfile == null ? null : Client.Instance.MyProfile[key];
 			}
-			object stored = Client.Instance.MyProfile == null ? null : Client.Instance.MyProfile[key];
 			return stored == null ? null : Convert.ToString(stored, CultureInfo.InvariantCulture);
 		}
 
 		private int GetInt(string key, int missing = 0)
 		{
-			float value;
-			string text = Get(key);
-			return float.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out value) ? (int)value : missing;
+			return Get(key) == null ? missing : (int)GetFloat(key);
 		}
 
 		private float GetFloat(string key)
@@ -206,13 +202,20 @@ namespace NNetworkAccount
 			return value;
 		}
 
-		private Commands Set(Commands commands, string key, string value)
+		private Commands Set(Commands commands, string key, object value)
 		{
 			written[key] = value;
 			return commands.SetValue(key, value);
 		}
 
-		private void Store(Commands commands, string key, string value, Action callback)
+		// An increment on the server, so that changes made elsewhere add up.
+		private Commands Change(Commands commands, string key, int amount)
+		{
+			written[key] = GetInt(key) + amount;
+			return commands.IncrementValue(key, amount);
+		}
+
+		private void Store(Commands commands, string key, object value, Action callback)
 		{
 			Set(commands, key, value);
 			Store(commands, callback);
@@ -220,10 +223,26 @@ namespace NNetworkAccount
 
 		private void Store(Commands commands, Action callback)
 		{
+			if(Client.Instance.MyProfile == null)
+			{
+				Debug.LogError("Not logged in: nothing stored");
+				written.Clear();
+				if(callback != null)
+				{
+					callback();
+				}
+				return;
+			}
+			updatesUnanswered++;
 			Client.Instance.MyProfile.Update(commands, (Request request) => {
 				if(request.HasError())
 				{
 					Debug.LogError("Profile update error: " + request.ErrorMessage);
+				}
+				// Once every update is answered the profile holds them all.
+				if(--updatesUnanswered == 0)
+				{
+					written.Clear();
 				}
 				if(callback != null)
 				{
@@ -234,7 +253,7 @@ namespace NNetworkAccount
 
 		private void Add(string key, int amount, Action callback)
 		{
-			Store(new Commands(), key, (GetInt(key) + amount).ToString(), callback);
+			Store(Change(new Commands(), key, amount), callback);
 		}
 		#endregion
 
@@ -272,8 +291,7 @@ namespace NNetworkAccount
 			Commands commands = new Commands();
 			foreach(KeyValuePair<CraftingResources, int> pair in resources)
 			{
-				string key = Inventory + "Resources." + pair.Key;
-				Set(commands, key, (GetInt(key) + pair.Value).ToString());
+				Change(commands, Inventory + "Resources." + pair.Key, pair.Value);
 			}
 			Store(commands, callback);
 		}
@@ -293,8 +311,7 @@ namespace NNetworkAccount
 			Commands commands = new Commands();
 			foreach(KeyValuePair<PlaceableItems, int> pair in items)
 			{
-				string key = Inventory + "Items." + pair.Key;
-				Set(commands, key, (GetInt(key) + pair.Value).ToString());
+				Change(commands, Inventory + "Items." + pair.Key, pair.Value);
 			}
 			Store(commands, callback);
 		}
@@ -395,8 +412,7 @@ namespace NNetworkAccount
 			Commands commands = new Commands();
 			foreach(KeyValuePair<CraftingResources, int> need in model.craftingRequirements)
 			{
-				string key = Inventory + "Resources." + need.Key;
-				Set(commands, key, (GetInt(key) - need.Value).ToString());
+				Change(commands, Inventory + "Resources." + need.Key, -need.Value);
 			}
 			SetSlot(commands, open.slotName, item.ToString(), GetServerTime().AddMinutes(model.craftingDuration));
 			Store(commands, callback);
@@ -417,9 +433,8 @@ namespace NNetworkAccount
 				{
 					continue;
 				}
-				string key = Inventory + "Items." + slot.itemInSlot;
 				int made = GameDataManager.Instance().placeableItemsDictionary[slot.itemInSlot].craftingQuantity;
-				Set(commands, key, (GetInt(key) + Math.Max(made, 1)).ToString());
+				Change(commands, Inventory + "Items." + slot.itemInSlot, Math.Max(made, 1));
 				SetSlot(commands, slot.slotName, OpenSlot, DateTime.MinValue);
 			}
 			Store(commands, callback);
@@ -460,14 +475,14 @@ namespace NNetworkAccount
 
 		public void AddTowerSaveSlot(Action callback)
 		{
-			Store(new Commands(), Inventory + "TowerSaveSlots", (GetNumTowerSaveSlots() + 1).ToString(), callback);
+			Store(new Commands(), Inventory + "TowerSaveSlots", GetNumTowerSaveSlots() + 1, callback);
 		}
 		#endregion
 
 		#region Progress
 		public void ChangeRank(int experience, Action callback = null)
 		{
-			Store(new Commands(), Inventory + "PlayerRank", experience.ToString(), callback);
+			Store(new Commands(), Inventory + "PlayerRank", experience, callback);
 		}
 
 		public void ChangeTitle(string title, Action callback)
@@ -477,7 +492,7 @@ namespace NNetworkAccount
 
 		public void ChangeAchievementPoints(int points)
 		{
-			Store(new Commands(), Inventory + "AchievementPoints", points.ToString(), null);
+			Store(new Commands(), Inventory + "AchievementPoints", points, null);
 		}
 
 		public void UpdateAchievement(string name, int byAmount)
