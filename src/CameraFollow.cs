@@ -47,7 +47,7 @@ public class CameraFollow : MonoBehaviour
         }
         else
         {
-            if (PlayerPrefs.GetInt("VisibleGameMinimap", 1) == 1) { visibleSetting = true; }
+            if (!PlayerPrefs.HasKey("GameMinimapOff")) { visibleSetting = true; }
             else { visibleSetting = false; }
             isVisible = false;
         }

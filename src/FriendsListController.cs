@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections;
-using AgoraGames.Hydra.Client;
+using static AgoraGames.Hydra.Client;
 using AgoraGames.Hydra.Models;
 using System.Collections.Generic;
 

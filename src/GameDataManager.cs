@@ -232,6 +232,7 @@ public class GameDataManager : MonoBehaviour {
 					InitializeNewsData(data);
 					InitializeEloData(data);
 					InitializeSettingsData(data);
+					InitializeCodexData(data);
 					isSynced=true;
 					if (callback != null)
 						callback();
@@ -449,7 +450,7 @@ public class GameDataManager : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 		// Every login asks for game data, but after the first sync this is answered from memory.
-		EventSystem.GlobalListen((int)EventIndex.LOGIN, OnLogin);
+		EventSystem.GlobalListen((int)EEventType.LOGIN, OnLogin);
 
 		Dictionary<string, string> faqOptions = new Dictionary<string, string>();
 		faqOptions.Add("presentFullScreenOniPad", "no");

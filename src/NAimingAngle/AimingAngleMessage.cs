@@ -14,7 +14,7 @@ namespace NAimingAngle
 		private int blockId;
 
 		public AimingAngleMessage(float angle, int blockId) :
-			base((byte) EEventType.AIMING_ANGLE)
+			base((byte) EEventType.AIMING_ANGLE_CHANGED)
 		{
 			this.angle = angle;
 			this.blockId = blockId;

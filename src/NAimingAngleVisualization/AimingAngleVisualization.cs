@@ -114,7 +114,7 @@ namespace NAimingAngleVisualization
 
 			if (eventSystem)
 			{
-				eventSystem.Listen((byte) EEventType.AIMING_ANGLE, OnAngleChange);
+				eventSystem.Listen((byte) EEventType.AIMING_ANGLE_CHANGED, OnAngleChange);
 				eventSystem.Listen((byte) EEventType.BLOCK_PRESS, OnBlockPress);
 				
 				Util.Assert(buildingEventSystem, string.Empty);
@@ -128,7 +128,7 @@ namespace NAimingAngleVisualization
 
 			if (eventSystem)
 			{
-				eventSystem.StopListening((byte) EEventType.AIMING_ANGLE, OnAngleChange);
+				eventSystem.StopListening((byte) EEventType.AIMING_ANGLE_CHANGED, OnAngleChange);
 				eventSystem.StopListening((byte) EEventType.BLOCK_PRESS, OnBlockPress);
 
 				Util.Assert(buildingEventSystem, string.Empty);

@@ -13,7 +13,7 @@ namespace NAimingLaunchSpeed
 		private int blockId;
 
 		public LaunchSpeedMessage(float launchSpeed, int blockId) :
-			base((byte) EEventType.LAUNCH_SPEED)
+			base((byte) EEventType.LAUNCH_SPEED_CHANGED)
 		{
 			this.launchSpeed = launchSpeed;
 			this.blockId = blockId;

@@ -1,7 +1,7 @@
 using UnityEngine;
 using NGridBlocks;
 using NTargetingInput;
-using CSSoundManager;
+using static CSSoundManager;
 
 namespace NBlockHeal {
 

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Collections;
 using NGridBlocks;
 using NUtilities;
-using CSSoundManager;
+using static CSSoundManager;
 
 using UnityEngine;
 

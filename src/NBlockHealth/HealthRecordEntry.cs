@@ -124,7 +124,7 @@ public class HealthRecordEntry
                     }
                     // Overwrites whatever is at entryId; deltaHealths[i] is the change for
                     // blocks[i].
-                    healthRecord.SetEntry(entry_id: entryId, health: deltaHealths[i], gameTime: this.gameTime);
+                    healthRecord.SetEntry(entryId: entryId, deltaHealth: deltaHealths[i], gameTime: this.gameTime);
                     blockHealth.SetHealthRecord(healthRecord);
 
 					// Applies right away so the new entry's effect shows at updateGameTime, then

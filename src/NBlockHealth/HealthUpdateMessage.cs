@@ -17,7 +17,7 @@ public class HealthUpdateMessage : EventMessage
     /// Initializes a new instance of the <see cref="NBlockHealth.HealthUpdateMessage"/> class.
     /// </summary>
     /// <param name="health">Health.</param>
-    public HealthUpdateMessage(float health) : base(EEventType.HEALTH_UPDATE, false)
+    public HealthUpdateMessage(float health) : base(EEventType.UPDATE_HEALTH, false)
     {
         // The value is passed through as given, with no clamping.
         this.health = health;

@@ -33,7 +33,7 @@ internal class BlockInputHandler : ListeningComponent
         if(system)
         {
             // The false flag is passed to Listen here but omitted in the other components.
-            system.Listen(EEventType.BLOCK_PRESSED, OnBlockPress, false);
+            system.Listen(EEventType.BLOCK_PRESS, OnBlockPress, false);
         }
     }
 
@@ -44,7 +44,7 @@ internal class BlockInputHandler : ListeningComponent
 
         if(system)
         {
-            system.StopListening(EEventType.BLOCK_PRESSED, OnBlockPress);
+            system.StopListening(EEventType.BLOCK_PRESS, OnBlockPress);
         }
     }
 

@@ -6,7 +6,7 @@ namespace NBuildScreen
     {
         private int buildTime;
 
-        public BuildEndMessage(int buildTime) : base((int)GameMessageGameplay.BuildEnd, false)
+        public BuildEndMessage(int buildTime) : base((int)EEventType.BUILD_END, false)
         {
             this.buildTime = buildTime;
         }

@@ -141,7 +141,7 @@ namespace NBuildingEditorInputHandler
 					// Any selection other than ERASE is treated as a block type. FREE_MOVE
 					// reaching here would therefore create a block of its offset type.
 					default:
-						GridBlock block = blockCreator.CreateBlock(x, y, GetBlockTypeFromEditSelection(editSelection));
+						GridBlock block = blockCreator.CreateBlock(x, y, GetBlockTypeFromEditSelection(editSelection), true);
 						OnBlockCreated(block);
 						break;
 					case EBuildingEditorSelections.ERASE:
@@ -387,7 +387,7 @@ namespace NBuildingEditorInputHandler
 				BlockCreator blockCreator = GetComponent<BlockCreator>();
 				if (blockCreator)
 				{
-					GridBlock block = blockCreator.CreateBlock(gridDropMessage.Selection.Start.X, gridDropMessage.Selection.Start.Y, (int)buildingBlock.TypeBlock);
+					GridBlock block = blockCreator.CreateBlock(gridDropMessage.Selection.Start.X, gridDropMessage.Selection.Start.Y, (int)buildingBlock.TypeBlock, true);
 					OnBlockCreated(block);
 				}
 			}
@@ -417,8 +417,8 @@ namespace NBuildingEditorInputHandler
 				eventSystem.Listen((int)EEventType.GRID_HOLD_DRAG, OnGridHoldDrag);
 				eventSystem.Listen((int)EEventType.GRID_CLICK, OnGridClick);
 				eventSystem.Listen((int)EEventType.GRID_PINCH, OnGridPinch);
-				eventSystem.Listen((int)EEventType.TOGGLE, OnButtonToggle);
-				eventSystem.Listen((int)EEventType.DRAG_DROP, OnDragDrop);
+				eventSystem.Listen((int)EEventType.BUTTON_TOGGLE, OnButtonToggle);
+				eventSystem.Listen((int)EEventType.GRID_DROP, OnDragDrop);
 			}
 		}
 
@@ -436,8 +436,8 @@ namespace NBuildingEditorInputHandler
 				eventSystem.StopListening((int)EEventType.GRID_HOLD_DRAG, OnGridHoldDrag);
 				eventSystem.StopListening((int)EEventType.GRID_CLICK, OnGridClick);
 				eventSystem.StopListening((int)EEventType.GRID_PINCH, OnGridPinch);
-				eventSystem.StopListening((int)EEventType.TOGGLE, OnButtonToggle);
-				eventSystem.StopListening((int)EEventType.DRAG_DROP, OnDragDrop);
+				eventSystem.StopListening((int)EEventType.BUTTON_TOGGLE, OnButtonToggle);
+				eventSystem.StopListening((int)EEventType.GRID_DROP, OnDragDrop);
 			}
 		}
 	}

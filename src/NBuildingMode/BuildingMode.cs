@@ -178,11 +178,11 @@ namespace NBuildingMode
 			// copies itself; otherwise it copies this building.
 			if(PlayerPrefs.GetInt ("TutorialPlayStepDone") != 1 || TutorialManager.Instance.playDebugMode)
 			{
-				practiceBuilding.OnCopyBuilding(practiceBuilding.gameObject, new EventMessage((int)EEventType.BUILDING_ACK, false));
+				practiceBuilding.OnCopyBuilding(practiceBuilding.gameObject, new EventMessage((int)EEventType.COPY_BUILDING, false));
 			}
 			else if(practiceBuilding)
 			{		
-				practiceBuilding.OnCopyBuilding(base.gameObject, new EventMessage((int)EEventType.BUILDING_ACK, false));
+				practiceBuilding.OnCopyBuilding(base.gameObject, new EventMessage((int)EEventType.COPY_BUILDING, false));
 			}
 			
 			Vector3 position = practiceTower.transform.localPosition;

@@ -246,9 +246,9 @@ namespace NEventSystem
  
         }
 
-        public void Listen(EEventType eventType, ListenerDelegate listener)
+        public void Listen(EEventType eventType, ListenerDelegate listener, bool isNetworkMatch = false)
         {
-            Listen((int)eventType, listener);
+            Listen((int)eventType, listener, isNetworkMatch);
         }
 
         public void StopListening(int eventType, ListenerDelegate listener)

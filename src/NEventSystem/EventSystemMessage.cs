@@ -5,7 +5,7 @@ namespace NEventSystem
     /// </summary>
     internal class EventSystemMessage : EventMessage
     {
-        public EventSystemMessage(EventSystem eventSystem) : base((int)EEventType.EVENT_SYSTEM_ADDED)
+        public EventSystemMessage(EventSystem eventSystem) : base((int)EEventType.NEW_EVENT_SYSTEM)
         {
             this.eventSystem = eventSystem;
         }
@@ -24,7 +24,7 @@ namespace NEventSystem
     /// </summary>
     internal class EventSystemDestroyMessage : EventMessage
     {
-        public EventSystemDestroyMessage(EventSystem eventSystem) : base((int)EEventType.EVENT_SYSTEM_DESTROYED)
+        public EventSystemDestroyMessage(EventSystem eventSystem) : base((int)EEventType.DESTROY_EVENT_SYSTEM)
         {
             this.eventSystem = eventSystem;
         }

@@ -95,7 +95,7 @@ namespace NGridBuilding
         float gameTime;
 
         public BuildingStateMessage(float[,] blockHealth, float gameTime)
-            : base((int)EEventType.BUILDING_HEALTH_UPDATE, false)
+            : base((int)EEventType.BUILDING_STATE, false)
         {
             this.blockHealth = blockHealth;
 			this.gameTime = gameTime;

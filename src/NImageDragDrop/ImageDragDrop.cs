@@ -13,7 +13,7 @@ namespace NImageDragDrop
     public class DragDropMessage : EventMessage
     {
         public DragDropMessage(Transform dragObject)
-            : base((int)EEventType.DROP_IMAGE)
+            : base((int)EEventType.DRAG_DROP)
         {
             this.dragObject = dragObject;
         }

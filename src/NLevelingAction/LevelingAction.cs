@@ -115,7 +115,7 @@ namespace NLevelingAction {
 		int level;
 
 		public LevelingMessage(int level)
-			: base(NEventSystem.EEventType.LEVELING_TOWER_UPDATE) {
+			: base(NEventSystem.EEventType.LEVELING) {
 			this.level = level;
 		}
 

@@ -1,6 +1,6 @@
 using UnityEngine;
 using AgoraGames.Hydra;
-using AgoraGames.Hydra.Client;
+using static AgoraGames.Hydra.Client;
 using AgoraGames.Hydra.Models;
 
 namespace NLoginScreen 

@@ -3,7 +3,7 @@ using UnityEngine;
 using NSceneLoader;
 using NorraRel;
 using AgoraGames.Hydra;
-using AgoraGames.Hydra.Client;
+using static AgoraGames.Hydra.Client;
 using AgoraGames.Hydra.Models;
 
 namespace NMainMenuScreen

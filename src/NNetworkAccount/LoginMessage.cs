@@ -6,7 +6,7 @@ namespace NNetworkAccount
 {
 	class LoginMessage: EventMessage
 	{
-		public LoginMessage(string username) : base((int) NetworkAccount.ENetworkAccountEvents.LOGIN, false)
+		public LoginMessage(string username) : base((int) EEventType.LOGIN, false)
 		{
 			this.Username = username;
 		}

@@ -7,7 +7,7 @@ namespace NNetworkMatch
 	{
 		private string networkStatus;
 
-		public NetworkStatusMessage (string status) : base((int) EEventType.SEND_NETWORK_STATUS)
+		public NetworkStatusMessage (string status) : base((int) EEventType.NETWORK_STATUS)
 		{
 			networkStatus = status;
 		}

@@ -1,5 +1,5 @@
 using UnityEngine;
-using AgoraGames.Hydra.Model;
+using AgoraGames.Hydra.Models;
 using NBuildScreenUI;
 using NSceneLoader;
 using NNetworkAccount;

@@ -304,7 +304,7 @@ namespace NPlayScreen
 					coreBlockEventSystem.Fire( coreBlock, EEventType.DESTROY_BLOCK);
 				}
 				
-				if(coreBlockHealth.DestroySound != CSSoundManager.Sounds.None && !Timeline.Instance.InPast)
+				if(coreBlockHealth.DestroySound != CSSoundManager.Sounds.NONE && !Timeline.Instance.InPast)
 				{
 					CSSoundManager.Instance.playSound(coreBlockHealth.DestroySound, 0f, true);
 				}

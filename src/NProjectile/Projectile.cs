@@ -148,9 +148,9 @@ namespace NProjectile
             {
                 return;
             }
-            eventSystem2.Listen(EebType.EEB_FIRE, new ListenerDelegate(this.OnFire), false);
-            eventSystem1.Listen(EebType.EEB_AIMING_ANGLE_UPDATED, new ListenerDelegate(this.OnAngleChange), false);
-            eventSystem1.Listen(EebType.EEB_AIMING_LAUNCH_SPEED_UPDATED, new ListenerDelegate(this.OnLaunchSpeedChange), false);
+            eventSystem2.Listen(EEventType.FIRE_PROJECTILES, new ListenerDelegate(this.OnFire), false);
+            eventSystem1.Listen(EEventType.AIMING_ANGLE_CHANGED, new ListenerDelegate(this.OnAngleChange), false);
+            eventSystem1.Listen(EEventType.LAUNCH_SPEED_CHANGED, new ListenerDelegate(this.OnLaunchSpeedChange), false);
         }
 
         protected override void StopListening()
@@ -171,9 +171,9 @@ namespace NProjectile
             }
             // New delegates are passed here, relying on delegate equality by target and method to
             // match the ones registered in Listen.
-            eventSystem2.StopListening(EebType.EEB_FIRE, new ListenerDelegate(this.OnFire));
-            eventSystem1.StopListening(EebType.EEB_AIMING_ANGLE_UPDATED, new ListenerDelegate(this.OnAngleChange));
-            eventSystem1.StopListening(EebType.EEB_AIMING_LAUNCH_SPEED_UPDATED, new ListenerDelegate(this.OnLaunchSpeedChange));
+            eventSystem2.StopListening(EEventType.FIRE_PROJECTILES, new ListenerDelegate(this.OnFire));
+            eventSystem1.StopListening(EEventType.AIMING_ANGLE_CHANGED, new ListenerDelegate(this.OnAngleChange));
+            eventSystem1.StopListening(EEventType.LAUNCH_SPEED_CHANGED, new ListenerDelegate(this.OnLaunchSpeedChange));
         }
 
         void OnFire(object sender, EventMessage message)
@@ -269,7 +269,7 @@ namespace NProjectile
             // No sound or effect while the timeline is in the past, so replays do not repeat them.
             if (!NTimeline.Timeline.Instance.InPast)
             {
-                if (hitSound != CSSoundManager.Sounds.none)
+                if (hitSound != CSSoundManager.Sounds.NONE)
                 {
                     CSSoundManager.Instance.playSound(hitSound, 0.0f, true);
                 }

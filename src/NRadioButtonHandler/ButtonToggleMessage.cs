@@ -13,7 +13,7 @@ namespace NRadioButtonHandler
 		private bool buttonValue;
 
 		public ButtonToggleMessage(int buttonId, bool buttonValue)
-			:base(EEventType.BUTTON_TOGGEL, false)
+			:base(EEventType.BUTTON_TOGGLE, false)
 		{
 			this.buttonId = buttonId;
 

@@ -10,7 +10,7 @@ using NAimingLaunchSpeed;
 using NTimeline;
 using NListeningComponent;
 using NBlockHealth;
-using NBlockHealth.PlayerHealthRecord;
+using static NBlockHealth.PlayerHealthRecord;
 using NNetworkAccount;
 
 namespace NRemoteBuilding
