@@ -53,6 +53,14 @@ namespace UnityEngine
 			EngineHost.Sync(this);
 			return c;
 		}
+		/// <summary>The script named by its class name (namespace left out), as Unity 4 allowed.</summary>
+		public Component AddComponent(string className)
+		{
+			Type t = AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic).SelectMany(a => a.GetExportedTypes())
+				.FirstOrDefault(x => x.Name == className && typeof(Component).IsAssignableFrom(x) && !x.IsAbstract);
+			if (t == null) { Debug.LogError("AddComponent: no script named " + className); return null; }
+			return AddComponent(t);
+		}
 		internal Component CreateComponent(Type t)
 		{
 			Component c = (Component)Activator.CreateInstance(t, true);
