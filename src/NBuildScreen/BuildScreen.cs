@@ -18,6 +18,7 @@ using NUtilities;
 using NBuildScreenEditorMenu;
 using NNetworkAccount;
 using NSceneLoader;
+using Facebook;
 
 namespace NBuildScreen
 {
