@@ -37,6 +37,11 @@ public static class FB
 	public static string AppId { get { return ""; } }
 	public static string AccessToken { get { return ""; } }
 
+	static FB()
+	{
+		EngineHost.Resetting += () => IsInitialized = false;
+	}
+
 	public static void Init(InitDelegate onInitComplete, HideUnityDelegate onHideUnity)
 	{
 		Debug.Log("[Facebook] Init");

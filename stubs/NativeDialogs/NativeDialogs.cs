@@ -10,6 +10,11 @@ public class NativeDialogs
 	/// <summary>The label of the button the next message boxes answer with; null for the last one.</summary>
 	public static string ChosenButton;
 
+	static NativeDialogs()
+	{
+		EngineHost.Resetting += () => ChosenButton = null;
+	}
+
 	public static NativeDialogs Instance
 	{
 		get

@@ -60,6 +60,20 @@ public static class Unibiller
 	public static event Action<PurchasableItem> onPurchaseFailed;
 	public static event Action<bool> onTransactionsRestored;
 
+	static Unibiller()
+	{
+		EngineHost.Resetting += () =>
+		{
+			items = new List<PurchasableItem>();
+			paidPurchases = 0;
+			onBillerReady = null;
+			onPurchaseCompleteEvent = null;
+			onPurchaseCancelled = null;
+			onPurchaseFailed = null;
+			onTransactionsRestored = null;
+		};
+	}
+
 	public static PurchasableItem[] AllPurchasableItems
 	{
 		get { return items.ToArray(); }
