@@ -16,6 +16,7 @@ using NBuildingSaver;
 using NUtilities;
 using NNetworkAccount;
 using NSceneLoader;
+using Facebook;
 
 namespace NBuildScreen
 {
