@@ -602,12 +602,22 @@ namespace NNetworkAccount
 		#region Facebook
 		public bool IsFacebookLoggedIn()
 		{
-			return !string.IsNullOrEmpty(fbUsername);
+			return FB.IsLoggedIn;
 		}
 
+		/// <summary>
+		/// Calls back only once the player is logged in to Facebook; a cancelled login changes nothing.
+		/// </summary>
 		public void FBlogin(Action callback)
 		{
-			callback();
+			FB.Login("email", (FBResult result) => {
+				if(!FB.IsLoggedIn)
+				{
+					Util.Log("Facebook login: {0}", result.Error);
+					return;
+				}
+				callback();
+			});
 		}
 		#endregion
 	}
