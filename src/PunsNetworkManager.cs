@@ -6,7 +6,6 @@ using AgoraGames.Hydra;
 using AgoraGames.Hydra.Models;
 using AgoraGames.Hydra.Services;
 using ExitGames.Client.Photon;
-using ExitGames.Client.Photon.Lite;
 using UnityEngine;
 using NEventSystem;
 using NNetworkAccount;
@@ -383,7 +382,7 @@ public class PunsNetworkManager : Photon.PunBehaviour
 	public void SendPunsData(Byte[] data, bool important = false)
 	{
 		RaiseEventOptions raiseEventOptions = new RaiseEventOptions() { CachingOption = EventCaching.AddToRoomCache, InterestGroup = 0, TargetActors = null,
-			Receivers =  ExitGames.Client.Photon.Lite.ReceiverGroup.Others, SequenceChannel = 0 };
+			Receivers =  ExitGames.Client.Photon.ReceiverGroup.Others, SequenceChannel = 0 };
 		
 		PhotonNetwork.RaiseEvent(0, data, true, raiseEventOptions);
 	}

@@ -1,13 +1,11 @@
 using UnityEngine;
 using System.Collections;
 using NListeningComponent;
-using NStateMachine;
 using NUtilities;
 using NTimeline;
 using NEventSystem;
 using NGridBuilding;
 using NGridBlocks;
-using NEventLog;
 
 namespace NBuildingReplicator
 {

@@ -54,32 +54,25 @@ namespace NEventSystem
 
         public int NetworkOrder
         {
-            get { return networkOrder; }
+            get
+            {
+                // A message made here takes its number when it is first sent (NetworkMatch reads it then).
+                if (networkOrder < 0 && !remote)
+                {
+                    networkOrder = EventSystem.GetAndIncrementLocalNetworkOrder();
+                }
+                return networkOrder;
+            }
             set { networkOrder = value; }
         }
 
         /// <summary>
-        /// Only the listed turn, hit, touch and item events consume a network order number. Every
-        /// other message keeps networkOrder 0. Each call advances the shared static counter, so
-        /// building such a message without sending it still uses up a number.
+        /// Every message of this game that is relayed gets its own number from the shared counter,
+        /// taken when it is sent (see NetworkOrder), so the numbers of sent messages run without gaps.
         /// </summary>
         void SetNetworkOrder()
         {
-            if (eventType == (int)EEventType.TURN_COMPLETED ||
-                eventType == (int)EEventType.BATTLE_ADMIN_COMPLETED ||
-                eventType == (int)EEventType.CARD_BIT_HIT_FIRST ||
-                eventType == (int)EEventType.CARD_BIT_HIT_LAST ||
-                eventType == (int)EEventType.TOUCH_SELECT_CARD ||
-                eventType == (int)EEventType.RETURN_TOUCH_SELECT_CARD ||
-                eventType == (int)EEventType.USE_TOUCH_CONSUMABLE_TOWER ||
-                eventType == (int)EEventType.USE_TOUCH_CONSUMABLE_OPPONENT_TOWER ||
-                eventType == (int)EEventType.USE_TOUCH_CONSUMABLE_TOWER_BIT ||
-                eventType == (int)EEventType.USE_TOUCH_CONSUMABLE_OPPONENT_TOWER_BIT ||
-                eventType == (int)EEventType.USE_ENERGY_ITEM ||
-                eventType == (int)EEventType.USE_OPPONENT_ENERGY_ITEM)
-            {
-                networkOrder = EventSystem.GetAndIncrementLocalNetworkOrder();
-            }
+            networkOrder = -1;
         }
 
         public override string ToString()

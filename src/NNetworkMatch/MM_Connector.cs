@@ -1,6 +1,5 @@
 using UnityEngine;
 using NEventSystem;
-using UnityEngine.SceneManagement;
 
 namespace NNetworkMatch {
     /// <summary>

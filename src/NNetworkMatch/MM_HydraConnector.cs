@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using NEventSystem;
-using UnityEngine.SceneManagement;
 using AgoraGames.Hydra;
 using AgoraGames.Hydra.Models;
 using AgoraGames.Hydra.Client;

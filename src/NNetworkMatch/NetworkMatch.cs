@@ -15,7 +15,6 @@ using AgoraGames.Hydra.Models;
 
 
 using NNetworkAccount;
-using NLevel;
 using TNet;
 
 namespace NNetworkMatch

@@ -7,11 +7,10 @@ using NGridBuilding;
 using NSceneLoader;
 using NAimingAngle;
 using NAimingLaunchSpeed;
-using NProjectileLauncher;
 using NTimeline;
 using NListeningComponent;
 using NBlockHealth;
-using NBlockHealth.PlayerHealthRecord;
+using static NBlockHealth.PlayerHealthRecord;
 using NNetworkAccount;
 
 namespace NRemoteBuilding
