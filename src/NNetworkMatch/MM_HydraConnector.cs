@@ -6,7 +6,6 @@ using UnityEngine;
 using NEventSystem;
 using AgoraGames.Hydra;
 using AgoraGames.Hydra.Models;
-using AgoraGames.Hydra.Client;
 using AgoraGames.Hydra.Networking;
 
 namespace NNetworkMatch {

@@ -4,7 +4,6 @@ using UnityEngine;
 using NEventSystem;
 using AgoraGames.Hydra;
 using AgoraGames.Hydra.Models;
-using AgoraGames.Hydra.Client;
 using AgoraGames.Hydra.Networking;
 
 namespace NNetworkMatch {

@@ -29,7 +29,12 @@ public static class PhotonServer
 	internal static Room room;
 	internal static PhotonPlayer local = new PhotonPlayer(true, -1, "");
 
-	public static void Reset()
+	static PhotonServer()
+	{
+		EngineHost.Resetting += Reset;
+	}
+
+	static void Reset()
 	{
 		Rooms.Clear();
 		Sent.Clear();
