@@ -4,6 +4,7 @@ using UnityEngine;
 using NEventSystem;
 using AgoraGames.Hydra;
 using AgoraGames.Hydra.Models;
+using static AgoraGames.Hydra.Client;
 using AgoraGames.Hydra.Networking;
 
 namespace NNetworkMatch {
