@@ -12,12 +12,11 @@ using NBuildingEditorInputHandler;
 using NDiscreteUICameraZoomer;
 using NBuildScreenUI;
 using NEventSystem;
-using NInventory;
 using NBuildingSaver;
 using NUtilities;
-using NBuildScreenEditorMenu;
 using NNetworkAccount;
 using NSceneLoader;
+using Facebook;
 
 namespace NBuildScreen
 {

@@ -1,14 +1,8 @@
 using System.Collections.Generic;
 using UnityEngine;
 using NTimeline;
-using NMultiverseSystem;
-using NCommunication;
 using NGridBuilding;
-using CSProtocol;
-using PBAppHelpers;
 using NGridBlocks;
-using NTutorial;
-using CSQuests;
 using NUtilities;
 using NBlockHealth;
 
@@ -121,7 +115,7 @@ namespace NLevelingAction {
 		int level;
 
 		public LevelingMessage(int level)
-			: base(NEventSystem.EEventType.LEVELING_TOWER_UPDATE) {
+			: base(NEventSystem.EEventType.LEVELING) {
 			this.level = level;
 		}
 

@@ -1,13 +1,12 @@
 using AgoraGames.Hydra;
 using NEventSystem;
-using NSquad;
 using NUtilities;
 
 namespace NNetworkAccount
 {
 	class LoginMessage: EventMessage
 	{
-		public LoginMessage(string username) : base((int) NetworkAccount.ENetworkAccountEvents.LOGIN, false)
+		public LoginMessage(string username) : base((int) EEventType.LOGIN, false)
 		{
 			this.Username = username;
 		}
