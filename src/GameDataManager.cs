@@ -51,6 +51,9 @@ public class GameDataManager : MonoBehaviour {
 
 	public int iAPStoreEnabled = 1;
 
+	// Percent chance that a flappy obstacle carries a crystal.
+	public int flappyPercent = 5;
+
 	private DateTime pauseTime = DateTime.UtcNow;
 
 	private static GameDataManager instance = null;
@@ -256,6 +259,11 @@ public class GameDataManager : MonoBehaviour {
 	public int showDebugButton;
 
 	public List<int> eloDistribution;
+
+	// What the last battle lost (item name to count), what resurrecting gives back, and its crystal price.
+	public Dictionary<string, int> lostItemsInBattle = new Dictionary<string, int>();
+	public Dictionary<PlaceableItems, int> itemsToResurrect = new Dictionary<PlaceableItems, int>();
+	public int costForResurrect;
 
 	private void InitializePlaceableItemData(Dictionary<object,object> mainDict){
 		//Initialize Placeable Items

@@ -21,6 +21,13 @@ public class MusicManager : MonoBehaviour {
 	public float mxVolumen=1f;
 	
 	public List<AudioClip> mxList;
+
+	// Names of the songs that came from the asset bundles, by the scene kind they are for.
+	public List<string> CDNBuildSongs = new List<string>();
+	public List<string> CDNCraftSongs = new List<string>();
+	public List<string> CDNBattleSongs = new List<string>();
+	public List<string> CDNDefeatSongs = new List<string>();
+	public List<string> CDNVictorySongs = new List<string>();
 	
 	string musicToFileName(Themes music){
 		
