@@ -45,6 +45,8 @@ namespace NNetworkAccount
 		private Dictionary<string, object> written = new Dictionary<string, object>();
 		private int updatesUnanswered;
 		private Dictionary<PlaceableItems, int> lastItemsTaken;
+		private DateTime clockStart;
+		private float clockStartTime;
 
 		void Awake()
 		{
@@ -55,6 +57,8 @@ namespace NNetworkAccount
 			}
 			Instance = this;
 			DontDestroyOnLoad(gameObject);
+			clockStart = DateTime.Now;
+			clockStartTime = Time.realtimeSinceStartup;
 			Client.Instance.Match.Invited += OnInvited;
 		}
 
@@ -168,9 +172,12 @@ namespace NNetworkAccount
 			});
 		}
 
+		/// <summary>
+		/// The clock moves with the engine's time from when the account object woke.
+		/// </summary>
 		public DateTime GetServerTime()
 		{
-			return DateTime.Now;
+			return clockStart.AddSeconds(Time.realtimeSinceStartup - clockStartTime);
 		}
 
 		public float Elo
