@@ -209,6 +209,11 @@ namespace NNetworkMatch
             EventSystem.GetByRemoteId(message.EventSystemId).Fire(this.gameObject, message);
         }
 
+        private void OnByteMessage(byte[] data, bool reliable)
+        {
+            OnByteMessage(data);
+        }
+
         private void OnByteMessage(byte[] data, int typeC = 0, EventMessage msg = null)
         {
             // deserialize
