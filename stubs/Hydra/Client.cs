@@ -40,11 +40,9 @@ namespace AgoraGames.Hydra
 	{
 		internal readonly List<KeyValuePair<string, object>> sets = new List<KeyValuePair<string, object>>();
 		internal readonly List<KeyValuePair<string, double>> increments = new List<KeyValuePair<string, double>>();
-		internal readonly List<string> unsets = new List<string>();
 
 		public Commands SetValue(string key, object value) { sets.Add(new KeyValuePair<string, object>(key, value)); return this; }
 		public Commands IncrementValue(string key, double amount) { increments.Add(new KeyValuePair<string, double>(key, amount)); return this; }
-		public Commands Unset(string key) { unsets.Add(key); return this; }
 	}
 
 	public class FacebookAuth

@@ -160,7 +160,6 @@ namespace AgoraGames.Hydra
 				double sum = (old == null ? 0 : Convert.ToDouble(old)) + inc.Value;
 				Set(data, inc.Key, sum == Math.Floor(sum) ? (object)(long)sum : sum);
 			}
-			foreach (string key in commands.unsets) Set(data, key, null);
 		}
 
 		internal static Dictionary<string, object> Copy(Dictionary<string, object> data)
@@ -269,7 +268,7 @@ namespace AgoraGames.Hydra
 			return m.Id;
 		}
 
-		/// <summary>The player joins a match: PlayerJoined fires, and PlayerConnected on a joined realtime session.</summary>
+		/// <summary>The player joins a match (NetworkMatch.GetCurrentMatch().Id): PlayerJoined fires, and PlayerConnected on a joined realtime session.</summary>
 		public static void JoinMatch(string username, string matchId)
 		{
 			AccountRecord a = FindByName(username);
@@ -279,17 +278,6 @@ namespace AgoraGames.Hydra
 			Save();
 			Match live;
 			if (liveMatches.TryGetValue(matchId, out live)) live.OtherJoined(a);
-		}
-
-		/// <summary>The player leaves a match.</summary>
-		public static void LeaveMatch(string username, string matchId)
-		{
-			AccountRecord a = FindByName(username);
-			MatchRecord m = Data.Matches[matchId];
-			if (!m.Left.Contains(a.Id)) m.Left.Add(a.Id);
-			Save();
-			Match live;
-			if (liveMatches.TryGetValue(matchId, out live)) live.OtherLeft(a);
 		}
 
 		/// <summary>The player sends bytes over the match's realtime session to this client.</summary>
@@ -305,12 +293,6 @@ namespace AgoraGames.Hydra
 			List<byte[]> l;
 			if (!sent.TryGetValue(username.ToLower(), out l)) sent[username.ToLower()] = l = new List<byte[]>();
 			return l;
-		}
-
-		/// <summary>The match that this client's player is in most recently, or null.</summary>
-		public static string LastMatchId()
-		{
-			return liveMatches.Keys.LastOrDefault();
 		}
 
 		// Elo with K = 32 from 1200, under "matches.<template>.rank", copied to "stats.elo"; wins and losses counted.

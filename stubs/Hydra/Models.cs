@@ -214,14 +214,12 @@ namespace AgoraGames.Hydra.Models
 		public string Id { get { return record.Id; } }
 		public string Name { get { return record.Name; } }
 		public MatchTemplate Template { get { return new MatchTemplate { Slug = record.Template }; } }
-		public bool IsCompleted { get { return record.Completed; } }
 		public Dictionary<string, object> Data { get { return data; } }
 		public List<MatchPlayer> Players { get { return PlayersOf(record.Players); } }
 		public List<MatchPlayer> CurrentPlayers { get { return PlayersOf(record.Players.Where(p => !record.Left.Contains(p))); } }
 		public RealtimeSession RealtimeSession { get; private set; }
 
 		public event MatchPlayerNotificationHandler PlayerJoined;
-		public event MatchPlayerNotificationHandler PlayerLeft;
 
 		static List<MatchPlayer> PlayersOf(IEnumerable<string> ids)
 		{
@@ -249,6 +247,7 @@ namespace AgoraGames.Hydra.Models
 				AccountRecord me = Me();
 				if (me == null) return Request.Fail("Not logged in", ErrorCode.NotLoggedIn);
 				if (record.Completed) return Request.Fail("Match is completed", ErrorCode.InvalidArgument);
+				if (record.Access == "Private" && !record.Players.Contains(me.Id) && !record.Invited.Contains(me.Id)) return Request.Fail("Match is private", ErrorCode.InvalidArgument);
 				if (!record.Players.Contains(me.Id)) record.Players.Add(me.Id);
 				record.Left.Remove(me.Id);
 				record.Invited.Remove(me.Id);
@@ -303,15 +302,6 @@ namespace AgoraGames.Hydra.Models
 				if (RealtimeSession != null) RealtimeSession.Connected(a);
 			});
 		}
-
-		internal void OtherLeft(AccountRecord a)
-		{
-			UnityEngine.EngineHost.Post(() =>
-			{
-				if (PlayerLeft != null) PlayerLeft(new MatchPlayerNotificationArgs { Player = new MatchPlayer(a), Match = this });
-				if (RealtimeSession != null) RealtimeSession.Disconnected(a);
-			});
-		}
 	}
 
 	public class MatchMakingRequest
@@ -327,9 +317,6 @@ namespace AgoraGames.Hydra.Models
 		public Match Match { get; private set; }
 
 		public event MatchMakingRequestHandler Tick;
-		public event MatchMakingRequestHandler Complete;
-		public event MatchMakingRequestHandler Timeout;
-		public event MatchMakingRequestHandler Cancel;
 
 		public const float TimeoutSeconds = 60f;
 
@@ -353,7 +340,6 @@ namespace AgoraGames.Hydra.Models
 			if (UnityEngine.Time.time - started >= TimeoutSeconds)
 			{
 				Finish(null);
-				if (Timeout != null) Timeout(this);
 				return;
 			}
 			UnityEngine.EngineHost.Post(Poll);
@@ -369,10 +355,6 @@ namespace AgoraGames.Hydra.Models
 			m.Players.Add(me.Id);
 			HydraServer.Save();
 			Finish(Match.Live(m));
-			UnityEngine.EngineHost.Post(() =>
-			{
-				if (Complete != null) Complete(this);
-			});
 		}
 
 		void Finish(Match match)
@@ -388,7 +370,6 @@ namespace AgoraGames.Hydra.Models
 			if (IsCompleted) return;
 			cancelled = true;
 			Finish(null);
-			if (Cancel != null) Cancel(this);
 		}
 	}
 }

@@ -20,7 +20,6 @@ namespace AgoraGames.Hydra.Networking
 
 		public event JoinedHandler Joined;
 		public event PlayerConnectedHandler PlayerConnected;
-		public event PlayerConnectedHandler PlayerDisconnected;
 		public event MessageRecievedHandler MessageRecieved;
 
 		// On a later frame: this client and the match's other current players are in the session.
@@ -47,14 +46,6 @@ namespace AgoraGames.Hydra.Networking
 			if (!connected) return;
 			RealtimePlayer p = Add(a);
 			if (PlayerConnected != null) PlayerConnected(p);
-		}
-
-		internal void Disconnected(AccountRecord a)
-		{
-			RealtimePlayer p;
-			if (!connected || !Players.TryGetValue(a.Id, out p)) return;
-			Players.Remove(a.Id);
-			if (PlayerDisconnected != null) PlayerDisconnected(p);
 		}
 
 		internal void Receive(byte[] data)
