@@ -310,7 +310,6 @@ namespace AgoraGames.Hydra.Models
 
 		internal string template;
 		float started, lastTick;
-		bool cancelled;
 
 		public bool IsCompleted { get; private set; }
 		public bool Found { get; private set; }
@@ -347,10 +346,10 @@ namespace AgoraGames.Hydra.Models
 
 		internal void TryMatch()
 		{
-			if (IsCompleted || cancelled) return;
 			AccountRecord me = Client.Instance.Me();
+			if (IsCompleted || me == null) return;
 			string other = HydraServer.TakeWaiting(template);
-			if (me == null || other == null) return;
+			if (other == null) return;
 			MatchRecord m = HydraServer.NewMatch(template, HydraServer.FindByName(other));
 			m.Players.Add(me.Id);
 			HydraServer.Save();
@@ -367,9 +366,7 @@ namespace AgoraGames.Hydra.Models
 
 		public void CancelRequest()
 		{
-			if (IsCompleted) return;
-			cancelled = true;
-			Finish(null);
+			if (!IsCompleted) Finish(null);
 		}
 	}
 }
