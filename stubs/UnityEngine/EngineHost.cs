@@ -236,9 +236,9 @@ namespace UnityEngine
 
 			List<MonoBehaviour> scripts = Live().SelectMany(g => g.components).OfType<MonoBehaviour>().ToList();
 			foreach (MonoBehaviour mb in scripts)
-				if (mb.onEnabled && !mb.started && !mb.destroyed) { mb.started = true; Messages.Call(mb, "Start", null, false); }
+				if (mb.onEnabled && !mb.startCalled && !mb.destroyed) { mb.startCalled = true; Messages.Call(mb, "Start", null, false); }
 			foreach (MonoBehaviour mb in scripts)
-				if (mb.onEnabled && mb.started && !mb.destroyed) Messages.Call(mb, "Update", null, false);
+				if (mb.onEnabled && mb.startCalled && !mb.destroyed) Messages.Call(mb, "Update", null, false);
 
 			foreach (Timer t in timers.Where(t => t.Due <= Time.time + 1e-4f).OrderBy(t => t.Due).ToList())
 			{
@@ -252,7 +252,7 @@ namespace UnityEngine
 				if (!c.Done && !c.AtEndOfFrame && (c.Ready == null || c.Ready())) Advance(c);
 
 			foreach (MonoBehaviour mb in scripts)
-				if (mb.onEnabled && mb.started && !mb.destroyed) Messages.Call(mb, "LateUpdate", null, false);
+				if (mb.onEnabled && mb.startCalled && !mb.destroyed) Messages.Call(mb, "LateUpdate", null, false);
 
 			foreach (Coroutine c in coroutines.ToList())
 				if (!c.Done && c.AtEndOfFrame) Advance(c);

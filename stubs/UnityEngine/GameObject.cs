@@ -233,7 +233,7 @@ namespace UnityEngine
 
 	public class MonoBehaviour : Behaviour
 	{
-		internal bool started;
+		internal bool startCalled;
 
 		public bool useGUILayout { get; set; }
 		public static void print(object message) { Debug.Log(message); }

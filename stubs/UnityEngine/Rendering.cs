@@ -145,7 +145,7 @@ namespace UnityEngine
 		public bool enableEmission { get; set; } = true;
 		public int particleCount { get { return 0; } }
 		public float time { get; set; }
-		public Renderer renderer { get { return GetComponent<Renderer>() ?? gameObject.AddComponent<ParticleSystemRenderer>(); } }
+		public new Renderer renderer { get { return GetComponent<Renderer>() ?? gameObject.AddComponent<ParticleSystemRenderer>(); } }
 		public void Play() { isPlaying = true; }
 		public void Play(bool withChildren) { Play(); }
 		public void Stop() { isPlaying = false; }
