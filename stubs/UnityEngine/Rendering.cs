@@ -214,13 +214,15 @@ namespace UnityEngine
 		public void Play(string n) { }
 	}
 
-	public class GUIStyle { public static GUIStyle none { get { return new GUIStyle(); } } }
-	public class GUIContent { public GUIContent(string t) { } }
+	public class GUIStyle { public static GUIStyle none { get { return new GUIStyle(); } } public GUIStyleState normal = new GUIStyleState(); }
+	public class GUIStyleState { public Texture2D background; public Color textColor; }
+	public class GUIContent { public GUIContent(string t) { } public static GUIContent none { get { return new GUIContent(""); } } }
 	public static class GUI
 	{
 		public static Color color { get; set; }
 		public static void Box(Rect r, string text) { }
 		public static void Box(Rect r, string text, GUIStyle s) { }
+		public static void Box(Rect r, GUIContent c, GUIStyle s) { }
 		public static void Label(Rect r, string text) { }
 		public static void Label(Rect r, string text, GUIStyle s) { }
 		public static bool Button(Rect r, string text) { return false; }

@@ -39,20 +39,26 @@ public class iTween : MonoBehaviour
 		Launch(target, Kind.PunchScale, Hash("amount", amount, "time", time), EaseType.linear);
 	}
 
-	/// <summary>Stops every tween on the object where it is.</summary>
+	/// <summary>Stops every tween on the object (a move where it is).</summary>
 	public static void Stop(GameObject target)
 	{
 		if (target == null) return;
-		foreach (iTween t in target.GetComponents<iTween>())
-		{
-			t.enabled = false;
-			Destroy(t);
-		}
+		foreach (iTween t in target.GetComponents<iTween>()) t.Halt();
+	}
+
+	/// <summary>Ends this tween; a punch puts the scale back first.</summary>
+	void Halt()
+	{
+		if (kind == Kind.PunchScale && started) transform.localScale = from;
+		enabled = false;
+		Destroy(this);
 	}
 
 	static void Launch(GameObject target, Kind kind, Hashtable args, EaseType defaultEase)
 	{
 		if (target == null) return;
+		foreach (iTween old in target.GetComponents<iTween>())
+			if (old.kind == kind && old.enabled) old.Halt();
 		iTween t = target.AddComponent<iTween>();
 		t.kind = kind;
 		t.args = args;
