@@ -157,6 +157,10 @@ namespace UnityEngine
 		public bool IsAlive() { return isPlaying; }
 		public bool IsAlive(bool withChildren) { return isPlaying; }
 		public void Simulate(float t) { }
+		public void Simulate(float t, bool withChildren) { }
+		public uint randomSeed { get; set; }
+		public int GetParticles(Particle[] particles) { return 0; }
+		public void SetParticles(Particle[] particles, int size) { }
 	}
 	public class ParticleSystemRenderer : Renderer { }
 
@@ -227,6 +231,11 @@ namespace UnityEngine
 		public static void Label(Rect r, string text, GUIStyle s) { }
 		public static bool Button(Rect r, string text) { return false; }
 		public static void DrawTexture(Rect r, Texture t) { }
+	}
+	public static class GUILayout
+	{
+		public static bool Button(string text) { return false; }
+		public static float HorizontalSlider(float value, float min, float max) { return value; }
 	}
 	public static class Gizmos
 	{
