@@ -8,7 +8,6 @@ namespace NSelectApplyInput {
 	using NGridBuilding;// To determine which building is being targeted.
 	using NGridInput;
 	using NListeningComponent;
-	using NParticleSystems;// Laser support.
 	using NSelectedBlock;// For the block selecting singleton.
 	using NSharedVisualization;// For firing the blocks.
 	using NTargetingInput;
