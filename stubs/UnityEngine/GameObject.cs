@@ -160,7 +160,6 @@ namespace UnityEngine
 		public string tag { get { return gameObjectValue.tag; } set { gameObjectValue.tag = value; } }
 		public bool CompareTag(string t) { return gameObjectValue.tag == t; }
 
-		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
 		public T GetComponent<T>() { return gameObjectValue.GetComponent<T>(); }
 		public Component GetComponent(Type t) { return gameObjectValue.GetComponent(t); }
 		public Component GetComponent(string t) { return gameObjectValue.GetComponent(t); }
