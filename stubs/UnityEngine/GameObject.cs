@@ -151,6 +151,7 @@ namespace UnityEngine
 
 		public GameObject gameObject { get { return gameObjectValue; } }
 		public Transform transform { get { return gameObjectValue.transform; } }
+		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
 		public override string name { get { return gameObjectValue.name; } set { gameObjectValue.name = value; } }
 		public string tag { get { return gameObjectValue.tag; } set { gameObjectValue.tag = value; } }
 		public bool CompareTag(string t) { return gameObjectValue.tag == t; }
