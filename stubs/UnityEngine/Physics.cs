@@ -46,6 +46,7 @@ namespace UnityEngine
 		public float mass { get; set; } = 1;
 		public void AddForce(Vector2 f) { velocity += f / mass; }
 		public void AddForce(Vector2 f, ForceMode2D m) { velocity += f / mass; }
+		public void AddForceAtPosition(Vector2 f, Vector2 position) { velocity += f / mass; }
 	}
 
 	public struct ContactPoint { public Vector3 point { get; set; } public Vector3 normal { get; set; } }
