@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine: colliders and rigid bodies hold their state; there is no physics
-// engine, so raycasts hit nothing.
+// engine, so 3D raycasts hit nothing; 2D raycasts test the live, enabled box colliders.
 namespace UnityEngine
 {
 	public enum ForceMode { Force, Impulse, VelocityChange, Acceleration }
@@ -96,9 +96,33 @@ namespace UnityEngine
 	public static class Physics2D
 	{
 		public static Vector2 gravity { get; set; } = new Vector2(0, -9.81f);
-		public static RaycastHit2D Raycast(Vector2 origin, Vector2 dir) { return default(RaycastHit2D); }
-		public static RaycastHit2D Raycast(Vector2 origin, Vector2 dir, float distance) { return default(RaycastHit2D); }
-		public static RaycastHit2D Raycast(Vector2 origin, Vector2 dir, float distance, int mask) { return default(RaycastHit2D); }
+		public static RaycastHit2D Raycast(Vector2 origin, Vector2 dir) { return Raycast(origin, dir, float.PositiveInfinity); }
+		public static RaycastHit2D Raycast(Vector2 origin, Vector2 dir, float distance, int mask) { return Raycast(origin, dir, distance); }
+		/// <summary>The nearest box (world-aligned, sized by the object's scale) the ray meets within
+		/// the distance; a ray that starts inside a box hits it at once, as Unity's default does.</summary>
+		public static RaycastHit2D Raycast(Vector2 origin, Vector2 dir, float distance)
+		{
+			RaycastHit2D best = default(RaycastHit2D);
+			float bestT = distance;
+			dir = dir.normalized;
+			foreach (BoxCollider2D box in Object.FindObjectsOfType<BoxCollider2D>())
+			{
+				if (!box.enabled) continue;
+				Vector3 scale = box.transform.lossyScale, c = box.transform.TransformPoint(box.offset);
+				float tMin = 0, tMax = bestT;
+				for (int axis = 0; axis < 2 && tMin <= tMax; axis++)
+				{
+					float o = axis == 0 ? origin.x : origin.y, d = axis == 0 ? dir.x : dir.y;
+					float half = Mathf.Abs((axis == 0 ? box.size.x * scale.x : box.size.y * scale.y) / 2), mid = axis == 0 ? c.x : c.y;
+					if (d == 0) { if (o < mid - half || o > mid + half) tMax = -1; continue; }
+					float t1 = (mid - half - o) / d, t2 = (mid + half - o) / d;
+					tMin = Mathf.Max(tMin, Mathf.Min(t1, t2));
+					tMax = Mathf.Min(tMax, Mathf.Max(t1, t2));
+				}
+				if (tMin <= tMax) { bestT = tMin; best = new RaycastHit2D { collider = box, point = origin + dir * tMin }; }
+			}
+			return best;
+		}
 		public static RaycastHit2D[] RaycastAll(Vector2 origin, Vector2 dir) { return new RaycastHit2D[0]; }
 		public static Collider2D OverlapPoint(Vector2 p) { return null; }
 	}

@@ -13,7 +13,13 @@ namespace UnityEngine
 		internal readonly List<Transform> children = new List<Transform>();
 		Transform parentValue;
 		public Vector3 localPosition;
-		public Quaternion localRotation = Quaternion.identity;
+		Quaternion localRotationValue = Quaternion.identity;
+		/// <summary>Kept normalized, as Unity keeps it, whatever the scripts write into it.</summary>
+		public Quaternion localRotation
+		{
+			get { return localRotationValue; }
+			set { float m = Mathf.Sqrt(value.x * value.x + value.y * value.y + value.z * value.z + value.w * value.w); localRotationValue = m > 0 ? new Quaternion(value.x / m, value.y / m, value.z / m, value.w / m) : Quaternion.identity; }
+		}
 		public Vector3 localScale = Vector3.one;
 
 		public Transform parent { get { return parentValue; } set { SetParent(value, true); } }
