@@ -164,7 +164,7 @@ namespace Game.Tests
 
 		/// <summary>What the start and build scenes leave for the battle: the scene loader, game data,
 		/// tutorial, sound, the FX pool, the popups; the player's tower with its blocks.</summary>
-		public static GameObject KeptObjects(string layout, Func<EBlockType, GameObject> extra = null)
+		public static GameObject KeptObjects(string layout, string oppTower = null, Func<EBlockType, GameObject> extra = null)
 		{
 			GameObject tower = null;
 			RegisterPopUpRoot();
@@ -172,7 +172,7 @@ namespace Game.Tests
 			{
 				Kept("SceneLoader").AddComponent(Game.GetType("NSceneLoader.SceneLoader"));
 				Kept("GameDataManager").AddComponent<GameDataManager>();
-				Kept("TutorialManager").AddComponent<TutorialManager>();
+				EngineHost.Set(Kept("TutorialManager").AddComponent<TutorialManager>(), "oppTower", oppTower);
 				GameObject sound = Kept("CSSoundManager");
 				sound.AddComponent<AudioSource>();
 				sound.AddComponent<CSSoundManager>();
@@ -259,15 +259,21 @@ namespace Game.Tests
 		/// full-speed shot that lands on the target block, let go.</summary>
 		public static void PullAndRelease(GameObject tower, GridBlock weapon, GridBlock target)
 		{
-			Vector3 to = tower.transform.InverseTransformPoint(target.transform.position) - weapon.transform.localPosition;
-			float v = MaxSpeed, g = Gravity, dx = to.x, dy = to.y;
-			float theta = Mathf.Atan((v * v - Mathf.Sqrt(v * v * v * v - g * (g * dx * dx + 2 * dy * v * v))) / (g * dx));
+			float theta = AngleTo(tower, weapon, target) * Mathf.Deg2Rad;
 			Vector3 back = new Vector3(-Mathf.Cos(theta), -Mathf.Sin(theta), 0) * 400;
 			UICamera.Press(tower, true, CellOnScreen(tower, Pos(tower, weapon).X, Pos(tower, weapon).Y));
 			EngineHost.RunFrames(1);
 			UICamera.Drag(OnScreen(weapon.transform, back * 0.5f));
 			UICamera.Drag(OnScreen(weapon.transform, back));
 			UICamera.Press(tower, false, OnScreen(weapon.transform, back));
+		}
+
+		/// <summary>The lower angle, in degrees, of a full-speed shot from the weapon onto the target.</summary>
+		public static float AngleTo(GameObject tower, GridBlock weapon, GridBlock target)
+		{
+			Vector3 to = tower.transform.InverseTransformPoint(target.transform.position) - weapon.transform.localPosition;
+			float v = MaxSpeed, g = Gravity, dx = to.x, dy = to.y;
+			return Mathf.Atan((v * v - Mathf.Sqrt(v * v * v * v - g * (g * dx * dx + 2 * dy * v * v))) / (g * dx)) * Mathf.Rad2Deg;
 		}
 
 		public static IntVector2 Pos(GameObject tower, GridBlock block) { return tower.GetComponent<GridBuilding>().GetBlockPosition(block.BlockId); }

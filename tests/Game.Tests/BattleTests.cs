@@ -1,4 +1,5 @@
 using NBlockHealth;
+using NBuildingMode;
 using NGridBlocks;
 using NGridBuilding;
 using NSceneLoader;
@@ -12,19 +13,49 @@ namespace Game.Tests
 		GameObject tower, opponent;
 
 		/// <summary>The player goes from the build screen to practice with a tower of the layout.</summary>
-		void Practice(string layout, bool tutorialDone = true)
+		void Practice(string layout, string oppTower = null)
 		{
 			PlayerPrefs.SetInt("TutorialBuildDone", 1);
 			PlayerPrefs.SetInt("ReloadPractice", 2);
-			if (tutorialDone)
+			if (oppTower == null)
 				PlayerPrefs.SetInt("TutorialPlayStepDone", 1);
-			tower = Battle.KeptObjects(layout);
+			tower = Battle.KeptObjects(layout, oppTower);
 			Battle.RegisterPractice();
 			SceneLoader.Instance.LoadScene("Practice");
 			Assert.True(EngineHost.RunUntil(() => GridBuilding.EnemyBuilding != null && GridBuilding.EnemyBuilding.Blocks != null
 				&& GridBuilding.EnemyBuilding.Blocks.Count > 0, 10));
 			opponent = GridBuilding.EnemyBuilding.gameObject;
 			EngineHost.RunSeconds(1);
+		}
+
+		[Fact]
+		public void J30_in_the_practice_tutorial_the_tutorial_tower_fires_and_the_players_shot_lands()
+		{
+			// The tutorial tower: its core (0,0), wood (2,0) and (3,0), its catapult (3,1) in front.
+			Practice(Battle.Layout, "2,-1,-1,-1, -1,-1,-1,-1, 0,-1,-1,-1, 0,1,-1,-1, 0");
+			EngineHost.RunSeconds(1);
+			Assert.Equal(0, PlayerPrefs.GetInt("TutorialPlayStepFinished"));
+			Assert.True(TutorialManager.Instance.tutorialSoCantPressAnything);
+			Assert.True(TutorialAITower.Instance.fakeArcher.activeSelf);
+			Assert.Equal(EBuildingMode.PRACTICE, tower.GetComponent<BuildingMode>().Mode);
+			Assert.Equal(EBlockType.CATAPULT, Battle.Block(opponent, 3, 1).BlockType);
+
+			// The tutorial's first two steps, then its tower's shot at the player's catapult.
+			TutorialManager.Instance.Done();
+			TutorialManager.Instance.Done();
+			Assert.Equal(2, PlayerPrefs.GetInt("TutorialPlayStepFinished"));
+			GridBlock mine = Battle.Block(tower, 3, 1);
+			TutorialAITower.Instance.firePower = Battle.MaxSpeed;
+			TutorialAITower.Instance.fireAngle = Battle.AngleTo(opponent, Battle.Block(opponent, 3, 1), mine);
+			TutorialAITower.Instance.SingleShot();
+			EngineHost.RunSeconds(2);
+			Assert.True(mine.GetComponent<BlockHealth>().IsDestroyed());
+
+			GridBlock target = Battle.Block(opponent, 3, 0);
+			Battle.PullAndRelease(tower, Battle.Block(tower, 3, 0), target);
+			EngineHost.RunSeconds(2);
+			Assert.True(target.GetComponent<BlockHealth>().IsDestroyed());
+			Assert.Empty(EngineHost.Exceptions);
 		}
 
 		[Fact]
