@@ -47,7 +47,7 @@ namespace Game.Tests
 
 		/// <summary>A block prefab: the block, its event system, health, support, a collider of its
 		/// size; what each type adds.</summary>
-		static GameObject BlockPrefab(EBlockType type, EBlockCategory category, float health)
+		public static GameObject BlockPrefab(EBlockType type, EBlockCategory category, float health)
 		{
 			GameObject block = EngineHost.NewPrefab(type.ToString());
 			GridBlock gridBlock = block.AddComponent<GridBlock>();
@@ -252,7 +252,8 @@ namespace Game.Tests
 
 		public static Vector2 CellOnScreen(GameObject tower, int x, int y)
 		{
-			return OnScreen(tower.transform, new Vector3((x + 0.5f) * Cell - Columns * Cell / 2f, (y + 0.5f) * Cell - Rows * Cell / 2f, 0));
+			GridBuilding building = tower.GetComponent<GridBuilding>();
+			return OnScreen(tower.transform, new Vector3((x + 0.5f - building.Width / 2f) * Cell, (y + 0.5f - building.Height / 2f) * Cell, 0));
 		}
 
 		/// <summary>The player's pull on a weapon: press on it, drag back against the direction of a

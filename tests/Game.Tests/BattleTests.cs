@@ -3,6 +3,7 @@ using NBuildingMode;
 using NGridBlocks;
 using NGridBuilding;
 using NSceneLoader;
+using NTimeline;
 using UnityEngine;
 using Xunit;
 
@@ -13,13 +14,13 @@ namespace Game.Tests
 		GameObject tower, opponent;
 
 		/// <summary>The player goes from the build screen to practice with a tower of the layout.</summary>
-		void Practice(string layout, string oppTower = null)
+		void Practice(string layout, string oppTower = null, System.Func<EBlockType, GameObject> extra = null)
 		{
 			PlayerPrefs.SetInt("TutorialBuildDone", 1);
 			PlayerPrefs.SetInt("ReloadPractice", 2);
 			if (oppTower == null)
 				PlayerPrefs.SetInt("TutorialPlayStepDone", 1);
-			tower = Battle.KeptObjects(layout, oppTower);
+			tower = Battle.KeptObjects(layout, oppTower, extra);
 			Battle.RegisterPractice();
 			SceneLoader.Instance.LoadScene("Practice");
 			Assert.True(EngineHost.RunUntil(() => GridBuilding.EnemyBuilding != null && GridBuilding.EnemyBuilding.Blocks != null
@@ -66,6 +67,7 @@ namespace Game.Tests
 			Assert.Equal(EBlockType.CATAPULT, target.BlockType);
 
 			Battle.PullAndRelease(tower, catapult, target);
+			Assert.Equal(Battle.MaxSpeed, catapult.GetComponent<NAimingLaunchSpeed.AimingLaunchSpeed>().LaunchSpeed);
 			EngineHost.RunSeconds(1.5f);
 
 			Assert.False(target.gameObject.activeSelf);
@@ -76,6 +78,36 @@ namespace Game.Tests
 			Assert.True(Battle.Block(opponent, 0, 1).gameObject.activeSelf);
 			BlockHealth core = Battle.Block(opponent, 1, 0).GetComponent<BlockHealth>();
 			Assert.Equal(core.MaxHealth, core.CurrentHealth);
+			Assert.Empty(EngineHost.Exceptions);
+		}
+	
+
+		[Fact]
+		public void J40_moving_the_clock_back_before_a_shot_undoes_its_damage_and_forward_again_redoes_it_once()
+		{
+			// The core (0,0); the catapult (3,1) on a wood block of 100 health.
+			Practice("2,-1,-1,-1, -1,-1,-1,-1, -1,-1,-1,-1, 0,1,-1,-1, 0", null, type => type == EBlockType.WOOD ? Battle.BlockPrefab(type, EBlockCategory.BUILDING, 100) : null);
+			BlockHealth target = Battle.Block(opponent, 3, 0).GetComponent<BlockHealth>();
+			float before = Timeline.Instance.CurrentTime;
+			Battle.PullAndRelease(tower, Battle.Block(tower, 3, 1), target.GetComponent<GridBlock>());
+			EngineHost.RunSeconds(1.5f);
+			float after = Timeline.Instance.CurrentTime;
+			Assert.Equal(40, target.CurrentHealth);
+
+			Timeline.Instance.Running = false;
+			Timeline.Instance.CurrentTime = before;
+			Assert.True(Timeline.Instance.InPast);
+			Assert.Equal(100, target.CurrentHealth);
+			Timeline.Instance.CurrentTime = after;
+			Assert.Equal(40, target.CurrentHealth);
+			Assert.True(target.gameObject.activeSelf);
+
+			GameObject clock = new GameObject("Clock");
+			clock.AddComponent<UILabel>();
+			clock.AddComponent<TimeLabel>();
+			Timeline.Instance.CurrentTime = 3725.4f;
+			EngineHost.RunFrames(1);
+			Assert.Equal("01:02:05", clock.GetComponent<UILabel>().text);
 			Assert.Empty(EngineHost.Exceptions);
 		}
 	}
