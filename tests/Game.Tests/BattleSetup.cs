@@ -104,6 +104,17 @@ namespace Game.Tests
 
 		public const float Gravity = 300, MaxSpeed = 3000;
 
+		/// <summary>A support block: selected and applied by SelectApplyInput, its effect lasting 5 s.</summary>
+		public static GameObject Support(EBlockType type, string component)
+		{
+			GameObject block = BlockPrefab(type, EBlockCategory.SUPPORT, 50);
+			GameObject icon = EngineHost.NewPrefab("SelectedIcon");
+			EngineHost.Set(block.AddComponent<NSelectApplyInput.SelectApplyInput>(), "selectedIconPrefab", icon);
+			Component effect = Add(block, component);
+			EngineHost.Set(effect, "duration", 5f);
+			return block;
+		}
+
 		/// <summary>Prefabs by block type id, as BlockCreator's list holds them.</summary>
 		static IList BlockPrefabs(Func<EBlockType, GameObject> extra)
 		{
@@ -125,6 +136,9 @@ namespace Game.Tests
 							block.AddComponent<SelfDestructBlock>();
 							EngineHost.Set(block.AddComponent<BlockDisguise>(), "disguises", new List<string> { "Core", "Wood" });
 							break;
+						case EBlockType.MYSTIC_SHIELD: block = Support(type, "NBlockShield.BlockShield"); break;
+						case EBlockType.NULL_MAGIC: block = Support(type, "NBlockNullMagic.BlockNullMagic"); break;
+						case EBlockType.SLOW_TIME: block = Support(type, "NBlockSlowTime.BlockSlowTime"); break;
 						default: block = BlockPrefab(type, EBlockCategory.BUILDING, 50); break;
 					}
 				}
@@ -226,7 +240,6 @@ namespace Game.Tests
 				GameObject screen = Child(Root, "PracticeScreen");
 				NPracticeScreen.PracticeScreen practice = screen.AddComponent<NPracticeScreen.PracticeScreen>();
 				GameObject opponent = Tower("PracticeTower", screen, Prefabs);
-				opponent.SetActive(false);
 				TutorialAITower ai = opponent.AddComponent<TutorialAITower>();
 				ai.fakeArcher = Child(opponent, "FakeArcher");
 				EngineHost.Set(practice, "practiceTower", opponent);
@@ -275,6 +288,13 @@ namespace Game.Tests
 			Vector3 to = tower.transform.InverseTransformPoint(target.transform.position) - weapon.transform.localPosition;
 			float v = MaxSpeed, g = Gravity, dx = to.x, dy = to.y;
 			return Mathf.Atan((v * v - Mathf.Sqrt(v * v * v * v - g * (g * dx * dx + 2 * dy * v * v))) / (g * dx)) * Mathf.Rad2Deg;
+		}
+
+		/// <summary>A tap on a cell of a tower.</summary>
+		public static void Tap(GameObject tower, int x, int y)
+		{
+			UICamera.Click(tower, CellOnScreen(tower, x, y));
+			EngineHost.RunFrames(1);
 		}
 
 		public static IntVector2 Pos(GameObject tower, GridBlock block) { return tower.GetComponent<GridBuilding>().GetBlockPosition(block.BlockId); }

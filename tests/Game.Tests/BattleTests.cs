@@ -110,5 +110,35 @@ namespace Game.Tests
 			Assert.Equal("01:02:05", clock.GetComponent<UILabel>().text);
 			Assert.Empty(EngineHost.Exceptions);
 		}
+	
+
+		/// <summary>The tutorial tower's shot from its catapult (3,0) onto a block of the player's.</summary>
+		void OpponentShootsAt(GridBlock mine)
+		{
+			TutorialAITower.Instance.firePower = Battle.MaxSpeed;
+			TutorialAITower.Instance.fireAngle = Battle.AngleTo(opponent, Battle.Block(opponent, 3, 0), mine);
+			TutorialAITower.Instance.SingleShot();
+			EngineHost.RunSeconds(2.5f);
+		}
+
+		[Fact]
+		public void J34_a_shield_applied_to_the_players_blocks_stops_the_physical_damage_of_a_shot()
+		{
+			// The core (0,0), a shield block (2,0), the catapult (3,0) under wood (3,1).
+			Practice("2,-1,-1,-1, -1,-1,-1,-1, 5,-1,-1,-1, 1,0,-1,-1, 0");
+			GridBlock wood = Battle.Block(tower, 3, 1);
+			Battle.Tap(tower, 2, 0);
+			Battle.Tap(tower, 3, 1);
+			EngineHost.RunSeconds(1);
+
+			OpponentShootsAt(wood);
+			Assert.Equal(50, wood.GetComponent<BlockHealth>().CurrentHealth);
+			Assert.Single(PlayerHealthRecord.LocalPlayerHealthRecord.Records);
+
+			EngineHost.RunSeconds(5);
+			OpponentShootsAt(wood);
+			Assert.True(wood.GetComponent<BlockHealth>().IsDestroyed());
+			Assert.Empty(EngineHost.Exceptions);
+		}
 	}
 }
