@@ -140,5 +140,33 @@ namespace Game.Tests
 			Assert.True(wood.GetComponent<BlockHealth>().IsDestroyed());
 			Assert.Empty(EngineHost.Exceptions);
 		}
+	
+
+		[Fact]
+		public void Heal_applied_to_a_damaged_block_brings_it_back_to_its_full_health_and_no_further()
+		{
+			// As J34, with a healing support block (20 a second for 5 s) and wood of 100 health.
+			Practice("2,-1,-1,-1, -1,-1,-1,-1, 5,-1,-1,-1, 1,0,-1,-1, 0", null, type =>
+			{
+				if (type == EBlockType.WOOD)
+					return Battle.BlockPrefab(type, EBlockCategory.BUILDING, 100);
+				if (type != EBlockType.MYSTIC_SHIELD)
+					return null;
+				GameObject heal = Battle.Support(type, "NBlockHeal.BlockHeal");
+				heal.GetComponent<NBlockHeal.BlockHeal>().healingPerSecond = 20;
+				return heal;
+			});
+			GridBlock wood = Battle.Block(tower, 3, 1);
+			OpponentShootsAt(wood);
+			Assert.Equal(40, wood.GetComponent<BlockHealth>().CurrentHealth);
+
+			Battle.Tap(tower, 2, 0);
+			Battle.Tap(tower, 3, 1);
+			EngineHost.RunSeconds(3.2f);
+			Assert.InRange(wood.GetComponent<BlockHealth>().CurrentHealth, 80, 99);
+			EngineHost.RunSeconds(3);
+			Assert.Equal(100, wood.GetComponent<BlockHealth>().CurrentHealth);
+			Assert.Empty(EngineHost.Exceptions);
+		}
 	}
 }
