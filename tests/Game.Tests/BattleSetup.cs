@@ -68,7 +68,7 @@ namespace Game.Tests
 			return block;
 		}
 
-		static GameObject Weapon(EBlockType type)
+		public static GameObject Weapon(EBlockType type)
 		{
 			GameObject block = BlockPrefab(type, EBlockCategory.WEAPON, 40);
 			GameObject projectile = EngineHost.NewPrefab("Projectile");

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using NBlockHealth;
 using NBuildingMode;
 using NGridBlocks;
@@ -166,6 +167,57 @@ namespace Game.Tests
 			Assert.InRange(wood.GetComponent<BlockHealth>().CurrentHealth, 80, 99);
 			EngineHost.RunSeconds(3);
 			Assert.Equal(100, wood.GetComponent<BlockHealth>().CurrentHealth);
+			Assert.Empty(EngineHost.Exceptions);
+		}
+	
+
+		[Fact]
+		public void J35_a_weapon_recharges_faster_beside_the_core_and_levels_up_on_the_clock()
+		{
+			// The catapult recharges in 4 s, less the core's boost of 1 beside it; it levels up at
+			// 3 s to 100 damage. The core (2,0), the catapult (3,0) under wood (3,1).
+			Practice("-1,-1,-1,-1, -1,-1,-1,-1, 2,-1,-1,-1, 1,0,-1,-1, 0", null, type =>
+			{
+				GameObject block = null;
+				if (type == EBlockType.CORE)
+				{
+					block = Battle.BlockPrefab(type, EBlockCategory.SPECIAL, 100);
+					block.AddComponent<NSelfDestructBlock.SelfDestructBlock>();
+					EngineHost.Set(block.AddComponent<NBlockDisguise.BlockDisguise>(), "disguises", new List<string> { "Core" });
+					EngineHost.Set(block.AddComponent<NBlockProximityChargeBoost.BlockProximityChargeBoost>(), "chargeBoost", 1f);
+				}
+				if (type == EBlockType.CATAPULT)
+				{
+					block = Battle.Weapon(type);
+					block.AddComponent<NBlockCharge.BlockCharge>().BaseRechargeTime = 4;
+					Component leveling = Battle.Add(block, "NBlockLeveling.BlockLeveling");
+					EngineHost.Set(leveling, "levelingTimes", new List<float> { 3 });
+					EngineHost.Set(leveling, "rechargeTimes", new List<float> { 4 });
+					EngineHost.Set(leveling, "aoeSizes", new List<NProjectileShooter.EAoe> { NProjectileShooter.EAoe.ONE_BY_ONE });
+					EngineHost.Set(leveling, "physicalDamages", new List<int> { 60, 100 });
+				}
+				return block;
+			});
+			GridBlock catapult = Battle.Block(tower, 3, 0);
+			NBlockCharge.BlockCharge charge = catapult.GetComponent<NBlockCharge.BlockCharge>();
+			Assert.Equal(3, charge.RechargeTime);
+			EngineHost.RunSeconds(2);
+			Assert.Equal(100, Battle.Block(opponent, 3, 0).GetComponent<NBlockDamage.BlockDamage>().PhysicalDamage);
+
+			GridBlock first = Battle.Block(opponent, 3, 1), second = Battle.Block(opponent, 3, 0);
+			Battle.PullAndRelease(tower, catapult, first);
+			EngineHost.RunSeconds(1.5f);
+			Assert.True(first.GetComponent<BlockHealth>().IsDestroyed());
+			Assert.True(charge.Cooldown > 0);
+			Battle.PullAndRelease(tower, catapult, second);
+			EngineHost.RunSeconds(1);
+			Assert.False(second.GetComponent<BlockHealth>().IsDestroyed());
+
+			EngineHost.RunSeconds(1);
+			Assert.Equal(0, charge.Cooldown);
+			Battle.PullAndRelease(tower, catapult, second);
+			EngineHost.RunSeconds(1.5f);
+			Assert.True(second.GetComponent<BlockHealth>().IsDestroyed());
 			Assert.Empty(EngineHost.Exceptions);
 		}
 	}
