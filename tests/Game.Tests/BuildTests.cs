@@ -1,0 +1,317 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using NBuildingLoader;
+using NBuildScreenUI;
+using NBlocksPlacedTextUpdater;
+using NEventSystem;
+using NGridBlocks;
+using NGridBuilding;
+using NGridBuildingVisualization;
+using NImageDragDrop;
+using NNetworkAccount;
+using NSharedVisualization;
+using NTabButtons;
+using NUtilities;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>The build screen's tower: 12 by 18 cells of 64 units, seen by a camera whose screen
+	/// pixel is one unit.</summary>
+	public class BuildTests : GameTest
+	{
+		const int Columns = 12, Rows = 18, Cell = 64;
+		static readonly Assembly Game = typeof(GridBuilding).Assembly;
+
+		GameObject root, tower;
+		GridBuilding building;
+		UILabel counter;
+
+		static Component Add(GameObject go, string type) { return go.AddComponent(Game.GetType(type)); }
+
+		static GameObject BlockPrefab(EBlockType type)
+		{
+			GameObject block = EngineHost.NewPrefab(type.ToString());
+			GridBlock gridBlock = block.AddComponent<GridBlock>();
+			EngineHost.Set(gridBlock, "dimensions", new IntVector2(1, 1));
+			EngineHost.Set(gridBlock, "blockType", type);
+			EngineHost.Set(gridBlock, "cost", 1 + (int)type);
+			block.AddComponent<EventSystem>();
+			block.AddComponent<SharedVisualization>();
+			block.AddComponent<UIWidget>();
+			return block;
+		}
+
+		static object EnumList(string enumType, params string[] names)
+		{
+			Type t = Game.GetType(enumType);
+			IList list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(t));
+			foreach (string n in names) list.Add(Enum.Parse(t, n));
+			return list;
+		}
+
+		/// <summary>The build scene's objects that placing a block goes through.</summary>
+		void BuildScene(Action more = null)
+		{
+			PlayerPrefs.SetInt("TutorialBuildDone", 1);
+			EngineHost.Build(() =>
+			{
+				new GameObject("GameDataManager").AddComponent<GameDataManager>();
+				new GameObject("TutorialManager").AddComponent<TutorialManager>();
+				root = new GameObject("UI Root");
+				GameObject cam = new GameObject("Camera");
+				cam.transform.parent = root.transform;
+				cam.AddComponent<Camera>().orthographicSize = Screen.height / 2f;
+
+				tower = new GameObject("Tower");
+				tower.transform.parent = root.transform;
+				tower.AddComponent<EventSystem>();
+				building = tower.AddComponent<GridBuilding>();
+				EngineHost.Set(building, "width", Columns);
+				EngineHost.Set(building, "height", Rows);
+				tower.AddComponent<BoxCollider>();
+				GridBuildingVisualization vis = tower.AddComponent<GridBuildingVisualization>();
+				EngineHost.Set(vis, "width", (float)(Columns * Cell));
+				EngineHost.Set(vis, "height", (float)(Rows * Cell));
+				EngineHost.Set(vis, "blockWidth", (float)Cell);
+				EngineHost.Set(vis, "blockHeight", (float)Cell);
+
+				Type entryType = Game.GetType("NBlockCreator.BlockCreationPrefabs");
+				IList prefabs = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(entryType));
+				GameObject visPrefab = EngineHost.NewPrefab("BlockVisualization");
+				visPrefab.AddComponent<UIWidget>();
+				foreach (EBlockType type in new[] { EBlockType.WOOD, EBlockType.CATAPULT, EBlockType.CORE, EBlockType.BRICK })
+				{
+					object entry = Activator.CreateInstance(entryType, true);
+					EngineHost.Set(entry, "blockPrefab", BlockPrefab(type));
+					EngineHost.Set(entry, "blockVisualizationPrefab", visPrefab);
+					prefabs.Add(entry);
+				}
+				Component creator = Add(tower, "NBlockCreator.BlockCreator");
+				EngineHost.Set(creator, "prefabs", prefabs);
+				EngineHost.Set(Add(tower, "NGridInput.GridInput"), "holdTime", 0.5f);
+
+				GameObject paint = new GameObject("PaintIndicator");
+				paint.transform.parent = tower.transform;
+				paint.AddComponent<UISprite>();
+				PaintIndicator indicator = paint.AddComponent<PaintIndicator>();
+
+				Component editor = Add(tower, "NBuildingEditorInputHandler.BuildingEditorInputHandler");
+				EngineHost.Set(editor, "blockCreator", creator);
+				EngineHost.Set(editor, "paintIndicator", indicator);
+				EngineHost.Set(editor, "blockTypeLookup", EnumList("NBuildingEditorInputHandler.EBuildingEditorSelections", "WOOD", "BRICK"));
+
+				EngineHost.Set(new GameObject("BuildScreenUI").AddComponent<BuildScreenUI>(), "tower", tower);
+				GameObject label = new GameObject("BlocksPlaced");
+				counter = label.AddComponent<UILabel>();
+				label.AddComponent<BlocksPlacedTextUpdater>();
+				if (more != null) more();
+			});
+			EngineHost.RunFrames(2);
+		}
+
+		/// <summary>Puts the pointer on the middle of a cell.</summary>
+		static void Point(int x, int y)
+		{
+			Input.mousePosition = new Vector3((x + 0.5f) * Cell - Columns * Cell / 2f + Screen.width / 2f,
+				(y + 0.5f) * Cell - Rows * Cell / 2f + Screen.height / 2f, 0);
+		}
+
+		void Click(int x, int y)
+		{
+			Point(x, y);
+			tower.SendMessage("OnClick");
+			EngineHost.RunFrames(1);
+		}
+
+		[Fact]
+		public void J10_a_click_on_the_grid_places_the_selected_block_and_the_counters_move()
+		{
+			BuildScene();
+			Click(2, 0);
+
+			GridBlock block = building.GetBlock(2, 0);
+			Assert.NotNull(block);
+			Assert.Equal(EBlockType.WOOD, block.BlockType);
+			Assert.Equal(1, building.GetBlockCount(EBlockType.WOOD));
+			Assert.Equal("1/350", counter.text);
+
+			Click(3, 0);
+			Assert.Equal(2, building.GetBlockCount(EBlockType.WOOD));
+			Assert.Equal("2/350", counter.text);
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		[Fact]
+		public void J11_a_hold_on_empty_space_picks_the_eraser_and_a_drag_erases()
+		{
+			BuildScene();
+			Click(4, 0);
+			Assert.NotNull(building.GetBlock(4, 0));
+
+			Point(6, 5);
+			tower.SendMessage("OnPress", true);
+			EngineHost.RunSeconds(0.6f);
+			Point(4, 0);
+			tower.SendMessage("OnDrag");
+			tower.SendMessage("OnPress", false);
+			EngineHost.RunFrames(1);
+
+			Assert.Null(building.GetBlock(4, 0));
+			Assert.Equal(0, building.GetBlockCount(EBlockType.WOOD));
+			Assert.Equal("0/350", counter.text);
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		[Fact]
+		public void J12_an_icon_dragged_onto_the_tower_places_its_block()
+		{
+			GameObject icon = null;
+			BuildScene(() =>
+			{
+				GameObject dragPrefab = EngineHost.NewPrefab("BrickIcon");
+				dragPrefab.AddComponent<UIWidget>();
+				EngineHost.Set(dragPrefab.AddComponent<BlockType>(), "blockType", EBlockType.BRICK);
+
+				GameObject list = new GameObject("Blocks");
+				list.transform.parent = root.transform;
+				list.AddComponent<UIScrollView>();
+				icon = new GameObject("Brick");
+				icon.transform.parent = list.transform;
+				icon.AddComponent<UIToggle>();
+				ImageDragDrop drag = icon.AddComponent<ImageDragDrop>();
+				EngineHost.Set(drag, "dragObjectPrefab", dragPrefab.transform);
+				EngineHost.Set(drag, "dragThreshold", 10f);
+				drag.DropObject = tower;
+			});
+
+			Input.mousePosition = new Vector3(20, 20, 0);
+			icon.SendMessage("OnPress", true);
+			Point(5, 2);
+			icon.SendMessage("OnDrag");
+			EngineHost.RunFrames(1);
+			icon.SendMessage("OnPress", false);
+			EngineHost.RunFrames(1);
+
+			GridBlock block = building.GetBlock(5, 2);
+			Assert.NotNull(block);
+			Assert.Equal(EBlockType.BRICK, block.BlockType);
+			Assert.Equal("4/350", counter.text);
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		[Fact]
+		public void J13_a_block_toggle_changes_the_type_that_a_click_places()
+		{
+			GameObject brickButton = null;
+			BuildScene(() =>
+			{
+				brickButton = new GameObject("BrickButton");
+				brickButton.transform.parent = root.transform;
+				UIToggle toggle = brickButton.AddComponent<UIToggle>();
+				toggle.group = 1;
+				OnButtonRadioHandler radio = brickButton.AddComponent<OnButtonRadioHandler>();
+				radio.valueID = 1;
+				EventDelegate onChange = new EventDelegate(radio, "OnValueChange");
+				onChange.parameters[0].obj = toggle;
+				toggle.onChange.Add(onChange);
+			});
+
+			Click(0, 0);
+			brickButton.SendMessage("OnClick");
+			Click(1, 0);
+
+			Assert.Equal(EBlockType.WOOD, building.GetBlock(0, 0).BlockType);
+			Assert.Equal(EBlockType.BRICK, building.GetBlock(1, 0).BlockType);
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		[Fact]
+		public void J17_a_tower_saved_to_a_slot_loads_back_after_a_restart()
+		{
+			BuildScene(() => new GameObject("User").AddComponent<NetworkAccount>());
+			bool? created = null;
+			NetworkAccount.Instance.CreateAccount("builder", "secret", ok => created = ok);
+			Assert.True(EngineHost.RunUntil(() => created != null));
+			Assert.True(created);
+
+			Click(0, 0);
+			Click(1, 0);
+			string saved = building.ToString();
+			bool stored = false;
+			NetworkAccount.Instance.SaveTower(building, 1, () => stored = true);
+			Assert.True(EngineHost.RunUntil(() => stored));
+
+			Restart();
+			BuildScene(() => new GameObject("User").AddComponent<NetworkAccount>());
+			bool? loggedIn = null;
+			NetworkAccount.Instance.Login("builder", "secret", ok => loggedIn = ok);
+			Assert.True(EngineHost.RunUntil(() => loggedIn != null));
+			Assert.True(loggedIn);
+			Assert.Null(building.GetBlock(0, 0));
+
+			BuildingLoader loader = tower.AddComponent<BuildingLoader>();
+			loader.TowerSaveSlot = 1;
+			loader.Load(building);
+
+			Assert.True(loader.IsLoaded);
+			Assert.Equal(saved, building.ToString());
+			Assert.Equal(EBlockType.WOOD, building.GetBlock(1, 0).BlockType);
+			Assert.Equal(0, loader.craftingCost);
+			Assert.Empty(loader.missingBlocks);
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		[Fact]
+		public void J47_the_weapons_tab_moves_the_build_tutorial_on_a_step()
+		{
+			TabButtons tabs = null;
+			UIButton weapons = null;
+			EngineHost.Build(() =>
+			{
+				GameObject manager = new GameObject("TutorialManager");
+				manager.AddComponent<TutorialManager>();
+				GameObject panel = new GameObject("TutorialPanel");
+				panel.transform.parent = manager.transform;
+				panel.AddComponent<TutorialPanel>();
+				EngineHost.Set(manager.GetComponent<TutorialManager>(), "panel", panel);
+
+				GameObject bar = new GameObject("Tabs");
+				bar.AddComponent<EventSystem>();
+				List<UIButton> buttons = new List<UIButton>();
+				foreach (string name in new[] { "WeaponsTab", "SupportTab", "SpecialTab", "BuildingTab" })
+				{
+					GameObject b = new GameObject(name);
+					b.transform.parent = bar.transform;
+					buttons.Add(b.AddComponent<UIButton>());
+				}
+				weapons = buttons[0];
+				tabs = bar.AddComponent<TabButtons>();
+				EngineHost.Set(tabs, "buttons", buttons);
+				EngineHost.Set(tabs, "selectedButtonArt", new GameObject("Selected"));
+				EngineHost.Set(tabs, "eventSystem", bar.GetComponent<EventSystem>());
+				EngineHost.Set(tabs, "selectedButtonIndex", 3);
+				tabs.tabGraphic = bar.AddComponent<UISprite>();
+			});
+			EngineHost.RunFrames(1);
+
+			// As BuildScreen starts the build tutorial; its first two steps are read and tapped away.
+			PlayerPrefs.SetInt("TutorialBuildStepFinished", 0);
+			TutorialManager.Instance.ShowTutorial(1, "build");
+			TutorialManager.Instance.Done();
+			TutorialManager.Instance.Done();
+			Assert.Equal(2, PlayerPrefs.GetInt("TutorialBuildStepFinished"));
+
+			tabs.ButtonPress(weapons);
+
+			Assert.Equal(3, PlayerPrefs.GetInt("TutorialBuildStepFinished"));
+			Assert.Equal(0, tabs.SelectedButtonIndex);
+			Assert.True(TutorialManager.Instance.tutorialSoCantPressAnything);
+			Assert.True(TutorialManager.Instance.panel.activeSelf);
+			Assert.Empty(EngineHost.Exceptions);
+		}
+	}
+}
