@@ -63,8 +63,16 @@ public class TutorialManager : MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// One manager serves every scene; a second one is removed.
+	/// </summary>
 	void Awake()
 	{
+		if(instance != null && instance != this)
+		{
+			Destroy(gameObject);
+			return;
+		}
 		instance = this;
 		DontDestroyOnLoad(gameObject);
 		if(!PlayerPrefs.HasKey("TutorialOppTower") && !string.IsNullOrEmpty(oppTower))
