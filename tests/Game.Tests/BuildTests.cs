@@ -48,7 +48,7 @@ namespace Game.Tests
 		static object EnumList(string enumType, params string[] names)
 		{
 			Type t = Game.GetType(enumType);
-			IList list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(t));
+			IList list = (IList)System.Activator.CreateInstance(typeof(List<>).MakeGenericType(t));
 			foreach (string n in names) list.Add(Enum.Parse(t, n));
 			return list;
 		}
@@ -80,12 +80,12 @@ namespace Game.Tests
 				EngineHost.Set(vis, "blockHeight", (float)Cell);
 
 				Type entryType = Game.GetType("NBlockCreator.BlockCreationPrefabs");
-				IList prefabs = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(entryType));
+				IList prefabs = (IList)System.Activator.CreateInstance(typeof(List<>).MakeGenericType(entryType));
 				GameObject visPrefab = EngineHost.NewPrefab("BlockVisualization");
 				visPrefab.AddComponent<UIWidget>();
 				foreach (EBlockType type in new[] { EBlockType.WOOD, EBlockType.CATAPULT, EBlockType.CORE, EBlockType.BRICK })
 				{
-					object entry = Activator.CreateInstance(entryType, true);
+					object entry = System.Activator.CreateInstance(entryType, true);
 					EngineHost.Set(entry, "blockPrefab", BlockPrefab(type));
 					EngineHost.Set(entry, "blockVisualizationPrefab", visPrefab);
 					prefabs.Add(entry);
