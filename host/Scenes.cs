@@ -2,7 +2,20 @@
 // scene runs, with the references those scripts read. The tests build their objects through the
 // same registrations.
 using System.Collections.Generic;
+using NBlockCreator;
+using NBuildingEditorInputHandler;
+using NBuildingLoader;
+using NBuildingMode;
+using NBuildingSaver;
+using NBuildScreen;
+using NBuildScreenUI;
 using NBuildVersion;
+using NGridBlocks;
+using NGridBuilding;
+using NGridBuildingVisualization;
+using NGridInput;
+using NRadioButtonHandler;
+using NSharedVisualization;
 using NCreateUserInputHandler;
 using NEventSystem;
 using NLoginInputHandler;
@@ -21,6 +34,7 @@ namespace Host
 		{
 			EngineHost.RegisterScene("StartUp", StartUp);
 			EngineHost.RegisterScene("Login", Login);
+			EngineHost.RegisterScene("Build", Build);
 			EngineHost.RegisterPrefab("Prefabs/UI/PersistentRoot", PersistentRoot());
 		}
 
@@ -62,6 +76,18 @@ namespace Host
 			managers.AddComponent<SceneLoader>();
 			managers.AddComponent<GameDataManager>();
 			managers.AddComponent<PunsNetworkManager>();
+			managers.AddComponent<AudioSource>();
+			managers.AddComponent<MusicManager>();
+
+			TutorialManager tutorial = new GameObject("TutorialManager").AddComponent<TutorialManager>();
+			tutorial.panel = Child(tutorial.transform, "Panel", false);
+			EngineHost.Set(tutorial.panel.AddComponent<TutorialPanel>(), "particleOrigin", tutorial.panel.transform);
+			tutorial.particles = Child(tutorial.transform, "Particles", false);
+			tutorial.brickHighlight = Child(tutorial.transform, "BrickHighlight", false);
+			tutorial.brickHighlight2 = Child(tutorial.transform, "BrickHighlight2", false);
+			tutorial.brickHighlight3 = Child(tutorial.transform, "BrickHighlight3", false);
+			tutorial.brickHighlight4 = Child(tutorial.transform, "BrickHighlight4", false);
+			tutorial.coreGameHighlight = Child(tutorial.transform, "CoreHighlight", false);
 
 			var user = new GameObject("User");
 			user.AddComponent<Persistent>();
@@ -98,6 +124,103 @@ namespace Host
 			login.createHandler = create;
 			login.droidIAPWindow = Child(t, "StoreNoticeWindow", false);
 			Button(login.droidIAPWindow.transform, "OkButton", login, "IAPok");
+		}
+
+		public const int TowerWidth = 12, TowerHeight = 18, Cell = 64;
+		/// <summary>A new player's tower: a core guarded by wood, with a catapult on top.</summary>
+		public const string StarterTower = "-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,"
+			+ "-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,"
+			+ "-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,"
+			+ "-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,"
+			+ "0,0,0,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,"
+			+ "0,2,0,1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,"
+			+ "0,0,0,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,"
+			+ "-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,"
+			+ "-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,"
+			+ "-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,"
+			+ "-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,"
+			+ "-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,0";
+
+		/// <summary>A block of one type, as the block prefabs hold it.</summary>
+		public static GameObject BlockPrefab(EBlockType type)
+		{
+			GameObject block = EngineHost.NewPrefab(type.ToString());
+			GridBlock gridBlock = block.AddComponent<GridBlock>();
+			EngineHost.Set(gridBlock, "dimensions", new IntVector2(1, 1));
+			EngineHost.Set(gridBlock, "blockType", type);
+			EngineHost.Set(gridBlock, "cost", 1 + (int)type);
+			block.AddComponent<EventSystem>();
+			block.AddComponent<SharedVisualization>();
+			block.AddComponent<UIWidget>();
+			return block;
+		}
+
+		/// <summary>The player's tower: the grid, the block creator with a prefab for each block
+		/// type (in EBlockType order), the editor's input, the loader and the saver.</summary>
+		public static GameObject TowerPrefab()
+		{
+			GameObject tower = EngineHost.NewPrefab("Tower");
+			tower.AddComponent<EventSystem>();
+			GridBuilding building = tower.AddComponent<GridBuilding>();
+			EngineHost.Set(building, "width", TowerWidth);
+			EngineHost.Set(building, "height", TowerHeight);
+			tower.AddComponent<BoxCollider>();
+			GridBuildingVisualization vis = tower.AddComponent<GridBuildingVisualization>();
+			EngineHost.Set(vis, "width", (float)(TowerWidth * Cell));
+			EngineHost.Set(vis, "height", (float)(TowerHeight * Cell));
+			EngineHost.Set(vis, "blockWidth", (float)Cell);
+			EngineHost.Set(vis, "blockHeight", (float)Cell);
+
+			var prefabs = new List<BlockCreationPrefabs>();
+			GameObject visualization = EngineHost.NewPrefab("BlockVisualization");
+			visualization.AddComponent<UIWidget>();
+			foreach (EBlockType type in System.Enum.GetValues(typeof(EBlockType)))
+			{
+				var entry = new BlockCreationPrefabs();
+				EngineHost.Set(entry, "blockPrefab", BlockPrefab(type));
+				EngineHost.Set(entry, "blockVisualizationPrefab", visualization);
+				prefabs.Add(entry);
+			}
+			BlockCreator creator = tower.AddComponent<BlockCreator>();
+			EngineHost.Set(creator, "prefabs", prefabs);
+			EngineHost.Set(tower.AddComponent<GridInput>(), "holdTime", 0.5f);
+			PaintIndicator paint = Add<PaintIndicator>(tower.transform, "PaintIndicator");
+			paint.gameObject.AddComponent<UISprite>();
+			BuildingEditorInputHandler editor = tower.AddComponent<BuildingEditorInputHandler>();
+			EngineHost.Set(editor, "blockCreator", creator);
+			EngineHost.Set(editor, "paintIndicator", paint);
+			var lookup = new List<EBuildingEditorSelections>();
+			for (var e = EBuildingEditorSelections.FREE_MOVE; e <= EBuildingEditorSelections.ERASE; e++) lookup.Add(e);
+			EngineHost.Set(editor, "blockTypeLookup", lookup);
+			tower.AddComponent<RadioButtonHandler>().buttons = new List<UIToggle>();
+			tower.AddComponent<BuildingMode>();
+			tower.AddComponent<BuildingSaver>();
+			EngineHost.Set(tower.AddComponent<BuildingLoader>(), "starterTower", StarterTower);
+			return tower;
+		}
+
+		/// <summary>The build screen: the camera, the tower made from its prefab, the screen's UI and menu.</summary>
+		public static void Build()
+		{
+			var root = new GameObject("UI Root");
+			Camera camera = Add<Camera>(root.transform, "Camera");
+			camera.orthographicSize = Screen.height / 2f;
+			camera.gameObject.AddComponent<UICamera>();
+
+			BuildScreenUI ui = Add<BuildScreenUI>(root.transform, "BuildScreenUI");
+			EngineHost.Set(ui, "radioButtons", new List<UIToggle>());
+			ui.playerLabel = Add<UILabel>(ui.transform, "PlayerName");
+			ui.playerTitleLabel = Add<UILabel>(ui.transform, "PlayerTitle");
+
+			BuildScreen screen = Add<BuildScreen>(root.transform, "BuildScreen");
+			EngineHost.Set(screen, "towerPrefab", TowerPrefab());
+			EngineHost.Set(screen, "buildScreenUI", ui);
+			EngineHost.Set(screen, "buildCamera", camera.transform);
+			screen.mManager = Add<MenuManager>(root.transform, "Menu");
+			screen.mManager.mainPanel = Child(screen.mManager.transform, "MainPanel");
+			screen.mManager.shade = Add<UISprite>(screen.mManager.transform, "Shade");
+			screen.mManager.gameObject.SetActive(false);
+			screen.newsWindow = Child(root.transform, "News", false);
 		}
 
 		/// <summary>The popups and the loading cover that BBPopUpManager loads.</summary>
