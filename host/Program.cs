@@ -21,6 +21,8 @@ namespace Host
 				if (ok != null && !clicked) { clicked = true; UICamera.Click(ok, Vector2.zero); }
 				EngineHost.Frame();
 			}
+			if (NGridBuilding.GridBuilding.PlayerBuilding != null)
+				Console.WriteLine("== the player's tower: " + NGridBuilding.GridBuilding.PlayerBuilding);
 			Console.WriteLine("== ran " + Time.time.ToString("F1") + " s, " + Time.frameCount + " frames; scene " + Application.loadedLevelName);
 			return 0;
 		}

@@ -1,7 +1,9 @@
 // The scenes of the start path as the engine would load them: the objects whose scripts each
 // scene runs, with the references those scripts read. The tests build their objects through the
 // same registrations.
+using System;
 using System.Collections.Generic;
+using System.Reflection;
 using NBlockCreator;
 using NBuildingEditorInputHandler;
 using NBuildingLoader;
@@ -77,7 +79,11 @@ namespace Host
 			managers.AddComponent<GameDataManager>();
 			managers.AddComponent<PunsNetworkManager>();
 			managers.AddComponent<AudioSource>();
-			managers.AddComponent<MusicManager>();
+			MusicManager music = managers.AddComponent<MusicManager>();
+			music.mxList = new List<AudioClip>();
+			MethodInfo fileName = typeof(MusicManager).GetMethod("musicToFileName", BindingFlags.NonPublic | BindingFlags.Instance);
+			foreach (MusicManager.Themes theme in Enum.GetValues(typeof(MusicManager.Themes)))
+				music.mxList.Add(new AudioClip { name = (string)fileName.Invoke(music, new object[] { theme }), length = 60 });
 
 			TutorialManager tutorial = new GameObject("TutorialManager").AddComponent<TutorialManager>();
 			tutorial.panel = Child(tutorial.transform, "Panel", false);
@@ -152,6 +158,8 @@ namespace Host
 			block.AddComponent<EventSystem>();
 			block.AddComponent<SharedVisualization>();
 			block.AddComponent<UIWidget>();
+			if (type == EBlockType.CORE)
+				EngineHost.Set(block.AddComponent<NBlockDisguise.BlockDisguise>(), "disguises", new List<string> { "Block_Core", "Block_Wood_CoreCover", "block_iron_P", "block_brass_P" });
 			return block;
 		}
 
@@ -174,7 +182,7 @@ namespace Host
 			var prefabs = new List<BlockCreationPrefabs>();
 			GameObject visualization = EngineHost.NewPrefab("BlockVisualization");
 			visualization.AddComponent<UIWidget>();
-			foreach (EBlockType type in System.Enum.GetValues(typeof(EBlockType)))
+			foreach (EBlockType type in Enum.GetValues(typeof(EBlockType)))
 			{
 				var entry = new BlockCreationPrefabs();
 				EngineHost.Set(entry, "blockPrefab", BlockPrefab(type));

@@ -26,6 +26,8 @@ namespace NBuildingLoader
 		public Dictionary<CraftingResources, int> craftingResourceNeeded;
 
 		private bool isLoaded;
+		// A load asked for before the building's Start made its grid waits for the next Update.
+		private Action pendingLoad;
 
 		public bool IsLoaded
 		{
@@ -41,6 +43,12 @@ namespace NBuildingLoader
 		/// </summary>
 		void Update()
 		{
+			if(pendingLoad != null && GetComponent<GridBuilding>().Blocks != null)
+			{
+				Action load = pendingLoad;
+				pendingLoad = null;
+				load();
+			}
 			if(!isLoaded && NetworkAccount.Instance != null && GetComponent<GridBuilding>())
 			{
 				Load(GetComponent<GridBuilding>());
@@ -50,6 +58,11 @@ namespace NBuildingLoader
 		public void Load(GridBuilding building, bool validate = false, bool loadStarter = false)
 		{
 			isLoaded = true;
+			if(building.Blocks == null)
+			{
+				pendingLoad = () => Load(building, validate, loadStarter);
+				return;
+			}
 			string tower = loadStarter ? starterTower : NetworkAccount.Instance.GetCurrentTowerSaveSlots(TowerSaveSlot + 1)[TowerSaveSlot];
 			missingBlocks = new Dictionary<EBlockType, int>();
 			craftingResourceNeeded = new Dictionary<CraftingResources, int>();
