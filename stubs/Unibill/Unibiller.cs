@@ -128,7 +128,7 @@ public static class Unibiller
 			if (paidPurchases > 0)
 			{
 				paidPurchases--;
-				item.receipt = "receipt:" + id + ":" + Guid.NewGuid().ToString("N");
+				item.receipt = "receipt:" + id;
 				Debug.Log("[Unibill] purchase of " + id + " completed");
 				if (onPurchaseCompleteEvent != null) onPurchaseCompleteEvent(new PurchaseEvent(item, item.receipt));
 			}

@@ -192,7 +192,7 @@ namespace TelraNex.Managers{
         }
 		
 		public void Purchase(string key){
-			var productData = GarlarelInAppLib.Instance.productInventory.Lookup(key);
+			var productData = GarlarelInAppLib.Instance.productInventory.Lookup(key, key);
 			Debug.Log(productData);
 			PurchasableItem purchaseProduct = (PurchasableItem)productData.RawProductData;
 			Debug.Log("Purchase");
