@@ -8,6 +8,8 @@ using NEventSystem;
 using NGridBuilding;
 using NNetworkAccount;
 using NNetworkMatch;
+using NorraRel;
+using NPlayScreen;
 using UnityEngine;
 using Xunit;
 
@@ -50,7 +52,7 @@ namespace Game.Tests
 
 			EngineHost.Build(() =>
 			{
-				GridBuilding.PlayerBuilding = new GameObject("Tower").AddComponent<GridBuilding>();
+				GridBuilding.PlayerBuilding = new GameObject("PlayerTower").AddComponent<GridBuilding>();
 				intro = new GameObject("Intro").AddComponent<IntroManager>();
 				foreach (string field in new[] { "playerOneLabel", "playerOneRankLabel", "playerOneTitleLabel", "playerTwoLabel", "playerTwoRankLabel", "playerTwoTitleLabel", "countdownLabel" })
 					EngineHost.Set(intro, field, Label(field));
@@ -149,6 +151,42 @@ namespace Game.Tests
 
 			Assert.True(match.desyncText.gameObject.activeSelf);
 			Assert.Equal("2000 ms", opponentPing.pingLabel.text);
+		}
+			static GameObject Child(GameObject parent, string name)
+		{
+			var go = new GameObject(name);
+			go.transform.SetParent(parent.transform, false);
+			return go;
+		}
+
+		[Fact]
+		public void J39_LeavingAMatchTellsTheOtherSideAndReturnsToBuild()
+		{
+			PlayMatch();
+			Assert.True(EngineHost.RunUntil(() => match.matchStarted, 20));
+			GameObject root = EngineHost.NewPrefab("PersistentRoot");
+			var popups = Child(root, "Popups").AddComponent<BBPopUpUIController>();
+			popups.loadingWindow = Child(root, "LoadingWindow");
+			popups.loadingWindow2 = Child(root, "LoadingWindow2");
+			popups.loadingLabel = Child(root, "LoadingLabel").AddComponent<UILabel>();
+			popups.loadingBlocks = new UISprite[0];
+			EngineHost.RegisterPrefab("Prefabs/UI/PersistentRoot", root);
+			EngineHost.RegisterScene("BuildLoader", () => new GameObject("BuildLoader").AddComponent<BuildLoader>());
+			QuitConfirmPopup quit = null;
+			EngineHost.Build(() =>
+			{
+				new GameObject("SceneLoader").AddComponent(typeof(NetworkMatch).Assembly.GetType("NSceneLoader.SceneLoader"));
+				new GameObject("PlayScreen").AddComponent<PlayScreen>();
+				quit = new GameObject("QuitConfirmPopup").AddComponent<QuitConfirmPopup>();
+				quit.desc = Label("desc");
+			});
+			EngineHost.RunFrames(2);
+
+			quit.YesPressed();
+
+			Assert.Contains(SentToBob(), m => m.EventType == (int)EEventType.LEAVE_MATCH);
+			Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "Build", 10));
+			Assert.False(PhotonNetwork.inRoom);
 		}
 	}
 }
