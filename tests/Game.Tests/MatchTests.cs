@@ -10,6 +10,7 @@ using NNetworkAccount;
 using NNetworkMatch;
 using NorraRel;
 using NPlayScreen;
+using NSceneLoader;
 using UnityEngine;
 using Xunit;
 
@@ -37,8 +38,10 @@ namespace Game.Tests
 			NetworkAccount account = user.AddComponent<NetworkAccount>();
 			user.AddComponent<PhotonView>();
 			user.AddComponent<PunsNetworkManager>();
-			new GameObject("GameDataManager").AddComponent<GameDataManager>();
-			new GameObject("LevelManager").AddComponent<LevelManager>();
+			GameObject managers = new GameObject("GameManagers");
+			managers.AddComponent<SceneLoader>();
+			managers.AddComponent<GameDataManager>();
+			managers.AddComponent<LevelManager>();
 			bool loggedIn = false, loaded = false;
 			account.Login("alice", "password", ok => loggedIn = ok);
 			Assert.True(EngineHost.RunUntil(() => loggedIn));
@@ -175,7 +178,6 @@ namespace Game.Tests
 			QuitConfirmPopup quit = null;
 			EngineHost.Build(() =>
 			{
-				new GameObject("SceneLoader").AddComponent(typeof(NetworkMatch).Assembly.GetType("NSceneLoader.SceneLoader"));
 				new GameObject("PlayScreen").AddComponent<PlayScreen>();
 				quit = new GameObject("QuitConfirmPopup").AddComponent<QuitConfirmPopup>();
 				quit.desc = Label("desc");
