@@ -67,8 +67,7 @@ public static class PhotonServer
 	{
 		Room from = Rooms.FirstOrDefault(r => r.players.Contains(player));
 		if (from == null) return;
-		from.players.Remove(player);
-		if (from.players.Count == 0) Rooms.Remove(from);
+		Remove(from, player);
 		if (from == room) EngineHost.Post(() => Send("OnPhotonPlayerDisconnected", player));
 	}
 
@@ -146,10 +145,15 @@ public static class PhotonServer
 	internal static void Leave()
 	{
 		if (room == null) return;
-		room.players.Remove(local);
-		if (room.players.Count == 0) Rooms.Remove(room);
-		else if (!room.players.Any(p => p.isMasterClient)) room.players[0].isMasterClient = true;
+		Remove(room, local);
 		room = null;
+	}
+
+	static void Remove(Room from, PhotonPlayer player)
+	{
+		from.players.Remove(player);
+		if (from.players.Count == 0) Rooms.Remove(from);
+		else if (!from.players.Any(p => p.isMasterClient)) from.players[0].isMasterClient = true;
 	}
 }
 
