@@ -39,7 +39,6 @@ namespace NNetworkAccount
 		const string OpenSlot = "DoNothing";
 		const int StartingTowerSaveSlots = 2;
 
-		private string password;
 		private bool inSession;
 		// Values written but not yet answered by the server, so reads see them at once.
 		private Dictionary<string, object> written = new Dictionary<string, object>();
@@ -73,7 +72,6 @@ namespace NNetworkAccount
 					callback(false);
 					return;
 				}
-				password = pass;
 				StartSession(callback);
 			});
 		}
@@ -115,9 +113,12 @@ namespace NNetworkAccount
 			});
 		}
 
+		/// <summary>
+		/// Logs in again with the saved credentials, which every password change also saves.
+		/// </summary>
 		public void ReLogin(Action<bool> callback)
 		{
-			Login(Username, password, callback);
+			Login(PlayerPrefs.GetString("SavedUsername"), PlayerPrefs.GetString("SavedPassword"), callback);
 		}
 
 		private void StartSession(Action<bool> callback)
