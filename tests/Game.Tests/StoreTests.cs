@@ -1,6 +1,7 @@
 using NNetworkAccount;
 using TelraNex;
 using UnityEngine;
+using static Host.Scenes;
 using Xunit;
 
 namespace Game.Tests
@@ -10,19 +11,6 @@ namespace Game.Tests
 	{
 		const string UnibillInventory = "{\"items\":[{\"id\":\"com.bluboxgames.crystals500.pack\",\"name\":\"Crystal Pile\",\"description\":\"500|A pile of crystals\",\"price\":\"$4.99\"}]}";
 
-		static GameObject Child(GameObject parent, string name, bool active = true)
-		{
-			var go = new GameObject(name);
-			go.transform.SetParent(parent.transform, false);
-			go.SetActive(active);
-			return go;
-		}
-
-		static UILabel Label(GameObject parent, string name)
-		{
-			return Child(parent, name).AddComponent<UILabel>();
-		}
-
 		[Fact]
 		public void RefusedPurchaseKeepsCrystalsAndAllowedOneAddsThem()
 		{
@@ -30,10 +18,10 @@ namespace Game.Tests
 			GameObject cell = EngineHost.NewPrefab("StoreCell");
 			cell.AddComponent<UISprite>();
 			StoreCellController cellController = cell.AddComponent<StoreCellController>();
-			EngineHost.Set(cellController, "itemSprite", Child(cell, "Icon").AddComponent<UISprite>());
-			EngineHost.Set(cellController, "itemTitleLabel", Label(cell, "Title"));
-			EngineHost.Set(cellController, "itemMarketingLabel", Label(cell, "Marketing"));
-			EngineHost.Set(cellController, "priceLabel", Label(cell, "Price"));
+			cellController.itemSprite = Add<UISprite>(cell.transform, "Icon");
+			cellController.itemTitleLabel = Add<UILabel>(cell.transform, "Title");
+			cellController.itemMarketingLabel = Add<UILabel>(cell.transform, "Marketing");
+			cellController.priceLabel = Add<UILabel>(cell.transform, "Price");
 
 			NetworkAccount account = null;
 			GameObject grid = null;
@@ -43,14 +31,13 @@ namespace Game.Tests
 				account = new GameObject("User").AddComponent<NetworkAccount>();
 				var go = new GameObject("Store");
 				FFIAPManager store = go.AddComponent<FFIAPManager>();
-				grid = Child(go, "Grid", false);
-				EngineHost.Set(store, "grid", grid);
-				EngineHost.Set(store, "storeItemPrefab", cell);
-				EngineHost.Set(store, "clickCatcher", Child(go, "ClickCatcher", false));
-				EngineHost.Set(store, "storeWindow", Child(go, "Window", false));
-				EngineHost.Set(store, "currencyBalanceLabel", Label(go, "Balance"));
-				EngineHost.Set(store, "workingPanel", Child(go, "Working", false));
-				EngineHost.Set(store, "workingLabel", Label(go, "WorkingLabel"));
+				store.grid = grid = Child(go.transform, "Grid", false);
+				store.storeItemPrefab = cell;
+				store.clickCatcher = Child(go.transform, "ClickCatcher", false);
+				store.storeWindow = Child(go.transform, "Window", false);
+				store.currencyBalanceLabel = Add<UILabel>(go.transform, "Balance");
+				store.workingPanel = Child(go.transform, "Working", false);
+				store.workingLabel = Add<UILabel>(go.transform, "WorkingLabel");
 			});
 			bool loggedIn = false;
 			account.CreateAccount("buyer", "secret", ok => loggedIn = ok);
