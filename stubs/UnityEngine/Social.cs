@@ -9,7 +9,6 @@ namespace UnityEngine.SocialPlatforms
 	{
 		string userName { get; }
 		string id { get; }
-		bool authenticated { get; }
 		void Authenticate(Action<bool> callback);
 	}
 
@@ -17,7 +16,6 @@ namespace UnityEngine.SocialPlatforms
 	{
 		public string userName { get { return ""; } }
 		public string id { get { return "0"; } }
-		public bool authenticated { get { return false; } }
 
 		public void Authenticate(Action<bool> callback)
 		{
