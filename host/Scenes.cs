@@ -62,6 +62,7 @@ namespace Host
 			managers.AddComponent<SceneLoader>();
 			managers.AddComponent<GameDataManager>();
 			managers.AddComponent<PunsNetworkManager>();
+			managers.AddComponent<PhotonView>();
 
 			var user = new GameObject("User");
 			user.AddComponent<Persistent>();

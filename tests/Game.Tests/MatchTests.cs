@@ -8,9 +8,9 @@ using NEventSystem;
 using NGridBuilding;
 using NNetworkAccount;
 using NNetworkMatch;
-using NorraRel;
 using NPlayScreen;
 using NSceneLoader;
+using NUtilities;
 using UnityEngine;
 using Xunit;
 
@@ -36,11 +36,12 @@ namespace Game.Tests
 			EventSystem.Reset();
 			GameObject user = new GameObject("User");
 			NetworkAccount account = user.AddComponent<NetworkAccount>();
-			user.AddComponent<PhotonView>();
-			user.AddComponent<PunsNetworkManager>();
 			GameObject managers = new GameObject("GameManagers");
+			managers.AddComponent<Persistent>();
 			managers.AddComponent<SceneLoader>();
 			managers.AddComponent<GameDataManager>();
+			managers.AddComponent<PunsNetworkManager>();
+			managers.AddComponent<PhotonView>();
 			managers.AddComponent<LevelManager>();
 			bool loggedIn = false, loaded = false;
 			account.Login("alice", "password", ok => loggedIn = ok);
@@ -155,25 +156,11 @@ namespace Game.Tests
 			Assert.True(match.desyncText.gameObject.activeSelf);
 			Assert.Equal("2000 ms", opponentPing.pingLabel.text);
 		}
-			static GameObject Child(GameObject parent, string name)
-		{
-			var go = new GameObject(name);
-			go.transform.SetParent(parent.transform, false);
-			return go;
-		}
-
-		[Fact]
+			[Fact]
 		public void J39_LeavingAMatchTellsTheOtherSideAndReturnsToBuild()
 		{
 			PlayMatch();
 			Assert.True(EngineHost.RunUntil(() => match.matchStarted, 20));
-			GameObject root = EngineHost.NewPrefab("PersistentRoot");
-			var popups = Child(root, "Popups").AddComponent<BBPopUpUIController>();
-			popups.loadingWindow = Child(root, "LoadingWindow");
-			popups.loadingWindow2 = Child(root, "LoadingWindow2");
-			popups.loadingLabel = Child(root, "LoadingLabel").AddComponent<UILabel>();
-			popups.loadingBlocks = new UISprite[0];
-			EngineHost.RegisterPrefab("Prefabs/UI/PersistentRoot", root);
 			EngineHost.RegisterScene("BuildLoader", () => new GameObject("BuildLoader").AddComponent<BuildLoader>());
 			QuitConfirmPopup quit = null;
 			EngineHost.Build(() =>
