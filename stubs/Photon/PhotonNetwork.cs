@@ -51,11 +51,7 @@ public static class PhotonNetwork
 
 	public static bool JoinLobby(TypedLobby typedLobby)
 	{
-		if (!connected || inRoom)
-		{
-			Debug.LogWarning("JoinLobby failed: not connected to the master server");
-			return false;
-		}
+		if (!connected || inRoom) return false;
 		EngineHost.Post(() => PhotonServer.EnterLobby(typedLobby ?? TypedLobby.Default));
 		return true;
 	}
