@@ -12,7 +12,7 @@ namespace NNetworkAccount
 	/// <summary>
 	/// The player's account on the Hydra backend: session, crystals, inventory, crafting slots, tower
 	/// saves, progress and friends, all kept in the player's profile under "data.inventory.".
-	/// Lives on the GameObject "User" and is kept across scenes.
+	/// Lives on the GameObject "User", which the start scene keeps for the whole run.
 	/// </summary>
 	public class NetworkAccount : MonoBehaviour
 	{
@@ -49,13 +49,7 @@ namespace NNetworkAccount
 
 		void Awake()
 		{
-			if(Instance != null && Instance != this)
-			{
-				Destroy(gameObject);
-				return;
-			}
 			Instance = this;
-			DontDestroyOnLoad(gameObject);
 			clockStart = DateTime.Now;
 			clockStartTime = Time.realtimeSinceStartup;
 			Client.Instance.Match.Invited += OnInvited;
