@@ -78,6 +78,7 @@ namespace Host
 			managers.AddComponent<SceneLoader>();
 			managers.AddComponent<GameDataManager>();
 			managers.AddComponent<PunsNetworkManager>();
+			managers.AddComponent<PhotonView>();
 			managers.AddComponent<AudioSource>();
 			MusicManager music = managers.AddComponent<MusicManager>();
 			music.mxList = new List<AudioClip>();
