@@ -20,9 +20,10 @@ namespace Game.Tests
 		MenuManager menu;
 		string me;
 
-		/// <summary>The start path as a new player takes it, up to the build screen.</summary>
+		/// <summary>The start path as a new player past the build tutorial takes it, up to the build screen.</summary>
 		void OnBuild(int crystals = 0)
 		{
+			PlayerPrefs.SetInt("TutorialBuildDone", 1);
 			EngineHost.LoadScene("StartUp");
 			bool clicked = false;
 			Assert.True(EngineHost.RunUntil(() =>
@@ -53,10 +54,12 @@ namespace Game.Tests
 
 		static void Click(GameObject button) { UICamera.Click(button, Vector2.zero); EngineHost.RunFrames(1); }
 
-		static void Accept()
+		/// <summary>Waits for the popup whose message holds the text, and clicks its accept button.</summary>
+		static void Accept(string text)
 		{
-			Assert.True(EngineHost.RunUntil(() => BBPopUpManager.Instance.controller.quickMessageWindow.activeInHierarchy));
-			Click(BBPopUpManager.Instance.controller.acceptBtn);
+			BBPopUpUIController popup = BBPopUpManager.Instance.controller;
+			Assert.True(EngineHost.RunUntil(() => popup.quickMessageWindow.activeInHierarchy && popup.messageText.text.Contains(text)));
+			Click(popup.acceptBtn.activeSelf ? popup.acceptBtn : popup.acceptSingleBtn);
 			EngineHost.RunSeconds(1);
 		}
 
@@ -231,6 +234,149 @@ namespace Game.Tests
 			rows[1].Pressed();
 			Assert.Equal("Veteran", PlayerPrefs.GetString("PlayerTitle"));
 			Assert.Equal(trophy.spriteName, PlayerPrefs.GetString("PlayerAvatar"));
+			Assert.Empty(EngineHost.Exceptions);
+		}
+		// ---- J25, J32 ----
+
+		/// <summary>The friends screen as its prefab holds it: the list four levels above its rows.</summary>
+		static GameObject FriendsPrefab()
+		{
+			GameObject entry = EngineHost.NewPrefab("FriendEntry");
+			FriendController f = entry.AddComponent<FriendController>();
+			f.nameLabel = Add<UILabel>(entry.transform, "Name");
+			f.statusLabel = Add<UISprite>(entry.transform, "Status");
+			f.bg = Child(entry.transform, "Background");
+			f.yesButton = Child(entry.transform, "Yes");
+			f.noButton = Child(entry.transform, "No");
+			f.removeButton = Child(entry.transform, "Remove", false);
+			f.selectedSprite = Child(entry.transform, "Selected", false);
+			EngineHost.RegisterPrefab("Prefabs/UI/FriendEntry", entry);
+
+			GameObject screen = EngineHost.NewPrefab("Friends");
+			FriendsListController list = screen.AddComponent<FriendsListController>();
+			Transform panel = Child(screen.transform, "Panel").transform;
+			list.scrollView = Add<UIScrollView>(panel, "Scroll");
+			list.grid = Add<UIGrid>(list.scrollView.transform, "Grid");
+			list.usernameField = Add<UILabel>(panel, "Username");
+			list.empty = Child(panel, "Empty", false);
+			return screen;
+		}
+
+		static string Rows(FriendsListController list)
+		{
+			return string.Join(",", list.grid.GetComponentsInChildren<FriendController>().Select(f =>
+				f.nameLabel.text + (f.yesButton.activeSelf ? "?" : f.statusLabel.spriteName == "Friends_Online" ? "+" : "-")));
+		}
+
+		static FriendController Row(FriendsListController list, string name)
+		{
+			return list.grid.GetComponentsInChildren<FriendController>().First(f => f.nameLabel.text == name);
+		}
+
+		[Fact]
+		public void J25_friends_are_added_accepted_declined_and_removed()
+		{
+			foreach (string name in new[] { "bob", "carol", "dave" }) HydraServer.AddPlayer(name);
+			OnBuild();
+			HydraServer.Befriend("carol", me);
+			// Requests are kept on the device; nothing in the scripts writes them yet.
+			PlayerPrefs.SetString("FriendRequests", "carol,dave,");
+			menu.friendsPrefab = FriendsPrefab();
+			OpenMenu();
+			menu.FriendsPressed();
+			FriendsListController list = root.GetComponentInChildren<FriendsListController>();
+			Assert.True(EngineHost.RunUntil(() => Rows(list) == "carol?,dave?"));
+
+			list.usernameField.text = "bob";
+			list.AddFriendPressed();
+			Accept("sent");
+			Assert.Equal("carol?,dave?,bob-", Rows(list));
+			Assert.Equal("", list.usernameField.text);
+			HydraServer.Befriend("bob", me);
+			list.RefreshPressed();
+			Assert.True(EngineHost.RunUntil(() => Rows(list) == "carol?,dave?,bob+"));
+
+			Row(list, "carol").YesPressed();
+			Assert.True(EngineHost.RunUntil(() => Rows(list) == "dave?,bob+,carol+"));
+			Row(list, "dave").NoPressed();
+			Assert.True(EngineHost.RunUntil(() => Rows(list) == "bob+,carol+"));
+			Assert.Equal("", PlayerPrefs.GetString("FriendRequests"));
+
+			Row(list, "bob").RemovePressed();
+			Accept("bob");
+			Assert.True(EngineHost.RunUntil(() => Rows(list) == "carol+"));
+			Assert.False(NetworkAccount.Instance.IsFriendAlready("bob"));
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		PlayButton play;
+		UILabel playLabel;
+
+		void BuildPlayButton()
+		{
+			EngineHost.Build(() =>
+			{
+				play = Add<PlayButton>(root, "PlayFriend");
+				play.gameObject.AddComponent<UISprite>();
+				play.gameObject.AddComponent<BoxCollider>();
+				EngineHost.Set(play, "nextScene", "Play");
+				EngineHost.Set(play, "playFriendsLabel", playLabel = Add<UILabel>(play.transform, "Label"));
+				GameObject practice = Child(root, "Practice");
+				practice.AddComponent<UISprite>();
+				practice.AddComponent<BoxCollider>();
+				EngineHost.Set(play, "praticeButton", practice);
+				play.friendPanel = (GameObject)UnityEngine.Object.Instantiate(FriendsPrefab());
+				play.friendPanel.transform.SetParent(root, false);
+				play.friendPanel.SetActive(false);
+				play.friendPanel.GetComponent<FriendsListController>().invitePanel = true;
+			});
+			EngineHost.RunFrames(1);
+		}
+
+		[Fact]
+		public void J32_an_online_friend_picked_from_the_invite_list_gets_a_match()
+		{
+			HydraServer.AddPlayer("bob");
+			HydraServer.AddPlayer("carol");
+			OnBuild();
+			foreach (string name in new[] { "bob", "carol" })
+			{
+				HydraServer.Befriend(name, me);
+				HydraServer.Befriend(me, name);
+			}
+			HydraServer.SetOnline("carol", false);
+			BuildPlayButton();
+
+			play.PlayFriend();
+			FriendsListController list = play.friendPanel.GetComponent<FriendsListController>();
+			Assert.True(EngineHost.RunUntil(() => Rows(list) == "bob+,carol-"));
+			Row(list, "carol").InvitePressed();
+			EngineHost.RunSeconds(1);
+			Assert.Null(NetworkAccount.Instance.customMatch);
+
+			Row(list, "bob").InvitePressed();
+			Assert.True(BBPopUpManager.Instance.controller.loadingWindow.activeSelf);
+			Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "BuildLoader"));
+			Assert.Equal("Play", GameDataManager.Instance().NextScene);
+			Assert.Equal("two-player-friend", NetworkAccount.Instance.customMatch.Template.Slug);
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		[Fact]
+		public void J32_a_friends_invite_marks_the_button_and_play_starts_that_match()
+		{
+			HydraServer.AddPlayer("bob");
+			OnBuild();
+			string id = HydraServer.Invite("bob", "two-player-friend");
+			Assert.True(EngineHost.RunUntil(() => NetworkAccount.Instance.customMatch != null));
+			BuildPlayButton();
+			Assert.EndsWith(" (bob)", playLabel.text);
+			Assert.False(play.GetComponent<BoxCollider>().enabled);
+
+			play.PlayFriend();
+			Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "BuildLoader"));
+			Assert.Equal("Play", GameDataManager.Instance().NextScene);
+			Assert.Equal(id, NetworkAccount.Instance.customMatch.Id);
 			Assert.Empty(EngineHost.Exceptions);
 		}
 	}
