@@ -379,5 +379,96 @@ namespace Game.Tests
 			Assert.Equal(id, NetworkAccount.Instance.customMatch.Id);
 			Assert.Empty(EngineHost.Exceptions);
 		}
+		// ---- J26 ----
+
+		/// <summary>The leaderboard manager with its window (the controller over a scroll view and grid) and row prefabs.</summary>
+		static LeaderboardManager BuildLeaderboards()
+		{
+			GameObject window = EngineHost.NewPrefab("LeaderboardWindow");
+			LeaderboardUIController ui = window.AddComponent<LeaderboardUIController>();
+			foreach (string field in new[] { "noRankLabel", "playerNameLabel", "playerTitleLabel", "playerRankLabel", "playerValueLabel", "tabLabel" })
+				EngineHost.Set(ui, field, Add<UILabel>(window.transform, field));
+			foreach (string field in new[] { "playerAvatar", "thisMonthButton", "thisWeekButton", "allTimeButton", "globalButton", "youButton", "friendsButton", "topBarSprite" })
+				EngineHost.Set(ui, field, Add<UISprite>(window.transform, field));
+			ui.tabObject = Child(window.transform, "Tab");
+			Add<UIGrid>(Add<UIScrollView>(window.transform, "Scroll").transform, "Grid");
+
+			GameObject row = EngineHost.NewPrefab("LeaderboardEntry");
+			LeaderboardEntryController entry = row.AddComponent<LeaderboardEntryController>();
+			entry.rankLabel = Add<UILabel>(row.transform, "Rank");
+			entry.nameLabel = Add<UILabel>(row.transform, "Name");
+			entry.scoreLabel = Add<UILabel>(row.transform, "Score");
+			entry.bg = Add<UISprite>(row.transform, "Background");
+
+			LeaderboardManager manager = null;
+			EngineHost.Build(() =>
+			{
+				manager = new GameObject("LeaderboardManager").AddComponent<LeaderboardManager>();
+				manager.LeaderboardWindowPrefab = window;
+				manager.LeaderboardEntryPrefab = row;
+			});
+			return manager;
+		}
+
+		static string Board(LeaderboardUIController ui)
+		{
+			return string.Join(",", ui.GetComponentsInChildren<LeaderboardEntryController>().Select(e =>
+				e.rankLabel.text + " " + e.nameLabel.text + " " + e.scoreLabel.text + " " + (e.bg.spriteName ?? "?").Substring((e.bg.spriteName ?? "?").Length - 1)));
+		}
+
+		/// <summary>The menu's leaderboard button, as the build screen holds the window's root.</summary>
+		LeaderboardUIController OpenBoard()
+		{
+			BuildLeaderboards();
+			Child(root, "BuildScreenUIRoot");
+			OpenMenu();
+			menu.LeaderboardPressed();
+			LeaderboardUIController ui = null;
+			Assert.True(EngineHost.RunUntil(() => (ui = root.GetComponentInChildren<LeaderboardUIController>()) != null && Board(ui).Length > 0));
+			EngineHost.RunFrames(1);
+			return ui;
+		}
+
+		[Fact]
+		public void J26_the_leaderboard_ranks_the_players_and_marks_the_player()
+		{
+			HydraServer.AddPlayer("bob");
+			HydraServer.AddPlayer("carol");
+			OnBuild();
+			HydraServer.SetValue(me, "stats.wins", 5);
+			HydraServer.SetValue("bob", "stats.wins", 3);
+			HydraServer.SetValue("carol", "stats.wins", 0);
+			HydraServer.Befriend(me, "bob");
+
+			LeaderboardUIController ui = OpenBoard();
+			Assert.Equal("1 " + me + " 5 B,2 bob 3 A,3 carol  B", Board(ui));
+			Assert.Equal(Color.magenta, ui.GetComponentInChildren<LeaderboardEntryController>().nameLabel.color);
+			Assert.Equal(me, ui.playerNameLabel.text);
+			Assert.Equal("Recruit", ui.playerTitleLabel.text);
+			Assert.False(ui.noRankLabel.gameObject.activeSelf);
+
+			ui.FriendsPressed();
+			Assert.True(EngineHost.RunUntil(() => Board(ui) == "1 " + me + " 5 B,2 bob 3 A"));
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		[Fact]
+		public void J26_a_board_without_the_player_keeps_the_no_rank_label_and_stays_usable()
+		{
+			HydraServer.AddPlayer("bob");
+			OnBuild();
+			HydraServer.SetValue("bob", "stats.wins", 3);
+			LeaderboardUIController ui = OpenBoard();
+			Assert.Equal("1 bob 3 B", Board(ui));
+
+			ui.YouPressed();
+			Assert.True(EngineHost.RunUntil(() => Board(ui) == ""));
+			EngineHost.RunSeconds(1);
+			Assert.True(ui.noRankLabel.gameObject.activeSelf);
+
+			ui.OverallPressed();
+			Assert.True(EngineHost.RunUntil(() => Board(ui) == "1 bob 3 B"));
+			Assert.Empty(EngineHost.Exceptions);
+		}
 	}
 }
