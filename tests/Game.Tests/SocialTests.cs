@@ -470,5 +470,63 @@ namespace Game.Tests
 			Assert.True(EngineHost.RunUntil(() => Board(ui) == "1 bob 3 B"));
 			Assert.Empty(EngineHost.Exceptions);
 		}
+		// ---- J28, J29 ----
+
+		[Fact]
+		public void J28_a_cancelled_facebook_login_changes_nothing_and_sharing_opens_twitter()
+		{
+			OnBuild();
+			BBFacebookLogin fb = null;
+			SocialManager social = null;
+			EngineHost.Build(() =>
+			{
+				fb = Child(root, "Facebook").AddComponent<BBFacebookLogin>();
+				fb.playerImage = Add<UITexture>(fb.transform, "Picture");
+				fb.connectedLabel = Add<UILabel>(fb.transform, "Connected");
+				fb.fbWarningLabel = Add<UILabel>(fb.transform, "Warning");
+				fb.loginBtn = Button(fb.transform, "Login", fb, "BtnLogin");
+				fb.loginBtnLabel = Add<UILabel>(fb.loginBtn.transform, "Label");
+				social = Add<SocialManager>(root, "Share");
+			});
+			EngineHost.RunFrames(1);
+
+			Click(fb.loginBtn);
+			social.FacebookPressed();
+			EngineHost.RunSeconds(3);
+			Assert.Equal("Build", Application.loadedLevelName);
+			Assert.False(BBPopUpManager.Instance.controller.loadingWindow.activeSelf);
+			Assert.Equal(0, PlayerPrefs.GetInt("UnlinkFacebook"));
+
+			SocialManager.playerWon = true;
+			social.TwitterPressed();
+			Assert.StartsWith("http://twitter.com/intent/tweet?text=I+just+defeated+an+opponent+in+", Application.OpenedUrls.Last());
+			Assert.EndsWith("&lang=en", Application.OpenedUrls.Last());
+			SocialManager.playerWon = false;
+			social.TwitterPressed();
+			Assert.StartsWith("http://twitter.com/intent/tweet?text=I+was+just+defeated+by+", Application.OpenedUrls.Last());
+			social.EveryplayPressed();
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		[Fact]
+		public void J29_help_opens_the_faq_for_the_player_and_rating_opens_the_store_page()
+		{
+			OnBuild();
+			OpenMenu();
+			StringWriter log = new StringWriter();
+			TextWriter console = Console.Out;
+			Console.SetOut(log);
+			try { menu.HelpShiftPressed(); }
+			finally { Console.SetOut(console); }
+			Assert.Contains("[Helpshift] setUserIdentifier " + me, log.ToString());
+			Assert.Contains("[Helpshift] showFAQs", log.ToString());
+
+			RatePopup rate = Add<RatePopup>(root, "RatePopup");
+			Click(Button(rate.transform, "Rate", rate, "Rate"));
+			Assert.Equal(1, PlayerPrefs.GetInt("Rate"));
+			Assert.StartsWith("market://details?id=", Application.OpenedUrls.Last());
+			Assert.True(rate == null);
+			Assert.Empty(EngineHost.Exceptions);
+		}
 	}
 }
