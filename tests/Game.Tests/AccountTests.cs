@@ -90,8 +90,6 @@ namespace Game.Tests
 			account.AddCraftingSlot(() => account.AddBlukCraftingResources(new Dictionary<CraftingResources, int> { { CraftingResources.Stone, 5 } }, () => ready = true));
 			Assert.True(EngineHost.RunUntil(() => ready && GameDataManager.Instance().isSynced));
 			ItemModel stone = GameDataManager.Instance().placeableItemsDictionary[PlaceableItems.Stone];
-			// The tutorial manager that the build screen brings, and keeps.
-			EngineHost.Build(() => new GameObject("TutorialManager").AddComponent<TutorialManager>());
 
 			// The menu's crafting button, through the loading scene.
 			GameObject.Find("GameManagers").SendMessage("LoadScene", "Crafting");
