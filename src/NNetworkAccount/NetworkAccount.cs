@@ -378,7 +378,7 @@ namespace NNetworkAccount
 			int count = GetInt(Inventory + "CraftingSlots");
 			Commands commands = new Commands();
 			SetSlot(commands, "CraftingSlot" + count, OpenSlot, DateTime.MinValue);
-			Store(commands, Inventory + "CraftingSlots", (count + 1).ToString(), callback);
+			Store(commands, Inventory + "CraftingSlots", count + 1, callback);
 		}
 
 		private void SetSlot(Commands commands, string slotName, string item, DateTime finish)
