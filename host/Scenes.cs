@@ -36,6 +36,7 @@ namespace Host
 		{
 			EngineHost.RegisterScene("StartUp", StartUp);
 			EngineHost.RegisterScene("Login", Login);
+			EngineHost.RegisterScene("BuildLoader", () => new GameObject("BuildLoader").AddComponent<BuildLoader>());
 			EngineHost.RegisterScene("Build", Build);
 			EngineHost.RegisterPrefab("Prefabs/UI/PersistentRoot", PersistentRoot());
 		}

@@ -15,7 +15,6 @@ namespace Game.Tests
 	{
 		public AccountTests()
 		{
-			EngineHost.RegisterScene("BuildLoader", () => new GameObject("BuildLoader").AddComponent<BuildLoader>());
 			EngineHost.RegisterScene("Crafting", CraftingScene);
 			RegisterCraftingPrefabs();
 		}

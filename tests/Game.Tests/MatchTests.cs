@@ -156,12 +156,11 @@ namespace Game.Tests
 			Assert.True(match.desyncText.gameObject.activeSelf);
 			Assert.Equal("2000 ms", opponentPing.pingLabel.text);
 		}
-			[Fact]
+		[Fact]
 		public void J39_LeavingAMatchTellsTheOtherSideAndReturnsToBuild()
 		{
 			PlayMatch();
 			Assert.True(EngineHost.RunUntil(() => match.matchStarted, 20));
-			EngineHost.RegisterScene("BuildLoader", () => new GameObject("BuildLoader").AddComponent<BuildLoader>());
 			QuitConfirmPopup quit = null;
 			EngineHost.Build(() =>
 			{
