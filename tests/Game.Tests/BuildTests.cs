@@ -1,19 +1,15 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.Reflection;
+using NBuildingEditorInputHandler;
 using NBuildingLoader;
 using NBuildScreenUI;
 using NBlocksPlacedTextUpdater;
 using NEventSystem;
 using NGridBlocks;
 using NGridBuilding;
-using NGridBuildingVisualization;
 using NImageDragDrop;
 using NNetworkAccount;
-using NSharedVisualization;
 using NTabButtons;
-using NUtilities;
 using UnityEngine;
 using Xunit;
 
@@ -23,37 +19,14 @@ namespace Game.Tests
 	/// pixel is one unit.</summary>
 	public class BuildTests : GameTest
 	{
-		const int Columns = 12, Rows = 18, Cell = 64;
-		static readonly Assembly Game = typeof(GridBuilding).Assembly;
+		const int Columns = Host.Scenes.TowerWidth, Rows = Host.Scenes.TowerHeight, Cell = Host.Scenes.Cell;
 
 		GameObject root, tower;
 		GridBuilding building;
 		UILabel counter;
 
-		static Component Add(GameObject go, string type) { return go.AddComponent(Game.GetType(type)); }
-
-		static GameObject BlockPrefab(EBlockType type)
-		{
-			GameObject block = EngineHost.NewPrefab(type.ToString());
-			GridBlock gridBlock = block.AddComponent<GridBlock>();
-			EngineHost.Set(gridBlock, "dimensions", new IntVector2(1, 1));
-			EngineHost.Set(gridBlock, "blockType", type);
-			EngineHost.Set(gridBlock, "cost", 1 + (int)type);
-			block.AddComponent<EventSystem>();
-			block.AddComponent<SharedVisualization>();
-			block.AddComponent<UIWidget>();
-			return block;
-		}
-
-		static object EnumList(string enumType, params string[] names)
-		{
-			Type t = Game.GetType(enumType);
-			IList list = (IList)System.Activator.CreateInstance(typeof(List<>).MakeGenericType(t));
-			foreach (string n in names) list.Add(Enum.Parse(t, n));
-			return list;
-		}
-
-		/// <summary>The build scene's objects that placing a block goes through.</summary>
+		/// <summary>The build scene's objects that placing a block goes through, the tower made
+		/// from the Build scene's prefab.</summary>
 		void BuildScene(Action more = null)
 		{
 			PlayerPrefs.SetInt("TutorialBuildDone", 1);
@@ -62,52 +35,13 @@ namespace Game.Tests
 				new GameObject("GameDataManager").AddComponent<GameDataManager>();
 				new GameObject("TutorialManager").AddComponent<TutorialManager>();
 				root = new GameObject("UI Root");
-				GameObject cam = new GameObject("Camera");
-				cam.transform.parent = root.transform;
-				cam.AddComponent<Camera>().orthographicSize = Screen.height / 2f;
-
-				tower = new GameObject("Tower");
+				Host.Scenes.Add<Camera>(root.transform, "Camera").orthographicSize = Screen.height / 2f;
+				tower = UnityEngine.Object.Instantiate(Host.Scenes.TowerPrefab());
 				tower.transform.parent = root.transform;
-				tower.AddComponent<EventSystem>();
-				building = tower.AddComponent<GridBuilding>();
-				EngineHost.Set(building, "width", Columns);
-				EngineHost.Set(building, "height", Rows);
-				tower.AddComponent<BoxCollider>();
-				GridBuildingVisualization vis = tower.AddComponent<GridBuildingVisualization>();
-				EngineHost.Set(vis, "width", (float)(Columns * Cell));
-				EngineHost.Set(vis, "height", (float)(Rows * Cell));
-				EngineHost.Set(vis, "blockWidth", (float)Cell);
-				EngineHost.Set(vis, "blockHeight", (float)Cell);
-
-				Type entryType = Game.GetType("NBlockCreator.BlockCreationPrefabs");
-				IList prefabs = (IList)System.Activator.CreateInstance(typeof(List<>).MakeGenericType(entryType));
-				GameObject visPrefab = EngineHost.NewPrefab("BlockVisualization");
-				visPrefab.AddComponent<UIWidget>();
-				foreach (EBlockType type in new[] { EBlockType.WOOD, EBlockType.CATAPULT, EBlockType.CORE, EBlockType.BRICK })
-				{
-					object entry = System.Activator.CreateInstance(entryType, true);
-					EngineHost.Set(entry, "blockPrefab", BlockPrefab(type));
-					EngineHost.Set(entry, "blockVisualizationPrefab", visPrefab);
-					prefabs.Add(entry);
-				}
-				Component creator = Add(tower, "NBlockCreator.BlockCreator");
-				EngineHost.Set(creator, "prefabs", prefabs);
-				EngineHost.Set(Add(tower, "NGridInput.GridInput"), "holdTime", 0.5f);
-
-				GameObject paint = new GameObject("PaintIndicator");
-				paint.transform.parent = tower.transform;
-				paint.AddComponent<UISprite>();
-				PaintIndicator indicator = paint.AddComponent<PaintIndicator>();
-
-				Component editor = Add(tower, "NBuildingEditorInputHandler.BuildingEditorInputHandler");
-				EngineHost.Set(editor, "blockCreator", creator);
-				EngineHost.Set(editor, "paintIndicator", indicator);
-				EngineHost.Set(editor, "blockTypeLookup", EnumList("NBuildingEditorInputHandler.EBuildingEditorSelections", "WOOD", "BRICK"));
-
+				building = tower.GetComponent<GridBuilding>();
 				EngineHost.Set(new GameObject("BuildScreenUI").AddComponent<BuildScreenUI>(), "tower", tower);
-				GameObject label = new GameObject("BlocksPlaced");
-				counter = label.AddComponent<UILabel>();
-				label.AddComponent<BlocksPlacedTextUpdater>();
+				counter = Host.Scenes.Add<UILabel>(root.transform, "BlocksPlaced");
+				counter.gameObject.AddComponent<BlocksPlacedTextUpdater>();
 				if (more != null) more();
 			});
 			EngineHost.RunFrames(2);
@@ -214,7 +148,7 @@ namespace Game.Tests
 				UIToggle toggle = brickButton.AddComponent<UIToggle>();
 				toggle.group = 1;
 				OnButtonRadioHandler radio = brickButton.AddComponent<OnButtonRadioHandler>();
-				radio.valueID = 1;
+				radio.valueID = (int)EBuildingEditorSelections.BRICK;
 				EventDelegate onChange = new EventDelegate(radio, "OnValueChange");
 				onChange.parameters[0].obj = toggle;
 				toggle.onChange.Add(onChange);
