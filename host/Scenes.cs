@@ -212,7 +212,7 @@ namespace Host
 		/// <summary>The build screen: the camera, the tower made from its prefab, the screen's UI and menu.</summary>
 		public static void Build()
 		{
-			var root = new GameObject("UI Root");
+			var root = new GameObject("BuildScreenUIRoot");
 			Camera camera = Add<Camera>(root.transform, "Camera");
 			camera.orthographicSize = Screen.height / 2f;
 			camera.gameObject.AddComponent<UICamera>();
@@ -229,6 +229,7 @@ namespace Host
 			screen.mManager = Add<MenuManager>(root.transform, "Menu");
 			screen.mManager.mainPanel = Child(screen.mManager.transform, "MainPanel");
 			screen.mManager.shade = Add<UISprite>(screen.mManager.transform, "Shade");
+			screen.mManager.playerCount = Add<UILabel>(screen.mManager.transform, "PlayersOnline");
 			screen.mManager.gameObject.SetActive(false);
 			screen.newsWindow = Child(root.transform, "News", false);
 		}

@@ -33,9 +33,8 @@ namespace Game.Tests
 				return Application.loadedLevelName == "Build";
 			}, 60));
 			EngineHost.RunSeconds(1);
-			root = GameObject.Find("UI Root").transform;
+			root = GameObject.Find("BuildScreenUIRoot").transform;
 			menu = BuildScreen.Instance.mManager;
-			menu.playerCount = Add<UILabel>(menu.transform, "PlayersOnline");
 			me = NetworkAccount.Instance.Username;
 			if (crystals > 0)
 			{
@@ -420,7 +419,6 @@ namespace Game.Tests
 		LeaderboardUIController OpenBoard()
 		{
 			BuildLeaderboards();
-			Child(root, "BuildScreenUIRoot");
 			OpenMenu();
 			menu.LeaderboardPressed();
 			LeaderboardUIController ui = null;
