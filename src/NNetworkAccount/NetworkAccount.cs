@@ -12,7 +12,7 @@ namespace NNetworkAccount
 	/// <summary>
 	/// The player's account on the Hydra backend: session, crystals, inventory, crafting slots, tower
 	/// saves, progress and friends, all kept in the player's profile under "data.inventory.".
-	/// Lives on the GameObject "User" and is kept across scenes.
+	/// Lives on the GameObject "User", which the start scene keeps for the whole run.
 	/// </summary>
 	public class NetworkAccount : MonoBehaviour
 	{
@@ -39,7 +39,6 @@ namespace NNetworkAccount
 		const string OpenSlot = "DoNothing";
 		const int StartingTowerSaveSlots = 2;
 
-		private string password;
 		private bool inSession;
 		// Values written but not yet answered by the server, so reads see them at once.
 		private Dictionary<string, object> written = new Dictionary<string, object>();
@@ -50,13 +49,7 @@ namespace NNetworkAccount
 
 		void Awake()
 		{
-			if(Instance != null && Instance != this)
-			{
-				Destroy(gameObject);
-				return;
-			}
 			Instance = this;
-			DontDestroyOnLoad(gameObject);
 			clockStart = DateTime.Now;
 			clockStartTime = Time.realtimeSinceStartup;
 			Client.Instance.Match.Invited += OnInvited;
@@ -73,7 +66,6 @@ namespace NNetworkAccount
 					callback(false);
 					return;
 				}
-				password = pass;
 				StartSession(callback);
 			});
 		}
@@ -115,9 +107,12 @@ namespace NNetworkAccount
 			});
 		}
 
+		/// <summary>
+		/// Logs in again with the saved credentials, which every password change also saves.
+		/// </summary>
 		public void ReLogin(Action<bool> callback)
 		{
-			Login(Username, password, callback);
+			Login(PlayerPrefs.GetString("SavedUsername"), PlayerPrefs.GetString("SavedPassword"), callback);
 		}
 
 		private void StartSession(Action<bool> callback)
@@ -383,7 +378,7 @@ namespace NNetworkAccount
 			int count = GetInt(Inventory + "CraftingSlots");
 			Commands commands = new Commands();
 			SetSlot(commands, "CraftingSlot" + count, OpenSlot, DateTime.MinValue);
-			Store(commands, Inventory + "CraftingSlots", (count + 1).ToString(), callback);
+			Store(commands, Inventory + "CraftingSlots", count + 1, callback);
 		}
 
 		private void SetSlot(Commands commands, string slotName, string item, DateTime finish)
