@@ -344,6 +344,7 @@ namespace NCompletionPopup {
 				}else{
 					// Rank is read before and after the experience write. Going from rank 4 to 6
 					// reports 2 levels to the ProfileLevel trophy.
+					LevelManager.AddXP(GameDataManager.Instance().winXPBonus);
 					int rankBefore = LevelManager.GetLevelValue(0);
 					PlayerPrefs.SetInt("PlayerExperience", PlayerPrefs.GetInt("PlayerExperience", 0) + LevelManager.ExpEarnedThisGame);
 					int rankAfter = LevelManager.GetLevelValue(0);
@@ -410,7 +411,6 @@ namespace NCompletionPopup {
 						TrophyManager.UpdateProgress(TrophyManager.TrophyType.Other,1,"FlawlessTrophy");
 					}
 					TrophyManager.UpdateProgress(TrophyManager.TrophyType.Wins, 1);
-					LevelManager.AddXP(GameDataManager.Instance().winXPBonus);
 					TrophyManager.UpdateProgress(TrophyManager.TrophyType.BlocksDestroyed, NetworkAccount.Instance.blockDestoriesCount);
 				}
                 

@@ -173,6 +173,7 @@ namespace Game.Tests
 			Add(tower, "NBlockInput.BlockInput");
 			tower.AddComponent<OpponentBuilding>();
 			tower.AddComponent<BuildingMode>();
+			tower.AddComponent<NBuildingReplicator.BuildingReplicator>();
 			return tower;
 		}
 
@@ -191,7 +192,7 @@ namespace Game.Tests
 				sound.AddComponent<AudioSource>();
 				sound.AddComponent<CSSoundManager>();
 				SpawnPool pool = Kept("FXPool").AddComponent<SpawnPool>();
-				foreach (string name in new[] { "CatapultHitNew", "Dudesflying", "BrickBlockBreak", "WoodBlockBreak", "CoreDestruction" })
+				foreach (string name in new[] { "CatapultHitNew", "Dudesflying", "BrickBlockBreak", "WoodBlockBreak", "CoreDestruction", "FireHit" })
 					pool.prefabs.Add(Effect(name).transform);
 				DudeFlyingScript dudes = pool.prefabs[1].gameObject.AddComponent<DudeFlyingScript>();
 				dudes.thisPart = dudes.GetComponent<ParticleSystem>();
@@ -245,6 +246,46 @@ namespace Game.Tests
 				EngineHost.Set(practice, "practiceTower", opponent);
 				EngineHost.Set(practice, "targetCamera", AddCamera(screen).transform);
 				practice.backButton = Child(screen, "BackButton");
+			});
+		}
+
+		/// <summary>The Play scene: under the UI root the play screen with its camera, the opponent's
+		/// tower, the completion popup and the match (idle: the matchmaking has left its match).</summary>
+		public static void RegisterPlay(AgoraGames.Hydra.Models.Match match)
+		{
+			EngineHost.RegisterScene("Play", () =>
+			{
+				Root = new GameObject("UI Root");
+				Root.transform.localScale = Vector3.one * (2f / UnityEngine.Screen.height);
+				GameObject screen = Child(Root, "PlayScreen");
+				NPlayScreen.PlayScreen play = screen.AddComponent<NPlayScreen.PlayScreen>();
+				GameObject remote = Tower("RemoteTower", screen, Prefabs);
+				EngineHost.Set(play, "remoteTower", remote);
+				EngineHost.Set(play, "playCamera", AddCamera(screen).transform);
+				play.quitScreen = Child(screen, "QuitScreen");
+				play.quitScreen.SetActive(false);
+
+				GameObject popup = Child(Root, "CompletionPopup");
+				NCompletionPopup.CompletionPopup completion = popup.AddComponent<NCompletionPopup.CompletionPopup>();
+				foreach (string field in new[] { "completionBackground", "completionScreen", "victoryBanner", "defeatBanner", "victoryPopup", "defeatPopup" })
+				{
+					GameObject part = Child(popup, field);
+					part.SetActive(false);
+					EngineHost.Set(completion, field, part);
+				}
+				foreach (string field in new[] { "opponentNameLabel", "ratingPointLabel", "ratingPointValue" })
+					EngineHost.Set(completion, field, Child(popup, field).AddComponent<UILabel>());
+				UILabel[] resources = new UILabel[Enum.GetValues(typeof(CraftingResources)).Length - 1];
+				for (int i = 0; i < resources.Length; i++)
+					resources[i] = Child(popup, "Resource" + i).AddComponent<UILabel>();
+				EngineHost.Set(completion, "resourcesCollected", resources);
+				EngineHost.Set(completion, "opponentTower", remote);
+				EngineHost.Set(completion, "startDelay", 1f);
+				completion.evButton = Child(popup, "EveryplayButton");
+
+				NNetworkMatch.NetworkMatch network = new GameObject("NetworkMatch").AddComponent<NNetworkMatch.NetworkMatch>();
+				network.enabled = false;
+				EngineHost.Set(network, "match", match);
 			});
 		}
 

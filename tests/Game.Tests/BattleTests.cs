@@ -1,5 +1,9 @@
 using System.Collections.Generic;
+using AgoraGames.Hydra;
+using AgoraGames.Hydra.Models;
 using NBlockHealth;
+using NEventSystem;
+using NNetworkAccount;
 using NBuildingMode;
 using NGridBlocks;
 using NGridBuilding;
@@ -218,6 +222,72 @@ namespace Game.Tests
 			Battle.PullAndRelease(tower, catapult, second);
 			EngineHost.RunSeconds(1.5f);
 			Assert.True(second.GetComponent<BlockHealth>().IsDestroyed());
+			Assert.Empty(EngineHost.Exceptions);
+		}
+	
+
+		static GameObject Popup(string part) { return GameObject.Find("UI Root/CompletionPopup").transform.Find(part).gameObject; }
+
+		[Fact]
+		public void J38_destroying_the_opponents_core_ends_the_match_in_victory_with_loot_and_experience()
+		{
+			HydraServer.AddPlayer("alice");
+			HydraServer.AddPlayer("bob");
+			PlayerPrefs.SetInt("TutorialBuildDone", 1);
+			PlayerPrefs.SetInt("TutorialPlayStepDone", 1);
+			PlayerPrefs.SetInt("PlayerExperience", 90);
+			EngineHost.Build(() =>
+			{
+				GameObject user = new GameObject("User");
+				Object.DontDestroyOnLoad(user);
+				user.AddComponent<NetworkAccount>();
+				GameObject music = new GameObject("MusicManager");
+				Object.DontDestroyOnLoad(music);
+				music.AddComponent<AudioSource>();
+				music.AddComponent<MusicManager>().mxList = new List<AudioClip>();
+				new GameObject("LevelManager").AddComponent<LevelManager>();
+				new GameObject("TrophyManager").AddComponent<TrophyManager>();
+			});
+			tower = Battle.KeptObjects(Battle.Layout);
+			bool loggedIn = false, loaded = false;
+			NetworkAccount.Instance.Login("alice", "password", ok => loggedIn = ok);
+			Assert.True(EngineHost.RunUntil(() => loggedIn));
+			GameDataManager.Instance().GetRemoteGamePlayData(() => loaded = true);
+			Match match = null;
+			Client.Instance.Match.CreateNew(NetworkAccount.Instance.TwoPlayerRegularMatch, Match.Access.Public, (m, request) => match = m);
+			Assert.True(EngineHost.RunUntil(() => loaded && match != null));
+			HydraServer.JoinMatch("bob", match.Id);
+			int wood = NetworkAccount.Instance.GetCurrentQtyOfCraftingResource(CraftingResources.Wood);
+
+			Battle.RegisterPlay(match);
+			SceneLoader.Instance.LoadScene("Play");
+			Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "Play", 5));
+			EngineHost.RunFrames(2);
+			opponent = GridBuilding.EnemyBuilding.gameObject;
+			// The opponent's tower as it arrives: its core (0,0) in front under wood, its catapult
+			// (1,0), wood (3,0); the server's stats: a core of 500.
+			opponent.GetComponent<GridBuilding>().FromString("2,0,-1,-1, 1,-1,-1,-1, -1,-1,-1,-1, 0,-1,-1,-1, 0", false);
+			// Both players are in: the match starts.
+			EventSystem.GlobalFire(NNetworkMatch.NetworkMatch.GetNetworkMatch().gameObject, EEventType.START_MATCH);
+			EngineHost.RunSeconds(1);
+
+			GridBlock core = Battle.Block(opponent, 0, 0);
+			for (int shot = 0; shot < 10 && core.gameObject.activeSelf; shot++)
+			{
+				Battle.PullAndRelease(tower, Battle.Block(tower, 3, 0), core);
+				EngineHost.RunSeconds(1.5f);
+			}
+			Assert.True(EngineHost.RunUntil(() => Popup("completionScreen").activeSelf, 15));
+
+			Assert.False(core.gameObject.activeSelf);
+			Assert.True(Popup("victoryBanner").activeSelf);
+			Assert.False(Popup("defeatBanner").activeSelf);
+			Assert.False(Timeline.Instance.Running);
+			int earned = LevelManager.ExpEarnedThisGame;
+			Assert.True(earned > GameDataManager.Instance().winXPBonus);
+			Assert.Equal(90 + earned, PlayerPrefs.GetInt("PlayerExperience"));
+			Assert.Equal("+" + earned + "XP", Popup("ratingPointValue").GetComponent<UILabel>().text);
+			Assert.True(NetworkAccount.Instance.GetCurrentQtyOfCraftingResource(CraftingResources.Wood) > wood);
 			Assert.Empty(EngineHost.Exceptions);
 		}
 	}
