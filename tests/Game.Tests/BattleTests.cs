@@ -290,5 +290,45 @@ namespace Game.Tests
 			Assert.True(NetworkAccount.Instance.GetCurrentQtyOfCraftingResource(CraftingResources.Wood) > wood);
 			Assert.Empty(EngineHost.Exceptions);
 		}
+	
+
+		class Recorder : TimedAction
+		{
+			public readonly List<float> Seen = new List<float>();
+			public Recorder(float start) { StartTime = start; }
+			public float StartTime { get; private set; }
+			public float CurrentTime { set { Seen.Add(value); } }
+			public int Id { get; set; } = -1;
+			public bool ProcessingComplete { get { return false; } }
+			public void Kill(float deathTime) { }
+		}
+
+		[Fact]
+		public void Timeline_stops_at_each_action_start_in_order_both_ways_and_replays_an_action_hooked_in_the_past()
+		{
+			Timeline timeline = Timeline.Instance;
+			Recorder a = new Recorder(1), b = new Recorder(2);
+			timeline.AddHook(a, 1);
+			timeline.AddHook(b, 2);
+			Assert.Equal(new[] { 0, 1 }, new[] { a.Id, b.Id });
+
+			timeline.CurrentTime = 3;
+			Assert.Equal(new float[] { 1, 2, 3 }, a.Seen);
+			Assert.False(timeline.InPast);
+			timeline.CurrentTime = 1.5f;
+			Assert.Equal(new float[] { 1, 2, 3, 2, 1.5f }, b.Seen);
+			Assert.True(timeline.InPast);
+
+			// A shot that started at 0.5, arriving now: the clock goes back to 0.5 and forward again.
+			a.Seen.Clear();
+			Recorder late = new Recorder(0.5f);
+			timeline.AddHook(late, 0.5f);
+			Assert.Equal(new float[] { 1, 0.5f, 1, 1.5f }, a.Seen);
+			Assert.Equal(new float[] { 1, 1.5f }, late.Seen);
+			Assert.Equal(1.5f, timeline.CurrentTime);
+
+			timeline.CurrentTime = -4;
+			Assert.Equal(0, timeline.CurrentTime);
+		}
 	}
 }
