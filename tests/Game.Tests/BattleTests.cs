@@ -330,5 +330,29 @@ namespace Game.Tests
 			timeline.CurrentTime = -4;
 			Assert.Equal(0, timeline.CurrentTime);
 		}
+	
+
+		[Fact]
+		public void Slow_time_applied_to_the_opponents_weapon_lengthens_its_recharge_while_it_lasts()
+		{
+			// The core (0,0), a slow time block (2,0), the catapult (3,0), recharging in 4 s.
+			Practice("2,-1,-1,-1, -1,-1,-1,-1, 7,-1,-1,-1, 1,-1,-1,-1, 0", null, type =>
+			{
+				if (type != EBlockType.CATAPULT)
+					return null;
+				GameObject block = Battle.Weapon(type);
+				block.AddComponent<NBlockCharge.BlockCharge>().BaseRechargeTime = 4;
+				return block;
+			});
+			NBlockCharge.BlockCharge theirs = Battle.Block(opponent, 3, 0).GetComponent<NBlockCharge.BlockCharge>();
+			Battle.Tap(tower, 2, 0);
+			Battle.Tap(opponent, 3, 0);
+			EngineHost.RunSeconds(1);
+			Assert.Equal(8, theirs.RechargeTime);
+			Assert.Equal(4, Battle.Block(tower, 3, 0).GetComponent<NBlockCharge.BlockCharge>().RechargeTime);
+			EngineHost.RunSeconds(5);
+			Assert.Equal(4, theirs.RechargeTime);
+			Assert.Empty(EngineHost.Exceptions);
+		}
 	}
 }
