@@ -246,6 +246,11 @@ namespace Game.Tests
 				EngineHost.Set(practice, "practiceTower", opponent);
 				EngineHost.Set(practice, "targetCamera", AddCamera(screen).transform);
 				practice.backButton = Child(screen, "BackButton");
+				GameObject button = Child(screen, "CatapultButton");
+				Component quick = Add(button, "NQuickBar.QuickBarButton");
+				EngineHost.Set(quick, "blockType", EBlockType.CATAPULT);
+				foreach (string icon in new[] { "activeIcon", "deactiveIcon", "destroyedIcon" })
+					EngineHost.Set(quick, icon, Child(button, icon));
 			});
 		}
 
@@ -312,15 +317,16 @@ namespace Game.Tests
 
 		/// <summary>The player's pull on a weapon: press on it, drag back against the direction of a
 		/// full-speed shot that lands on the target block, let go.</summary>
-		public static void PullAndRelease(GameObject tower, GridBlock weapon, GridBlock target)
+		public static void PullAndRelease(GameObject tower, GridBlock weapon, GridBlock target, GameObject grab = null)
 		{
 			float theta = AngleTo(tower, weapon, target) * Mathf.Deg2Rad;
 			Vector3 back = new Vector3(-Mathf.Cos(theta), -Mathf.Sin(theta), 0) * 400;
-			UICamera.Press(tower, true, CellOnScreen(tower, Pos(tower, weapon).X, Pos(tower, weapon).Y));
+			grab = grab ?? tower;
+			UICamera.Press(grab, true, CellOnScreen(tower, Pos(tower, weapon).X, Pos(tower, weapon).Y));
 			EngineHost.RunFrames(1);
 			UICamera.Drag(OnScreen(weapon.transform, back * 0.5f));
 			UICamera.Drag(OnScreen(weapon.transform, back));
-			UICamera.Press(tower, false, OnScreen(weapon.transform, back));
+			UICamera.Press(grab, false, OnScreen(weapon.transform, back));
 		}
 
 		/// <summary>The lower angle, in degrees, of a full-speed shot from the weapon onto the target.</summary>

@@ -354,5 +354,38 @@ namespace Game.Tests
 			Assert.Equal(4, theirs.RechargeTime);
 			Assert.Empty(EngineHost.Exceptions);
 		}
+	
+
+		[Fact]
+		public void The_quick_bar_button_hands_the_slingshot_to_the_next_ready_catapult_and_greys_out_when_all_charge()
+		{
+			// Two catapults, (3,0) and (2,0), recharging in 4 s; the core (0,0).
+			Practice("2,-1,-1,-1, -1,-1,-1,-1, 1,-1,-1,-1, 1,-1,-1,-1, 0", null, type =>
+			{
+				if (type != EBlockType.CATAPULT)
+					return null;
+				GameObject block = Battle.Weapon(type);
+				block.AddComponent<NBlockCharge.BlockCharge>().BaseRechargeTime = 4;
+				return block;
+			});
+			GameObject button = GameObject.Find("UI Root/PracticeScreen/CatapultButton");
+			Assert.True(button.transform.Find("activeIcon").gameObject.activeSelf);
+			GridBlock target = Battle.Block(opponent, 3, 0);
+			foreach (int x in new[] { 2, 3 })
+			{
+				UICamera.Click(button, Vector2.zero);
+				EngineHost.RunFrames(1);
+				GridBlock catapult = Battle.Block(tower, x, 0);
+				Component sling = catapult.GetComponentInChildren(Battle.Game.GetType("NSlingshotInput.SlingshotInput"));
+				Assert.NotNull(sling);
+				Battle.PullAndRelease(tower, catapult, target, sling.gameObject);
+				EngineHost.RunFrames(2);
+				Assert.True(catapult.GetComponent<NBlockCharge.BlockCharge>().Cooldown > 0);
+			}
+			Assert.True(button.transform.Find("deactiveIcon").gameObject.activeSelf);
+			EngineHost.RunSeconds(1.5f);
+			Assert.True(target.GetComponent<BlockHealth>().IsDestroyed());
+			Assert.Empty(EngineHost.Exceptions);
+		}
 	}
 }
