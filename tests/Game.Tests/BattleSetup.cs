@@ -122,6 +122,10 @@ namespace Game.Tests
 			IList prefabs = (IList)System.Activator.CreateInstance(typeof(List<>).MakeGenericType(entryType));
 			GameObject vis = EngineHost.NewPrefab("BlockVisualization");
 			vis.AddComponent<UISprite>();
+			List<UISprite> states = new List<UISprite>();
+			foreach (string state in new[] { "Broken", "Damaged", "Pristine" })
+				states.Add(Child(vis, state).AddComponent<UISprite>());
+			EngineHost.Set(vis.AddComponent<NDamageState.DamageState>(), "damageStates", states);
 			foreach (EBlockType type in Enum.GetValues(typeof(EBlockType)))
 			{
 				GameObject block = extra != null ? extra(type) : null;

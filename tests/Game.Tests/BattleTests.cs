@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using AgoraGames.Hydra;
 using AgoraGames.Hydra.Models;
 using NBlockHealth;
@@ -385,6 +386,32 @@ namespace Game.Tests
 			Assert.True(button.transform.Find("deactiveIcon").gameObject.activeSelf);
 			EngineHost.RunSeconds(1.5f);
 			Assert.True(target.GetComponent<BlockHealth>().IsDestroyed());
+			Assert.Empty(EngineHost.Exceptions);
+		}
+	
+
+		[Fact]
+		public void Four_wood_blocks_in_a_square_merge_and_damage_to_one_breaks_the_group_apart()
+		{
+			// A square of mergeable wood (0,0)-(1,1), the core (2,0), the catapult (3,0).
+			Practice("0,0,-1,-1, 0,0,-1,-1, 2,-1,-1,-1, 1,-1,-1,-1, 0", null, type =>
+			{
+				if (type != EBlockType.WOOD)
+					return null;
+				GameObject block = Battle.BlockPrefab(type, EBlockCategory.BUILDING, 100);
+				NMergeableBlock.MergeableBlock merge = block.AddComponent<NMergeableBlock.MergeableBlock>();
+				EngineHost.Set(merge, "spriteNames", new[] { "Merged0", "Merged1", "Merged2", "Merged3", "Pair0", "Pair1" });
+				EngineHost.Set(merge, "defaultImage", "Wood");
+				return block;
+			});
+			string[] Sprites() => new[] { Battle.Block(tower, 0, 0), Battle.Block(tower, 1, 0), Battle.Block(tower, 0, 1), Battle.Block(tower, 1, 1) }
+				.Select(b => b.GetComponent<NSharedVisualization.SharedVisualization>().Visualization.GetComponent<NDamageState.DamageState>().Pristine.spriteName).ToArray();
+			Assert.Equal(new[] { "Merged0", "Merged1", "Merged2", "Merged3" }, Sprites());
+			Assert.Equal(3, Battle.Block(tower, 1, 1).GetComponent<NMergeableBlock.MergeableBlock>().Companions.Count);
+
+			OpponentShootsAt(Battle.Block(tower, 1, 1));
+			Assert.Equal(40, Battle.Block(tower, 1, 1).GetComponent<BlockHealth>().CurrentHealth);
+			Assert.Equal(new[] { "Wood", "Wood", "Wood", "Wood" }, Sprites());
 			Assert.Empty(EngineHost.Exceptions);
 		}
 	}
