@@ -268,7 +268,8 @@ namespace Game.Tests
 			// The opponent's tower as it arrives: its core (0,0) in front under wood, its catapult
 			// (1,0), wood (3,0); the server's stats: a core of 500.
 			opponent.GetComponent<GridBuilding>().FromString("2,0,-1,-1, 1,-1,-1,-1, -1,-1,-1,-1, 0,-1,-1,-1, 0", false);
-			// Both players are in: the match starts.
+			// Both players are in: the match starts, as NetworkMatch starts it.
+			LevelManager.ExpEarnedThisGame = 0;
 			EventSystem.GlobalFire(NNetworkMatch.NetworkMatch.GetNetworkMatch().gameObject, EEventType.START_MATCH);
 			EngineHost.RunSeconds(1);
 
@@ -290,6 +291,7 @@ namespace Game.Tests
 			Assert.Equal("+" + earned + "XP", Popup("ratingPointValue").GetComponent<UILabel>().text);
 			Assert.True(NetworkAccount.Instance.GetCurrentQtyOfCraftingResource(CraftingResources.Wood) > wood);
 			Assert.Empty(EngineHost.Exceptions);
+			NCompletionPopup.CompletionPopup.isVisible = false; // as the next match's intro clears it
 		}
 	
 
