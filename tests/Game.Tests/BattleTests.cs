@@ -416,5 +416,32 @@ namespace Game.Tests
 			Assert.Equal(new[] { "Wood", "Wood", "Wood", "Wood" }, Sprites());
 			Assert.Empty(EngineHost.Exceptions);
 		}
+	
+
+		[Fact]
+		public void Dragging_the_aiming_handle_back_sets_the_angle_from_its_direction_and_the_speed_from_its_length()
+		{
+			Practice(Battle.Layout, null, type =>
+			{
+				if (type != EBlockType.CATAPULT)
+					return null;
+				GameObject block = Battle.Weapon(type);
+				GameObject handle = new GameObject("AimHandle");
+				handle.transform.SetParent(block.transform, false);
+				EngineHost.Set(Battle.Add(handle, "NAimingInput.AimingInput"), "launchSpeedLine", handle.AddComponent<UISprite>());
+				return block;
+			});
+			GridBlock catapult = Battle.Block(tower, 3, 0);
+			GameObject aim = catapult.transform.Find("AimHandle").gameObject;
+			// Pulled 250 units back and down at 30 degrees, half of the handle's reach of 500.
+			Vector3 back = new Vector3(-Mathf.Cos(30 * Mathf.Deg2Rad), -Mathf.Sin(30 * Mathf.Deg2Rad), 0) * 250;
+			UICamera.Press(aim, true, Battle.OnScreen(catapult.transform, Vector3.zero));
+			UICamera.Drag(Battle.OnScreen(catapult.transform, back * 0.5f));
+			UICamera.Drag(Battle.OnScreen(catapult.transform, back));
+
+			Assert.Equal(30, catapult.GetComponent<NAimingAngle.AimingAngle>().Angle, 2);
+			Assert.Equal(500 + 2500 * 0.5f, catapult.GetComponent<NAimingLaunchSpeed.AimingLaunchSpeed>().LaunchSpeed, 1);
+			Assert.Empty(EngineHost.Exceptions);
+		}
 	}
 }
