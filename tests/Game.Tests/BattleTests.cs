@@ -443,5 +443,32 @@ namespace Game.Tests
 			Assert.Equal(500 + 2500 * 0.5f, catapult.GetComponent<NAimingLaunchSpeed.AimingLaunchSpeed>().LaunchSpeed, 1);
 			Assert.Empty(EngineHost.Exceptions);
 		}
+	
+
+		[Fact]
+		public void Null_magic_applied_to_the_players_blocks_stops_the_magical_damage_of_a_shot()
+		{
+			// As J34 with a null magic block (2,0); the catapults' damage is magical.
+			Practice("2,-1,-1,-1, -1,-1,-1,-1, 6,-1,-1,-1, 1,0,-1,-1, 0", null, type =>
+			{
+				if (type != EBlockType.CATAPULT)
+					return null;
+				GameObject block = Battle.Weapon(type);
+				block.GetComponent<NBlockDamage.BlockDamage>().PhysicalDamage = 0;
+				block.GetComponent<NBlockDamage.BlockDamage>().MagicalDamage = 60;
+				return block;
+			});
+			GridBlock wood = Battle.Block(tower, 3, 1);
+			Battle.Tap(tower, 2, 0);
+			Battle.Tap(tower, 3, 1);
+			EngineHost.RunSeconds(1);
+
+			OpponentShootsAt(wood);
+			Assert.Equal(50, wood.GetComponent<BlockHealth>().CurrentHealth);
+			EngineHost.RunSeconds(5);
+			OpponentShootsAt(wood);
+			Assert.True(wood.GetComponent<BlockHealth>().IsDestroyed());
+			Assert.Empty(EngineHost.Exceptions);
+		}
 	}
 }
