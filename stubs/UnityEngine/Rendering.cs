@@ -25,12 +25,13 @@ namespace UnityEngine
 		{
 			Vector3 local = transform.InverseTransformPoint(p);
 			float unit = Screen.height / (2 * orthographicSize);
-			return new Vector3(local.x * unit + Screen.width / 2f, local.y * unit + Screen.height / 2f, local.z);
+			return new Vector3(local.x * unit + Screen.width / 2f, local.y * unit + Screen.height / 2f, local.z * transform.lossyScale.z);
 		}
+		/// <summary>z is the distance in front of the camera in world units, as in Unity.</summary>
 		public Vector3 ScreenToWorldPoint(Vector3 p)
 		{
 			float unit = Screen.height / (2 * orthographicSize);
-			return transform.TransformPoint(new Vector3((p.x - Screen.width / 2f) / unit, (p.y - Screen.height / 2f) / unit, p.z));
+			return transform.TransformPoint(new Vector3((p.x - Screen.width / 2f) / unit, (p.y - Screen.height / 2f) / unit, p.z / transform.lossyScale.z));
 		}
 		public Vector3 WorldToViewportPoint(Vector3 p) { Vector3 s = WorldToScreenPoint(p); return new Vector3(s.x / Screen.width, s.y / Screen.height, s.z); }
 		public Vector3 ViewportToWorldPoint(Vector3 p) { return ScreenToWorldPoint(new Vector3(p.x * Screen.width, p.y * Screen.height, p.z)); }

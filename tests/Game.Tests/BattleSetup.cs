@@ -39,7 +39,7 @@ namespace Game.Tests
 		static GameObject Child(GameObject parent, string name)
 		{
 			GameObject go = new GameObject(name);
-			go.transform.parent = parent.transform;
+			go.transform.SetParent(parent.transform, false);
 			return go;
 		}
 

@@ -227,6 +227,13 @@ namespace Game.Tests
 		}
 	
 
+		/// <summary>The player's crafting resources and crystals, all counted together (the loot is random).</summary>
+		static int Wealth()
+		{
+			return NetworkAccount.Instance.GetCurrenceyBalance() + System.Enum.GetValues(typeof(CraftingResources)).Cast<CraftingResources>()
+				.Sum(r => NetworkAccount.Instance.GetCurrentQtyOfCraftingResource(r));
+		}
+
 		static GameObject Popup(string part) { return GameObject.Find("UI Root/CompletionPopup").transform.Find(part).gameObject; }
 
 		[Fact]
@@ -258,7 +265,7 @@ namespace Game.Tests
 			Client.Instance.Match.CreateNew(NetworkAccount.Instance.TwoPlayerRegularMatch, Match.Access.Public, (m, request) => match = m);
 			Assert.True(EngineHost.RunUntil(() => loaded && match != null));
 			HydraServer.JoinMatch("bob", match.Id);
-			int wood = NetworkAccount.Instance.GetCurrentQtyOfCraftingResource(CraftingResources.Wood);
+			int wealth = Wealth();
 
 			Battle.RegisterPlay(match);
 			SceneLoader.Instance.LoadScene("Play");
@@ -289,7 +296,7 @@ namespace Game.Tests
 			Assert.True(earned > GameDataManager.Instance().winXPBonus);
 			Assert.Equal(90 + earned, PlayerPrefs.GetInt("PlayerExperience"));
 			Assert.Equal("+" + earned + "XP", Popup("ratingPointValue").GetComponent<UILabel>().text);
-			Assert.True(NetworkAccount.Instance.GetCurrentQtyOfCraftingResource(CraftingResources.Wood) > wood);
+			Assert.True(Wealth() > wealth);
 			Assert.Empty(EngineHost.Exceptions);
 			NCompletionPopup.CompletionPopup.isVisible = false; // as the next match's intro clears it
 		}
