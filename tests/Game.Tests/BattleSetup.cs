@@ -104,6 +104,14 @@ namespace Game.Tests
 
 		public const float Gravity = 300, MaxSpeed = 3000;
 
+		public static GameObject Core()
+		{
+			GameObject block = BlockPrefab(EBlockType.CORE, EBlockCategory.SPECIAL, 100);
+			block.AddComponent<SelfDestructBlock>();
+			EngineHost.Set(block.AddComponent<BlockDisguise>(), "disguises", new List<string> { "Core", "Wood" });
+			return block;
+		}
+
 		/// <summary>A support block: selected and applied by SelectApplyInput, its effect lasting 5 s.</summary>
 		public static GameObject Support(EBlockType type, string component)
 		{
@@ -135,11 +143,7 @@ namespace Game.Tests
 					{
 						case EBlockType.CATAPULT: block = Weapon(type); break;
 						case EBlockType.ARCHER: block = Weapon(type); break;
-						case EBlockType.CORE:
-							block = BlockPrefab(type, EBlockCategory.SPECIAL, 100);
-							block.AddComponent<SelfDestructBlock>();
-							EngineHost.Set(block.AddComponent<BlockDisguise>(), "disguises", new List<string> { "Core", "Wood" });
-							break;
+						case EBlockType.CORE: block = Core(); break;
 						case EBlockType.MYSTIC_SHIELD: block = Support(type, "NBlockShield.BlockShield"); break;
 						case EBlockType.NULL_MAGIC: block = Support(type, "NBlockNullMagic.BlockNullMagic"); break;
 						case EBlockType.SLOW_TIME: block = Support(type, "NBlockSlowTime.BlockSlowTime"); break;

@@ -47,7 +47,7 @@ namespace Game.Tests
 			Assert.Equal(EBuildingMode.PRACTICE, tower.GetComponent<BuildingMode>().Mode);
 			Assert.Equal(EBlockType.CATAPULT, Battle.Block(opponent, 3, 1).BlockType);
 
-			// The tutorial's first two steps, then its tower's shot at the player's catapult.
+			// The tutorial's first two steps, then its tower's shot at the player's wood (3,1).
 			TutorialManager.Instance.Done();
 			TutorialManager.Instance.Done();
 			Assert.Equal(2, PlayerPrefs.GetInt("TutorialPlayStepFinished"));
@@ -68,6 +68,7 @@ namespace Game.Tests
 		[Fact]
 		public void J33_a_pulled_catapult_destroys_the_block_it_hits_and_the_block_above_falls()
 		{
+			// The practice tower copies the player's, facing it: its catapult (3,0) is in front.
 			Practice(Battle.Layout);
 			GridBlock catapult = Battle.Block(tower, 3, 0), target = Battle.Block(opponent, 3, 0), above = Battle.Block(opponent, 3, 1);
 			Assert.Equal(EBlockType.CATAPULT, target.BlockType);
@@ -86,7 +87,6 @@ namespace Game.Tests
 			Assert.Equal(core.MaxHealth, core.CurrentHealth);
 			Assert.Empty(EngineHost.Exceptions);
 		}
-	
 
 		[Fact]
 		public void J40_moving_the_clock_back_before_a_shot_undoes_its_damage_and_forward_again_redoes_it_once()
@@ -116,7 +116,6 @@ namespace Game.Tests
 			Assert.Equal("01:02:05", clock.GetComponent<UILabel>().text);
 			Assert.Empty(EngineHost.Exceptions);
 		}
-	
 
 		/// <summary>The tutorial tower's shot from its catapult (3,0) onto a block of the player's.</summary>
 		void OpponentShootsAt(GridBlock mine)
@@ -146,7 +145,6 @@ namespace Game.Tests
 			Assert.True(wood.GetComponent<BlockHealth>().IsDestroyed());
 			Assert.Empty(EngineHost.Exceptions);
 		}
-	
 
 		[Fact]
 		public void Heal_applied_to_a_damaged_block_brings_it_back_to_its_full_health_and_no_further()
@@ -174,7 +172,6 @@ namespace Game.Tests
 			Assert.Equal(100, wood.GetComponent<BlockHealth>().CurrentHealth);
 			Assert.Empty(EngineHost.Exceptions);
 		}
-	
 
 		[Fact]
 		public void J35_a_weapon_recharges_faster_beside_the_core_and_levels_up_on_the_clock()
@@ -186,9 +183,7 @@ namespace Game.Tests
 				GameObject block = null;
 				if (type == EBlockType.CORE)
 				{
-					block = Battle.BlockPrefab(type, EBlockCategory.SPECIAL, 100);
-					block.AddComponent<NSelfDestructBlock.SelfDestructBlock>();
-					EngineHost.Set(block.AddComponent<NBlockDisguise.BlockDisguise>(), "disguises", new List<string> { "Core" });
+					block = Battle.Core();
 					EngineHost.Set(block.AddComponent<NBlockProximityChargeBoost.BlockProximityChargeBoost>(), "chargeBoost", 1f);
 				}
 				if (type == EBlockType.CATAPULT)
@@ -225,7 +220,6 @@ namespace Game.Tests
 			Assert.True(second.GetComponent<BlockHealth>().IsDestroyed());
 			Assert.Empty(EngineHost.Exceptions);
 		}
-	
 
 		/// <summary>The player's crafting resources and crystals, all counted together (the loot is random).</summary>
 		static int Wealth()
@@ -300,7 +294,6 @@ namespace Game.Tests
 			Assert.Empty(EngineHost.Exceptions);
 			NCompletionPopup.CompletionPopup.isVisible = false; // as the next match's intro clears it
 		}
-	
 
 		class Recorder : TimedAction
 		{
@@ -340,7 +333,6 @@ namespace Game.Tests
 			timeline.CurrentTime = -4;
 			Assert.Equal(0, timeline.CurrentTime);
 		}
-	
 
 		[Fact]
 		public void Slow_time_applied_to_the_opponents_weapon_lengthens_its_recharge_while_it_lasts()
@@ -364,7 +356,6 @@ namespace Game.Tests
 			Assert.Equal(4, theirs.RechargeTime);
 			Assert.Empty(EngineHost.Exceptions);
 		}
-	
 
 		[Fact]
 		public void The_quick_bar_button_hands_the_slingshot_to_the_next_ready_catapult_and_greys_out_when_all_charge()
@@ -397,7 +388,6 @@ namespace Game.Tests
 			Assert.True(target.GetComponent<BlockHealth>().IsDestroyed());
 			Assert.Empty(EngineHost.Exceptions);
 		}
-	
 
 		[Fact]
 		public void Four_wood_blocks_in_a_square_merge_and_damage_to_one_breaks_the_group_apart()
@@ -423,7 +413,6 @@ namespace Game.Tests
 			Assert.Equal(new[] { "Wood", "Wood", "Wood", "Wood" }, Sprites());
 			Assert.Empty(EngineHost.Exceptions);
 		}
-	
 
 		[Fact]
 		public void Dragging_the_aiming_handle_back_sets_the_angle_from_its_direction_and_the_speed_from_its_length()
@@ -450,7 +439,6 @@ namespace Game.Tests
 			Assert.Equal(500 + 2500 * 0.5f, catapult.GetComponent<NAimingLaunchSpeed.AimingLaunchSpeed>().LaunchSpeed, 1);
 			Assert.Empty(EngineHost.Exceptions);
 		}
-	
 
 		[Fact]
 		public void Null_magic_applied_to_the_players_blocks_stops_the_magical_damage_of_a_shot()
