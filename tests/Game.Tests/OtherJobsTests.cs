@@ -1,0 +1,156 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using NEventSystem;
+using NFlurry;
+using NSceneLoader;
+using NUtilities;
+using UnityEngine;
+using static Host.Scenes;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>J8, J41, J42, J44, J45, J46, J48: downloads, menus and scene changes, settings,
+	/// analytics, the codex, the flappy mini-game and the debug tuning panel.</summary>
+	public class OtherJobsTests : GameTest
+	{
+		/// <summary>An HTTP server on 127.0.0.1 that GAME_HOSTS points a host name at, for the
+		/// length of a test: it serves the files given and keeps each request it gets.</summary>
+		sealed class LocalServer : IDisposable
+		{
+			readonly HttpListener listener = new HttpListener();
+			public readonly Dictionary<string, byte[]> Files = new Dictionary<string, byte[]>();
+			public readonly ConcurrentQueue<string> Hits = new ConcurrentQueue<string>();
+
+			public LocalServer(string host)
+			{
+				var probe = new TcpListener(IPAddress.Loopback, 0);
+				probe.Start();
+				int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+				probe.Stop();
+				listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+				listener.Start();
+				Environment.SetEnvironmentVariable("GAME_HOSTS", host + "=127.0.0.1:" + port);
+				new Thread(Serve) { IsBackground = true }.Start();
+			}
+
+			void Serve()
+			{
+				while (listener.IsListening)
+				{
+					HttpListenerContext c;
+					try { c = listener.GetContext(); } catch (Exception) { return; }
+					string body = new StreamReader(c.Request.InputStream).ReadToEnd();
+					Hits.Enqueue(c.Request.Url.AbsolutePath + (body.Length > 0 ? "?" + body : ""));
+					byte[] file;
+					lock (Files) Files.TryGetValue(c.Request.Url.AbsolutePath, out file);
+					c.Response.StatusCode = file == null ? 404 : 200;
+					if (file != null) c.Response.OutputStream.Write(file, 0, file.Length);
+					c.Response.Close();
+				}
+			}
+
+			public void Dispose()
+			{
+				Environment.SetEnvironmentVariable("GAME_HOSTS", null);
+				listener.Close();
+			}
+		}
+
+		/// <summary>Runs frames, giving real time to answers from the local server.</summary>
+		static bool RunUntilAnswered(Func<bool> done, int milliseconds = 10000)
+		{
+			DateTime end = DateTime.UtcNow.AddMilliseconds(milliseconds);
+			while (!done() && DateTime.UtcNow < end)
+			{
+				EngineHost.Frame();
+				Thread.Sleep(2);
+			}
+			return done();
+		}
+
+		static byte[] Zip(params string[] names)
+		{
+			var ms = new MemoryStream();
+			using (var zip = new ZipArchive(ms, ZipArchiveMode.Create, true))
+				foreach (string n in names)
+					using (Stream s = zip.CreateEntry(n).Open()) s.Write(new byte[] { 1, 2, 3 }, 0, 3);
+			return ms.ToArray();
+		}
+
+		// ---- J8: extra content from the CDN ----
+
+		AssetBundleManager manager;
+		MusicManager music;
+		UILabel progressLabel, infoLabel;
+		UIProgressBar infoBar;
+		UITexture background;
+
+		/// <summary>The first scene holds the download manager, its progress bar and label and the
+		/// music manager it adds songs to; the next one a load-info label and a bundled texture.</summary>
+		void DownloadScene()
+		{
+			EngineHost.RegisterScene("StartUp", () =>
+			{
+				var managers = new GameObject("GameManagers");
+				managers.AddComponent<Persistent>();
+				managers.AddComponent<SceneLoader>();
+				managers.AddComponent<AudioSource>();
+				music = managers.AddComponent<MusicManager>();
+				music.mxList = new List<AudioClip>();
+				manager = new GameObject("AssetBundleManager").AddComponent<AssetBundleManager>();
+				manager.musicManager = music;
+				GameObject bar = Child(manager.transform, "ProgressBar", false);
+				manager.progressBar = Child(bar.transform, "Fill").transform;
+				manager.progressLabel = progressLabel = Add<UILabel>(bar.transform, "Label");
+			});
+			EngineHost.RegisterScene("Login", () =>
+			{
+				AssetBundleLoadInfo info = new GameObject("LoadInfo").AddComponent<AssetBundleLoadInfo>();
+				info.infoLabel = infoLabel = Add<UILabel>(info.transform, "Label");
+				info.downloadProgressBar = infoBar = Add<UIProgressBar>(info.transform, "Bar");
+				background = new GameObject("Background").AddComponent<UITexture>();
+				background.gameObject.AddComponent<AssetBundledTexture>().textureName = "bg_castle";
+			});
+			EngineHost.LoadScene("StartUp");
+		}
+
+		[Fact]
+		public void J8_bundles_listed_on_the_cdn_are_downloaded_and_their_assets_served()
+		{
+			using (var cdn = new LocalServer("cdn.gamecontent.example"))
+			{
+				cdn.Files["/d/checkVersion.php"] = Encoding.UTF8.GetBytes("3");
+				cdn.Files["/d/assetsAvailable.php"] = Encoding.UTF8.GetBytes("bg_castle,music,");
+				cdn.Files["/d/bg_castle.unity3d"] = Zip("bg_castle.png");
+				cdn.Files["/d/music.unity3d"] = Zip("song_build_1.ogg", "song_battle_1.ogg", "bg_castle.png");
+				DownloadScene();
+				Assert.True(RunUntilAnswered(() => Application.loadedLevelName == "Login"));
+
+				Assert.True(manager.AssetsDownloaded);
+				Assert.Equal(new[] { "bg_castle", "music" }, AssetBundlingConstants.assetBundleNames);
+				Assert.Equal(new[] { "bg_castle", "song_build_1", "song_battle_1" }, manager.assets.Keys);
+				Assert.Equal(new[] { "song_build_1" }, music.CDNBuildSongs);
+				Assert.Equal(new[] { "song_battle_1" }, music.CDNBattleSongs);
+				Assert.Equal(2, music.mxList.Count);
+				Assert.Same(manager.assets["bg_castle"], AssetBundleManager.Load("Textures/Backgrounds/bg_castle"));
+				Assert.Equal("Loading...", progressLabel.text);
+				EngineHost.RunFrames(1);
+				Assert.Same(manager.assets["bg_castle"], background.mainTexture);
+				Assert.Equal("Download Complete!", infoLabel.text);
+				Assert.Equal(manager.percentDownloaded, infoBar.value);
+				EngineHost.RunSeconds(1.5f);
+				Assert.False(manager.progressBar.parent.gameObject.activeSelf);
+			}
+			Assert.Empty(EngineHost.Exceptions);
+		}
+	}
+}
