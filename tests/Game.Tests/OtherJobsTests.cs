@@ -152,5 +152,44 @@ namespace Game.Tests
 			}
 			Assert.Empty(EngineHost.Exceptions);
 		}
+
+		// ---- J44: analytics ----
+
+		[Fact]
+		public void J44_a_logged_game_event_reaches_google_analytics_as_a_hit()
+		{
+			string os = SystemInfo.operatingSystem;
+			SystemInfo.operatingSystem = "Android OS 4.4.2 / API-19 (KOT49H)";
+			try
+			{
+				using (var ga = new LocalServer("www.google-analytics.com"))
+				{
+					EngineHost.Build(() =>
+					{
+						var analytics = new GameObject("Analytics");
+						GoogleAnalytics google = analytics.AddComponent<GoogleAnalytics>();
+						google.propertyID = "UA-1-1";
+						google.appName = "Tower Game";
+						google.appVersion = "1.0";
+						Flurry flurry = analytics.AddComponent<Flurry>();
+						EngineHost.Set(flurry, "loggedEvents", new List<EEventType> { EEventType.MATCHMAKING_COMPLETE });
+						EngineHost.Set(flurry, "timedEventsBegin", new List<EEventType>());
+						EngineHost.Set(flurry, "timedEventsEnd", new List<EEventType>());
+					});
+					EngineHost.RunFrames(1);
+					Assert.True(RunUntilAnswered(() => ga.Hits.Count == 11));
+					Assert.Contains(ga.Hits, h => h.Contains("&ec=Session&ea=SessionStart&sc=start"));
+					Assert.Contains(ga.Hits, h => h.Contains("&ea=OSVersion&ec=Stats&el=4.4.2+%2F+API-19+%28KOT49H%29"));
+					Assert.Contains(ga.Hits, h => h.Contains("&ea=Day0&ec=Retention&el=Launched"));
+
+					EventSystem.GlobalFire(this, EEventType.MATCHMAKING_COMPLETE);
+					Assert.True(RunUntilAnswered(() => ga.Hits.Count == 12));
+					Assert.StartsWith("/collect?v=1&ul=English&t=event&sr=1280x720&an=Tower+Game&tid=UA-1-1&aid=&cid=device-0001&av=1.0"
+						+ "&ea=Event+MATCHMAKING_COMPLETE&ec=General&el=Unknown+user&qt=2500&z=", ga.Hits.Last());
+				}
+			}
+			finally { SystemInfo.operatingSystem = os; }
+			Assert.Empty(EngineHost.Exceptions);
+		}
 	}
 }
