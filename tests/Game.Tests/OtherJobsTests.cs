@@ -9,7 +9,9 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using NEventSystem;
+using NCodexScreen;
 using NFlurry;
+using NNetworkAccount;
 using NSceneLoader;
 using NUtilities;
 using UnityEngine;
@@ -84,6 +86,29 @@ namespace Game.Tests
 				foreach (string n in names)
 					using (Stream s = zip.CreateEntry(n).Open()) s.Write(new byte[] { 1, 2, 3 }, 0, 3);
 			return ms.ToArray();
+		}
+
+		/// <summary>The managers that live through every scene; a new player logs in and gets the
+		/// server's game data.</summary>
+		NetworkAccount LogIn(string name = "player")
+		{
+			NetworkAccount account = null;
+			EngineHost.Build(() =>
+			{
+				var managers = new GameObject("GameManagers");
+				managers.AddComponent<Persistent>();
+				managers.AddComponent<SceneLoader>();
+				managers.AddComponent<GameDataManager>();
+				managers.AddComponent<AudioSource>();
+				managers.AddComponent<MusicManager>().mxList = new List<AudioClip>();
+				account = Add<NetworkAccount>(managers.transform, "User");
+			});
+			bool? created = null, loaded = null;
+			account.CreateAccount(name, "secret", ok => created = ok);
+			Assert.True(EngineHost.RunUntil(() => created == true));
+			GameDataManager.Instance().GetRemoteGamePlayData(() => loaded = true);
+			Assert.True(EngineHost.RunUntil(() => loaded == true));
+			return account;
 		}
 
 		// ---- J8: extra content from the CDN ----
@@ -189,6 +214,48 @@ namespace Game.Tests
 				}
 			}
 			finally { SystemInfo.operatingSystem = os; }
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		// ---- J45: the codex ----
+
+		[Fact]
+		public void J45_the_codex_lists_the_server_categories_and_scrolls_to_the_one_clicked()
+		{
+			LogIn();
+			GameObject section = EngineHost.NewPrefab("Section");
+			section.AddComponent<UILabel>().height = 100;
+			GameObject category = EngineHost.NewPrefab("Category");
+			category.AddComponent<UILabel>();
+			CodexCategoryButton button = category.AddComponent<CodexCategoryButton>();
+			button.bg = Add<UISprite>(category.transform, "Background").gameObject;
+			category.AddComponent<UIButton>().onClick.Add(new EventDelegate(button, "Select"));
+			CodexBody body = null;
+			GameObject list = null;
+			EngineHost.Build(() =>
+			{
+				var root = new GameObject("UI Root");
+				body = Add<CodexBody>(root.transform, "Body");
+				body.gameObject.AddComponent<UIPanel>();
+				EngineHost.Set(body, "codexSectionPrefab", section);
+				list = Add<UIWidget>(root.transform, "Categories").gameObject;
+				CodexScreen screen = Add<CodexScreen>(root.transform, "CodexScreen");
+				EngineHost.Set(screen, "categoryPrefab", category.transform);
+				EngineHost.Set(screen, "categoryParent", list);
+				EngineHost.Set(screen, "body", body);
+			});
+			EngineHost.RunFrames(1);
+
+			List<Transform> rows = list.transform.Cast<Transform>().ToList();
+			Assert.Equal(new[] { "Building", "Weapons", "Support", "Crafting" }, rows.Select(r => r.GetComponent<UILabel>().text));
+			Assert.Equal(new[] { 0f, 1f, 0f, 1f }, rows.Select(r => r.GetComponent<CodexCategoryButton>().bg.GetComponent<UISprite>().alpha));
+			Assert.Equal(-10 - 2 * 40, rows[2].GetComponent<UIWidget>().topAnchor.absolute);
+			List<Transform> sections = body.transform.Cast<Transform>().ToList();
+			Assert.Equal(GameDataManager.Instance().codexDictionary.Values, sections.Select(r => r.GetComponent<UILabel>().text));
+			Assert.Equal(new[] { 305f, 200f, 95f, -10f }, sections.Select(r => r.localPosition.y));
+
+			UICamera.Click(rows[2].gameObject, Vector2.zero);
+			Assert.Equal(2 * 105f, body.transform.localPosition.y);
 			Assert.Empty(EngineHost.Exceptions);
 		}
 	}
