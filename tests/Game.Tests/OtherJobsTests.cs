@@ -11,6 +11,8 @@ using System.Threading;
 using NEventSystem;
 using NCodexScreen;
 using NFlurry;
+using NBuildScreen;
+using NMainMenuScreen;
 using NNetworkAccount;
 using NSceneLoader;
 using NUtilities;
@@ -256,6 +258,69 @@ namespace Game.Tests
 
 			UICamera.Click(rows[2].gameObject, Vector2.zero);
 			Assert.Equal(2 * 105f, body.transform.localPosition.y);
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		// ---- J41: menus and scene changes ----
+
+		/// <summary>The start path as the host runs it: a new player's first launch up to the build screen.</summary>
+		static void StartToBuild()
+		{
+			EngineHost.LoadScene("StartUp");
+			bool clicked = false;
+			Assert.True(EngineHost.RunUntil(() =>
+			{
+				GameObject ok = GameObject.Find("LoginScreen/StoreNoticeWindow/OkButton");
+				if (!clicked && ok != null && ok.activeInHierarchy) { clicked = true; UICamera.Click(ok, Vector2.zero); }
+				return Application.loadedLevelName == "Build";
+			}, 60));
+			EngineHost.RunSeconds(3);
+		}
+
+		[Fact]
+		public void J41_the_menu_leads_through_the_loading_cover_to_another_scene_and_back()
+		{
+			foreach (string step in new[] { "TutorialBuildDone", "TutorialCraftStepDone", "TutorialPlayStepDone", "TutorialCraftLoadStepDone" })
+				PlayerPrefs.SetInt(step, 1);
+			PlayerPrefs.SetString("LastSpunTime", DateTime.UtcNow.ToString("MM/dd/yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
+			var scenes = new List<string>();
+			EngineHost.SceneLoaded += scenes.Add;
+			EngineHost.RegisterScene("BuildLoader", () => new GameObject("BuildLoader").AddComponent<BuildLoader>());
+			GameObject loadingScreen = null;
+			MenuController mainMenu = null;
+			EngineHost.RegisterScene("MainMenu", () =>
+			{
+				new GameObject("MainMenuScreen").AddComponent<MainMenuScreen>();
+				mainMenu = new GameObject("MenuController").AddComponent<MenuController>();
+				mainMenu.loadingScreen = loadingScreen = Child(mainMenu.transform, "Loading", false);
+			});
+			StartToBuild();
+			GameObject cover = NorraRel.BBPopUpManager.Instance.controller.loadingWindow;
+			Assert.False(cover.activeSelf);
+
+			MenuManager menu = BuildScreen.Instance.mManager;
+			menu.playerCount = Add<UILabel>(menu.transform, "PlayerCount");
+			GameObject crafting = Button(menu.mainPanel.transform, "Crafting", menu, "CraftingPressed");
+			Input.KeysDown.Add(KeyCode.Escape);
+			EngineHost.RunFrames(1);
+			Input.KeysDown.Clear();
+			Assert.True(menu.gameObject.activeSelf);
+			EngineHost.RunSeconds(0.5f);
+			UICamera.Click(crafting, Vector2.zero);
+			Assert.True(cover.activeSelf);
+			Assert.Equal("Crafting", GameDataManager.Instance().NextScene);
+			Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "Crafting", 2));
+
+			EngineHost.LoadScene("MainMenu");
+			EngineHost.RunSeconds(2);
+			Assert.False(cover.activeSelf);
+			mainMenu.PlayPressed();
+			Assert.True(loadingScreen.activeSelf && cover.activeSelf);
+			Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "Build", 2));
+			EngineHost.RunSeconds(2);
+			Assert.False(cover.activeSelf);
+			Assert.Equal(new[] { "StartUp", "Login", "Build", "BuildLoader", "Crafting", "MainMenu", "BuildLoader", "Build" }, scenes);
+			EngineHost.SceneLoaded -= scenes.Add;
 			Assert.Empty(EngineHost.Exceptions);
 		}
 	}
