@@ -263,9 +263,14 @@ namespace Game.Tests
 
 		// ---- J41: menus and scene changes ----
 
-		/// <summary>The start path as the host runs it: a new player's first launch up to the build screen.</summary>
+		/// <summary>The start path as the host runs it, for a player past the tutorials: first
+		/// launch up to the build screen. Scene changes from there go through the BuildLoader scene.</summary>
 		static void StartToBuild()
 		{
+			foreach (string step in new[] { "TutorialBuildDone", "TutorialCraftStepDone", "TutorialPlayStepDone", "TutorialCraftLoadStepDone" })
+				PlayerPrefs.SetInt(step, 1);
+			PlayerPrefs.SetString("LastSpunTime", DateTime.UtcNow.ToString("MM/dd/yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
+			EngineHost.RegisterScene("BuildLoader", () => new GameObject("BuildLoader").AddComponent<BuildLoader>());
 			EngineHost.LoadScene("StartUp");
 			bool clicked = false;
 			Assert.True(EngineHost.RunUntil(() =>
@@ -277,15 +282,23 @@ namespace Game.Tests
 			EngineHost.RunSeconds(3);
 		}
 
+		/// <summary>Opens the build screen's menu with the back key, as the player does.</summary>
+		static MenuManager OpenMenu()
+		{
+			MenuManager menu = BuildScreen.Instance.mManager;
+			menu.playerCount = Add<UILabel>(menu.transform, "PlayerCount");
+			Input.KeysDown.Add(KeyCode.Escape);
+			EngineHost.RunFrames(1);
+			Input.KeysDown.Clear();
+			EngineHost.RunSeconds(0.5f);
+			return menu;
+		}
+
 		[Fact]
 		public void J41_the_menu_leads_through_the_loading_cover_to_another_scene_and_back()
 		{
-			foreach (string step in new[] { "TutorialBuildDone", "TutorialCraftStepDone", "TutorialPlayStepDone", "TutorialCraftLoadStepDone" })
-				PlayerPrefs.SetInt(step, 1);
-			PlayerPrefs.SetString("LastSpunTime", DateTime.UtcNow.ToString("MM/dd/yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
 			var scenes = new List<string>();
 			EngineHost.SceneLoaded += scenes.Add;
-			EngineHost.RegisterScene("BuildLoader", () => new GameObject("BuildLoader").AddComponent<BuildLoader>());
 			GameObject loadingScreen = null;
 			MenuController mainMenu = null;
 			EngineHost.RegisterScene("MainMenu", () =>
@@ -298,15 +311,9 @@ namespace Game.Tests
 			GameObject cover = NorraRel.BBPopUpManager.Instance.controller.loadingWindow;
 			Assert.False(cover.activeSelf);
 
-			MenuManager menu = BuildScreen.Instance.mManager;
-			menu.playerCount = Add<UILabel>(menu.transform, "PlayerCount");
-			GameObject crafting = Button(menu.mainPanel.transform, "Crafting", menu, "CraftingPressed");
-			Input.KeysDown.Add(KeyCode.Escape);
-			EngineHost.RunFrames(1);
-			Input.KeysDown.Clear();
-			Assert.True(menu.gameObject.activeSelf);
-			EngineHost.RunSeconds(0.5f);
-			UICamera.Click(crafting, Vector2.zero);
+			MenuManager menu = OpenMenu();
+			Assert.True(menu.mainPanel.activeInHierarchy);
+			UICamera.Click(Button(menu.mainPanel.transform, "Crafting", menu, "CraftingPressed"), Vector2.zero);
 			Assert.True(cover.activeSelf);
 			Assert.Equal("Crafting", GameDataManager.Instance().NextScene);
 			Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "Crafting", 2));
@@ -321,6 +328,100 @@ namespace Game.Tests
 			Assert.False(cover.activeSelf);
 			Assert.Equal(new[] { "StartUp", "Login", "Build", "BuildLoader", "Crafting", "MainMenu", "BuildLoader", "Build" }, scenes);
 			EngineHost.SceneLoaded -= scenes.Add;
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		// ---- J42: settings ----
+
+		/// <summary>The settings prefab: the tabs' manager and buttons, the toggles' window, the
+		/// credits, terms and privacy windows, the account window.</summary>
+		static GameObject SettingsPrefab()
+		{
+			GameObject prefab = EngineHost.NewPrefab("Settings");
+			Transform t = prefab.transform;
+			SettingsManager tabs = prefab.AddComponent<SettingsManager>();
+			tabs.titleLabel = Add<UILabel>(t, "Title");
+			foreach (string tab in new[] { "settings", "credits", "eula", "privacy", "account" })
+			{
+				UISprite button = Add<UISprite>(t, tab + "Button");
+				button.gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(tabs, char.ToUpper(tab[0]) + tab.Substring(1) + "Pressed"));
+				EngineHost.Set(tabs, tab + "Button", button);
+			}
+			Button(t, "Close", tabs, "SettingsClosed");
+			tabs.debugButton = Child(t, "Debug");
+			tabs.accountWindow = Child(t, "Account");
+			tabs.settingsWindow = Add<SettingsWindow>(t, "SettingsWindow");
+			Transform w = tabs.settingsWindow.transform;
+			EngineHost.Set(tabs.settingsWindow, "supportLabel", Add<UILabel>(w, "Support"));
+			foreach (string toggle in new[] { "music", "sound", "build", "game", "ar", "evp" })
+			{
+				EngineHost.Set(tabs.settingsWindow, toggle + "Sprite", Add<UISprite>(w, toggle));
+				EngineHost.Set(tabs.settingsWindow, toggle + "OnLabel", Add<UILabel>(w, toggle + "On"));
+				EngineHost.Set(tabs.settingsWindow, toggle + "OffLabel", Add<UILabel>(w, toggle + "Off"));
+			}
+			foreach (string press in new[] { "MusicPressed", "SoundPressed", "ArFriendPressed" })
+				Button(w, press, tabs.settingsWindow, press);
+			tabs.creditsWindow = Add<CreditsWindow>(t, "Credits");
+			tabs.creditsWindow.label = Add<UILabel>(tabs.creditsWindow.transform, "Text");
+			tabs.creditsWindow.text = new TextAsset("Design, code and art");
+			tabs.creditsWindow.yResetCord = 10;
+			tabs.eulaWindow = Add<EulaWindow>(t, "Eula");
+			tabs.eulaWindow.label = Add<UILabel>(tabs.eulaWindow.transform, "Text");
+			tabs.eulaWindow.text = new TextAsset("Terms of use");
+			tabs.privacyWindow = Add<PrivacyWindow>(t, "Privacy");
+			tabs.privacyWindow.label = Add<UILabel>(tabs.privacyWindow.transform, "Text");
+			return prefab;
+		}
+
+		static void Click(Component parent, string name) { UICamera.Click(parent.transform.Find(name).gameObject, Vector2.zero); }
+
+		[Fact]
+		public void J42_settings_toggles_are_saved_and_shown_again_and_the_tabs_switch()
+		{
+			StartToBuild();
+			MenuManager menu = OpenMenu();
+			menu.settingsPrefab = SettingsPrefab();
+			UICamera.Click(Button(menu.mainPanel.transform, "Settings", menu, "SettingsPressed"), Vector2.zero);
+			SettingsManager tabs = menu.transform.parent.GetComponentInChildren<SettingsManager>();
+			SettingsWindow toggles = tabs.settingsWindow;
+			EngineHost.RunFrames(1);
+			Assert.True(MenuManager.otherMenuOpen);
+			Assert.Equal("Settings", tabs.titleLabel.text);
+			Assert.True(toggles.gameObject.activeSelf);
+			Assert.False(tabs.creditsWindow.gameObject.activeSelf || tabs.eulaWindow.gameObject.activeSelf || tabs.debugButton.activeSelf);
+			Assert.Equal("Terms of use", tabs.eulaWindow.label.text);
+			Assert.Equal("Button_Toggle_On", toggles.musicSprite.spriteName);
+			Assert.Equal("Button_Toggle_Off", toggles.arSprite.spriteName);
+
+			Click(toggles, "MusicPressed");
+			Click(toggles, "SoundPressed");
+			Click(toggles, "ArFriendPressed");
+			Assert.True(PlayerPrefs.HasKey("MusicMute") && PlayerPrefs.HasKey("SoundMute"));
+			Assert.Equal(0f, MusicManager.Instance.GetComponent<AudioSource>().volume);
+			Assert.False(CSSoundManager.sfxOn);
+			Assert.Equal(1, PlayerPrefs.GetInt("FriendAutoReject"));
+
+			Click(tabs, "creditsButton");
+			Assert.Equal("Credits", tabs.titleLabel.text);
+			Assert.False(toggles.gameObject.activeSelf);
+			Assert.Equal("Design, code and art", tabs.creditsWindow.label.text);
+			EngineHost.RunFrames(3);
+			Assert.Equal(-250 + 6f, tabs.creditsWindow.label.transform.localPosition.y);
+			EngineHost.RunFrames(4);
+			Assert.Equal(-250 + 2f, tabs.creditsWindow.label.transform.localPosition.y);
+
+			Click(tabs, "settingsButton");
+			Assert.Equal(new[] { "Button_Toggle_Off", "Button_Toggle_Off", "Button_Toggle_On" },
+				new[] { toggles.musicSprite.spriteName, toggles.soundSprite.spriteName, toggles.arSprite.spriteName });
+			Click(toggles, "SoundPressed");
+			Assert.True(CSSoundManager.sfxOn);
+			Click(tabs, "eulaButton");
+			Assert.Equal("http://www.game-site.example/terms", Application.OpenedUrls.Last());
+
+			Click(tabs, "Close");
+			Assert.False(MenuManager.otherMenuOpen);
+			Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "BuildLoader", 1));
+			Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "Build", 2));
 			Assert.Empty(EngineHost.Exceptions);
 		}
 	}
