@@ -424,5 +424,72 @@ namespace Game.Tests
 			Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "Build", 2));
 			Assert.Empty(EngineHost.Exceptions);
 		}
+
+		// ---- J46: the flappy mini-game ----
+
+		[Fact]
+		public void J46_flappy_scores_a_passed_obstacle_and_pays_the_crystals_on_a_crash()
+		{
+			NetworkAccount account = LogIn();
+			int crystals = account.GetCurrenceyBalance();
+			PlayerPrefs.SetInt("FlappyScore", 0);
+			FlappyControls bird = null;
+			FlappyObstacle obstacle = null;
+			EngineHost.Build(() =>
+			{
+				Transform game = new GameObject("Flappy").transform;
+				obstacle = Add<FlappyObstacle>(game, "Obstacle");
+				obstacle.tag = "FlappyObstacle";
+				obstacle.changeSprite1 = Add<UISprite>(obstacle.transform, "Top");
+				obstacle.changeSprite2 = Add<UISprite>(obstacle.transform, "Bottom");
+				obstacle.crystal = Add<FlappyCrystal>(obstacle.transform, "Crystal").gameObject;
+				obstacle.crystal.tag = "FlappyCrystal";
+				obstacle.crystal.AddComponent<SphereCollider>().isTrigger = true;
+				bird = Add<FlappyControls>(game, "Bird");
+				bird.JumpPower = 300;
+				bird.thisBody = bird.gameObject.AddComponent<Rigidbody>();
+				bird.obstacles = new[] { obstacle };
+				bird.ScoreLabel = Add<UILabel>(game, "Score");
+				bird.BestLabel = Add<UILabel>(game, "Best");
+				bird.introLabel = Child(game, "Intro", false);
+				bird.resetLabel = Child(game, "Reset", false);
+				bird.highLabel = Child(game, "High", false);
+				bird.background = Add<UITexture>(game, "Background");
+			});
+			EngineHost.RunFrames(1);
+			Assert.True(bird.introLabel.activeSelf);
+			Assert.Equal("BEST: 0", bird.BestLabel.text);
+			Assert.False(bird.thisBody.useGravity);
+
+			Input.Touches.Add(new Touch { phase = TouchPhase.Began });
+			EngineHost.RunFrames(1);
+			Input.Touches.Clear();
+			Assert.True(FlappyControls.playing && bird.thisBody.useGravity);
+			Assert.False(bird.introLabel.activeSelf);
+			Assert.Equal(300f, bird.thisBody.velocity.y);
+			Assert.True(EngineHost.RunUntil(() => bird.ScoreLabel.text == "1", 1));
+			Assert.True(obstacle.transform.localPosition.x <= -250);
+			Assert.True(bird.background.uvRect.x > 0);
+
+			bird.SendMessage("OnTriggerEnter", obstacle.crystal.GetComponent<Collider>());
+			Assert.False(obstacle.crystal.activeSelf);
+			bird.SendMessage("OnCollisionEnter", new Collision { gameObject = obstacle.gameObject });
+			Assert.True(FlappyControls.dead && bird.resetLabel.activeSelf && bird.highLabel.activeSelf);
+			Assert.Equal(1, PlayerPrefs.GetInt("FlappyScore"));
+			Assert.Equal("BEST: 1", bird.BestLabel.text);
+			Assert.True(EngineHost.RunUntil(() => account.GetCurrenceyBalance() == crystals + 1));
+			float x = obstacle.transform.localPosition.x;
+			EngineHost.RunFrames(2);
+			Assert.Equal(x, obstacle.transform.localPosition.x);
+
+			Input.Touches.Add(new Touch { phase = TouchPhase.Began });
+			EngineHost.RunFrames(1);
+			Input.Touches.Clear();
+			Assert.False(FlappyControls.dead || FlappyControls.playing);
+			Assert.Equal(0, FlappyControls.score);
+			Assert.Equal(500f, obstacle.transform.localPosition.x);
+			Assert.True(bird.introLabel.activeSelf);
+			Assert.Empty(EngineHost.Exceptions);
+		}
 	}
 }
