@@ -11,6 +11,12 @@ using System.Threading;
 using NEventSystem;
 using NCodexScreen;
 using NFlurry;
+using NAimingAngle;
+using NBlockCharge;
+using NBlockCreator;
+using NGridBlocks;
+using NGridBuilding;
+using NInGameDebugSettings;
 using NBuildScreen;
 using NMainMenuScreen;
 using NNetworkAccount;
@@ -489,6 +495,72 @@ namespace Game.Tests
 			Assert.Equal(0, FlappyControls.score);
 			Assert.Equal(500f, obstacle.transform.localPosition.x);
 			Assert.True(bird.introLabel.activeSelf);
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		// ---- J48: in-game debug tuning ----
+
+		[Fact]
+		public void J48_debug_tuning_sets_recharge_and_angles_on_both_towers_and_skips_bad_input()
+		{
+			LogIn();
+			GameObject prefab = TowerPrefab();
+			var prefabs = new List<BlockCreationPrefabs>();
+			GameObject visualization = EngineHost.NewPrefab("BlockVisualization");
+			visualization.AddComponent<UIWidget>();
+			foreach (EBlockType type in Enum.GetValues(typeof(EBlockType)))
+			{
+				GameObject block = BlockPrefab(type);
+				if (type == EBlockType.CATAPULT || type == EBlockType.ARCHER || type == EBlockType.MYSTIC_SHIELD || type == EBlockType.CORE)
+					block.AddComponent<BlockCharge>();
+				if (type == EBlockType.CATAPULT)
+					block.AddComponent<AimingAngle>();
+				var entry = new BlockCreationPrefabs();
+				EngineHost.Set(entry, "blockPrefab", block);
+				EngineHost.Set(entry, "blockVisualizationPrefab", visualization);
+				prefabs.Add(entry);
+			}
+			EngineHost.Set(prefab.GetComponent<BlockCreator>(), "prefabs", prefabs);
+			var inputs = new Dictionary<string, UIInput>();
+			InGameDebugSettings panel = null;
+			EngineHost.Build(() =>
+			{
+				var root = new GameObject("UI Root");
+				Add<Camera>(root.transform, "Camera").gameObject.AddComponent<UICamera>();
+				GridBuilding.PlayerBuilding = UnityEngine.Object.Instantiate(prefab, root.transform).GetComponent<GridBuilding>();
+				GridBuilding.EnemyBuilding = UnityEngine.Object.Instantiate(prefab, root.transform).GetComponent<GridBuilding>();
+				panel = new GameObject("DebugSettings").AddComponent<InGameDebugSettings>();
+				foreach (string field in new[] { "archerRecharge", "catapultRecharge", "shieldRecharge", "coreRecharge", "catapultMinAngle", "catapultMaxAngle" })
+					EngineHost.Set(panel, field, inputs[field] = Add<UIInput>(panel.transform, field));
+			});
+			EngineHost.RunFrames(1);
+			foreach (GridBuilding tower in new[] { GridBuilding.PlayerBuilding, GridBuilding.EnemyBuilding })
+			{
+				BlockCreator creator = tower.GetComponent<BlockCreator>();
+				creator.CreateBlock(1, 1, EBlockType.CORE, false);
+				creator.CreateBlock(2, 1, EBlockType.CATAPULT, false);
+				creator.CreateBlock(3, 1, EBlockType.ARCHER, false);
+				creator.CreateBlock(4, 1, EBlockType.MYSTIC_SHIELD, false);
+			}
+			EngineHost.RunFrames(1);
+			float shield = GridBuilding.EnemyBuilding.GetBlocksByType(EBlockType.MYSTIC_SHIELD)[0].GetComponent<BlockCharge>().BaseRechargeTime;
+			float catapult = GridBuilding.EnemyBuilding.GetBlocksByType(EBlockType.CATAPULT)[0].GetComponent<BlockCharge>().BaseRechargeTime;
+			inputs["archerRecharge"].value = "2.5";
+			inputs["catapultRecharge"].value = "fast";
+			inputs["coreRecharge"].value = "0.5";
+			inputs["catapultMinAngle"].value = "10";
+			inputs["catapultMaxAngle"].value = "80";
+			UICamera.Click(Button(panel.transform, "Apply", panel, "UpdateRecharges"), Vector2.zero);
+
+			foreach (GridBuilding tower in new[] { GridBuilding.PlayerBuilding, GridBuilding.EnemyBuilding })
+			{
+				Assert.Equal(2.5f, tower.GetBlocksByType(EBlockType.ARCHER)[0].GetComponent<BlockCharge>().BaseRechargeTime);
+				Assert.Equal(catapult, tower.GetBlocksByType(EBlockType.CATAPULT)[0].GetComponent<BlockCharge>().BaseRechargeTime);
+				Assert.Equal(shield, tower.GetBlocksByType(EBlockType.MYSTIC_SHIELD)[0].GetComponent<BlockCharge>().BaseRechargeTime);
+				Assert.Equal(0.5f, tower.GetBlocksByType(EBlockType.CORE)[0].GetComponent<BlockCharge>().BaseRechargeTime);
+				AimingAngle angle = tower.GetBlocksByType(EBlockType.CATAPULT)[0].GetComponent<AimingAngle>();
+				Assert.Equal(new[] { 10f, 80f }, new[] { angle.MinAngle, angle.MaxAngle });
+			}
 			Assert.Empty(EngineHost.Exceptions);
 		}
 	}
