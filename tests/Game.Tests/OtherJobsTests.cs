@@ -37,7 +37,7 @@ namespace Game.Tests
 		sealed class LocalServer : IDisposable
 		{
 			readonly HttpListener listener = new HttpListener();
-			public readonly Dictionary<string, byte[]> Files = new Dictionary<string, byte[]>();
+			public readonly ConcurrentDictionary<string, byte[]> Files = new ConcurrentDictionary<string, byte[]>();
 			public readonly ConcurrentQueue<string> Hits = new ConcurrentQueue<string>();
 
 			public LocalServer(string host)
@@ -61,7 +61,7 @@ namespace Game.Tests
 					string body = new StreamReader(c.Request.InputStream).ReadToEnd();
 					Hits.Enqueue(c.Request.Url.AbsolutePath + (body.Length > 0 ? "?" + body : ""));
 					byte[] file;
-					lock (Files) Files.TryGetValue(c.Request.Url.AbsolutePath, out file);
+					Files.TryGetValue(c.Request.Url.AbsolutePath, out file);
 					c.Response.StatusCode = file == null ? 404 : 200;
 					if (file != null) c.Response.OutputStream.Write(file, 0, file.Length);
 					c.Response.Close();
@@ -186,30 +186,60 @@ namespace Game.Tests
 			Assert.Empty(EngineHost.Exceptions);
 		}
 
+		[Fact]
+		public void J8_a_bundle_is_kept_for_its_version_a_new_version_clears_the_cache_and_a_missing_bundle_is_skipped()
+		{
+			using (var cdn = new LocalServer("cdn.gamecontent.example"))
+			{
+				cdn.Files["/d/assetsAvailable.php"] = Encoding.UTF8.GetBytes("bg_castle,gone");
+				cdn.Files["/d/bg_castle.unity3d"] = Zip("bg_castle.png");
+				foreach (string version in new[] { "3", "3", "4" })
+				{
+					Restart();
+					cdn.Files["/d/checkVersion.php"] = Encoding.UTF8.GetBytes(version);
+					DownloadScene();
+					Assert.True(RunUntilAnswered(() => Application.loadedLevelName == "Login"));
+					Assert.Equal(new[] { "bg_castle" }, manager.assets.Keys);
+				}
+				Assert.Equal(2, cdn.Hits.Count(h => h == "/d/bg_castle.unity3d"));
+				Assert.Equal(3, cdn.Hits.Count(h => h == "/d/gone.unity3d"));
+			}
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
 		// ---- J44: analytics ----
+
+		/// <summary>The analytics object: Google Analytics, and Flurry logging one game event.</summary>
+		static void Analytics(bool deviceInfo = true)
+		{
+			EngineHost.Build(() =>
+			{
+				var analytics = new GameObject("Analytics");
+				GoogleAnalytics google = analytics.AddComponent<GoogleAnalytics>();
+				google.propertyID = "UA-1-1";
+				google.appName = "Tower Game";
+				google.appVersion = "1.0";
+				google.AutoLogDeviceInfo = deviceInfo;
+				Flurry flurry = analytics.AddComponent<Flurry>();
+				EngineHost.Set(flurry, "loggedEvents", new List<EEventType> { EEventType.MATCHMAKING_COMPLETE });
+				EngineHost.Set(flurry, "timedEventsBegin", new List<EEventType>());
+				EngineHost.Set(flurry, "timedEventsEnd", new List<EEventType>());
+			});
+			EngineHost.RunFrames(1);
+		}
+
+		const string Android = "Android OS 4.4.2 / API-19 (KOT49H)";
 
 		[Fact]
 		public void J44_a_logged_game_event_reaches_google_analytics_as_a_hit()
 		{
 			string os = SystemInfo.operatingSystem;
-			SystemInfo.operatingSystem = "Android OS 4.4.2 / API-19 (KOT49H)";
+			SystemInfo.operatingSystem = Android;
 			try
 			{
 				using (var ga = new LocalServer("www.google-analytics.com"))
 				{
-					EngineHost.Build(() =>
-					{
-						var analytics = new GameObject("Analytics");
-						GoogleAnalytics google = analytics.AddComponent<GoogleAnalytics>();
-						google.propertyID = "UA-1-1";
-						google.appName = "Tower Game";
-						google.appVersion = "1.0";
-						Flurry flurry = analytics.AddComponent<Flurry>();
-						EngineHost.Set(flurry, "loggedEvents", new List<EEventType> { EEventType.MATCHMAKING_COMPLETE });
-						EngineHost.Set(flurry, "timedEventsBegin", new List<EEventType>());
-						EngineHost.Set(flurry, "timedEventsEnd", new List<EEventType>());
-					});
-					EngineHost.RunFrames(1);
+					Analytics();
 					Assert.True(RunUntilAnswered(() => ga.Hits.Count == 11));
 					Assert.Contains(ga.Hits, h => h.Contains("&ec=Session&ea=SessionStart&sc=start"));
 					Assert.Contains(ga.Hits, h => h.Contains("&ea=OSVersion&ec=Stats&el=4.4.2+%2F+API-19+%28KOT49H%29"));
@@ -219,6 +249,37 @@ namespace Game.Tests
 					Assert.True(RunUntilAnswered(() => ga.Hits.Count == 12));
 					Assert.StartsWith("/collect?v=1&ul=English&t=event&sr=1280x720&an=Tower+Game&tid=UA-1-1&aid=&cid=device-0001&av=1.0"
 						+ "&ea=Event+MATCHMAKING_COMPLETE&ec=General&el=Unknown+user&qt=2500&z=", ga.Hits.Last());
+				}
+			}
+			finally { SystemInfo.operatingSystem = os; }
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		[Fact]
+		public void J44_retention_counts_whole_days_from_midnight_and_reads_a_twelve_hour_first_login()
+		{
+			string os = SystemInfo.operatingSystem;
+			SystemInfo.operatingSystem = Android;
+			var culture = System.Globalization.CultureInfo.InvariantCulture;
+			try
+			{
+				using (var ga = new LocalServer("www.google-analytics.com"))
+				{
+					var cases = new Dictionary<string, string>
+					{
+						{ DateTime.Today.AddDays(-3).AddHours(6).ToString("MM/dd/yyyy HH:mm:ss", culture), "Day2" },
+						{ DateTime.Today.AddDays(-1).AddHours(18).ToString("MM/dd/yyyy h:mm:ss tt", culture), "Day0" },
+						{ DateTime.Today.AddDays(-30).ToString("MM/dd/yyyy h:mm:ss tt", culture), "Day8andHigher" },
+					};
+					foreach (KeyValuePair<string, string> c in cases)
+					{
+						Restart();
+						PlayerPrefs.SetString("FirstLogin", c.Key);
+						int before = ga.Hits.Count;
+						Analytics(false);
+						Assert.True(RunUntilAnswered(() => ga.Hits.Count == before + 2));
+						Assert.Contains(ga.Hits.Skip(before), h => h.Contains("&ea=" + c.Value + "&ec=Retention"));
+					}
 				}
 			}
 			finally { SystemInfo.operatingSystem = os; }
