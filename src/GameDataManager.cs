@@ -188,7 +188,7 @@ public class GameDataManager : MonoBehaviour {
 				if (request.HasError())
 				{
 					Debug.LogError("Error: " + request.ErrorMessage);
-					Invoke ("GetRemoteData",5);
+					StartCoroutine(RetryRemoteData(callback));
 					return;
 				}
 
@@ -245,6 +245,11 @@ public class GameDataManager : MonoBehaviour {
 	}
 	
 	
+	private IEnumerator RetryRemoteData (Action callback)
+	{
+		yield return new WaitForSeconds(5);
+		GetRemoteData(callback);
+	}
 
 
 

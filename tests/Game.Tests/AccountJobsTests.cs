@@ -1,12 +1,12 @@
 // Jobs J4 (recovery and transfer codes), J5 (account settings), J6 (server game data), J7 (pause,
 // resume, quit) and J9 (opening the build screen), run from the start path of host/Scenes.cs.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using AgoraGames.Hydra;
 using Host;
 using NBuildScreen;
 using NGridBuilding;
-using NLoginInputHandler;
 using NNetworkAccount;
 using NorraRel;
 using UnityEngine;
@@ -29,7 +29,13 @@ namespace Game.Tests
 
 		/// <summary>Starts the game as the host does and runs to the build screen: a saved login
 		/// (made here when a user is named) logs in, none makes a guest after the store notice.</summary>
-		void StartToBuild(string user = null)
+		static void StartToBuild(string user = null)
+		{
+			StartGame(user);
+			ToBuild();
+		}
+
+		static void StartGame(string user)
 		{
 			if(user != null)
 			{
@@ -40,7 +46,6 @@ namespace Game.Tests
 				PlayerPrefs.SetString("SavedPassword", "secret");
 			}
 			EngineHost.LoadScene("StartUp");
-			ToBuild();
 		}
 
 		static void ToBuild()
@@ -62,7 +67,6 @@ namespace Game.Tests
 		/// <summary>The menu's settings panel with its labels and buttons, opened.</summary>
 		static SettingsController Settings()
 		{
-			if(GameObject.Find("UI Root") == null) throw new Exception("DEBUG " + Application.loadedLevelName + string.Join(" | ", EngineHost.Exceptions));
 			GameObject panel = Scenes.Child(GameObject.Find("UI Root").transform, "Settings", false);
 			SettingsController s = panel.AddComponent<SettingsController>();
 			s.userNameLabel = Scenes.Add<UILabel>(panel.transform, "Username");
@@ -95,7 +99,6 @@ namespace Game.Tests
 		static bool Shows(string key)
 		{
 			bool ok = EngineHost.RunUntil(() => Message() == Loc(key), 10);
-			if(!ok) throw new Exception("DEBUG " + key + "=" + Loc(key) + " shown: " + Message() + " | " + string.Join(" | ", EngineHost.Exceptions));
 			UICamera.Click(BBPopUpManager.Instance.controller.acceptSingleBtn, Vector2.zero);
 			return ok;
 		}
@@ -155,6 +158,190 @@ namespace Game.Tests
 			Assert.Equal("Owner", Client.Instance.MyAccount.Identity.UserName);
 			Assert.Equal("TempPassword", PlayerPrefs.GetString("SavedPassword"));
 			Assert.True(Shows("LOC_KEY_Password_Temp"));
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		[Fact]
+		public void J5_PasswordNameAndEmailChangeThenLogOutToLogin()
+		{
+			StartToBuild("Keeper");
+			SettingsController settings = Settings();
+			Assert.Equal("Keeper", settings.userNameLabel.text);
+			settings.passwordLabel.value = "newpass";
+			Click("UI Root/Settings/SetPassword");
+			Assert.True(Shows("LOC_KEY_Pass_Updated"));
+			Assert.Equal("newpass", PlayerPrefs.GetString("SavedPassword"));
+
+			// A new name ends the session; the login screen logs in with the new name and password.
+			settings.userNameLabel.text = "Keeper2";
+			Click("UI Root/Settings/UpdateUsername");
+			Assert.True(Shows("LOC_KEY_User_Updated"));
+			ToBuild();
+			Assert.Equal("Keeper2", Client.Instance.MyAccount.Identity.UserName);
+			Assert.Equal("Keeper2", NetworkAccount.Instance.Username);
+
+			settings = Settings();
+			settings.emailLabel.text = "keeper@example.com";
+			Click("UI Root/Settings/SetRecoveryEmail");
+			Assert.True(Shows("LOC_KEY_Email_Updated"));
+			Assert.Equal("keeper@example.com", Client.Instance.MyAccount.Identity.Email);
+
+			// Logging out shows the login screen with its login button, without logging in again.
+			Click("UI Root/Settings/LoadLoginHandler");
+			Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "Login"));
+			EngineHost.RunSeconds(3);
+			Assert.Equal("Login", Application.loadedLevelName);
+			Assert.True(GameObject.Find("LoginScreen/LoginButton").activeSelf);
+			Assert.False(PlayerPrefs.HasKey("RecoveryMode"));
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		[Fact]
+		public void SettingsRefuseBlankTakenAndUnknownValues()
+		{
+			HydraServer.AddPlayer("Taken");
+			StartToBuild("Keeper");
+			SettingsController settings = Settings();
+			Click("UI Root/Settings/SetPassword");
+			Assert.True(Shows("LOC_KEY_Pass_Blank"));
+			settings.userNameLabel.text = "Taken";
+			Click("UI Root/Settings/UpdateUsername");
+			Assert.True(Shows("LOC_KEY_Username_Taken"));
+			settings.emailLabel.text = "nobody@example.com";
+			Click("UI Root/Settings/RecoverAccount");
+			Assert.True(Shows("LOC_KEY_Email_Error"));
+			Click("UI Root/Settings/GenerateCode");
+			EngineHost.RunSeconds(2);
+			Assert.Equal("Keeper", Client.Instance.MyAccount.Identity.UserName);
+			Assert.Equal("secret", PlayerPrefs.GetString("SavedPassword"));
+			Assert.Equal("Build", Application.loadedLevelName);
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		[Fact]
+		public void J6_TheServerGameDataIsReadAtLogin()
+		{
+			StartToBuild();
+			GameDataManager data = GameDataManager.Instance();
+			Assert.True(data.isSynced);
+			Assert.Equal(19, data.placeableItemsDictionary.Count);
+			Assert.Equal(120, data.placeableItemsDictionary[PlaceableItems.Stone].hp);
+			Assert.Equal(10, data.craftingResourcesDictionary.Count);
+			Assert.Equal("03", data.craftingResourcesDictionary[CraftingResources.Stone].sort);
+			// Weights 3, 1 and 5 put 4, 2 and 6 copies of their rewards in the bucket.
+			Assert.Equal(12, data.rewardBucket.Count);
+			Assert.Equal(6, data.rewardBucket.FindAll(r => r.itemType == RewardItems.Crystal).Count);
+			Assert.Equal(1, data.serverMsgCount);
+			Assert.StartsWith("Welcome", data.serverMsg);
+			Assert.Equal(new List<int> { 50, 100, 200, 400 }, data.eloDistribution);
+			Assert.Equal(10, data.fastCompleteCostPerHour);
+			Assert.Equal(100, data.standardBuildingLimit);
+			Assert.Equal(1000, data.ServerGameVersion);
+			Assert.Equal(4, data.codexDictionary.Count);
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		[Fact]
+		public void J6_AFailedDataRequestIsRetriedAndTheLoginGoesOn()
+		{
+			string file = Path.Combine(AppContext.BaseDirectory, "Hydra", "gamedata.json");
+			File.Move(file, file + ".off");
+			try
+			{
+				StartGame("Waiter");
+				EngineHost.RunSeconds(3);
+				Assert.Equal("Login", Application.loadedLevelName);
+				Assert.False(GameDataManager.Instance().isSynced);
+			}
+			finally
+			{
+				File.Move(file + ".off", file);
+			}
+			ToBuild();
+			Assert.True(GameDataManager.Instance().isSynced);
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		[Fact]
+		public void J7_AResumeAfterTwoMinutesLogsOutToLoginAndQuitEndsTheSession()
+		{
+			StartToBuild("Sleeper");
+			AgoraGames.Hydra.Models.Account before = Client.Instance.MyAccount;
+			EngineHost.Pause(true);
+			// The player comes back three minutes later.
+			EngineHost.Set(GameDataManager.Instance(), "pauseTime", DateTime.UtcNow.AddMinutes(-3));
+			EngineHost.Pause(false);
+			Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "Login"));
+			ToBuild();
+			Assert.NotSame(before, Client.Instance.MyAccount);
+
+			Application.Quit();
+			EngineHost.Frame();
+			Assert.Null(Client.Instance.MyAccount);
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		[Fact]
+		public void J7_AShortPauseLogsOutOnlyWhenAnotherDeviceHasTheAccount()
+		{
+			StartToBuild("Sleeper");
+			EngineHost.Pause(true);
+			EngineHost.Pause(false);
+			EngineHost.RunSeconds(7);
+			Assert.Equal("Build", Application.loadedLevelName);
+			Assert.True(NetworkAccount.Instance.InCurrentSession());
+
+			HydraServer.SetValue("Sleeper", "data.deviceID", "another-device");
+			EngineHost.Pause(true);
+			EngineHost.Pause(false);
+			Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "Login"));
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		[Fact]
+		public void J9_TheFirstBuildScreenHasTheStarterTowerMusicAndTheTutorial()
+		{
+			StartToBuild();
+			Assert.Equal(Scenes.StarterTower, GridBuilding.PlayerBuilding.ToString());
+			Assert.Equal(1, PlayerPrefs.GetInt("TutorialTowerLoad"));
+			AudioSource music = GameObject.Find("GameManagers").GetComponent<AudioSource>();
+			Assert.True(music.isPlaying);
+			Assert.Equal("fortress_fallout_main_loop", music.clip.name);
+			Assert.True(TutorialManager.Instance.panel.activeSelf);
+			Assert.False(BuildScreen.Instance.newsWindow.activeSelf);
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		[Fact]
+		public void J9_AReturningPlayerGetsTheSlotTowerAndTheNewsOnce()
+		{
+			string tower = Scenes.StarterTower.Replace("0,2,0,1,", "0,2,0,0,");
+			HydraServer.AddPlayer("Builder", "secret");
+			HydraServer.SetValue("Builder", "data.inventory.Tower0", tower);
+			PlayerPrefs.SetInt("TutorialBuildDone", 1);
+			PlayerPrefs.SetInt("TutorialCraftStepDone", 1);
+			StartToBuild("Builder");
+			Assert.Equal(tower, GridBuilding.PlayerBuilding.ToString());
+			Assert.True(EngineHost.RunUntil(() => BuildScreen.Instance.newsWindow.activeSelf, 5));
+			Assert.False(TutorialManager.Instance.panel.activeSelf);
+
+			// The next start has no news, so the daily spin is offered (the scene holds its prefab).
+			Restart();
+			RegisterBuildLoader();
+			DailyRewardController daily = EngineHost.NewPrefab("Daily").AddComponent<DailyRewardController>();
+			foreach(string screen in new[] { "spinScreen", "winScreen", "loseScreen", "bigWin" })
+			{
+				EngineHost.Set(daily, screen, Scenes.Child(daily.transform, screen, false));
+			}
+			daily.winLabel = Scenes.Add<UILabel>(daily.transform, "WinLabel");
+			daily.winSprite = Scenes.Add<UISprite>(daily.transform, "WinSprite");
+			Action<string> hold = name => { if(name == "Build") BuildScreen.Instance.dailyPrefab = daily.gameObject; };
+			EngineHost.SceneLoaded += hold;
+			StartToBuild("Builder");
+			EngineHost.SceneLoaded -= hold;
+			Assert.True(EngineHost.RunUntil(() => UnityEngine.Object.FindObjectOfType<DailyRewardController>() != null, 5));
+			Assert.True(UnityEngine.Object.FindObjectOfType<DailyRewardController>().spinScreen.activeSelf);
+			Assert.False(BuildScreen.Instance.newsWindow.activeSelf);
 			Assert.Empty(EngineHost.Exceptions);
 		}
 	}
