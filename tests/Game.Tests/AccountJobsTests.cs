@@ -219,6 +219,33 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ACancelledTransferStaysOnLoginAndClosingTheWindowRestoresTheSavedLogin()
+		{
+			StartToBuild("Owner");
+			Settings();
+			Click("UI Root/Settings/LoadLoginHandler");
+			Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "Login"));
+			EngineHost.RunFrames(2);
+			Click("LoginScreen/TransferCodeButton");
+			UIInput password = GameObject.Find("LoginScreen/Password").GetComponent<UIInput>();
+			Assert.Equal("", password.value);
+			Assert.Equal(Loc("LOC_KEY_Button_Transfer_Code_Confirm"), GameObject.Find("LoginScreen/LoginButton/Label").GetComponent<UILabel>().text);
+			password.value = "not-the-code";
+			Click("LoginScreen/LoginButton");
+			EngineHost.RunSeconds(3);
+			Assert.Equal("Login", Application.loadedLevelName);
+			Assert.NotEqual(Loc("LOC_KEY_LoginPasswordError"), Message());
+
+			Click("LoginScreen/TransferCodeButton");
+			Assert.False(password.gameObject.activeSelf);
+			Assert.Equal("secret", password.value);
+			Click("LoginScreen/LoginButton");
+			ToBuild();
+			Assert.Equal("Owner", Client.Instance.MyAccount.Identity.UserName);
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		[Fact]
 		public void J6_TheServerGameDataIsReadAtLogin()
 		{
 			StartToBuild();
