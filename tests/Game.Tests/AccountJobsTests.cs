@@ -16,17 +16,6 @@ namespace Game.Tests
 {
 	public class AccountJobsTests : GameTest
 	{
-		public AccountJobsTests()
-		{
-			RegisterBuildLoader();
-		}
-
-		/// <summary>The scene between two others (the host has none); it goes on to NextScene.</summary>
-		static void RegisterBuildLoader()
-		{
-			EngineHost.RegisterScene("BuildLoader", () => new GameObject("BuildLoader").AddComponent<BuildLoader>());
-		}
-
 		/// <summary>Starts the game as the host does and runs to the build screen: a saved login
 		/// (made here when a user is named) logs in, none makes a guest after the store notice.</summary>
 		static void StartToBuild(string user = null)
@@ -67,7 +56,7 @@ namespace Game.Tests
 		/// <summary>The menu's settings panel with its labels and buttons, opened.</summary>
 		static SettingsController Settings()
 		{
-			GameObject panel = Scenes.Child(GameObject.Find("UI Root").transform, "Settings", false);
+			GameObject panel = Scenes.Child(GameObject.Find("BuildScreenUIRoot").transform, "Settings", false);
 			SettingsController s = panel.AddComponent<SettingsController>();
 			s.userNameLabel = Scenes.Add<UILabel>(panel.transform, "Username");
 			s.passwordLabel = Scenes.Add<UIInput>(panel.transform, "Password");
@@ -109,27 +98,26 @@ namespace Game.Tests
 			StartToBuild("Owner");
 			SettingsController settings = Settings();
 			settings.emailLabel.text = "owner@example.com";
-			Click("UI Root/Settings/SetRecoveryEmail");
+			Click("BuildScreenUIRoot/Settings/SetRecoveryEmail");
 			Assert.True(Shows("LOC_KEY_Email_Updated"));
-			Click("UI Root/Settings/RecoverAccount");
+			Click("BuildScreenUIRoot/Settings/RecoverAccount");
 			Assert.True(Shows("LOC_KEY_Email_Sent"));
 			string recovery = HydraServer.RecoveryCode("owner@example.com");
 			Assert.NotNull(recovery);
 
 			// The transfer code becomes the account's password.
 			NativeDialogs.ChosenButton = "Generate";
-			Click("UI Root/Settings/GenerateCode");
+			Click("BuildScreenUIRoot/Settings/GenerateCode");
 			Assert.True(EngineHost.RunUntil(() => PlayerPrefs.GetString("SavedPassword") != "secret"));
 			string code = PlayerPrefs.GetString("SavedPassword");
 			Assert.Matches("^[a-z0-9]{10}$", code);
 
 			// Another device: a guest, who logs out to the login screen and enters the code.
 			Restart();
-			RegisterBuildLoader();
 			PlayerPrefs.DeleteAll();
 			StartToBuild();
 			Settings();
-			Click("UI Root/Settings/LoadLoginHandler");
+			Click("BuildScreenUIRoot/Settings/LoadLoginHandler");
 			Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "Login"));
 			EngineHost.RunFrames(2);
 			Click("LoginScreen/TransferCodeButton");
@@ -142,7 +130,7 @@ namespace Game.Tests
 
 			// The recovery code from the e-mail logs in and sets a temporary password.
 			Settings();
-			Click("UI Root/Settings/LoadLoginHandler");
+			Click("BuildScreenUIRoot/Settings/LoadLoginHandler");
 			Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "Login"));
 			EngineHost.RunFrames(2);
 			// No script shows the recovery inputs and button (Start hides them): the scene would.
@@ -168,13 +156,13 @@ namespace Game.Tests
 			SettingsController settings = Settings();
 			Assert.Equal("Keeper", settings.userNameLabel.text);
 			settings.passwordLabel.value = "newpass";
-			Click("UI Root/Settings/SetPassword");
+			Click("BuildScreenUIRoot/Settings/SetPassword");
 			Assert.True(Shows("LOC_KEY_Pass_Updated"));
 			Assert.Equal("newpass", PlayerPrefs.GetString("SavedPassword"));
 
 			// A new name ends the session; the login screen logs in with the new name and password.
 			settings.userNameLabel.text = "Keeper2";
-			Click("UI Root/Settings/UpdateUsername");
+			Click("BuildScreenUIRoot/Settings/UpdateUsername");
 			Assert.True(Shows("LOC_KEY_User_Updated"));
 			ToBuild();
 			Assert.Equal("Keeper2", Client.Instance.MyAccount.Identity.UserName);
@@ -182,12 +170,12 @@ namespace Game.Tests
 
 			settings = Settings();
 			settings.emailLabel.text = "keeper@example.com";
-			Click("UI Root/Settings/SetRecoveryEmail");
+			Click("BuildScreenUIRoot/Settings/SetRecoveryEmail");
 			Assert.True(Shows("LOC_KEY_Email_Updated"));
 			Assert.Equal("keeper@example.com", Client.Instance.MyAccount.Identity.Email);
 
 			// Logging out shows the login screen with its login button, without logging in again.
-			Click("UI Root/Settings/LoadLoginHandler");
+			Click("BuildScreenUIRoot/Settings/LoadLoginHandler");
 			Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "Login"));
 			EngineHost.RunSeconds(3);
 			Assert.Equal("Login", Application.loadedLevelName);
@@ -202,15 +190,15 @@ namespace Game.Tests
 			HydraServer.AddPlayer("Taken");
 			StartToBuild("Keeper");
 			SettingsController settings = Settings();
-			Click("UI Root/Settings/SetPassword");
+			Click("BuildScreenUIRoot/Settings/SetPassword");
 			Assert.True(Shows("LOC_KEY_Pass_Blank"));
 			settings.userNameLabel.text = "Taken";
-			Click("UI Root/Settings/UpdateUsername");
+			Click("BuildScreenUIRoot/Settings/UpdateUsername");
 			Assert.True(Shows("LOC_KEY_Username_Taken"));
 			settings.emailLabel.text = "nobody@example.com";
-			Click("UI Root/Settings/RecoverAccount");
+			Click("BuildScreenUIRoot/Settings/RecoverAccount");
 			Assert.True(Shows("LOC_KEY_Email_Error"));
-			Click("UI Root/Settings/GenerateCode");
+			Click("BuildScreenUIRoot/Settings/GenerateCode");
 			EngineHost.RunSeconds(2);
 			Assert.Equal("Keeper", Client.Instance.MyAccount.Identity.UserName);
 			Assert.Equal("secret", PlayerPrefs.GetString("SavedPassword"));
@@ -223,7 +211,7 @@ namespace Game.Tests
 		{
 			StartToBuild("Owner");
 			Settings();
-			Click("UI Root/Settings/LoadLoginHandler");
+			Click("BuildScreenUIRoot/Settings/LoadLoginHandler");
 			Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "Login"));
 			EngineHost.RunFrames(2);
 			Click("LoginScreen/TransferCodeButton");
@@ -354,7 +342,6 @@ namespace Game.Tests
 
 			// The next start has no news, so the daily spin is offered (the scene holds its prefab).
 			Restart();
-			RegisterBuildLoader();
 			DailyRewardController daily = EngineHost.NewPrefab("Daily").AddComponent<DailyRewardController>();
 			foreach(string screen in new[] { "spinScreen", "winScreen", "loseScreen", "bigWin" })
 			{
