@@ -232,6 +232,14 @@ namespace Host
 			screen.mManager.playerCount = Add<UILabel>(screen.mManager.transform, "PlayersOnline");
 			screen.mManager.gameObject.SetActive(false);
 			screen.newsWindow = Child(root.transform, "News", false);
+			DailyRewardController daily = EngineHost.NewPrefab("DailyReward").AddComponent<DailyRewardController>();
+			daily.spinScreen = Child(daily.transform, "Spin", false);
+			daily.winScreen = Child(daily.transform, "Win", false);
+			daily.loseScreen = Child(daily.transform, "Lose", false);
+			daily.bigWin = Child(daily.transform, "BigWin", false);
+			daily.winLabel = Add<UILabel>(daily.transform, "WinLabel");
+			daily.winSprite = Add<UISprite>(daily.transform, "WinSprite");
+			screen.dailyPrefab = daily.gameObject;
 		}
 
 		/// <summary>The popups and the loading cover that BBPopUpManager loads.</summary>

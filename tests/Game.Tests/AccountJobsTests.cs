@@ -340,19 +340,9 @@ namespace Game.Tests
 			Assert.True(EngineHost.RunUntil(() => BuildScreen.Instance.newsWindow.activeSelf, 5));
 			Assert.False(TutorialManager.Instance.panel.activeSelf);
 
-			// The next start has no news, so the daily spin is offered (the scene holds its prefab).
+			// The next start has no news, so the daily spin is offered.
 			Restart();
-			DailyRewardController daily = EngineHost.NewPrefab("Daily").AddComponent<DailyRewardController>();
-			foreach(string screen in new[] { "spinScreen", "winScreen", "loseScreen", "bigWin" })
-			{
-				EngineHost.Set(daily, screen, Scenes.Child(daily.transform, screen, false));
-			}
-			daily.winLabel = Scenes.Add<UILabel>(daily.transform, "WinLabel");
-			daily.winSprite = Scenes.Add<UISprite>(daily.transform, "WinSprite");
-			Action<string> hold = name => { if(name == "Build") BuildScreen.Instance.dailyPrefab = daily.gameObject; };
-			EngineHost.SceneLoaded += hold;
 			StartToBuild("Builder");
-			EngineHost.SceneLoaded -= hold;
 			Assert.True(EngineHost.RunUntil(() => UnityEngine.Object.FindObjectOfType<DailyRewardController>() != null, 5));
 			Assert.True(UnityEngine.Object.FindObjectOfType<DailyRewardController>().spinScreen.activeSelf);
 			Assert.False(BuildScreen.Instance.newsWindow.activeSelf);
