@@ -8,16 +8,16 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
-using NEventSystem;
-using NCodexScreen;
-using NFlurry;
 using NAimingAngle;
 using NBlockCharge;
 using NBlockCreator;
+using NBuildScreen;
+using NCodexScreen;
+using NEventSystem;
+using NFlurry;
 using NGridBlocks;
 using NGridBuilding;
 using NInGameDebugSettings;
-using NBuildScreen;
 using NMainMenuScreen;
 using NNetworkAccount;
 using NSceneLoader;
@@ -98,7 +98,7 @@ namespace Game.Tests
 
 		/// <summary>The managers that live through every scene; a new player logs in and gets the
 		/// server's game data.</summary>
-		NetworkAccount LogIn(string name = "player")
+		NetworkAccount LogIn()
 		{
 			NetworkAccount account = null;
 			EngineHost.Build(() =>
@@ -112,7 +112,7 @@ namespace Game.Tests
 				account = Add<NetworkAccount>(managers.transform, "User");
 			});
 			bool? created = null, loaded = null;
-			account.CreateAccount(name, "secret", ok => created = ok);
+			account.CreateAccount("player", "secret", ok => created = ok);
 			Assert.True(EngineHost.RunUntil(() => created == true));
 			GameDataManager.Instance().GetRemoteGamePlayData(() => loaded = true);
 			Assert.True(EngineHost.RunUntil(() => loaded == true));
