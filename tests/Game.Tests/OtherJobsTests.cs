@@ -331,13 +331,11 @@ namespace Game.Tests
 		// ---- J41: menus and scene changes ----
 
 		/// <summary>The start path as the host runs it, for a player past the tutorials: first
-		/// launch up to the build screen. Scene changes from there go through the BuildLoader scene.</summary>
+		/// launch up to the build screen.</summary>
 		static void StartToBuild()
 		{
 			foreach (string step in new[] { "TutorialBuildDone", "TutorialCraftStepDone", "TutorialPlayStepDone", "TutorialCraftLoadStepDone" })
 				PlayerPrefs.SetInt(step, 1);
-			PlayerPrefs.SetString("LastSpunTime", DateTime.UtcNow.ToString("MM/dd/yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
-			EngineHost.RegisterScene("BuildLoader", () => new GameObject("BuildLoader").AddComponent<BuildLoader>());
 			EngineHost.LoadScene("StartUp");
 			bool clicked = false;
 			Assert.True(EngineHost.RunUntil(() =>
@@ -349,14 +347,11 @@ namespace Game.Tests
 			EngineHost.RunSeconds(3);
 		}
 
-		/// <summary>Opens the build screen's menu with the back key, as the player does.</summary>
+		/// <summary>Opens the build screen's menu with its back button, as the player does.</summary>
 		static MenuManager OpenMenu()
 		{
 			MenuManager menu = BuildScreen.Instance.mManager;
-			menu.playerCount = Add<UILabel>(menu.transform, "PlayerCount");
-			Input.KeysDown.Add(KeyCode.Escape);
-			EngineHost.RunFrames(1);
-			Input.KeysDown.Clear();
+			UICamera.Click(Button(BuildScreen.Instance.transform, "Back", BuildScreen.Instance, "BackButton"), Vector2.zero);
 			EngineHost.RunSeconds(0.5f);
 			return menu;
 		}
