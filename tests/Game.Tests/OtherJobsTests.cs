@@ -127,8 +127,9 @@ namespace Game.Tests
 		UIProgressBar infoBar;
 		UITexture background;
 
-		/// <summary>The first scene holds the download manager, its progress bar and label and the
-		/// music manager it adds songs to; the next one a load-info label and a bundled texture.</summary>
+		/// <summary>The first scene holds the download manager, its progress bar and label, the
+		/// music manager it adds songs to and a bundled texture that waits for the downloads; the
+		/// next one a load-info label.</summary>
 		void DownloadScene()
 		{
 			EngineHost.RegisterScene("StartUp", () =>
@@ -144,14 +145,14 @@ namespace Game.Tests
 				GameObject bar = Child(manager.transform, "ProgressBar", false);
 				manager.progressBar = Child(bar.transform, "Fill").transform;
 				manager.progressLabel = progressLabel = Add<UILabel>(bar.transform, "Label");
+				background = Add<UITexture>(managers.transform, "Background");
+				background.gameObject.AddComponent<AssetBundledTexture>().textureName = "bg_castle";
 			});
 			EngineHost.RegisterScene("Login", () =>
 			{
 				AssetBundleLoadInfo info = new GameObject("LoadInfo").AddComponent<AssetBundleLoadInfo>();
 				info.infoLabel = infoLabel = Add<UILabel>(info.transform, "Label");
 				info.downloadProgressBar = infoBar = Add<UIProgressBar>(info.transform, "Bar");
-				background = new GameObject("Background").AddComponent<UITexture>();
-				background.gameObject.AddComponent<AssetBundledTexture>().textureName = "bg_castle";
 			});
 			EngineHost.LoadScene("StartUp");
 		}
@@ -175,8 +176,10 @@ namespace Game.Tests
 				Assert.Equal(new[] { "song_battle_1" }, music.CDNBattleSongs);
 				Assert.Equal(2, music.mxList.Count);
 				Assert.Same(manager.assets["bg_castle"], AssetBundleManager.Load("Textures/Backgrounds/bg_castle"));
+				Assert.IsType<TextAsset>(AssetBundleManager.Load("Txt/masterText_en-US"));
 				Assert.Equal("Loading...", progressLabel.text);
-				EngineHost.RunFrames(1);
+				Assert.Null(background.mainTexture);
+				EngineHost.RunFrames(4);
 				Assert.Same(manager.assets["bg_castle"], background.mainTexture);
 				Assert.Equal("Download Complete!", infoLabel.text);
 				Assert.Equal(manager.percentDownloaded, infoBar.value);
@@ -249,6 +252,9 @@ namespace Game.Tests
 					Assert.True(RunUntilAnswered(() => ga.Hits.Count == 12));
 					Assert.StartsWith("/collect?v=1&ul=English&t=event&sr=1280x720&an=Tower+Game&tid=UA-1-1&aid=&cid=device-0001&av=1.0"
 						+ "&ea=Event+MATCHMAKING_COMPLETE&ec=General&el=Unknown+user&qt=2500&z=", ga.Hits.Last());
+					EngineHost.Pause(true);
+					Assert.True(RunUntilAnswered(() => ga.Hits.Count == 13));
+					Assert.Contains("&ec=Session&ea=SessionEnd&sc=end", ga.Hits.Last());
 				}
 			}
 			finally { SystemInfo.operatingSystem = os; }
@@ -530,15 +536,16 @@ namespace Game.Tests
 			Assert.False(bird.introLabel.activeSelf);
 			Assert.Equal(300f, bird.thisBody.velocity.y);
 			Assert.True(EngineHost.RunUntil(() => bird.ScoreLabel.text == "1", 1));
-			Assert.True(obstacle.transform.localPosition.x <= -250);
+			Assert.True(EngineHost.RunUntil(() => bird.ScoreLabel.text == "2", 2));
+			Assert.InRange(obstacle.transform.localPosition.x, -272.5f, -250f);
 			Assert.True(bird.background.uvRect.x > 0);
 
 			bird.SendMessage("OnTriggerEnter", obstacle.crystal.GetComponent<Collider>());
 			Assert.False(obstacle.crystal.activeSelf);
 			bird.SendMessage("OnCollisionEnter", new Collision { gameObject = obstacle.gameObject });
 			Assert.True(FlappyControls.dead && bird.resetLabel.activeSelf && bird.highLabel.activeSelf);
-			Assert.Equal(1, PlayerPrefs.GetInt("FlappyScore"));
-			Assert.Equal("BEST: 1", bird.BestLabel.text);
+			Assert.Equal(2, PlayerPrefs.GetInt("FlappyScore"));
+			Assert.Equal("BEST: 2", bird.BestLabel.text);
 			Assert.True(EngineHost.RunUntil(() => account.GetCurrenceyBalance() == crystals + 1));
 			float x = obstacle.transform.localPosition.x;
 			EngineHost.RunFrames(2);
