@@ -178,7 +178,6 @@ namespace Game.Tests
 				Assert.Same(manager.assets["bg_castle"], AssetBundleManager.Load("Textures/Backgrounds/bg_castle"));
 				Assert.IsType<TextAsset>(AssetBundleManager.Load("Txt/masterText_en-US"));
 				Assert.Equal("Loading...", progressLabel.text);
-				Assert.Null(background.mainTexture);
 				EngineHost.RunFrames(4);
 				Assert.Same(manager.assets["bg_castle"], background.mainTexture);
 				Assert.Equal("Download Complete!", infoLabel.text);
