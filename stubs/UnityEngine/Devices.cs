@@ -72,7 +72,7 @@ namespace UnityEngine
 	{
 		public static int graphicsMemorySize { get; set; } = 1024;
 		public static int systemMemorySize { get; set; } = 4096;
-		public static string operatingSystem { get; set; } = "Linux";
+		public static string operatingSystem { get; set; } = System.Environment.OSVersion.VersionString;
 		public static string processorType { get; set; } = "x86_64";
 		public static int processorCount { get; set; } = System.Environment.ProcessorCount;
 		public static string graphicsDeviceName { get; set; } = "None";

@@ -13,6 +13,8 @@ namespace Game.Tests
 		{
 			EngineHost.Reset(DataFolder);
 			Host.Scenes.RegisterAll();
+			// A static of the game's that a new process starts without.
+			MenuManager.otherMenuOpen = false;
 		}
 
 		/// <summary>A new run of the player on the same data folder.</summary>
