@@ -16,43 +16,6 @@ namespace Game.Tests
 {
 	public class AccountJobsTests : GameTest
 	{
-		/// <summary>Starts the game as the host does and runs to the build screen: a saved login
-		/// (made here when a user is named) logs in, none makes a guest after the store notice.</summary>
-		static void StartToBuild(string user = null)
-		{
-			StartGame(user);
-			ToBuild();
-		}
-
-		static void StartGame(string user)
-		{
-			if(user != null)
-			{
-				HydraServer.AddPlayer(user, "secret");
-				HydraServer.SetOnline(user, false);
-				PlayerPrefs.SetInt("FirstLaunchCheck", 1);
-				PlayerPrefs.SetString("SavedUsername", user);
-				PlayerPrefs.SetString("SavedPassword", "secret");
-			}
-			EngineHost.LoadScene("StartUp");
-		}
-
-		static void ToBuild()
-		{
-			bool clicked = false;
-			Assert.True(EngineHost.RunUntil(() =>
-			{
-				GameObject ok = GameObject.Find("LoginScreen/StoreNoticeWindow/OkButton");
-				if(ok != null && ok.transform.parent.gameObject.activeSelf && !clicked)
-				{
-					clicked = true;
-					UICamera.Click(ok, Vector2.zero);
-				}
-				return Application.loadedLevelName == "Build";
-			}, 20));
-			EngineHost.RunSeconds(2);
-		}
-
 		/// <summary>The menu's settings panel with its labels and buttons, opened.</summary>
 		static SettingsController Settings()
 		{

@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using AgoraGames.Hydra;
 using UnityEngine;
+using Xunit;
 
 namespace Game.Tests
 {
@@ -15,6 +17,43 @@ namespace Game.Tests
 			Host.Scenes.RegisterAll();
 			// A static of the game's that a new process starts without.
 			MenuManager.otherMenuOpen = false;
+		}
+
+		/// <summary>Starts the game as the host does and runs to the build screen: a saved login
+		/// (made here when a user is named) logs in, none makes a guest after the store notice.</summary>
+		protected static void StartToBuild(string user = null)
+		{
+			StartGame(user);
+			ToBuild();
+		}
+
+		protected static void StartGame(string user)
+		{
+			if(user != null)
+			{
+				HydraServer.AddPlayer(user, "secret");
+				HydraServer.SetOnline(user, false);
+				PlayerPrefs.SetInt("FirstLaunchCheck", 1);
+				PlayerPrefs.SetString("SavedUsername", user);
+				PlayerPrefs.SetString("SavedPassword", "secret");
+			}
+			EngineHost.LoadScene("StartUp");
+		}
+
+		protected static void ToBuild()
+		{
+			bool clicked = false;
+			Assert.True(EngineHost.RunUntil(() =>
+			{
+				GameObject ok = GameObject.Find("LoginScreen/StoreNoticeWindow/OkButton");
+				if(ok != null && ok.transform.parent.gameObject.activeSelf && !clicked)
+				{
+					clicked = true;
+					UICamera.Click(ok, Vector2.zero);
+				}
+				return Application.loadedLevelName == "Build";
+			}, 20));
+			EngineHost.RunSeconds(2);
 		}
 
 		/// <summary>A new run of the player on the same data folder.</summary>

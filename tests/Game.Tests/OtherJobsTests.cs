@@ -337,19 +337,12 @@ namespace Game.Tests
 
 		/// <summary>The start path as the host runs it, for a player past the tutorials: first
 		/// launch up to the build screen.</summary>
-		static void StartToBuild()
+		static void PastTheTutorialsToBuild()
 		{
 			foreach (string step in new[] { "TutorialBuildDone", "TutorialCraftStepDone", "TutorialPlayStepDone", "TutorialCraftLoadStepDone" })
 				PlayerPrefs.SetInt(step, 1);
-			EngineHost.LoadScene("StartUp");
-			bool clicked = false;
-			Assert.True(EngineHost.RunUntil(() =>
-			{
-				GameObject ok = GameObject.Find("LoginScreen/StoreNoticeWindow/OkButton");
-				if (!clicked && ok != null && ok.activeInHierarchy) { clicked = true; UICamera.Click(ok, Vector2.zero); }
-				return Application.loadedLevelName == "Build";
-			}, 60));
-			EngineHost.RunSeconds(3);
+			StartToBuild();
+			EngineHost.RunSeconds(1);
 		}
 
 		/// <summary>Opens the build screen's menu with its back button, as the player does.</summary>
@@ -374,7 +367,7 @@ namespace Game.Tests
 				mainMenu = new GameObject("MenuController").AddComponent<MenuController>();
 				mainMenu.loadingScreen = loadingScreen = Child(mainMenu.transform, "Loading", false);
 			});
-			StartToBuild();
+			PastTheTutorialsToBuild();
 			GameObject cover = NorraRel.BBPopUpManager.Instance.controller.loadingWindow;
 			Assert.False(cover.activeSelf);
 
@@ -445,7 +438,7 @@ namespace Game.Tests
 		[Fact]
 		public void J42_settings_toggles_are_saved_and_shown_again_and_the_tabs_switch()
 		{
-			StartToBuild();
+			PastTheTutorialsToBuild();
 			MenuManager menu = OpenMenu();
 			menu.settingsPrefab = SettingsPrefab();
 			UICamera.Click(Button(menu.mainPanel.transform, "Settings", menu, "SettingsPressed"), Vector2.zero);

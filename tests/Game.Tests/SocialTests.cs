@@ -24,15 +24,7 @@ namespace Game.Tests
 		void OnBuild(int crystals = 0)
 		{
 			PlayerPrefs.SetInt("TutorialBuildDone", 1);
-			EngineHost.LoadScene("StartUp");
-			bool clicked = false;
-			Assert.True(EngineHost.RunUntil(() =>
-			{
-				GameObject ok = GameObject.Find("LoginScreen/StoreNoticeWindow/OkButton");
-				if (ok != null && !clicked) { clicked = true; UICamera.Click(ok, Vector2.zero); }
-				return Application.loadedLevelName == "Build";
-			}, 60));
-			EngineHost.RunSeconds(1);
+			StartToBuild();
 			root = GameObject.Find("BuildScreenUIRoot").transform;
 			menu = BuildScreen.Instance.mManager;
 			me = NetworkAccount.Instance.Username;
