@@ -1,0 +1,114 @@
+using System;
+using System.Collections.Generic;
+using NBuildScreen;
+using NBuildScreenUI;
+using NBlockDisguise;
+using NDisguiseButton;
+using NGridBlocks;
+using NGridBuilding;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>The build screen reached by the start path (a new guest, build tutorial done).</summary>
+	public class BuildScreenTests : GameTest
+	{
+		GridBuilding building;
+
+		/// <summary>Runs the start path to the Build scene; <paramref name="more"/> adds objects to it.</summary>
+		void ToBuild(Action more = null)
+		{
+			PlayerPrefs.SetInt("TutorialBuildDone", 1);
+			if (more != null) EngineHost.RegisterScene("Build", () => { Host.Scenes.Build(); more(); });
+			EngineHost.LoadScene("StartUp");
+			Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "Login", 5));
+			EngineHost.RunUntil(() => GameObject.Find("LoginScreen/StoreNoticeWindow/OkButton") != null, 5);
+			UICamera.Click(GameObject.Find("LoginScreen/StoreNoticeWindow/OkButton"), Vector2.zero);
+			Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "Build", 30));
+			EngineHost.RunFrames(2);
+			building = GridBuilding.PlayerBuilding;
+		}
+
+		/// <summary>Puts the pointer on the middle of a cell of the tower (12 by 18 cells of 64, camera pixel = unit).</summary>
+		static void Point(int x, int y)
+		{
+			Input.mousePosition = new Vector3((x + 0.5f - Host.Scenes.TowerWidth / 2f) * Host.Scenes.Cell + Screen.width / 2f,
+				(y + 0.5f - Host.Scenes.TowerHeight / 2f) * Host.Scenes.Cell + Screen.height / 2f, 0);
+		}
+
+		/// <summary>A toggle of the block bar that selects a block type (its id in the editor's lookup).</summary>
+		static UIToggle BlockToggle(Transform parent, int id)
+		{
+			UIToggle toggle = Host.Scenes.Add<UIToggle>(parent, "Block" + id);
+			toggle.group = 1;
+			OnButtonRadioHandler radio = toggle.gameObject.AddComponent<OnButtonRadioHandler>();
+			radio.valueID = id;
+			EventDelegate onChange = new EventDelegate(radio, "OnValueChange");
+			onChange.parameters[0].obj = toggle;
+			toggle.onChange.Add(onChange);
+			return toggle;
+		}
+
+		void Place(UIToggle toggle, int x, int y)
+		{
+			UICamera.Click(toggle.gameObject, Vector2.zero);
+			Point(x, y);
+			building.SendMessage("OnClick");
+			EngineHost.RunFrames(1);
+		}
+
+		[Fact]
+		public void J14_a_placed_core_opens_the_disguise_picker_and_a_pick_disguises_it()
+		{
+			UIToggle coreToggle = null;
+			GameObject picker = null, iron = null;
+			ToBuild(() =>
+			{
+				Transform ui = GameObject.Find("UI Root").transform;
+				coreToggle = BlockToggle(ui, 3);
+				CorePopup popup = Host.Scenes.Add<CorePopup>(ui, "CoreDisguise");
+				picker = Host.Scenes.Child(popup.transform, "Picker", false);
+				string[] sprites = { "Block_Core", "Block_Wood_CoreCover", "block_iron_P" };
+				for (int i = 0; i < sprites.Length; i++)
+				{
+					GameObject button = new GameObject(sprites[i]);
+					button.transform.SetParent(picker.transform, false);
+					button.AddComponent<UISprite>().spriteName = sprites[i];
+					DisguiseButton disguise = button.AddComponent<DisguiseButton>();
+					EngineHost.Set(disguise, "disguiseIndex", i);
+					EngineHost.Set(disguise, "corePopup", popup);
+					button.AddComponent<UIButton>().onClick.Add(new EventDelegate(disguise, "Press"));
+					iron = button;
+				}
+			});
+			Place(coreToggle, 1, 1);
+			Assert.Equal(EBlockType.CORE, building.GetBlock(1, 1).BlockType);
+			Assert.True(picker.activeSelf);
+
+			UICamera.Click(iron, Vector2.zero);
+			BlockDisguise core = building.GetBlock(1, 1).GetComponent<BlockDisguise>();
+			Assert.False(picker.activeSelf);
+			Assert.Equal(2, core.DisguiseIndex);
+			Assert.Equal("block_iron_P", core.DisguiseName);
+			Assert.Equal(2, building.GetCoreDisguise());
+
+			string saved = building.ToString();
+			Assert.EndsWith(",2", saved);
+			building.FromString(saved, false);
+			Assert.Equal(saved, building.ToString());
+			Assert.Equal(2, building.GetCoreDisguise());
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		[Fact]
+		public void Probe()
+		{
+			ToBuild();
+			EngineHost.RunSeconds(3);
+			Console.WriteLine(building.ToString() + " t=" + Time.time);
+			foreach (var e in EngineHost.Exceptions) Console.WriteLine(e);
+			Assert.Empty(EngineHost.Exceptions);
+		}
+	}
+}
