@@ -6,6 +6,8 @@ using NBlockDisguise;
 using NDisguiseButton;
 using NGridBlocks;
 using NGridBuilding;
+using NNetworkAccount;
+using NPlayButton;
 using UnityEngine;
 using Xunit;
 
@@ -54,7 +56,7 @@ namespace Game.Tests
 		{
 			UICamera.Click(toggle.gameObject, Vector2.zero);
 			Point(x, y);
-			building.SendMessage("OnClick");
+			UICamera.Click(building.gameObject, Input.mousePosition);
 			EngineHost.RunFrames(1);
 		}
 
@@ -98,6 +100,68 @@ namespace Game.Tests
 			building.FromString(saved, false);
 			Assert.Equal(saved, building.ToString());
 			Assert.Equal(2, building.GetCoreDisguise());
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		UIToggle coreToggle, woodToggle;
+		GameObject playPopup, invalidContainer, play, practice;
+		List<UILabel> failures;
+
+		/// <summary>The build screen's play button, its invalid-tower popup, and the play popup's practice button.</summary>
+		void PlayUI()
+		{
+			EngineHost.RegisterScene("BuildLoader", () => new GameObject("BuildLoader").AddComponent<BuildLoader>());
+			EngineHost.RegisterScene("Practice", () =>
+			{
+				var screen = new GameObject("PracticeScreen");
+				Camera camera = Host.Scenes.Add<Camera>(screen.transform, "Camera");
+				camera.gameObject.AddComponent<UICamera>();
+				EngineHost.Set(screen.AddComponent<NPracticeScreen.PracticeScreen>(), "targetCamera", camera.transform);
+			});
+			Transform root = GameObject.Find("UI Root").transform;
+			BuildScreenUI ui = root.GetComponentInChildren<BuildScreenUI>();
+			coreToggle = BlockToggle(root, 3);
+			woodToggle = BlockToggle(root, 1);
+			play = Host.Scenes.Button(root, "Play", ui, "ValidateTower");
+			invalidContainer = Host.Scenes.Child(root, "InvalidTower", false);
+			InvalidTowerPopup invalid = Host.Scenes.Add<InvalidTowerPopup>(invalidContainer.transform, "Popup");
+			failures = new List<UILabel> { Host.Scenes.Add<UILabel>(invalid.transform, "Failure0"), Host.Scenes.Add<UILabel>(invalid.transform, "Failure1") };
+			EngineHost.Set(invalid, "failureLabels", failures);
+			playPopup = Host.Scenes.Child(root, "PlayPopup", false);
+			PlayButton button = Host.Scenes.Add<PlayButton>(playPopup.transform, "Practice");
+			EngineHost.Set(button, "nextScene", "Practice");
+			button.gameObject.AddComponent<BoxCollider>();
+			button.gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(button, "Play"));
+			practice = button.gameObject;
+			EngineHost.Set(ui, "practiceButton", button);
+			EngineHost.Set(ui, "playPopup", playPopup);
+			EngineHost.Set(ui, "invalidPopupContainer", invalidContainer);
+			EngineHost.Set(ui, "invalidPopup", invalid);
+		}
+
+		[Fact]
+		public void J16_play_checks_the_tower_and_practice_takes_it_into_battle()
+		{
+			PlayerPrefs.SetInt("TutorialPlayStepDone", 1);
+			ToBuild(PlayUI);
+			UICamera.Click(play, Vector2.zero);
+			Assert.True(invalidContainer.activeSelf);
+			Assert.Equal(LocalizationController.Instance().LocalizedString("LOC_KEY_Warning_Core"), failures[0].text);
+			Assert.False(failures[1].gameObject.activeSelf);
+			Assert.False(playPopup.activeSelf);
+
+			invalidContainer.SetActive(false);
+			Place(coreToggle, 1, 0);
+			UICamera.Click(play, Vector2.zero);
+			Assert.False(invalidContainer.activeSelf);
+			Assert.True(playPopup.activeSelf);
+
+			string tower = building.ToString();
+			UICamera.Click(practice, Vector2.zero);
+			Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "Practice", 5));
+			Assert.Same(building, GridBuilding.PlayerBuilding);
+			Assert.Null(building.transform.parent);
+			Assert.Equal(tower, NetworkAccount.Instance.GetCurrentTowerSaveSlots(1)[0]);
 			Assert.Empty(EngineHost.Exceptions);
 		}
 
