@@ -5,6 +5,7 @@ using NBuildScreenUI;
 using NBlockDisguise;
 using NDisguiseButton;
 using NGridBlocks;
+using NBuildingLoader;
 using NGridBuilding;
 using NNetworkAccount;
 using NPlayButton;
@@ -162,6 +163,85 @@ namespace Game.Tests
 			Assert.Same(building, GridBuilding.PlayerBuilding);
 			Assert.Null(building.transform.parent);
 			Assert.Equal(tower, NetworkAccount.Instance.GetCurrentTowerSaveSlots(1)[0]);
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		/// <summary>An empty tower string with the given cells (x, y, block type id) and disguise 0.</summary>
+		static string Tower(params int[] cells)
+		{
+			string[] grid = new string[Host.Scenes.TowerWidth * Host.Scenes.TowerHeight + 1];
+			for (int i = 0; i < grid.Length; i++) grid[i] = i == grid.Length - 1 ? "0" : "-1";
+			for (int i = 0; i < cells.Length; i += 3) grid[cells[i] * Host.Scenes.TowerHeight + cells[i + 1]] = cells[i + 2].ToString();
+			return string.Join(",", grid);
+		}
+
+		/// <summary>The save and load popup: a carousel of slots (each unlocked slot previews its tower) and its buttons.</summary>
+		SaveSlotList SaveLoadPopup(Transform root, out GameObject popup)
+		{
+			GameObject unlocked = EngineHost.NewPrefab("UnlockedSaveSlots");
+			unlocked.AddComponent<SaveSlot>();
+			Host.Scenes.Add<UILabel>(unlocked.transform, "Name");
+			Host.Scenes.TowerPrefab().transform.SetParent(unlocked.transform, false);
+			EngineHost.RegisterPrefab("Prefabs/Tower/UnlockedSaveSlots", unlocked);
+			GameObject locked = EngineHost.NewPrefab("LockedSaveSlots");
+			locked.AddComponent<SaveSlot>();
+			Host.Scenes.Add<UILabel>(locked.transform, "Name");
+			EngineHost.RegisterPrefab("Prefabs/Tower/LockedSaveSlots", locked);
+
+			popup = Host.Scenes.Child(root, "SaveLoadPopup", false);
+			UIScrollView view = Host.Scenes.Add<UIScrollView>(popup.transform, "Slots");
+			view.gameObject.AddComponent<UIPanel>();
+			view.movement = UIScrollView.Movement.Horizontal;
+			view.gameObject.AddComponent<UICenterOnChild>();
+			SaveSlotList list = Host.Scenes.Add<SaveSlotList>(view.transform, "List");
+			list.gameObject.AddComponent<UICenterOnChild>();
+			EngineHost.Set(list, "saveButton", Host.Scenes.Add<UIButton>(popup.transform, "Save"));
+			EngineHost.Set(list, "unlockPopup", Host.Scenes.Child(popup.transform, "UnlockPopup", false));
+			EngineHost.Set(list, "purchaseSlotText", Host.Scenes.Add<UILabel>(popup.transform, "UnlockText"));
+			return list;
+		}
+
+		[Fact]
+		public void J18_quick_build_buys_the_missing_blocks_and_crystals_buy_a_save_slot()
+		{
+			SaveSlotList list = null;
+			GameObject popup = null, quickBuild = null, unlock = null;
+			ToBuild(() =>
+			{
+				list = SaveLoadPopup(GameObject.Find("UI Root").transform, out popup);
+				quickBuild = Host.Scenes.Button(popup.transform, "QuickBuild", list, "QuickBuild");
+				unlock = Host.Scenes.Button(popup.transform, "Unlock", list, "Unlock");
+			});
+			// A tower of three stone blocks (craftable, none in stock) round a core, kept in slot 1.
+			string stones = Tower(0, 0, 8, 1, 0, 2, 2, 0, 8, 1, 1, 8);
+			building.FromString(stones, false);
+			NetworkAccount.Instance.SaveTower(building, 1);
+			building.Clear();
+			NetworkAccount.Instance.AddCraftingResource(CraftingResources.Stone, 5);
+			int crystals = NetworkAccount.Instance.GetCurrenceyBalance();
+
+			popup.SetActive(true);
+			EngineHost.RunFrames(3);
+			SaveSlot centered = list.centerOnChild.centeredObject.GetComponent<SaveSlot>();
+			Assert.Equal("Tower 1", centered.GetComponentInChildren<UILabel>().text);
+			BuildingLoader loader = centered.GetComponentInChildren<BuildingLoader>();
+			Assert.Equal(3, loader.missingBlocks[EBlockType.STONE]);
+			Assert.Equal(1, loader.craftingCost);
+
+			UICamera.Click(quickBuild, Vector2.zero);
+			Assert.True(EngineHost.RunUntil(() => !popup.activeSelf, 5));
+			Assert.Equal(stones, building.ToString());
+			Assert.Equal(crystals - 1, NetworkAccount.Instance.GetCurrenceyBalance());
+			Assert.Equal(0, NetworkAccount.Instance.GetCurrentQtyOfCraftingResource(CraftingResources.Stone));
+			Assert.Equal(3, NetworkAccount.Instance.GetCurrentQtyOfPlaceableItem(PlaceableItems.Stone));
+
+			popup.SetActive(true);
+			UICamera.Click(unlock, Vector2.zero);
+			Assert.True(EngineHost.RunUntil(() => NetworkAccount.Instance.GetNumTowerSaveSlots() == 3, 5));
+			EngineHost.RunFrames(2);
+			Assert.Equal(crystals - 1 - 52, NetworkAccount.Instance.GetCurrenceyBalance());
+			Assert.Equal("Tower 2", list.centerOnChild.centeredObject.GetComponentInChildren<UILabel>().text);
+			Assert.Equal(4, list.transform.childCount);
 			Assert.Empty(EngineHost.Exceptions);
 		}
 
