@@ -85,9 +85,9 @@ public class DailyRewardController : MonoBehaviour
 			
 			bigWin.SetActive(false);
 
-			// The upper bound is exclusive, so any index of the bucket can be drawn. An empty
-			// bucket makes the lookup fail.
-			int randNum = NGUITools.RandomRange(0,GameDataManager.Instance().rewardBucket.Count);
+			// Both bounds are included, so the top is the last index. An empty bucket makes the
+			// lookup fail.
+			int randNum = NGUITools.RandomRange(0,GameDataManager.Instance().rewardBucket.Count - 1);
 			
 			if(GameDataManager.Instance().rewardBucket[randNum].itemType == RewardItems.Resource)
 			{

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using NBuildScreen;
 using NBuildScreenUI;
 using NBlockDisguise;
@@ -10,6 +11,8 @@ using NGridBuilding;
 using NNetworkAccount;
 using NPlayButton;
 using UnityEngine;
+using Object = UnityEngine.Object;
+using Random = UnityEngine.Random;
 using Xunit;
 
 namespace Game.Tests
@@ -243,6 +246,99 @@ namespace Game.Tests
 			Assert.Equal("Tower 2", list.centerOnChild.centeredObject.GetComponentInChildren<UILabel>().text);
 			Assert.Equal(4, list.transform.childCount);
 			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		/// <summary>The daily spin's prefab: spin, win and lose screens and the OK button.</summary>
+		static GameObject DailyPrefab()
+		{
+			GameObject daily = EngineHost.NewPrefab("DailyReward");
+			DailyRewardController drc = daily.AddComponent<DailyRewardController>();
+			drc.spinScreen = Host.Scenes.Child(daily.transform, "Spin");
+			drc.winScreen = Host.Scenes.Child(daily.transform, "Win", false);
+			drc.loseScreen = Host.Scenes.Child(daily.transform, "Lose", false);
+			drc.bigWin = Host.Scenes.Child(drc.winScreen.transform, "BigWin", false);
+			drc.winLabel = Host.Scenes.Add<UILabel>(drc.winScreen.transform, "Prize");
+			drc.winSprite = Host.Scenes.Add<UISprite>(daily.transform, "Alchemist");
+			Host.Scenes.Button(daily.transform, "Ok", drc, "OkayButton");
+			return daily;
+		}
+
+		/// <summary>Runs the start path with the tutorials done, a daily spin prefab and a news page in the news window.</summary>
+		BBWebViewController NewsScreen()
+		{
+			BBWebViewController web = null;
+			PlayerPrefs.SetInt("TutorialCraftStepDone", 1);
+			ToBuild(() =>
+			{
+				BuildScreen screen = GameObject.Find("UI Root/BuildScreen").GetComponent<BuildScreen>();
+				screen.dailyPrefab = DailyPrefab();
+				web = screen.newsWindow.AddComponent<BBWebViewController>();
+				web.newsHolder = Host.Scenes.Child(screen.newsWindow.transform, "NewsHolder", false);
+				Host.Scenes.Button(screen.newsWindow.transform, "Page", web, "LoadWebView");
+				Host.Scenes.Button(screen.newsWindow.transform, "Close", web, "CloseButton");
+			});
+			return web;
+		}
+
+		static DailyRewardController Daily() { return Object.FindObjectOfType<DailyRewardController>(); }
+
+		[Fact]
+		public void J19_new_news_shows_once_and_closing_it_offers_the_daily_spin()
+		{
+			BBWebViewController web = NewsScreen();
+			EngineHost.RunSeconds(1);
+			Assert.True(web.gameObject.activeSelf);
+			Assert.Equal(1, PlayerPrefs.GetInt("NewsCount"));
+
+			UICamera.Click(GameObject.Find("UI Root/News/Page"), Vector2.zero);
+			EngineHost.RunFrames(2);
+			Assert.False(web.newsHolder.activeSelf);
+			Assert.Null(Daily());
+			UICamera.Click(GameObject.Find("UI Root/News/Close"), Vector2.zero);
+			DailyRewardController daily = Daily();
+			Assert.True(daily.spinScreen.activeSelf);
+			Assert.Same(BuildScreenUI.Instance.transform, daily.transform.parent);
+
+			int crystals = NetworkAccount.Instance.GetCurrenceyBalance(), wood = NetworkAccount.Instance.GetCurrentQtyOfCraftingResource(CraftingResources.Wood);
+			GameObject ok = daily.transform.Find("Ok").gameObject;
+			UICamera.Click(ok, Vector2.zero);
+			Assert.True(daily.winScreen.activeSelf);
+			Assert.False(daily.spinScreen.activeSelf);
+			EngineHost.RunUntil(() => NetworkAccount.Instance.GetCurrenceyBalance() != crystals || NetworkAccount.Instance.GetCurrentQtyOfCraftingResource(CraftingResources.Wood) != wood, 3);
+			string prize = NetworkAccount.Instance.GetCurrenceyBalance() > crystals
+				? "[555555]" + (NetworkAccount.Instance.GetCurrenceyBalance() - crystals) + "[-] crystal!"
+				: "[555555]" + (NetworkAccount.Instance.GetCurrentQtyOfCraftingResource(CraftingResources.Wood) - wood) + "[-] of each resource!";
+			Assert.Equal(prize, daily.winLabel.text);
+			UICamera.Click(ok, Vector2.zero);
+			Assert.False(daily.gameObject.activeSelf);
+
+			// A later run of the player (the engine writes the prefs on quit): no news again, and the spin waits 16 hours.
+			PlayerPrefs.Save();
+			Restart();
+			NewsScreen();
+			EngineHost.RunSeconds(4);
+			Assert.False(GameObject.Find("UI Root/BuildScreen").GetComponent<BuildScreen>().newsWindow.activeSelf);
+			Assert.Null(Daily());
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		[Fact]
+		public void J19_every_spin_draws_a_reward_of_the_bucket()
+		{
+			ToBuild();
+			DailyRewardController daily = ((GameObject)Object.Instantiate(DailyPrefab())).GetComponent<DailyRewardController>();
+			GameObject ok = daily.transform.Find("Ok").gameObject;
+			Random.InitState(7);
+			var prizes = new HashSet<string>();
+			for (int i = 0; i < 60; i++)
+			{
+				daily.gameObject.SetActive(true);
+				daily.Init();
+				UICamera.Click(ok, Vector2.zero);
+				prizes.Add(daily.winLabel.text);
+			}
+			Assert.Empty(EngineHost.Exceptions);
+			Assert.Equal(new[] { "[555555]10[-] of each resource!", "[555555]25[-] crystal!", "[555555]5[-] crystal!" }, prizes.OrderBy(p => p));
 		}
 
 		[Fact]
