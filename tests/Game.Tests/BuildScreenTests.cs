@@ -10,6 +10,7 @@ using NBuildingLoader;
 using NGridBuilding;
 using NNetworkAccount;
 using NPlayButton;
+using NorraRel;
 using UnityEngine;
 using Object = UnityEngine.Object;
 using Random = UnityEngine.Random;
@@ -339,6 +340,67 @@ namespace Game.Tests
 			}
 			Assert.Empty(EngineHost.Exceptions);
 			Assert.Equal(new[] { "[555555]10[-] of each resource!", "[555555]25[-] crystal!", "[555555]5[-] crystal!" }, prizes.OrderBy(p => p));
+		}
+
+		[Fact]
+		public void J49_the_loading_cover_comes_and_goes_and_a_message_asks_and_answers()
+		{
+			ToBuild();
+			BBPopUpUIController popup = BBPopUpManager.Instance.controller;
+			EngineHost.RunSeconds(2);
+			Assert.False(popup.loadingWindow.activeSelf);
+			BBPopUpManager.Instance.ShowLoading("Loading");
+			Assert.True(popup.loadingWindow.activeInHierarchy && popup.loadingWindow2.activeInHierarchy);
+			Assert.Equal("Loading", popup.loadingLabel.text);
+			string[] looks = { "block_iron_P", "block_brass_P", "block_gold_P", "Block_Wood_CoreCover", "block_lead_P" };
+			Assert.Contains(popup.loadingBlocks[0].spriteName, looks);
+			BBPopUpManager.Instance.HideLoading();
+			EngineHost.RunSeconds(1.45f);
+			Assert.True(popup.loadingWindow.activeSelf);
+			Assert.Equal(-1100, popup.loadingWindow.transform.localPosition.x, 1);
+			EngineHost.RunSeconds(0.1f);
+			Assert.False(popup.loadingWindow.activeSelf || popup.loadingWindow2.activeSelf);
+
+			string answer = null;
+			BBPopUpManager.Instance.ShowMessage("Load this tower?", () => answer = "yes", () => answer = "no");
+			Assert.True(popup.quickMessageWindow.activeInHierarchy);
+			Assert.Equal("Load this tower?", popup.messageText.text);
+			Assert.True(popup.acceptBtn.activeSelf && popup.declineBtn.activeSelf);
+			Assert.False(popup.acceptSingleBtn.activeSelf);
+			EngineHost.RunSeconds(0.6f);
+			Assert.Equal(30, popup.quickMessageWindow.transform.localPosition.y, 1);
+			UICamera.Click(popup.declineBtn, Vector2.zero);
+			Assert.Equal("no", answer);
+			EngineHost.RunSeconds(0.6f);
+			Assert.False(BBPopUpManager.Instance.isPopupVisable());
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		[Fact]
+		public void J49_a_message_without_buttons_hides_itself_and_a_busy_popup_retries_the_next()
+		{
+			ToBuild();
+			BBPopUpUIController popup = BBPopUpManager.Instance.controller;
+			BBPopUpManager.Instance.ShowMessage("Poor connection");
+			BBPopUpManager.Instance.ShowMessage("dropped while the first hides itself", () => { });
+			Assert.Equal("Poor connection", popup.messageText.text);
+			Assert.False(popup.acceptBtn.activeSelf || popup.declineBtn.activeSelf || popup.acceptSingleBtn.activeSelf);
+			EngineHost.RunSeconds(3.9f);
+			Assert.True(popup.quickMessageWindow.activeInHierarchy);
+			EngineHost.RunSeconds(0.7f);
+			Assert.False(popup.gameObject.activeSelf);
+
+			bool ok = false;
+			BBPopUpManager.Instance.ShowMessage("First", () => { });
+			BBPopUpManager.Instance.ShowMessage("Second", () => ok = true);
+			Assert.Equal("First", popup.messageText.text);
+			UICamera.Click(popup.acceptSingleBtn, Vector2.zero);
+			EngineHost.RunSeconds(2.1f);
+			Assert.Equal("Second", popup.messageText.text);
+			Assert.True(popup.acceptSingleBtn.activeSelf);
+			UICamera.Click(popup.acceptSingleBtn, Vector2.zero);
+			Assert.True(ok);
+			Assert.Empty(EngineHost.Exceptions);
 		}
 
 		[Fact]
