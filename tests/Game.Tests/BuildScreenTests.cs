@@ -10,6 +10,12 @@ using NBuildingLoader;
 using NGridBuilding;
 using NNetworkAccount;
 using NPlayButton;
+using NCameraDragHandler;
+using NBuildingMirror;
+using NDiscreteUICameraZoomer;
+using NGridInput;
+using NPinchInput;
+using NUtilities;
 using NorraRel;
 using UnityEngine;
 using Object = UnityEngine.Object;
@@ -27,6 +33,7 @@ namespace Game.Tests
 		void ToBuild(Action more = null)
 		{
 			PlayerPrefs.SetInt("TutorialBuildDone", 1);
+			Input.Touches.Clear();
 			if (more != null) EngineHost.RegisterScene("Build", () => { Host.Scenes.Build(); more(); });
 			EngineHost.LoadScene("StartUp");
 			Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "Login", 5));
@@ -400,6 +407,111 @@ namespace Game.Tests
 			Assert.True(popup.acceptSingleBtn.activeSelf);
 			UICamera.Click(popup.acceptSingleBtn, Vector2.zero);
 			Assert.True(ok);
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		CameraDragHandler drag;
+		UIWidget bounds;
+		BuildingMirror minimap;
+
+		/// <summary>The build camera's drag screen (bounds 400 by 600, sized per zoom level), the tower's
+		/// zoom levels and pinch input, and the minimap that mirrors the tower and frames the camera.</summary>
+		void CameraUI()
+		{
+			Transform root = GameObject.Find("UI Root").transform;
+			BuildScreen screen = root.GetComponentInChildren<BuildScreen>();
+			UISprite dragScreen = Host.Scenes.Add<UISprite>(root, "CameraDragScreen");
+			bounds = Host.Scenes.Add<UIWidget>(root, "CameraBounds");
+			bounds.width = 400;
+			bounds.height = 600;
+			drag = dragScreen.gameObject.AddComponent<CameraDragHandler>();
+			EngineHost.Set(drag, "cameraBounds", bounds);
+			WidgetResizer resizer = dragScreen.gameObject.AddComponent<WidgetResizer>();
+			EngineHost.Set(resizer, "sizes", new List<IntVector2> { new IntVector2(400, 600), new IntVector2(200, 600), new IntVector2(0, 0) });
+			EngineHost.Set(resizer, "positions", new List<Vector3>());
+			resizer.TargetWidget = bounds;
+			EngineHost.Set(screen, "cameraDragScreen", dragScreen);
+
+			GameObject tower = Host.Scenes.TowerPrefab();
+			EngineHost.Set(tower.AddComponent<DiscreteUICameraZoomer>(), "zoomLevels", new List<float> { -700, -1000, -1400 });
+			EngineHost.Set(tower.AddComponent<PinchInput>(), "pinchWindow", 10f);
+			EngineHost.Set(tower.GetComponent<GridInput>(), "pinchInput", tower.GetComponent<PinchInput>());
+			EngineHost.Set(screen, "towerPrefab", tower);
+
+			GameObject frame = Host.Scenes.Child(root, "Minimap");
+			GameObject mirror = (GameObject)Object.Instantiate(Host.Scenes.TowerPrefab());
+			mirror.transform.SetParent(frame.transform, false);
+			mirror.GetComponent<BuildingLoader>().enabled = false;
+			minimap = mirror.AddComponent<BuildingMirror>();
+			var lines = new LineRenderer[4];
+			for (int i = 0; i < 4; i++) lines[i] = Host.Scenes.Add<LineRenderer>(frame.transform, "Locator" + i);
+			EngineHost.Set(minimap, "locator", lines);
+			EngineHost.Set(minimap, "locatorTransform", root.Find("Camera"));
+			EngineHost.Set(minimap, "locatorBaseWidth", 0.1f);
+			EngineHost.Set(minimap, "locatorBaseHeight", 0.2f);
+			UIWidget map = Host.Scenes.Add<UIWidget>(frame.transform, "MapBounds");
+			map.width = 120;
+			map.height = 180;
+			EngineHost.Set(minimap, "minimapBounds", map);
+			EngineHost.Set(minimap, "cameraHandler", drag);
+			EngineHost.Set(root.GetComponentInChildren<BuildScreenUI>(), "minimap", minimap);
+			// NGUI handles the mouse every frame, which sets the event camera before any click.
+			UICamera.currentCamera = root.Find("Camera").GetComponent<Camera>();
+		}
+
+		/// <summary>Two fingers across the middle of the screen, a distance apart, for a frame.</summary>
+		static void Fingers(float apart)
+		{
+			Input.Touches.Clear();
+			Input.Touches.Add(new Touch { fingerId = 0, position = new Vector2(640 - apart / 2, 360) });
+			Input.Touches.Add(new Touch { fingerId = 1, position = new Vector2(640 + apart / 2, 360) });
+			EngineHost.RunFrames(1);
+		}
+
+		[Fact]
+		public void J15_a_drag_pans_the_camera_a_scroll_zooms_it_and_the_minimap_follows()
+		{
+			ToBuild(CameraUI);
+			Transform camera = GameObject.Find("UI Root/Camera").transform;
+			UIToggle wood = BlockToggle(GameObject.Find("UI Root").transform, 1);
+			EngineHost.RunFrames(1);
+			Place(wood, 2, 0);
+			GridBuilding mirrored = minimap.GetComponent<GridBuilding>();
+			Assert.Equal(EBlockType.WOOD, mirrored.GetBlock(2, 0).BlockType);
+
+			Point(6, 9);
+			Vector2 from = Input.mousePosition;
+			UICamera.Press(building.gameObject, true, from);
+			Input.mousePosition = from + new Vector2(150, 0);
+			UICamera.Drag(Input.mousePosition);
+			UICamera.Press(building.gameObject, false, Input.mousePosition);
+			EngineHost.RunFrames(1);
+			Assert.Equal(-150, camera.localPosition.x, 1);
+			LineRenderer locator = minimap.transform.parent.Find("Locator0").GetComponent<LineRenderer>();
+			Assert.Equal(-60 + 120 * 50 / 400f, locator.transform.localPosition.x, 1);
+
+			// Two fingers on the tower, 200 apart, pinch to 100, then 20, then spread to 200.
+			Fingers(200);
+			UICamera.Press(building.gameObject, true, new Vector2(640, 360));
+			EngineHost.RunFrames(1);
+			Fingers(100);
+			Assert.Equal(-1000, camera.localPosition.z);
+			Assert.Equal(200, bounds.width);
+			Assert.Equal(-100, camera.localPosition.x, 1);
+			Assert.False(drag.ScrollHorizontally);
+			Assert.True(drag.ScrollVertically);
+			EngineHost.RunFrames(1);
+			Assert.Equal(1000 * 0.2f, locator.Positions[0].y, 1);
+
+			Fingers(20);
+			Assert.Equal(-1400, camera.localPosition.z);
+			Assert.InRange(camera.localPosition.x, -1, 1);
+			Assert.False(drag.ScrollVertically);
+			Fingers(200);
+			Assert.Equal(-1000, camera.localPosition.z);
+			Assert.True(drag.ScrollVertically);
+			Input.Touches.Clear();
+			UICamera.Press(building.gameObject, false, new Vector2(640, 360));
 			Assert.Empty(EngineHost.Exceptions);
 		}
 
