@@ -15,6 +15,7 @@ using NBuildingMirror;
 using NDiscreteUICameraZoomer;
 using NGridInput;
 using NPinchInput;
+using NPinchInputZMover;
 using NUtilities;
 using NorraRel;
 using UnityEngine;
@@ -34,6 +35,7 @@ namespace Game.Tests
 		{
 			PlayerPrefs.SetInt("TutorialBuildDone", 1);
 			Input.Touches.Clear();
+			Input.MouseButtons.Clear();
 			if (more != null) EngineHost.RegisterScene("Build", () => { Host.Scenes.Build(); more(); });
 			EngineHost.LoadScene("StartUp");
 			Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "Login", 5));
@@ -512,6 +514,92 @@ namespace Game.Tests
 			Assert.True(drag.ScrollVertically);
 			Input.Touches.Clear();
 			UICamera.Press(building.gameObject, false, new Vector2(640, 360));
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		[Fact]
+		public void J15_a_zoomed_out_camera_does_not_drag_until_a_pinch_zooms_it_in()
+		{
+			PinchInputZMover zoom = null;
+			GameObject pinchArea = null, playPopup = null;
+			ToBuild(() =>
+			{
+				CameraUI();
+				Transform root = GameObject.Find("UI Root").transform;
+				BuildScreenUI ui = root.GetComponentInChildren<BuildScreenUI>();
+				ui.saveLoadPopup = Host.Scenes.Child(root, "SaveLoad", false);
+				ui.playPopup = playPopup = Host.Scenes.Child(root, "PlayPopup", false);
+				ui.coreDisguisePanel = Host.Scenes.Child(root, "CoreDisguise", false);
+				ui.infoPopupContainer = Host.Scenes.Child(root, "Info", false);
+				Host.Scenes.Add<FFIAPManager>(root, "Store").storeWindow = Host.Scenes.Child(root, "StoreWindow", false);
+				zoom = root.Find("Camera").gameObject.AddComponent<PinchInputZMover>();
+				EngineHost.Set(zoom, "minCameraZ", -1000f);
+				EngineHost.Set(zoom, "maxCameraZ", -200f);
+				EngineHost.Set(zoom, "zoomRate", 1f);
+				EngineHost.Set(zoom, "cameraBounds", bounds);
+				EngineHost.Set(zoom, "cameraDragHandler", drag);
+				pinchArea = Host.Scenes.Add<PinchInput>(root, "PinchArea").gameObject;
+			});
+			EngineHost.RunSeconds(0.1f);
+			Transform camera = zoom.transform;
+			Assert.Equal(new Vector3(0, 0, -1000), camera.localPosition);
+			Assert.Equal(2, bounds.width);
+
+			Point(6, 9);
+			UICamera.Press(building.gameObject, true, Input.mousePosition);
+			UICamera.Drag(Input.mousePosition + new Vector3(100, 0));
+			UICamera.Press(building.gameObject, false, Input.mousePosition);
+			Assert.Equal(0, camera.localPosition.x);
+
+			playPopup.SetActive(true);
+			UICamera.Scroll(pinchArea, 400, Vector2.zero);
+			Assert.Equal(-1000, camera.localPosition.z);
+			playPopup.SetActive(false);
+			UICamera.Scroll(pinchArea, 400, Vector2.zero);
+			Assert.Equal(-600, camera.localPosition.z);
+			Assert.Equal(200, bounds.width);
+			Assert.Equal(300, bounds.height);
+
+			Point(6, 9);
+			UICamera.Press(building.gameObject, true, Input.mousePosition);
+			UICamera.Drag(Input.mousePosition + new Vector3(-150, 0));
+			UICamera.Press(building.gameObject, false, Input.mousePosition);
+			Assert.Equal(100, camera.localPosition.x, 1);
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		[Fact]
+		public void J15_holding_the_eraser_shows_the_brush_minimap_until_release()
+		{
+			CameraFollow follow = null;
+			ToBuild(() =>
+			{
+				Transform root = GameObject.Find("UI Root").transform;
+				GameObject map = Host.Scenes.Child(root, "BrushMinimap", false);
+				map.AddComponent<MiniMapScaler>();
+				follow = Host.Scenes.Add<CameraFollow>(root, "MinimapCamera");
+				follow.gameObject.AddComponent<Camera>();
+				follow.minimap = map;
+				follow.cam = root.Find("Camera").GetComponent<Camera>();
+			});
+			Assert.Equal(0.51f, follow.GetComponent<Camera>().orthographicSize);
+
+			Point(6, 9);
+			Input.MouseButtons.Add(0);
+			UICamera.Press(building.gameObject, true, Input.mousePosition);
+			EngineHost.RunFrames(5);
+			Assert.False(follow.minimap.activeSelf);
+			EngineHost.RunSeconds(1);
+			Assert.True(CameraFollow.isVisible);
+			Assert.True(follow.minimap.activeSelf);
+			EngineHost.RunFrames(1);
+			Assert.Equal(new Vector3(0.8f, 0.8f, 0.8f), follow.minimap.transform.localScale);
+
+			Input.MouseButtons.Clear();
+			UICamera.Press(building.gameObject, false, Input.mousePosition);
+			EngineHost.RunFrames(1);
+			Assert.False(follow.minimap.activeSelf);
+			Assert.False(CameraFollow.isVisible);
 			Assert.Empty(EngineHost.Exceptions);
 		}
 
