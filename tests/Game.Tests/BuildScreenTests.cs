@@ -13,6 +13,8 @@ using NPlayButton;
 using NCameraDragHandler;
 using NBuildingMirror;
 using NDiscreteUICameraZoomer;
+using NEventSystem;
+using NGridCameraDragger;
 using NGridInput;
 using NPinchInput;
 using NPinchInputZMover;
@@ -600,6 +602,47 @@ namespace Game.Tests
 			EngineHost.RunFrames(1);
 			Assert.False(follow.minimap.activeSelf);
 			Assert.False(CameraFollow.isVisible);
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		[Fact]
+		public void J15_in_battle_a_grid_drag_pans_the_camera_except_while_aiming()
+		{
+			Transform camera = null;
+			GameObject tower = null;
+			EngineHost.Build(() =>
+			{
+				new GameObject("GameDataManager").AddComponent<GameDataManager>();
+				var root = new GameObject("UI Root");
+				camera = Host.Scenes.Add<Camera>(root.transform, "Camera").transform;
+				camera.gameObject.AddComponent<UICamera>();
+				camera.GetComponent<Camera>().orthographicSize = Screen.height / 2f;
+				UIWidget area = Host.Scenes.Add<UIWidget>(root.transform, "CameraBounds");
+				area.width = 1000;
+				area.height = 1000;
+				CameraDragHandler handler = Host.Scenes.Add<CameraDragHandler>(root.transform, "DragScreen");
+				EngineHost.Set(handler, "cameraBounds", area);
+				GameObject prefab = Host.Scenes.TowerPrefab();
+				EngineHost.Set(prefab.AddComponent<GridCameraDragger>(), "cameraDrag", handler);
+				tower = (GameObject)Object.Instantiate(prefab);
+				tower.transform.SetParent(root.transform, false);
+			});
+			EngineHost.RunFrames(1);
+			Action dragBy = () =>
+			{
+				Point(6, 9);
+				UICamera.Press(tower, true, Input.mousePosition);
+				UICamera.Drag(Input.mousePosition + new Vector3(100, 0));
+				UICamera.Press(tower, false, Input.mousePosition);
+			};
+			dragBy();
+			Assert.Equal(-100, camera.localPosition.x, 1);
+			tower.GetComponent<EventSystem>().Fire(tower, EEventType.AIMING_START);
+			dragBy();
+			Assert.Equal(-100, camera.localPosition.x, 1);
+			tower.GetComponent<EventSystem>().Fire(tower, EEventType.AIMING_STOP);
+			dragBy();
+			Assert.Equal(-200, camera.localPosition.x, 1);
 			Assert.Empty(EngineHost.Exceptions);
 		}
 
