@@ -6,6 +6,8 @@ using NBuildScreenUI;
 using NBlockDisguise;
 using NDisguiseButton;
 using NGridBlocks;
+using NBlockConnection;
+using NBlockCreator;
 using NBuildingLoader;
 using NGridBuilding;
 using NNetworkAccount;
@@ -643,6 +645,44 @@ namespace Game.Tests
 			tower.GetComponent<EventSystem>().Fire(tower, EEventType.AIMING_STOP);
 			dragBy();
 			Assert.Equal(-200, camera.localPosition.x, 1);
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		[Fact]
+		public void J16_a_floating_block_fails_the_check_and_the_first_play_goes_straight_to_practice()
+		{
+			ToBuild(() =>
+			{
+				PlayUI();
+				// Blocks that know whether they rest on the ground, as the game's block prefabs do.
+				GameObject tower = Host.Scenes.TowerPrefab(), vis = EngineHost.NewPrefab("Vis");
+				vis.AddComponent<UIWidget>();
+				var prefabs = new List<BlockCreationPrefabs>();
+				foreach (EBlockType type in Enum.GetValues(typeof(EBlockType)))
+				{
+					GameObject block = Host.Scenes.BlockPrefab(type);
+					block.AddComponent<BlockConnection>();
+					var entry = new BlockCreationPrefabs();
+					EngineHost.Set(entry, "blockPrefab", block);
+					EngineHost.Set(entry, "blockVisualizationPrefab", vis);
+					prefabs.Add(entry);
+				}
+				EngineHost.Set(tower.GetComponent<BlockCreator>(), "prefabs", prefabs);
+				EngineHost.Set(GameObject.Find("UI Root").GetComponentInChildren<BuildScreen>(), "towerPrefab", tower);
+			});
+			Place(woodToggle, 1, 1);
+			UICamera.Click(play, Vector2.zero);
+			Assert.Equal(LocalizationController.Instance().LocalizedString("LOC_KEY_Warning_Base"), failures[0].text);
+			Assert.Equal(LocalizationController.Instance().LocalizedString("LOC_KEY_Warning_Core"), failures[1].text);
+			Assert.NotEqual(failures[0].text, failures[1].text);
+
+			invalidContainer.SetActive(false);
+			Place(coreToggle, 1, 0);
+			UICamera.Click(play, Vector2.zero);
+			Assert.False(invalidContainer.activeSelf || playPopup.activeSelf);
+			Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "Practice", 5));
+			Assert.Equal(building.ToString(), NetworkAccount.Instance.GetCurrentTowerSaveSlots(1)[0]);
+			Assert.Null(NetworkAccount.Instance.customMatch);
 			Assert.Empty(EngineHost.Exceptions);
 		}
 
