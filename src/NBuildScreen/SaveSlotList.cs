@@ -196,7 +196,7 @@ namespace NBuildScreen {
 		/// then reload. Each step runs in the previous step's callback.
 		/// </summary>
 		public void QuickBuild() {
-			if( selectedLoader && selectedLoader.craftingCost <= NetworkAccount.Instance.GetCurrenceyBalance() ) {
+			if( selectedLoader && selectedLoader.craftingCost >= 0 && selectedLoader.craftingCost <= NetworkAccount.Instance.GetCurrenceyBalance() ) {
 				
 				Dictionary<string, string> flurryParams = new Dictionary<string, string>( );
 				flurryParams.Add( "Cost", selectedLoader.craftingCost.ToString() );

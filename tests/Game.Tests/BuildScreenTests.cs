@@ -687,6 +687,47 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void J18_without_the_resources_quick_build_buys_nothing_and_without_the_crystals_unlock_opens_the_store()
+		{
+			SaveSlotList list = null;
+			GameObject popup = null, quickBuild = null, unlock = null, store = null;
+			ToBuild(() =>
+			{
+				Transform root = GameObject.Find("UI Root").transform;
+				list = SaveLoadPopup(root, out popup);
+				quickBuild = Host.Scenes.Button(popup.transform, "QuickBuild", list, "QuickBuild");
+				unlock = Host.Scenes.Button(popup.transform, "Unlock", list, "Unlock");
+				FFIAPManager shop = Host.Scenes.Add<FFIAPManager>(root, "Store");
+				shop.storeWindow = store = Host.Scenes.Child(root, "StoreWindow", false);
+				shop.clickCatcher = Host.Scenes.Child(root, "ClickCatcher", false);
+				shop.currencyBalanceLabel = Host.Scenes.Add<UILabel>(root, "Balance");
+				shop.grid = Host.Scenes.Child(shop.storeWindow.transform, "Grid", false);
+			});
+			building.FromString(Tower(1, 0, 2, 1, 1, 8), false);
+			NetworkAccount.Instance.SaveTower(building, 1);
+			building.Clear();
+			NetworkAccount.Instance.AddCurrencey(10 - NetworkAccount.Instance.GetCurrenceyBalance());
+			popup.SetActive(true);
+			EngineHost.RunFrames(3);
+			Assert.Equal(-1, list.centerOnChild.centeredObject.GetComponentInChildren<BuildingLoader>().craftingCost);
+
+			UICamera.Click(quickBuild, Vector2.zero);
+			EngineHost.RunFrames(3);
+			Assert.True(popup.activeSelf);
+			Assert.Equal(10, NetworkAccount.Instance.GetCurrenceyBalance());
+			Assert.Equal(0, NetworkAccount.Instance.GetCurrentQtyOfPlaceableItem(PlaceableItems.Stone));
+			Assert.Equal(0, NetworkAccount.Instance.GetCurrentQtyOfCraftingResource(CraftingResources.Stone));
+
+			UICamera.Click(unlock, Vector2.zero);
+			EngineHost.RunFrames(3);
+			Assert.True(store.activeSelf);
+			Assert.Equal(2, NetworkAccount.Instance.GetNumTowerSaveSlots());
+			Assert.Equal(10, NetworkAccount.Instance.GetCurrenceyBalance());
+			Assert.Equal("10", GameObject.Find("UI Root/Balance").GetComponent<UILabel>().text);
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		[Fact]
 		public void Probe()
 		{
 			ToBuild();
