@@ -18,6 +18,7 @@ using NDiscreteUICameraZoomer;
 using NEventSystem;
 using NGridCameraDragger;
 using NGridInput;
+using NSharedVisualization;
 using NPinchInput;
 using NPinchInputZMover;
 using NUtilities;
@@ -648,6 +649,25 @@ namespace Game.Tests
 			Assert.Empty(EngineHost.Exceptions);
 		}
 
+		/// <summary>The host's tower prefab with more on each block prefab, and sprites on the block visualizations.</summary>
+		static GameObject TowerPrefab(Action<GameObject> eachBlock)
+		{
+			GameObject tower = Host.Scenes.TowerPrefab(), vis = EngineHost.NewPrefab("Vis");
+			vis.AddComponent<UISprite>();
+			var prefabs = new List<BlockCreationPrefabs>();
+			foreach (EBlockType type in Enum.GetValues(typeof(EBlockType)))
+			{
+				GameObject block = Host.Scenes.BlockPrefab(type);
+				eachBlock(block);
+				var entry = new BlockCreationPrefabs();
+				EngineHost.Set(entry, "blockPrefab", block);
+				EngineHost.Set(entry, "blockVisualizationPrefab", vis);
+				prefabs.Add(entry);
+			}
+			EngineHost.Set(tower.GetComponent<BlockCreator>(), "prefabs", prefabs);
+			return tower;
+		}
+
 		[Fact]
 		public void J16_a_floating_block_fails_the_check_and_the_first_play_goes_straight_to_practice()
 		{
@@ -655,20 +675,7 @@ namespace Game.Tests
 			{
 				PlayUI();
 				// Blocks that know whether they rest on the ground, as the game's block prefabs do.
-				GameObject tower = Host.Scenes.TowerPrefab(), vis = EngineHost.NewPrefab("Vis");
-				vis.AddComponent<UIWidget>();
-				var prefabs = new List<BlockCreationPrefabs>();
-				foreach (EBlockType type in Enum.GetValues(typeof(EBlockType)))
-				{
-					GameObject block = Host.Scenes.BlockPrefab(type);
-					block.AddComponent<BlockConnection>();
-					var entry = new BlockCreationPrefabs();
-					EngineHost.Set(entry, "blockPrefab", block);
-					EngineHost.Set(entry, "blockVisualizationPrefab", vis);
-					prefabs.Add(entry);
-				}
-				EngineHost.Set(tower.GetComponent<BlockCreator>(), "prefabs", prefabs);
-				EngineHost.Set(GameObject.Find("UI Root").GetComponentInChildren<BuildScreen>(), "towerPrefab", tower);
+				EngineHost.Set(GameObject.Find("UI Root").GetComponentInChildren<BuildScreen>(), "towerPrefab", TowerPrefab(b => b.AddComponent<BlockConnection>()));
 			});
 			Place(woodToggle, 1, 1);
 			UICamera.Click(play, Vector2.zero);
@@ -728,12 +735,36 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void Probe()
+		public void J14_only_the_enemy_sees_the_disguise_and_the_first_hit_reveals_the_core()
 		{
-			ToBuild();
-			EngineHost.RunSeconds(3);
-			Console.WriteLine(building.ToString() + " t=" + Time.time);
-			foreach (var e in EngineHost.Exceptions) Console.WriteLine(e);
+			GameObject own = null, enemy = null;
+			EngineHost.Build(() =>
+			{
+				new GameObject("GameDataManager").AddComponent<GameDataManager>();
+				GameObject prefab = TowerPrefab(b => { });
+				Transform root = new GameObject("Battle").transform;
+				own = Object.Instantiate(prefab, root);
+				enemy = Object.Instantiate(prefab, root);
+			});
+			EngineHost.RunFrames(1);
+			GridBuilding.EnemyBuilding = enemy.GetComponent<GridBuilding>();
+			var sprites = new List<UISprite>();
+			foreach (GameObject tower in new[] { own, enemy })
+			{
+				GridBlock core = tower.GetComponent<BlockCreator>().CreateBlock(1, 0, (int)EBlockType.CORE, false);
+				UISprite sprite = core.GetComponent<SharedVisualization>().Visualization.GetComponent<UISprite>();
+				sprite.spriteName = "Block_Core";
+				core.GetComponent<BlockDisguise>().DisguiseIndex = 1;
+				sprites.Add(sprite);
+			}
+			Assert.Equal("Block_Core", sprites[0].spriteName);
+			Assert.Equal("Block_Wood_CoreCover", sprites[1].spriteName);
+
+			EngineHost.RunFrames(1);
+			GameObject enemyCore = enemy.GetComponent<GridBuilding>().GetBlock(1, 0).gameObject;
+			enemyCore.GetComponent<EventSystem>().Fire(enemyCore, EEventType.DAMAGE_BLOCK);
+			Assert.False(sprites[1].enabled);
+			Assert.True(sprites[0].enabled);
 			Assert.Empty(EngineHost.Exceptions);
 		}
 	}
