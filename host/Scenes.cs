@@ -36,6 +36,7 @@ namespace Host
 		{
 			EngineHost.RegisterScene("StartUp", StartUp);
 			EngineHost.RegisterScene("Login", Login);
+			EngineHost.RegisterScene("BuildLoader", () => new GameObject("BuildLoader").AddComponent<BuildLoader>());
 			EngineHost.RegisterScene("Build", Build);
 			EngineHost.RegisterPrefab("Prefabs/UI/PersistentRoot", PersistentRoot());
 		}
@@ -211,7 +212,7 @@ namespace Host
 		/// <summary>The build screen: the camera, the tower made from its prefab, the screen's UI and menu.</summary>
 		public static void Build()
 		{
-			var root = new GameObject("UI Root");
+			var root = new GameObject("BuildScreenUIRoot");
 			Camera camera = Add<Camera>(root.transform, "Camera");
 			camera.orthographicSize = Screen.height / 2f;
 			camera.gameObject.AddComponent<UICamera>();
@@ -228,8 +229,17 @@ namespace Host
 			screen.mManager = Add<MenuManager>(root.transform, "Menu");
 			screen.mManager.mainPanel = Child(screen.mManager.transform, "MainPanel");
 			screen.mManager.shade = Add<UISprite>(screen.mManager.transform, "Shade");
+			screen.mManager.playerCount = Add<UILabel>(screen.mManager.transform, "PlayersOnline");
 			screen.mManager.gameObject.SetActive(false);
 			screen.newsWindow = Child(root.transform, "News", false);
+			DailyRewardController daily = EngineHost.NewPrefab("DailyReward").AddComponent<DailyRewardController>();
+			daily.spinScreen = Child(daily.transform, "Spin", false);
+			daily.winScreen = Child(daily.transform, "Win", false);
+			daily.loseScreen = Child(daily.transform, "Lose", false);
+			daily.bigWin = Child(daily.transform, "BigWin", false);
+			daily.winLabel = Add<UILabel>(daily.transform, "WinLabel");
+			daily.winSprite = Add<UISprite>(daily.transform, "WinSprite");
+			screen.dailyPrefab = daily.gameObject;
 		}
 
 		/// <summary>The popups and the loading cover that BBPopUpManager loads.</summary>

@@ -1,0 +1,629 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using NAimingAngle;
+using NBlockCharge;
+using NBlockCreator;
+using NBuildScreen;
+using NCodexScreen;
+using NEventSystem;
+using NFlurry;
+using NGridBlocks;
+using NGridBuilding;
+using NInGameDebugSettings;
+using NMainMenuScreen;
+using NNetworkAccount;
+using NSceneLoader;
+using NUtilities;
+using UnityEngine;
+using static Host.Scenes;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>J8, J41, J42, J44, J45, J46, J48: downloads, menus and scene changes, settings,
+	/// analytics, the codex, the flappy mini-game and the debug tuning panel.</summary>
+	public class OtherJobsTests : GameTest
+	{
+		/// <summary>An HTTP server on 127.0.0.1 that GAME_HOSTS points a host name at, for the
+		/// length of a test: it serves the files given and keeps each request it gets.</summary>
+		sealed class LocalServer : IDisposable
+		{
+			readonly HttpListener listener = new HttpListener();
+			public readonly ConcurrentDictionary<string, byte[]> Files = new ConcurrentDictionary<string, byte[]>();
+			public readonly ConcurrentQueue<string> Hits = new ConcurrentQueue<string>();
+
+			public LocalServer(string host)
+			{
+				var probe = new TcpListener(IPAddress.Loopback, 0);
+				probe.Start();
+				int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+				probe.Stop();
+				listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+				listener.Start();
+				Environment.SetEnvironmentVariable("GAME_HOSTS", host + "=127.0.0.1:" + port);
+				new Thread(Serve) { IsBackground = true }.Start();
+			}
+
+			void Serve()
+			{
+				while (listener.IsListening)
+				{
+					HttpListenerContext c;
+					try { c = listener.GetContext(); } catch (Exception) { return; }
+					string body = new StreamReader(c.Request.InputStream).ReadToEnd();
+					Hits.Enqueue(c.Request.Url.AbsolutePath + (body.Length > 0 ? "?" + body : ""));
+					byte[] file;
+					Files.TryGetValue(c.Request.Url.AbsolutePath, out file);
+					c.Response.StatusCode = file == null ? 404 : 200;
+					if (file != null) c.Response.OutputStream.Write(file, 0, file.Length);
+					c.Response.Close();
+				}
+			}
+
+			public void Dispose()
+			{
+				Environment.SetEnvironmentVariable("GAME_HOSTS", null);
+				listener.Close();
+			}
+		}
+
+		/// <summary>Runs frames, giving real time to answers from the local server.</summary>
+		static bool RunUntilAnswered(Func<bool> done, int milliseconds = 10000)
+		{
+			DateTime end = DateTime.UtcNow.AddMilliseconds(milliseconds);
+			while (!done() && DateTime.UtcNow < end)
+			{
+				EngineHost.Frame();
+				Thread.Sleep(2);
+			}
+			return done();
+		}
+
+		static byte[] Zip(params string[] names)
+		{
+			var ms = new MemoryStream();
+			using (var zip = new ZipArchive(ms, ZipArchiveMode.Create, true))
+				foreach (string n in names)
+					using (Stream s = zip.CreateEntry(n).Open()) s.Write(new byte[] { 1, 2, 3 }, 0, 3);
+			return ms.ToArray();
+		}
+
+		/// <summary>The managers that live through every scene; a new player logs in and gets the
+		/// server's game data.</summary>
+		NetworkAccount LogIn()
+		{
+			NetworkAccount account = null;
+			EngineHost.Build(() =>
+			{
+				var managers = new GameObject("GameManagers");
+				managers.AddComponent<Persistent>();
+				managers.AddComponent<SceneLoader>();
+				managers.AddComponent<GameDataManager>();
+				managers.AddComponent<AudioSource>();
+				managers.AddComponent<MusicManager>().mxList = new List<AudioClip>();
+				account = Add<NetworkAccount>(managers.transform, "User");
+			});
+			bool? created = null, loaded = null;
+			account.CreateAccount("player", "secret", ok => created = ok);
+			Assert.True(EngineHost.RunUntil(() => created == true));
+			GameDataManager.Instance().GetRemoteGamePlayData(() => loaded = true);
+			Assert.True(EngineHost.RunUntil(() => loaded == true));
+			return account;
+		}
+
+		// ---- J8: extra content from the CDN ----
+
+		AssetBundleManager manager;
+		MusicManager music;
+		UILabel progressLabel, infoLabel;
+		UIProgressBar infoBar;
+		UITexture background;
+
+		/// <summary>The first scene holds the download manager, its progress bar and label, the
+		/// music manager it adds songs to and a bundled texture that waits for the downloads; the
+		/// next one a load-info label.</summary>
+		void DownloadScene()
+		{
+			EngineHost.RegisterScene("StartUp", () =>
+			{
+				var managers = new GameObject("GameManagers");
+				managers.AddComponent<Persistent>();
+				managers.AddComponent<SceneLoader>();
+				managers.AddComponent<AudioSource>();
+				music = managers.AddComponent<MusicManager>();
+				music.mxList = new List<AudioClip>();
+				manager = new GameObject("AssetBundleManager").AddComponent<AssetBundleManager>();
+				manager.musicManager = music;
+				GameObject bar = Child(manager.transform, "ProgressBar", false);
+				manager.progressBar = Child(bar.transform, "Fill").transform;
+				manager.progressLabel = progressLabel = Add<UILabel>(bar.transform, "Label");
+				background = Add<UITexture>(managers.transform, "Background");
+				background.gameObject.AddComponent<AssetBundledTexture>().textureName = "bg_castle";
+			});
+			EngineHost.RegisterScene("Login", () =>
+			{
+				AssetBundleLoadInfo info = new GameObject("LoadInfo").AddComponent<AssetBundleLoadInfo>();
+				info.infoLabel = infoLabel = Add<UILabel>(info.transform, "Label");
+				info.downloadProgressBar = infoBar = Add<UIProgressBar>(info.transform, "Bar");
+			});
+			EngineHost.LoadScene("StartUp");
+		}
+
+		[Fact]
+		public void J8_bundles_listed_on_the_cdn_are_downloaded_and_their_assets_served()
+		{
+			using (var cdn = new LocalServer("cdn.gamecontent.example"))
+			{
+				cdn.Files["/d/checkVersion.php"] = Encoding.UTF8.GetBytes("3");
+				cdn.Files["/d/assetsAvailable.php"] = Encoding.UTF8.GetBytes("bg_castle,music,");
+				cdn.Files["/d/bg_castle.unity3d"] = Zip("bg_castle.png");
+				cdn.Files["/d/music.unity3d"] = Zip("song_build_1.ogg", "song_battle_1.ogg", "bg_castle.png");
+				DownloadScene();
+				Assert.True(RunUntilAnswered(() => Application.loadedLevelName == "Login"));
+
+				Assert.True(manager.AssetsDownloaded);
+				Assert.Equal(new[] { "bg_castle", "music" }, AssetBundlingConstants.assetBundleNames);
+				Assert.Equal(new[] { "bg_castle", "song_build_1", "song_battle_1" }, manager.assets.Keys);
+				Assert.Equal(new[] { "song_build_1" }, music.CDNBuildSongs);
+				Assert.Equal(new[] { "song_battle_1" }, music.CDNBattleSongs);
+				Assert.Equal(2, music.mxList.Count);
+				Assert.Same(manager.assets["bg_castle"], AssetBundleManager.Load("Textures/Backgrounds/bg_castle"));
+				Assert.IsType<TextAsset>(AssetBundleManager.Load("Txt/masterText_en-US"));
+				Assert.Equal("Loading...", progressLabel.text);
+				EngineHost.RunFrames(4);
+				Assert.Same(manager.assets["bg_castle"], background.mainTexture);
+				Assert.Equal("Download Complete!", infoLabel.text);
+				Assert.Equal(manager.percentDownloaded, infoBar.value);
+				EngineHost.RunSeconds(1.5f);
+				Assert.False(manager.progressBar.parent.gameObject.activeSelf);
+			}
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		[Fact]
+		public void J8_a_bundle_is_kept_for_its_version_a_new_version_clears_the_cache_and_a_missing_bundle_is_skipped()
+		{
+			using (var cdn = new LocalServer("cdn.gamecontent.example"))
+			{
+				cdn.Files["/d/assetsAvailable.php"] = Encoding.UTF8.GetBytes("bg_castle,gone");
+				cdn.Files["/d/bg_castle.unity3d"] = Zip("bg_castle.png");
+				foreach (string version in new[] { "3", "3", "4" })
+				{
+					Restart();
+					cdn.Files["/d/checkVersion.php"] = Encoding.UTF8.GetBytes(version);
+					DownloadScene();
+					Assert.True(RunUntilAnswered(() => Application.loadedLevelName == "Login"));
+					Assert.Equal(new[] { "bg_castle" }, manager.assets.Keys);
+				}
+				Assert.Equal(2, cdn.Hits.Count(h => h == "/d/bg_castle.unity3d"));
+				Assert.Equal(3, cdn.Hits.Count(h => h == "/d/gone.unity3d"));
+			}
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		// ---- J44: analytics ----
+
+		/// <summary>The analytics object: Google Analytics, and Flurry logging one game event.</summary>
+		static void Analytics(bool deviceInfo = true)
+		{
+			EngineHost.Build(() =>
+			{
+				var analytics = new GameObject("Analytics");
+				GoogleAnalytics google = analytics.AddComponent<GoogleAnalytics>();
+				google.propertyID = "UA-1-1";
+				google.appName = "Tower Game";
+				google.appVersion = "1.0";
+				google.AutoLogDeviceInfo = deviceInfo;
+				Flurry flurry = analytics.AddComponent<Flurry>();
+				EngineHost.Set(flurry, "loggedEvents", new List<EEventType> { EEventType.MATCHMAKING_COMPLETE });
+				EngineHost.Set(flurry, "timedEventsBegin", new List<EEventType>());
+				EngineHost.Set(flurry, "timedEventsEnd", new List<EEventType>());
+			});
+			EngineHost.RunFrames(1);
+		}
+
+		const string Android = "Android OS 4.4.2 / API-19 (KOT49H)";
+
+		[Fact]
+		public void J44_a_logged_game_event_reaches_google_analytics_as_a_hit()
+		{
+			string os = SystemInfo.operatingSystem;
+			SystemInfo.operatingSystem = Android;
+			try
+			{
+				using (var ga = new LocalServer("www.google-analytics.com"))
+				{
+					Analytics();
+					Assert.True(RunUntilAnswered(() => ga.Hits.Count == 11));
+					Assert.Contains(ga.Hits, h => h.Contains("&ec=Session&ea=SessionStart&sc=start"));
+					Assert.Contains(ga.Hits, h => h.Contains("&ea=OSVersion&ec=Stats&el=4.4.2+%2F+API-19+%28KOT49H%29"));
+					Assert.Contains(ga.Hits, h => h.Contains("&ea=Day0&ec=Retention&el=Launched"));
+
+					EventSystem.GlobalFire(this, EEventType.MATCHMAKING_COMPLETE);
+					Assert.True(RunUntilAnswered(() => ga.Hits.Count == 12));
+					Assert.StartsWith("/collect?v=1&ul=English&t=event&sr=1280x720&an=Tower+Game&tid=UA-1-1&aid=&cid=device-0001&av=1.0"
+						+ "&ea=Event+MATCHMAKING_COMPLETE&ec=General&el=Unknown+user&qt=2500&z=", ga.Hits.Last());
+					EngineHost.Pause(true);
+					Assert.True(RunUntilAnswered(() => ga.Hits.Count == 13));
+					Assert.Contains("&ec=Session&ea=SessionEnd&sc=end", ga.Hits.Last());
+				}
+			}
+			finally { SystemInfo.operatingSystem = os; }
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		[Fact]
+		public void J44_retention_counts_whole_days_from_midnight_and_reads_a_twelve_hour_first_login()
+		{
+			string os = SystemInfo.operatingSystem;
+			SystemInfo.operatingSystem = Android;
+			var culture = System.Globalization.CultureInfo.InvariantCulture;
+			try
+			{
+				using (var ga = new LocalServer("www.google-analytics.com"))
+				{
+					var cases = new Dictionary<string, string>
+					{
+						{ DateTime.Today.AddDays(-3).AddHours(6).ToString("MM/dd/yyyy HH:mm:ss", culture), "Day2" },
+						{ DateTime.Today.AddDays(-1).AddHours(18).ToString("MM/dd/yyyy h:mm:ss tt", culture), "Day0" },
+						{ DateTime.Today.AddDays(-30).ToString("MM/dd/yyyy h:mm:ss tt", culture), "Day8andHigher" },
+					};
+					foreach (KeyValuePair<string, string> c in cases)
+					{
+						Restart();
+						PlayerPrefs.SetString("FirstLogin", c.Key);
+						int before = ga.Hits.Count;
+						Analytics(false);
+						Assert.True(RunUntilAnswered(() => ga.Hits.Count == before + 2));
+						Assert.Contains(ga.Hits.Skip(before), h => h.Contains("&ea=" + c.Value + "&ec=Retention"));
+					}
+				}
+			}
+			finally { SystemInfo.operatingSystem = os; }
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		// ---- J45: the codex ----
+
+		[Fact]
+		public void J45_the_codex_lists_the_server_categories_and_scrolls_to_the_one_clicked()
+		{
+			LogIn();
+			GameObject section = EngineHost.NewPrefab("Section");
+			section.AddComponent<UILabel>().height = 100;
+			GameObject category = EngineHost.NewPrefab("Category");
+			category.AddComponent<UILabel>();
+			CodexCategoryButton button = category.AddComponent<CodexCategoryButton>();
+			button.bg = Add<UISprite>(category.transform, "Background").gameObject;
+			category.AddComponent<UIButton>().onClick.Add(new EventDelegate(button, "Select"));
+			CodexBody body = null;
+			GameObject list = null;
+			EngineHost.Build(() =>
+			{
+				var root = new GameObject("UI Root");
+				body = Add<CodexBody>(root.transform, "Body");
+				body.gameObject.AddComponent<UIPanel>();
+				EngineHost.Set(body, "codexSectionPrefab", section);
+				list = Add<UIWidget>(root.transform, "Categories").gameObject;
+				CodexScreen screen = Add<CodexScreen>(root.transform, "CodexScreen");
+				EngineHost.Set(screen, "categoryPrefab", category.transform);
+				EngineHost.Set(screen, "categoryParent", list);
+				EngineHost.Set(screen, "body", body);
+			});
+			EngineHost.RunFrames(1);
+
+			List<Transform> rows = list.transform.Cast<Transform>().ToList();
+			Assert.Equal(new[] { "Building", "Weapons", "Support", "Crafting" }, rows.Select(r => r.GetComponent<UILabel>().text));
+			Assert.Equal(new[] { 0f, 1f, 0f, 1f }, rows.Select(r => r.GetComponent<CodexCategoryButton>().bg.GetComponent<UISprite>().alpha));
+			Assert.Equal(-10 - 2 * 40, rows[2].GetComponent<UIWidget>().topAnchor.absolute);
+			List<Transform> sections = body.transform.Cast<Transform>().ToList();
+			Assert.Equal(GameDataManager.Instance().codexDictionary.Values, sections.Select(r => r.GetComponent<UILabel>().text));
+			Assert.Equal(new[] { 305f, 200f, 95f, -10f }, sections.Select(r => r.localPosition.y));
+
+			UICamera.Click(rows[2].gameObject, Vector2.zero);
+			Assert.Equal(2 * 105f, body.transform.localPosition.y);
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		// ---- J41: menus and scene changes ----
+
+		/// <summary>The start path as the host runs it, for a player past the tutorials: first
+		/// launch up to the build screen.</summary>
+		static void StartToBuild()
+		{
+			foreach (string step in new[] { "TutorialBuildDone", "TutorialCraftStepDone", "TutorialPlayStepDone", "TutorialCraftLoadStepDone" })
+				PlayerPrefs.SetInt(step, 1);
+			EngineHost.LoadScene("StartUp");
+			bool clicked = false;
+			Assert.True(EngineHost.RunUntil(() =>
+			{
+				GameObject ok = GameObject.Find("LoginScreen/StoreNoticeWindow/OkButton");
+				if (!clicked && ok != null && ok.activeInHierarchy) { clicked = true; UICamera.Click(ok, Vector2.zero); }
+				return Application.loadedLevelName == "Build";
+			}, 60));
+			EngineHost.RunSeconds(3);
+		}
+
+		/// <summary>Opens the build screen's menu with its back button, as the player does.</summary>
+		static MenuManager OpenMenu()
+		{
+			MenuManager menu = BuildScreen.Instance.mManager;
+			UICamera.Click(Button(BuildScreen.Instance.transform, "Back", BuildScreen.Instance, "BackButton"), Vector2.zero);
+			EngineHost.RunSeconds(0.5f);
+			return menu;
+		}
+
+		[Fact]
+		public void J41_the_menu_leads_through_the_loading_cover_to_another_scene_and_back()
+		{
+			var scenes = new List<string>();
+			EngineHost.SceneLoaded += scenes.Add;
+			GameObject loadingScreen = null;
+			MenuController mainMenu = null;
+			EngineHost.RegisterScene("MainMenu", () =>
+			{
+				new GameObject("MainMenuScreen").AddComponent<MainMenuScreen>();
+				mainMenu = new GameObject("MenuController").AddComponent<MenuController>();
+				mainMenu.loadingScreen = loadingScreen = Child(mainMenu.transform, "Loading", false);
+			});
+			StartToBuild();
+			GameObject cover = NorraRel.BBPopUpManager.Instance.controller.loadingWindow;
+			Assert.False(cover.activeSelf);
+
+			MenuManager menu = OpenMenu();
+			Assert.True(menu.mainPanel.activeInHierarchy);
+			UICamera.Click(Button(menu.mainPanel.transform, "Crafting", menu, "CraftingPressed"), Vector2.zero);
+			Assert.True(cover.activeSelf);
+			Assert.Equal("Crafting", GameDataManager.Instance().NextScene);
+			Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "Crafting", 2));
+
+			EngineHost.LoadScene("MainMenu");
+			EngineHost.RunSeconds(2);
+			Assert.False(cover.activeSelf);
+			mainMenu.PlayPressed();
+			Assert.True(loadingScreen.activeSelf && cover.activeSelf);
+			Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "Build", 2));
+			EngineHost.RunSeconds(2);
+			Assert.False(cover.activeSelf);
+			Assert.Equal(new[] { "StartUp", "Login", "Build", "BuildLoader", "Crafting", "MainMenu", "BuildLoader", "Build" }, scenes);
+			EngineHost.SceneLoaded -= scenes.Add;
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		// ---- J42: settings ----
+
+		/// <summary>The settings prefab: the tabs' manager and buttons, the toggles' window, the
+		/// credits, terms and privacy windows, the account window.</summary>
+		static GameObject SettingsPrefab()
+		{
+			GameObject prefab = EngineHost.NewPrefab("Settings");
+			Transform t = prefab.transform;
+			SettingsManager tabs = prefab.AddComponent<SettingsManager>();
+			tabs.titleLabel = Add<UILabel>(t, "Title");
+			foreach (string tab in new[] { "settings", "credits", "eula", "privacy", "account" })
+			{
+				UISprite button = Add<UISprite>(t, tab + "Button");
+				button.gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(tabs, char.ToUpper(tab[0]) + tab.Substring(1) + "Pressed"));
+				EngineHost.Set(tabs, tab + "Button", button);
+			}
+			Button(t, "Close", tabs, "SettingsClosed");
+			tabs.debugButton = Child(t, "Debug");
+			tabs.accountWindow = Child(t, "Account");
+			tabs.settingsWindow = Add<SettingsWindow>(t, "SettingsWindow");
+			Transform w = tabs.settingsWindow.transform;
+			EngineHost.Set(tabs.settingsWindow, "supportLabel", Add<UILabel>(w, "Support"));
+			foreach (string toggle in new[] { "music", "sound", "build", "game", "ar", "evp" })
+			{
+				EngineHost.Set(tabs.settingsWindow, toggle + "Sprite", Add<UISprite>(w, toggle));
+				EngineHost.Set(tabs.settingsWindow, toggle + "OnLabel", Add<UILabel>(w, toggle + "On"));
+				EngineHost.Set(tabs.settingsWindow, toggle + "OffLabel", Add<UILabel>(w, toggle + "Off"));
+			}
+			foreach (string press in new[] { "MusicPressed", "SoundPressed", "ArFriendPressed" })
+				Button(w, press, tabs.settingsWindow, press);
+			tabs.creditsWindow = Add<CreditsWindow>(t, "Credits");
+			tabs.creditsWindow.label = Add<UILabel>(tabs.creditsWindow.transform, "Text");
+			tabs.creditsWindow.text = new TextAsset("Design, code and art");
+			tabs.creditsWindow.yResetCord = 10;
+			tabs.eulaWindow = Add<EulaWindow>(t, "Eula");
+			tabs.eulaWindow.label = Add<UILabel>(tabs.eulaWindow.transform, "Text");
+			tabs.eulaWindow.text = new TextAsset("Terms of use");
+			tabs.privacyWindow = Add<PrivacyWindow>(t, "Privacy");
+			tabs.privacyWindow.label = Add<UILabel>(tabs.privacyWindow.transform, "Text");
+			return prefab;
+		}
+
+		static void Click(Component parent, string name) { UICamera.Click(parent.transform.Find(name).gameObject, Vector2.zero); }
+
+		[Fact]
+		public void J42_settings_toggles_are_saved_and_shown_again_and_the_tabs_switch()
+		{
+			StartToBuild();
+			MenuManager menu = OpenMenu();
+			menu.settingsPrefab = SettingsPrefab();
+			UICamera.Click(Button(menu.mainPanel.transform, "Settings", menu, "SettingsPressed"), Vector2.zero);
+			SettingsManager tabs = menu.transform.parent.GetComponentInChildren<SettingsManager>();
+			SettingsWindow toggles = tabs.settingsWindow;
+			EngineHost.RunFrames(1);
+			Assert.True(MenuManager.otherMenuOpen);
+			Assert.Equal("Settings", tabs.titleLabel.text);
+			Assert.True(toggles.gameObject.activeSelf);
+			Assert.False(tabs.creditsWindow.gameObject.activeSelf || tabs.eulaWindow.gameObject.activeSelf || tabs.debugButton.activeSelf);
+			Assert.Equal("Terms of use", tabs.eulaWindow.label.text);
+			Assert.Equal("Button_Toggle_On", toggles.musicSprite.spriteName);
+			Assert.Equal("Button_Toggle_Off", toggles.arSprite.spriteName);
+
+			Click(toggles, "MusicPressed");
+			Click(toggles, "SoundPressed");
+			Click(toggles, "ArFriendPressed");
+			Assert.True(PlayerPrefs.HasKey("MusicMute") && PlayerPrefs.HasKey("SoundMute"));
+			Assert.Equal(0f, MusicManager.Instance.GetComponent<AudioSource>().volume);
+			Assert.False(CSSoundManager.sfxOn);
+			Assert.Equal(1, PlayerPrefs.GetInt("FriendAutoReject"));
+
+			Click(tabs, "creditsButton");
+			Assert.Equal("Credits", tabs.titleLabel.text);
+			Assert.False(toggles.gameObject.activeSelf);
+			Assert.Equal("Design, code and art", tabs.creditsWindow.label.text);
+			EngineHost.RunFrames(3);
+			Assert.Equal(-250 + 6f, tabs.creditsWindow.label.transform.localPosition.y);
+			EngineHost.RunFrames(4);
+			Assert.Equal(-250 + 2f, tabs.creditsWindow.label.transform.localPosition.y);
+
+			Click(tabs, "settingsButton");
+			Assert.Equal(new[] { "Button_Toggle_Off", "Button_Toggle_Off", "Button_Toggle_On" },
+				new[] { toggles.musicSprite.spriteName, toggles.soundSprite.spriteName, toggles.arSprite.spriteName });
+			Click(toggles, "SoundPressed");
+			Assert.True(CSSoundManager.sfxOn);
+			Click(tabs, "eulaButton");
+			Assert.Equal("http://www.game-site.example/terms", Application.OpenedUrls.Last());
+
+			Click(tabs, "Close");
+			Assert.False(MenuManager.otherMenuOpen);
+			Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "BuildLoader", 1));
+			Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "Build", 2));
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		// ---- J46: the flappy mini-game ----
+
+		[Fact]
+		public void J46_flappy_scores_a_passed_obstacle_and_pays_the_crystals_on_a_crash()
+		{
+			NetworkAccount account = LogIn();
+			int crystals = account.GetCurrenceyBalance();
+			PlayerPrefs.SetInt("FlappyScore", 0);
+			FlappyControls bird = null;
+			FlappyObstacle obstacle = null;
+			EngineHost.Build(() =>
+			{
+				Transform game = new GameObject("Flappy").transform;
+				obstacle = Add<FlappyObstacle>(game, "Obstacle");
+				obstacle.tag = "FlappyObstacle";
+				obstacle.changeSprite1 = Add<UISprite>(obstacle.transform, "Top");
+				obstacle.changeSprite2 = Add<UISprite>(obstacle.transform, "Bottom");
+				obstacle.crystal = Add<FlappyCrystal>(obstacle.transform, "Crystal").gameObject;
+				obstacle.crystal.tag = "FlappyCrystal";
+				obstacle.crystal.AddComponent<SphereCollider>().isTrigger = true;
+				bird = Add<FlappyControls>(game, "Bird");
+				bird.JumpPower = 300;
+				bird.thisBody = bird.gameObject.AddComponent<Rigidbody>();
+				bird.obstacles = new[] { obstacle };
+				bird.ScoreLabel = Add<UILabel>(game, "Score");
+				bird.BestLabel = Add<UILabel>(game, "Best");
+				bird.introLabel = Child(game, "Intro", false);
+				bird.resetLabel = Child(game, "Reset", false);
+				bird.highLabel = Child(game, "High", false);
+				bird.background = Add<UITexture>(game, "Background");
+			});
+			EngineHost.RunFrames(1);
+			Assert.True(bird.introLabel.activeSelf);
+			Assert.Equal("BEST: 0", bird.BestLabel.text);
+			Assert.False(bird.thisBody.useGravity);
+
+			Input.Touches.Add(new Touch { phase = TouchPhase.Began });
+			EngineHost.RunFrames(1);
+			Input.Touches.Clear();
+			Assert.True(FlappyControls.playing && bird.thisBody.useGravity);
+			Assert.False(bird.introLabel.activeSelf);
+			Assert.Equal(300f, bird.thisBody.velocity.y);
+			Assert.True(EngineHost.RunUntil(() => bird.ScoreLabel.text == "1", 1));
+			Assert.True(EngineHost.RunUntil(() => bird.ScoreLabel.text == "2", 2));
+			Assert.InRange(obstacle.transform.localPosition.x, -272.5f, -250f);
+			Assert.True(bird.background.uvRect.x > 0);
+
+			bird.SendMessage("OnTriggerEnter", obstacle.crystal.GetComponent<Collider>());
+			Assert.False(obstacle.crystal.activeSelf);
+			bird.SendMessage("OnCollisionEnter", new Collision { gameObject = obstacle.gameObject });
+			Assert.True(FlappyControls.dead && bird.resetLabel.activeSelf && bird.highLabel.activeSelf);
+			Assert.Equal(2, PlayerPrefs.GetInt("FlappyScore"));
+			Assert.Equal("BEST: 2", bird.BestLabel.text);
+			Assert.True(EngineHost.RunUntil(() => account.GetCurrenceyBalance() == crystals + 1));
+			float x = obstacle.transform.localPosition.x;
+			EngineHost.RunFrames(2);
+			Assert.Equal(x, obstacle.transform.localPosition.x);
+
+			Input.Touches.Add(new Touch { phase = TouchPhase.Began });
+			EngineHost.RunFrames(1);
+			Input.Touches.Clear();
+			Assert.False(FlappyControls.dead || FlappyControls.playing);
+			Assert.Equal(0, FlappyControls.score);
+			Assert.Equal(500f, obstacle.transform.localPosition.x);
+			Assert.True(bird.introLabel.activeSelf);
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		// ---- J48: in-game debug tuning ----
+
+		[Fact]
+		public void J48_debug_tuning_sets_recharge_and_angles_on_both_towers_and_skips_bad_input()
+		{
+			LogIn();
+			GameObject prefab = TowerPrefab();
+			var prefabs = new List<BlockCreationPrefabs>();
+			GameObject visualization = EngineHost.NewPrefab("BlockVisualization");
+			visualization.AddComponent<UIWidget>();
+			foreach (EBlockType type in Enum.GetValues(typeof(EBlockType)))
+			{
+				GameObject block = BlockPrefab(type);
+				if (type == EBlockType.CATAPULT || type == EBlockType.ARCHER || type == EBlockType.MYSTIC_SHIELD || type == EBlockType.CORE)
+					block.AddComponent<BlockCharge>();
+				if (type == EBlockType.CATAPULT)
+					block.AddComponent<AimingAngle>();
+				var entry = new BlockCreationPrefabs();
+				EngineHost.Set(entry, "blockPrefab", block);
+				EngineHost.Set(entry, "blockVisualizationPrefab", visualization);
+				prefabs.Add(entry);
+			}
+			EngineHost.Set(prefab.GetComponent<BlockCreator>(), "prefabs", prefabs);
+			var inputs = new Dictionary<string, UIInput>();
+			InGameDebugSettings panel = null;
+			EngineHost.Build(() =>
+			{
+				var root = new GameObject("UI Root");
+				Add<Camera>(root.transform, "Camera").gameObject.AddComponent<UICamera>();
+				GridBuilding.PlayerBuilding = UnityEngine.Object.Instantiate(prefab, root.transform).GetComponent<GridBuilding>();
+				GridBuilding.EnemyBuilding = UnityEngine.Object.Instantiate(prefab, root.transform).GetComponent<GridBuilding>();
+				panel = new GameObject("DebugSettings").AddComponent<InGameDebugSettings>();
+				foreach (string field in new[] { "archerRecharge", "catapultRecharge", "shieldRecharge", "coreRecharge", "catapultMinAngle", "catapultMaxAngle" })
+					EngineHost.Set(panel, field, inputs[field] = Add<UIInput>(panel.transform, field));
+			});
+			EngineHost.RunFrames(1);
+			foreach (GridBuilding tower in new[] { GridBuilding.PlayerBuilding, GridBuilding.EnemyBuilding })
+			{
+				BlockCreator creator = tower.GetComponent<BlockCreator>();
+				creator.CreateBlock(1, 1, EBlockType.CORE, false);
+				creator.CreateBlock(2, 1, EBlockType.CATAPULT, false);
+				creator.CreateBlock(3, 1, EBlockType.ARCHER, false);
+				creator.CreateBlock(4, 1, EBlockType.MYSTIC_SHIELD, false);
+			}
+			EngineHost.RunFrames(1);
+			float shield = GridBuilding.EnemyBuilding.GetBlocksByType(EBlockType.MYSTIC_SHIELD)[0].GetComponent<BlockCharge>().BaseRechargeTime;
+			float catapult = GridBuilding.EnemyBuilding.GetBlocksByType(EBlockType.CATAPULT)[0].GetComponent<BlockCharge>().BaseRechargeTime;
+			inputs["archerRecharge"].value = "2.5";
+			inputs["catapultRecharge"].value = "fast";
+			inputs["coreRecharge"].value = "0.5";
+			inputs["catapultMinAngle"].value = "10";
+			inputs["catapultMaxAngle"].value = "80";
+			UICamera.Click(Button(panel.transform, "Apply", panel, "UpdateRecharges"), Vector2.zero);
+
+			foreach (GridBuilding tower in new[] { GridBuilding.PlayerBuilding, GridBuilding.EnemyBuilding })
+			{
+				Assert.Equal(2.5f, tower.GetBlocksByType(EBlockType.ARCHER)[0].GetComponent<BlockCharge>().BaseRechargeTime);
+				Assert.Equal(catapult, tower.GetBlocksByType(EBlockType.CATAPULT)[0].GetComponent<BlockCharge>().BaseRechargeTime);
+				Assert.Equal(shield, tower.GetBlocksByType(EBlockType.MYSTIC_SHIELD)[0].GetComponent<BlockCharge>().BaseRechargeTime);
+				Assert.Equal(0.5f, tower.GetBlocksByType(EBlockType.CORE)[0].GetComponent<BlockCharge>().BaseRechargeTime);
+				AimingAngle angle = tower.GetBlocksByType(EBlockType.CATAPULT)[0].GetComponent<AimingAngle>();
+				Assert.Equal(new[] { 10f, 80f }, new[] { angle.MinAngle, angle.MaxAngle });
+			}
+			Assert.Empty(EngineHost.Exceptions);
+		}
+	}
+}

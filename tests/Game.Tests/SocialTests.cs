@@ -1,0 +1,530 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using AgoraGames.Hydra;
+using NBuildScreen;
+using NNetworkAccount;
+using NorraRel;
+using NPlayButton;
+using UnityEngine;
+using static Host.Scenes;
+using Xunit;
+
+namespace Game.Tests
+{
+	/// <summary>J22-J26, J28, J29, J32: a new player on the host's build screen uses the menus, shops and friends.</summary>
+	public class SocialTests : GameTest
+	{
+		Transform root;
+		MenuManager menu;
+		string me;
+
+		/// <summary>The start path as a new player past the build tutorial takes it, up to the build screen.</summary>
+		void OnBuild(int crystals = 0)
+		{
+			PlayerPrefs.SetInt("TutorialBuildDone", 1);
+			EngineHost.LoadScene("StartUp");
+			bool clicked = false;
+			Assert.True(EngineHost.RunUntil(() =>
+			{
+				GameObject ok = GameObject.Find("LoginScreen/StoreNoticeWindow/OkButton");
+				if (ok != null && !clicked) { clicked = true; UICamera.Click(ok, Vector2.zero); }
+				return Application.loadedLevelName == "Build";
+			}, 60));
+			EngineHost.RunSeconds(1);
+			root = GameObject.Find("BuildScreenUIRoot").transform;
+			menu = BuildScreen.Instance.mManager;
+			me = NetworkAccount.Instance.Username;
+			if (crystals > 0)
+			{
+				NetworkAccount.Instance.AddCurrencey(crystals - NetworkAccount.Instance.GetCurrenceyBalance());
+				Assert.True(EngineHost.RunUntil(() => NetworkAccount.Instance.GetCurrenceyBalance() == crystals));
+			}
+		}
+
+		/// <summary>The side menu slid in, as its button opens it.</summary>
+		void OpenMenu()
+		{
+			menu.gameObject.SetActive(true);
+			menu.Show();
+			EngineHost.RunSeconds(0.5f);
+		}
+
+		static void Click(GameObject button) { UICamera.Click(button, Vector2.zero); EngineHost.RunFrames(1); }
+
+		/// <summary>Waits for the popup whose message holds the text, and clicks its accept button.</summary>
+		static void Accept(string text)
+		{
+			BBPopUpUIController popup = BBPopUpManager.Instance.controller;
+			Assert.True(EngineHost.RunUntil(() => popup.quickMessageWindow.activeInHierarchy && popup.messageText.text.Contains(text)));
+			Click(popup.acceptBtn.activeSelf ? popup.acceptBtn : popup.acceptSingleBtn);
+			EngineHost.RunSeconds(1);
+		}
+
+		// ---- J22 ----
+
+		[Fact]
+		public void J22_crystals_win_back_the_items_lost_in_battle()
+		{
+			OnBuild(20);
+			GameObject row = EngineHost.NewPrefab("ItemLostEntry");
+			ItemLostObject lost = row.AddComponent<ItemLostObject>();
+			lost.sprite = Add<UISprite>(row.transform, "Icon");
+			lost.countLabel = Add<UILabel>(row.transform, "Count");
+			ItemLostPanel panel = Child(root, "ItemLost", false).AddComponent<ItemLostPanel>();
+			panel.itemPrefab = row;
+			panel.scrollView = Add<UIScrollView>(panel.transform, "Scroll");
+			panel.grid = Add<UIGrid>(panel.scrollView.transform, "Grid");
+			panel.crystalCount = Add<UILabel>(panel.transform, "Cost");
+			GameObject resurrect = Button(panel.transform, "Resurrect", panel, "Resurrect");
+			// What the end of a battle leaves for the panel (nothing in the scripts fills it yet).
+			GameDataManager data = GameDataManager.Instance();
+			data.lostItemsInBattle = new Dictionary<string, int> { { "Brick", 3 }, { "Ballista", 1 } };
+			data.itemsToResurrect = new Dictionary<PlaceableItems, int> { { PlaceableItems.Brick, 3 }, { PlaceableItems.Ballista, 1 } };
+			data.costForResurrect = 15;
+
+			panel.gameObject.SetActive(true);
+			ItemLostObject[] rows = panel.grid.GetComponentsInChildren<ItemLostObject>();
+			Assert.Equal(new[] { "Brick:3", "Ballista:1" }, rows.Select(r => r.sprite.spriteName + ":" + r.countLabel.text));
+			Assert.Equal("15", panel.crystalCount.text);
+
+			Click(resurrect);
+			Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "BuildLoader"));
+			Assert.Equal("Build", GameDataManager.Instance().NextScene);
+			Assert.Equal(5, NetworkAccount.Instance.GetCurrenceyBalance());
+			Assert.Equal(3, NetworkAccount.Instance.GetCurrentQtyOfPlaceableItem(PlaceableItems.Brick));
+			Assert.Equal(1, NetworkAccount.Instance.GetCurrentQtyOfPlaceableItem(PlaceableItems.Ballista));
+			Assert.Empty(data.lostItemsInBattle);
+			Assert.Equal(0, data.costForResurrect);
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		// ---- J23 ----
+
+		BackgroundSelector shop;
+
+		void BuildBackgroundShop()
+		{
+			GameObject cell = EngineHost.NewPrefab("BackgroundCell");
+			BackgroundCellObject c = cell.AddComponent<BackgroundCellObject>();
+			c.costLabel = Add<UILabel>(cell.transform, "Cost");
+			c.titleLabel = Add<UILabel>(cell.transform, "Title");
+			c.bgPreview = Add<UISprite>(cell.transform, "Preview");
+			c.costSprite = Child(cell.transform, "CostIcon");
+			c.equipped = Child(cell.transform, "Equipped", false);
+			c.buyButton = Child(cell.transform, "Buy");
+			c.equipButton = Child(cell.transform, "Equip", false);
+			c.unequipButton = Child(cell.transform, "Unequip", false);
+			shop = Child(root, "Backgrounds", false).AddComponent<BackgroundSelector>();
+			shop.currencyLabel = Add<UILabel>(shop.transform, "Crystals");
+			shop.scrollView = Add<UIScrollView>(shop.transform, "Scroll");
+			shop.grid = Add<UIGrid>(shop.scrollView.transform, "Grid");
+			shop.bgPreviewPrefab = cell;
+			shop.previewPanel = Child(shop.transform, "PreviewPanel", false);
+			shop.previewTexture = Add<UITexture>(shop.previewPanel.transform, "Texture");
+		}
+
+		static UITexture Background()
+		{
+			UITexture texture = null;
+			EngineHost.Build(() =>
+			{
+				texture = new GameObject("Background").AddComponent<UITexture>();
+				texture.gameObject.AddComponent<ChangeBackground>().thisTexture = texture;
+			});
+			EngineHost.RunFrames(1);
+			return texture;
+		}
+
+		[Fact]
+		public void J23_a_background_is_bought_equipped_and_shown_behind_the_screen()
+		{
+			Texture2D snow = new Texture2D(4, 4) { name = "bg_snow" };
+			EngineHost.Build(() =>
+			{
+				AssetBundleManager bundles = new GameObject("AssetBundleManager").AddComponent<AssetBundleManager>();
+				bundles.AssetsDownloaded = true;
+				bundles.assets["bg_snow"] = snow;
+			});
+			string[] names = AssetBundlingConstants.assetBundleNames;
+			AssetBundlingConstants.assetBundleNames = new[] { "bg_forest", "bg_snow" };
+			try
+			{
+				OnBuild(15);
+				BuildBackgroundShop();
+				shop.gameObject.SetActive(true);
+				EngineHost.RunFrames(1);
+				BackgroundCellObject[] cells = shop.grid.GetComponentsInChildren<BackgroundCellObject>();
+				Assert.Equal(new[] { "bg_forest", "bg_snow" }, cells.Select(c => c.titleLabel.text));
+				Assert.Equal("10", cells[1].costLabel.text);
+				Assert.Equal("15", shop.currencyLabel.text);
+
+				cells[1].BuyPressed();
+				Assert.True(EngineHost.RunUntil(() => cells[1].equipButton.activeSelf));
+				Assert.False(cells[1].buyButton.activeSelf);
+				Assert.Equal("5", shop.currencyLabel.text);
+				cells[0].BuyPressed();
+				EngineHost.RunSeconds(1);
+				Assert.True(cells[0].buyButton.activeSelf);
+				Assert.Equal(5, NetworkAccount.Instance.GetCurrenceyBalance());
+
+				cells[0].EquipPressed();
+				cells[1].EquipPressed();
+				Assert.True(cells[1].equipped.activeSelf && cells[1].unequipButton.activeSelf);
+				Assert.False(cells[0].equipped.activeSelf);
+				cells[1].PreviewPressed();
+				Assert.Same(snow, shop.previewTexture.mainTexture);
+				Assert.True(shop.previewPanel.activeSelf);
+				Assert.Same(snow, Background().mainTexture);
+
+				cells[1].UnequipPressed();
+				Assert.False(cells[1].equipped.activeSelf);
+				Assert.Null(Background().mainTexture);
+				Assert.Empty(EngineHost.Exceptions);
+			}
+			finally
+			{
+				AssetBundlingConstants.assetBundleNames = names;
+			}
+		}
+
+		// ---- J24 ----
+
+		[Fact]
+		public void J24_a_trophy_title_chosen_from_the_list_sets_the_title_and_avatar()
+		{
+			OnBuild();
+			EngineHost.Build(() => new GameObject("TrophyManager").AddComponent<TrophyManager>());
+			EngineHost.RunFrames(1);
+			Trophy trophy = TrophyManager.achievements[1];
+			PlayerPrefs.SetString("UnlockedTitles", "Recruit,X,,Veteran," + trophy.Name);
+
+			GameObject row = EngineHost.NewPrefab("TitleRow");
+			TitleObject title = row.AddComponent<TitleObject>();
+			title.label = Add<UILabel>(row.transform, "Label");
+			title.bg = Child(row.transform, "Background");
+			TitleSelectController select = null;
+			EngineHost.Build(() =>
+			{
+				select = Child(root, "Titles").AddComponent<TitleSelectController>();
+				select.titleObjectPrefab = row;
+				select.scrollView = Add<UIScrollView>(select.transform, "Scroll");
+				select.grid = Add<UIGrid>(select.scrollView.transform, "Grid");
+				select.panelShow = Child(select.transform, "Dropdown");
+				select.arrowButton = Add<UISprite>(select.transform, "Arrow");
+				select.titleLabel = Add<UILabel>(select.transform, "Title");
+				select.avatar = Add<UISprite>(select.transform, "Avatar");
+			});
+			EngineHost.RunFrames(1);
+			Assert.Equal("Recruit", select.titleLabel.text);
+			Assert.False(select.panelShow.activeSelf);
+
+			select.ArrowButtonPressed();
+			TitleObject[] rows = select.grid.GetComponentsInChildren<TitleObject>(true);
+			Assert.Equal(new[] { "Recruit", "Veteran", trophy.Name }, rows.Select(r => r.label.text));
+			Assert.Equal(new[] { true, true, false }, rows.Select(r => r.bg.activeSelf));
+
+			rows[2].Pressed();
+			Assert.Equal(trophy.Name, select.titleLabel.text);
+			Assert.Equal(trophy.spriteName, select.avatar.spriteName);
+			Assert.False(select.panelShow.activeSelf);
+
+			rows[1].Pressed();
+			Assert.Equal("Veteran", PlayerPrefs.GetString("PlayerTitle"));
+			Assert.Equal(trophy.spriteName, PlayerPrefs.GetString("PlayerAvatar"));
+			Assert.Empty(EngineHost.Exceptions);
+		}
+		// ---- J25, J32 ----
+
+		/// <summary>The friends screen as its prefab holds it: the list four levels above its rows.</summary>
+		static GameObject FriendsPrefab()
+		{
+			GameObject entry = EngineHost.NewPrefab("FriendEntry");
+			FriendController f = entry.AddComponent<FriendController>();
+			f.nameLabel = Add<UILabel>(entry.transform, "Name");
+			f.statusLabel = Add<UISprite>(entry.transform, "Status");
+			f.bg = Child(entry.transform, "Background");
+			f.yesButton = Child(entry.transform, "Yes");
+			f.noButton = Child(entry.transform, "No");
+			f.removeButton = Child(entry.transform, "Remove", false);
+			f.selectedSprite = Child(entry.transform, "Selected", false);
+			EngineHost.RegisterPrefab("Prefabs/UI/FriendEntry", entry);
+
+			GameObject screen = EngineHost.NewPrefab("Friends");
+			FriendsListController list = screen.AddComponent<FriendsListController>();
+			Transform panel = Child(screen.transform, "Panel").transform;
+			list.scrollView = Add<UIScrollView>(panel, "Scroll");
+			list.grid = Add<UIGrid>(list.scrollView.transform, "Grid");
+			list.usernameField = Add<UILabel>(panel, "Username");
+			list.empty = Child(panel, "Empty", false);
+			return screen;
+		}
+
+		static string Rows(FriendsListController list)
+		{
+			return string.Join(",", list.grid.GetComponentsInChildren<FriendController>().Select(f =>
+				f.nameLabel.text + (f.yesButton.activeSelf ? "?" : f.statusLabel.spriteName == "Friends_Online" ? "+" : "-")));
+		}
+
+		static FriendController Row(FriendsListController list, string name)
+		{
+			return list.grid.GetComponentsInChildren<FriendController>().First(f => f.nameLabel.text == name);
+		}
+
+		[Fact]
+		public void J25_friends_are_added_accepted_declined_and_removed()
+		{
+			foreach (string name in new[] { "bob", "carol", "dave" }) HydraServer.AddPlayer(name);
+			OnBuild();
+			HydraServer.Befriend("carol", me);
+			// Requests are kept on the device; nothing in the scripts writes them yet.
+			PlayerPrefs.SetString("FriendRequests", "carol,dave,");
+			menu.friendsPrefab = FriendsPrefab();
+			OpenMenu();
+			menu.FriendsPressed();
+			FriendsListController list = root.GetComponentInChildren<FriendsListController>();
+			Assert.True(EngineHost.RunUntil(() => Rows(list) == "carol?,dave?"));
+
+			list.usernameField.text = "bob";
+			list.AddFriendPressed();
+			Accept("sent");
+			Assert.Equal("carol?,dave?,bob-", Rows(list));
+			Assert.Equal("", list.usernameField.text);
+			HydraServer.Befriend("bob", me);
+			list.RefreshPressed();
+			Assert.True(EngineHost.RunUntil(() => Rows(list) == "carol?,dave?,bob+"));
+
+			Row(list, "carol").YesPressed();
+			Assert.True(EngineHost.RunUntil(() => Rows(list) == "dave?,bob+,carol+"));
+			Row(list, "dave").NoPressed();
+			Assert.True(EngineHost.RunUntil(() => Rows(list) == "bob+,carol+"));
+			Assert.Equal("", PlayerPrefs.GetString("FriendRequests"));
+
+			Row(list, "bob").RemovePressed();
+			Accept("bob");
+			Assert.True(EngineHost.RunUntil(() => Rows(list) == "carol+"));
+			Assert.False(NetworkAccount.Instance.IsFriendAlready("bob"));
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		PlayButton play;
+		UILabel playLabel;
+
+		void BuildPlayButton()
+		{
+			EngineHost.Build(() =>
+			{
+				play = Add<PlayButton>(root, "PlayFriend");
+				play.gameObject.AddComponent<UISprite>();
+				play.gameObject.AddComponent<BoxCollider>();
+				EngineHost.Set(play, "nextScene", "Play");
+				EngineHost.Set(play, "playFriendsLabel", playLabel = Add<UILabel>(play.transform, "Label"));
+				GameObject practice = Child(root, "Practice");
+				practice.AddComponent<UISprite>();
+				practice.AddComponent<BoxCollider>();
+				EngineHost.Set(play, "praticeButton", practice);
+				play.friendPanel = (GameObject)UnityEngine.Object.Instantiate(FriendsPrefab());
+				play.friendPanel.transform.SetParent(root, false);
+				play.friendPanel.SetActive(false);
+				play.friendPanel.GetComponent<FriendsListController>().invitePanel = true;
+			});
+			EngineHost.RunFrames(1);
+		}
+
+		[Fact]
+		public void J32_an_online_friend_picked_from_the_invite_list_gets_a_match()
+		{
+			HydraServer.AddPlayer("bob");
+			HydraServer.AddPlayer("carol");
+			OnBuild();
+			foreach (string name in new[] { "bob", "carol" })
+			{
+				HydraServer.Befriend(name, me);
+				HydraServer.Befriend(me, name);
+			}
+			HydraServer.SetOnline("carol", false);
+			BuildPlayButton();
+
+			play.PlayFriend();
+			FriendsListController list = play.friendPanel.GetComponent<FriendsListController>();
+			Assert.True(EngineHost.RunUntil(() => Rows(list) == "bob+,carol-"));
+			Row(list, "carol").InvitePressed();
+			EngineHost.RunSeconds(1);
+			Assert.Null(NetworkAccount.Instance.customMatch);
+
+			Row(list, "bob").InvitePressed();
+			Assert.True(BBPopUpManager.Instance.controller.loadingWindow.activeSelf);
+			Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "BuildLoader"));
+			Assert.Equal("Play", GameDataManager.Instance().NextScene);
+			Assert.Equal("two-player-friend", NetworkAccount.Instance.customMatch.Template.Slug);
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		[Fact]
+		public void J32_a_friends_invite_marks_the_button_and_play_starts_that_match()
+		{
+			HydraServer.AddPlayer("bob");
+			OnBuild();
+			string id = HydraServer.Invite("bob", "two-player-friend");
+			Assert.True(EngineHost.RunUntil(() => NetworkAccount.Instance.customMatch != null));
+			BuildPlayButton();
+			Assert.EndsWith(" (bob)", playLabel.text);
+			Assert.False(play.GetComponent<BoxCollider>().enabled);
+
+			play.PlayFriend();
+			Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "BuildLoader"));
+			Assert.Equal("Play", GameDataManager.Instance().NextScene);
+			Assert.Equal(id, NetworkAccount.Instance.customMatch.Id);
+			Assert.Empty(EngineHost.Exceptions);
+		}
+		// ---- J26 ----
+
+		/// <summary>The leaderboard manager with its window (the controller over a scroll view and grid) and row prefabs.</summary>
+		static LeaderboardManager BuildLeaderboards()
+		{
+			GameObject window = EngineHost.NewPrefab("LeaderboardWindow");
+			LeaderboardUIController ui = window.AddComponent<LeaderboardUIController>();
+			foreach (string field in new[] { "noRankLabel", "playerNameLabel", "playerTitleLabel", "playerRankLabel", "playerValueLabel", "tabLabel" })
+				EngineHost.Set(ui, field, Add<UILabel>(window.transform, field));
+			foreach (string field in new[] { "playerAvatar", "thisMonthButton", "thisWeekButton", "allTimeButton", "globalButton", "youButton", "friendsButton", "topBarSprite" })
+				EngineHost.Set(ui, field, Add<UISprite>(window.transform, field));
+			ui.tabObject = Child(window.transform, "Tab");
+			Add<UIGrid>(Add<UIScrollView>(window.transform, "Scroll").transform, "Grid");
+
+			GameObject row = EngineHost.NewPrefab("LeaderboardEntry");
+			LeaderboardEntryController entry = row.AddComponent<LeaderboardEntryController>();
+			entry.rankLabel = Add<UILabel>(row.transform, "Rank");
+			entry.nameLabel = Add<UILabel>(row.transform, "Name");
+			entry.scoreLabel = Add<UILabel>(row.transform, "Score");
+			entry.bg = Add<UISprite>(row.transform, "Background");
+
+			LeaderboardManager manager = null;
+			EngineHost.Build(() =>
+			{
+				manager = new GameObject("LeaderboardManager").AddComponent<LeaderboardManager>();
+				manager.LeaderboardWindowPrefab = window;
+				manager.LeaderboardEntryPrefab = row;
+			});
+			return manager;
+		}
+
+		static string Board(LeaderboardUIController ui)
+		{
+			return string.Join(",", ui.GetComponentsInChildren<LeaderboardEntryController>().Select(e =>
+				e.rankLabel.text + " " + e.nameLabel.text + " " + e.scoreLabel.text + " " + (e.bg.spriteName ?? "?").Substring((e.bg.spriteName ?? "?").Length - 1)));
+		}
+
+		/// <summary>The menu's leaderboard button, as the build screen holds the window's root.</summary>
+		LeaderboardUIController OpenBoard()
+		{
+			BuildLeaderboards();
+			OpenMenu();
+			menu.LeaderboardPressed();
+			LeaderboardUIController ui = null;
+			Assert.True(EngineHost.RunUntil(() => (ui = root.GetComponentInChildren<LeaderboardUIController>()) != null && Board(ui).Length > 0));
+			EngineHost.RunFrames(1);
+			return ui;
+		}
+
+		[Fact]
+		public void J26_the_leaderboard_ranks_the_players_and_marks_the_player()
+		{
+			HydraServer.AddPlayer("bob");
+			HydraServer.AddPlayer("carol");
+			OnBuild();
+			HydraServer.SetValue(me, "stats.wins", 5);
+			HydraServer.SetValue("bob", "stats.wins", 3);
+			HydraServer.SetValue("carol", "stats.wins", 0);
+			HydraServer.Befriend(me, "bob");
+
+			LeaderboardUIController ui = OpenBoard();
+			Assert.Equal("1 " + me + " 5 B,2 bob 3 A,3 carol  B", Board(ui));
+			Assert.Equal(Color.magenta, ui.GetComponentInChildren<LeaderboardEntryController>().nameLabel.color);
+			Assert.Equal(me, ui.playerNameLabel.text);
+			Assert.Equal("Recruit", ui.playerTitleLabel.text);
+			Assert.False(ui.noRankLabel.gameObject.activeSelf);
+
+			ui.FriendsPressed();
+			Assert.True(EngineHost.RunUntil(() => Board(ui) == "1 " + me + " 5 B,2 bob 3 A"));
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		[Fact]
+		public void J26_a_board_without_the_player_keeps_the_no_rank_label_and_stays_usable()
+		{
+			HydraServer.AddPlayer("bob");
+			OnBuild();
+			HydraServer.SetValue("bob", "stats.wins", 3);
+			LeaderboardUIController ui = OpenBoard();
+			Assert.Equal("1 bob 3 B", Board(ui));
+
+			ui.YouPressed();
+			Assert.True(EngineHost.RunUntil(() => Board(ui) == ""));
+			EngineHost.RunSeconds(1);
+			Assert.True(ui.noRankLabel.gameObject.activeSelf);
+
+			ui.OverallPressed();
+			Assert.True(EngineHost.RunUntil(() => Board(ui) == "1 bob 3 B"));
+			Assert.Empty(EngineHost.Exceptions);
+		}
+		// ---- J28, J29 ----
+
+		[Fact]
+		public void J28_a_cancelled_facebook_login_changes_nothing_and_sharing_opens_twitter()
+		{
+			OnBuild();
+			BBFacebookLogin fb = null;
+			SocialManager social = null;
+			EngineHost.Build(() =>
+			{
+				fb = Child(root, "Facebook").AddComponent<BBFacebookLogin>();
+				fb.playerImage = Add<UITexture>(fb.transform, "Picture");
+				fb.connectedLabel = Add<UILabel>(fb.transform, "Connected");
+				fb.fbWarningLabel = Add<UILabel>(fb.transform, "Warning");
+				fb.loginBtn = Button(fb.transform, "Login", fb, "BtnLogin");
+				fb.loginBtnLabel = Add<UILabel>(fb.loginBtn.transform, "Label");
+				social = Add<SocialManager>(root, "Share");
+			});
+			EngineHost.RunFrames(1);
+
+			Click(fb.loginBtn);
+			social.FacebookPressed();
+			EngineHost.RunSeconds(3);
+			Assert.Equal("Build", Application.loadedLevelName);
+			Assert.False(BBPopUpManager.Instance.controller.loadingWindow.activeSelf);
+			Assert.Equal(0, PlayerPrefs.GetInt("UnlinkFacebook"));
+
+			SocialManager.playerWon = true;
+			social.TwitterPressed();
+			Assert.StartsWith("http://twitter.com/intent/tweet?text=I+just+defeated+an+opponent+in+", Application.OpenedUrls.Last());
+			Assert.EndsWith("&lang=en", Application.OpenedUrls.Last());
+			SocialManager.playerWon = false;
+			social.TwitterPressed();
+			Assert.StartsWith("http://twitter.com/intent/tweet?text=I+was+just+defeated+by+", Application.OpenedUrls.Last());
+			social.EveryplayPressed();
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		[Fact]
+		public void J29_help_opens_the_faq_for_the_player_and_rating_opens_the_store_page()
+		{
+			OnBuild();
+			OpenMenu();
+			StringWriter log = new StringWriter();
+			TextWriter console = Console.Out;
+			Console.SetOut(log);
+			try { menu.HelpShiftPressed(); }
+			finally { Console.SetOut(console); }
+			Assert.Contains("[Helpshift] setUserIdentifier " + me, log.ToString());
+			Assert.Contains("[Helpshift] showFAQs", log.ToString());
+
+			RatePopup rate = Add<RatePopup>(root, "RatePopup");
+			Click(Button(rate.transform, "Rate", rate, "Rate"));
+			Assert.Equal(1, PlayerPrefs.GetInt("Rate"));
+			Assert.StartsWith("market://details?id=", Application.OpenedUrls.Last());
+			Assert.True(rate == null);
+			Assert.Empty(EngineHost.Exceptions);
+		}
+	}
+}
