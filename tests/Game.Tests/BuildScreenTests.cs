@@ -86,7 +86,7 @@ namespace Game.Tests
 			GameObject picker = null, iron = null;
 			ToBuild(() =>
 			{
-				Transform ui = GameObject.Find("UI Root").transform;
+				Transform ui = GameObject.Find("BuildScreenUIRoot").transform;
 				coreToggle = BlockToggle(ui, 3);
 				CorePopup popup = Host.Scenes.Add<CorePopup>(ui, "CoreDisguise");
 				picker = Host.Scenes.Child(popup.transform, "Picker", false);
@@ -129,7 +129,6 @@ namespace Game.Tests
 		/// <summary>The build screen's play button, its invalid-tower popup, and the play popup's practice button.</summary>
 		void PlayUI()
 		{
-			EngineHost.RegisterScene("BuildLoader", () => new GameObject("BuildLoader").AddComponent<BuildLoader>());
 			EngineHost.RegisterScene("Practice", () =>
 			{
 				var screen = new GameObject("PracticeScreen");
@@ -137,7 +136,7 @@ namespace Game.Tests
 				camera.gameObject.AddComponent<UICamera>();
 				EngineHost.Set(screen.AddComponent<NPracticeScreen.PracticeScreen>(), "targetCamera", camera.transform);
 			});
-			Transform root = GameObject.Find("UI Root").transform;
+			Transform root = GameObject.Find("BuildScreenUIRoot").transform;
 			BuildScreenUI ui = root.GetComponentInChildren<BuildScreenUI>();
 			coreToggle = BlockToggle(root, 3);
 			woodToggle = BlockToggle(root, 1);
@@ -226,7 +225,7 @@ namespace Game.Tests
 			GameObject popup = null, quickBuild = null, unlock = null;
 			ToBuild(() =>
 			{
-				list = SaveLoadPopup(GameObject.Find("UI Root").transform, out popup);
+				list = SaveLoadPopup(GameObject.Find("BuildScreenUIRoot").transform, out popup);
 				quickBuild = Host.Scenes.Button(popup.transform, "QuickBuild", list, "QuickBuild");
 				unlock = Host.Scenes.Button(popup.transform, "Unlock", list, "Unlock");
 			});
@@ -263,19 +262,11 @@ namespace Game.Tests
 			Assert.Empty(EngineHost.Exceptions);
 		}
 
-		/// <summary>The daily spin's prefab: spin, win and lose screens and the OK button.</summary>
-		static GameObject DailyPrefab()
+		/// <summary>The OK button of the build screen's daily spin prefab.</summary>
+		static void DailyOk()
 		{
-			GameObject daily = EngineHost.NewPrefab("DailyReward");
-			DailyRewardController drc = daily.AddComponent<DailyRewardController>();
-			drc.spinScreen = Host.Scenes.Child(daily.transform, "Spin");
-			drc.winScreen = Host.Scenes.Child(daily.transform, "Win", false);
-			drc.loseScreen = Host.Scenes.Child(daily.transform, "Lose", false);
-			drc.bigWin = Host.Scenes.Child(drc.winScreen.transform, "BigWin", false);
-			drc.winLabel = Host.Scenes.Add<UILabel>(drc.winScreen.transform, "Prize");
-			drc.winSprite = Host.Scenes.Add<UISprite>(daily.transform, "Alchemist");
-			Host.Scenes.Button(daily.transform, "Ok", drc, "OkayButton");
-			return daily;
+			GameObject daily = GameObject.Find("BuildScreenUIRoot/BuildScreen").GetComponent<BuildScreen>().dailyPrefab;
+			Host.Scenes.Button(daily.transform, "Ok", daily.GetComponent<DailyRewardController>(), "OkayButton");
 		}
 
 		/// <summary>Runs the start path with the tutorials done, a daily spin prefab and a news page in the news window.</summary>
@@ -285,8 +276,8 @@ namespace Game.Tests
 			PlayerPrefs.SetInt("TutorialCraftStepDone", 1);
 			ToBuild(() =>
 			{
-				BuildScreen screen = GameObject.Find("UI Root/BuildScreen").GetComponent<BuildScreen>();
-				screen.dailyPrefab = DailyPrefab();
+				DailyOk();
+				BuildScreen screen = GameObject.Find("BuildScreenUIRoot/BuildScreen").GetComponent<BuildScreen>();
 				web = screen.newsWindow.AddComponent<BBWebViewController>();
 				web.newsHolder = Host.Scenes.Child(screen.newsWindow.transform, "NewsHolder", false);
 				Host.Scenes.Button(screen.newsWindow.transform, "Page", web, "LoadWebView");
@@ -305,11 +296,11 @@ namespace Game.Tests
 			Assert.True(web.gameObject.activeSelf);
 			Assert.Equal(1, PlayerPrefs.GetInt("NewsCount"));
 
-			UICamera.Click(GameObject.Find("UI Root/News/Page"), Vector2.zero);
+			UICamera.Click(GameObject.Find("BuildScreenUIRoot/News/Page"), Vector2.zero);
 			EngineHost.RunFrames(2);
 			Assert.False(web.newsHolder.activeSelf);
 			Assert.Null(Daily());
-			UICamera.Click(GameObject.Find("UI Root/News/Close"), Vector2.zero);
+			UICamera.Click(GameObject.Find("BuildScreenUIRoot/News/Close"), Vector2.zero);
 			DailyRewardController daily = Daily();
 			Assert.True(daily.spinScreen.activeSelf);
 			Assert.Same(BuildScreenUI.Instance.transform, daily.transform.parent);
@@ -332,7 +323,7 @@ namespace Game.Tests
 			Restart();
 			NewsScreen();
 			EngineHost.RunSeconds(4);
-			Assert.False(GameObject.Find("UI Root/BuildScreen").GetComponent<BuildScreen>().newsWindow.activeSelf);
+			Assert.False(GameObject.Find("BuildScreenUIRoot/BuildScreen").GetComponent<BuildScreen>().newsWindow.activeSelf);
 			Assert.Null(Daily());
 			Assert.Empty(EngineHost.Exceptions);
 		}
@@ -340,8 +331,8 @@ namespace Game.Tests
 		[Fact]
 		public void J19_every_spin_draws_a_reward_of_the_bucket()
 		{
-			ToBuild();
-			DailyRewardController daily = ((GameObject)Object.Instantiate(DailyPrefab())).GetComponent<DailyRewardController>();
+			ToBuild(DailyOk);
+			DailyRewardController daily = Object.Instantiate(BuildScreen.Instance.dailyPrefab).GetComponent<DailyRewardController>();
 			GameObject ok = daily.transform.Find("Ok").gameObject;
 			Random.InitState(7);
 			var prizes = new HashSet<string>();
@@ -425,7 +416,7 @@ namespace Game.Tests
 		/// zoom levels and pinch input, and the minimap that mirrors the tower and frames the camera.</summary>
 		void CameraUI()
 		{
-			Transform root = GameObject.Find("UI Root").transform;
+			Transform root = GameObject.Find("BuildScreenUIRoot").transform;
 			BuildScreen screen = root.GetComponentInChildren<BuildScreen>();
 			UISprite dragScreen = Host.Scenes.Add<UISprite>(root, "CameraDragScreen");
 			bounds = Host.Scenes.Add<UIWidget>(root, "CameraBounds");
@@ -479,8 +470,8 @@ namespace Game.Tests
 		public void J15_a_drag_pans_the_camera_a_scroll_zooms_it_and_the_minimap_follows()
 		{
 			ToBuild(CameraUI);
-			Transform camera = GameObject.Find("UI Root/Camera").transform;
-			UIToggle wood = BlockToggle(GameObject.Find("UI Root").transform, 1);
+			Transform camera = GameObject.Find("BuildScreenUIRoot/Camera").transform;
+			UIToggle wood = BlockToggle(GameObject.Find("BuildScreenUIRoot").transform, 1);
 			EngineHost.RunFrames(1);
 			Place(wood, 2, 0);
 			GridBuilding mirrored = minimap.GetComponent<GridBuilding>();
@@ -530,7 +521,7 @@ namespace Game.Tests
 			ToBuild(() =>
 			{
 				CameraUI();
-				Transform root = GameObject.Find("UI Root").transform;
+				Transform root = GameObject.Find("BuildScreenUIRoot").transform;
 				BuildScreenUI ui = root.GetComponentInChildren<BuildScreenUI>();
 				ui.saveLoadPopup = Host.Scenes.Child(root, "SaveLoad", false);
 				ui.playPopup = playPopup = Host.Scenes.Child(root, "PlayPopup", false);
@@ -579,7 +570,7 @@ namespace Game.Tests
 			CameraFollow follow = null;
 			ToBuild(() =>
 			{
-				Transform root = GameObject.Find("UI Root").transform;
+				Transform root = GameObject.Find("BuildScreenUIRoot").transform;
 				GameObject map = Host.Scenes.Child(root, "BrushMinimap", false);
 				map.AddComponent<MiniMapScaler>();
 				follow = Host.Scenes.Add<CameraFollow>(root, "MinimapCamera");
@@ -616,7 +607,7 @@ namespace Game.Tests
 			EngineHost.Build(() =>
 			{
 				new GameObject("GameDataManager").AddComponent<GameDataManager>();
-				var root = new GameObject("UI Root");
+				var root = new GameObject("Battle");
 				camera = Host.Scenes.Add<Camera>(root.transform, "Camera").transform;
 				camera.gameObject.AddComponent<UICamera>();
 				camera.GetComponent<Camera>().orthographicSize = Screen.height / 2f;
@@ -675,7 +666,7 @@ namespace Game.Tests
 			{
 				PlayUI();
 				// Blocks that know whether they rest on the ground, as the game's block prefabs do.
-				EngineHost.Set(GameObject.Find("UI Root").GetComponentInChildren<BuildScreen>(), "towerPrefab", TowerPrefab(b => b.AddComponent<BlockConnection>()));
+				EngineHost.Set(GameObject.Find("BuildScreenUIRoot").GetComponentInChildren<BuildScreen>(), "towerPrefab", TowerPrefab(b => b.AddComponent<BlockConnection>()));
 			});
 			Place(woodToggle, 1, 1);
 			UICamera.Click(play, Vector2.zero);
@@ -700,7 +691,7 @@ namespace Game.Tests
 			GameObject popup = null, quickBuild = null, unlock = null, store = null;
 			ToBuild(() =>
 			{
-				Transform root = GameObject.Find("UI Root").transform;
+				Transform root = GameObject.Find("BuildScreenUIRoot").transform;
 				list = SaveLoadPopup(root, out popup);
 				quickBuild = Host.Scenes.Button(popup.transform, "QuickBuild", list, "QuickBuild");
 				unlock = Host.Scenes.Button(popup.transform, "Unlock", list, "Unlock");
@@ -730,7 +721,7 @@ namespace Game.Tests
 			Assert.True(store.activeSelf);
 			Assert.Equal(2, NetworkAccount.Instance.GetNumTowerSaveSlots());
 			Assert.Equal(10, NetworkAccount.Instance.GetCurrenceyBalance());
-			Assert.Equal("10", GameObject.Find("UI Root/Balance").GetComponent<UILabel>().text);
+			Assert.Equal("10", GameObject.Find("BuildScreenUIRoot/Balance").GetComponent<UILabel>().text);
 			Assert.Empty(EngineHost.Exceptions);
 		}
 
