@@ -209,7 +209,6 @@ namespace Game.Tests
 			UIScrollView view = Host.Scenes.Add<UIScrollView>(popup.transform, "Slots");
 			view.gameObject.AddComponent<UIPanel>();
 			view.movement = UIScrollView.Movement.Horizontal;
-			view.gameObject.AddComponent<UICenterOnChild>();
 			SaveSlotList list = Host.Scenes.Add<SaveSlotList>(view.transform, "List");
 			list.gameObject.AddComponent<UICenterOnChild>();
 			EngineHost.Set(list, "saveButton", Host.Scenes.Add<UIButton>(popup.transform, "Save"));
@@ -756,6 +755,7 @@ namespace Game.Tests
 			enemyCore.GetComponent<EventSystem>().Fire(enemyCore, EEventType.DAMAGE_BLOCK);
 			Assert.False(sprites[1].enabled);
 			Assert.True(sprites[0].enabled);
+			GridBuilding.EnemyBuilding = null;
 			Assert.Empty(EngineHost.Exceptions);
 		}
 	}
