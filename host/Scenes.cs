@@ -196,6 +196,7 @@ namespace Host
 			EngineHost.Set(tower.AddComponent<GridInput>(), "holdTime", 0.5f);
 			PaintIndicator paint = Add<PaintIndicator>(tower.transform, "PaintIndicator");
 			paint.gameObject.AddComponent<UISprite>();
+			paint.gameObject.SetActive(false);
 			BuildingEditorInputHandler editor = tower.AddComponent<BuildingEditorInputHandler>();
 			EngineHost.Set(editor, "blockCreator", creator);
 			EngineHost.Set(editor, "paintIndicator", paint);
@@ -253,8 +254,8 @@ namespace Host
 			popup.acceptBtn = Button(popup.quickMessageWindow.transform, "Accept", popup, "AcceptPressed");
 			popup.declineBtn = Button(popup.quickMessageWindow.transform, "Decline", popup, "DeclinePressed");
 			popup.acceptSingleBtn = Button(popup.quickMessageWindow.transform, "Ok", popup, "AcceptPressed");
-			popup.loadingWindow = Child(t, "LoadingLeft", false);
-			popup.loadingWindow2 = Child(t, "LoadingRight", false);
+			popup.loadingWindow = Child(root.transform, "LoadingLeft", false);
+			popup.loadingWindow2 = Child(root.transform, "LoadingRight", false);
 			popup.loadingLabel = Add<UILabel>(popup.loadingWindow.transform, "LoadingText");
 			var blocks = new List<UISprite>();
 			for (int i = 0; i < 4; i++) blocks.Add(Add<UISprite>(popup.loadingWindow.transform, "Block" + i));

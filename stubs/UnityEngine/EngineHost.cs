@@ -219,8 +219,6 @@ namespace UnityEngine
 			}
 		}
 
-		static bool Runs(MonoBehaviour mb) { return !mb.destroyed && mb.gameObject.activeInHierarchy; }
-
 		// ---- the frame ----
 
 		/// <summary>Runs one frame: Start, Update, timers and Invoke, coroutines, LateUpdate, then
@@ -245,7 +243,7 @@ namespace UnityEngine
 				if (!timers.Contains(t)) continue;
 				if (t.Repeat > 0) t.Due += t.Repeat; else timers.Remove(t);
 				if (t.Action != null) { try { t.Action(); } catch (Exception e) { Report(e); } }
-				else if (Runs(t.Owner)) Messages.Call(t.Owner, t.Method, null, false);
+				else if (!t.Owner.destroyed) Messages.Call(t.Owner, t.Method, null, false);
 			}
 
 			foreach (Coroutine c in coroutines.ToList())
@@ -280,7 +278,7 @@ namespace UnityEngine
 
 		/// <summary>Tells every script the application paused or resumed.</summary>
 		public static void Pause(bool paused) { Broadcast("OnApplicationPause", paused); }
-		internal static void Quit() { Broadcast("OnApplicationQuit", null); QuitRequested = true; }
+		internal static void Quit() { Broadcast("OnApplicationQuit", null); PlayerPrefs.Save(); QuitRequested = true; }
 		static void Broadcast(string method, object arg)
 		{
 			foreach (MonoBehaviour mb in Live().Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<MonoBehaviour>().ToList())
@@ -294,6 +292,7 @@ namespace UnityEngine
 			foreach (GameObject go in live.ToList()) if (!go.destroyed && go.transform.parent == null) go.DestroyNow();
 			live.Clear(); coroutines.Clear(); timers.Clear(); toDestroy.Clear(); scenes.Clear();
 			Resources.Registry.Clear(); Exceptions.Clear();
+			Input.Touches.Clear(); Input.MouseButtons.Clear(); Input.KeysDown.Clear();
 			prefabStore = null; pendingLevel = null; deferred = null; QuitRequested = false;
 			Time.Reset();
 			Application.loadedLevelName = ""; Application.loadedLevel = -1;

@@ -36,18 +36,12 @@ namespace Game.Tests
 		GridBuilding building;
 
 		/// <summary>Runs the start path to the Build scene; <paramref name="more"/> adds objects to it.</summary>
-		void ToBuild(Action more = null)
+		void ToBuild(Action more)
 		{
 			PlayerPrefs.SetInt("TutorialBuildDone", 1);
-			Input.Touches.Clear();
-			Input.MouseButtons.Clear();
 			if (more != null) EngineHost.RegisterScene("Build", () => { Host.Scenes.Build(); more(); });
-			EngineHost.LoadScene("StartUp");
-			Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "Login", 5));
-			EngineHost.RunUntil(() => GameObject.Find("LoginScreen/StoreNoticeWindow/OkButton") != null, 5);
-			UICamera.Click(GameObject.Find("LoginScreen/StoreNoticeWindow/OkButton"), Vector2.zero);
-			Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "Build", 30));
-			EngineHost.RunFrames(2);
+			StartGame(null);
+			ToBuild(0.1f);
 			building = GridBuilding.PlayerBuilding;
 		}
 
@@ -349,7 +343,7 @@ namespace Game.Tests
 		[Fact]
 		public void J49_the_loading_cover_comes_and_goes_and_a_message_asks_and_answers()
 		{
-			ToBuild();
+			ToBuild(null);
 			BBPopUpUIController popup = BBPopUpManager.Instance.controller;
 			EngineHost.RunSeconds(2);
 			Assert.False(popup.loadingWindow.activeSelf);
@@ -383,7 +377,7 @@ namespace Game.Tests
 		[Fact]
 		public void J49_a_message_without_buttons_hides_itself_and_a_busy_popup_retries_the_next()
 		{
-			ToBuild();
+			ToBuild(null);
 			BBPopUpUIController popup = BBPopUpManager.Instance.controller;
 			BBPopUpManager.Instance.ShowMessage("Poor connection");
 			BBPopUpManager.Instance.ShowMessage("dropped while the first hides itself", () => { });

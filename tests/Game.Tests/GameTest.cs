@@ -40,7 +40,7 @@ namespace Game.Tests
 			EngineHost.LoadScene("StartUp");
 		}
 
-		protected static void ToBuild()
+		protected static void ToBuild(float settle = 2)
 		{
 			bool clicked = false;
 			Assert.True(EngineHost.RunUntil(() =>
@@ -53,7 +53,7 @@ namespace Game.Tests
 				}
 				return Application.loadedLevelName == "Build";
 			}, 20));
-			EngineHost.RunSeconds(2);
+			EngineHost.RunSeconds(settle);
 		}
 
 		/// <summary>A new run of the player on the same data folder.</summary>
