@@ -294,7 +294,7 @@ namespace UnityEngine
 			Resources.Registry.Clear(); Exceptions.Clear();
 			Input.Touches.Clear(); Input.MouseButtons.Clear(); Input.KeysDown.Clear();
 			prefabStore = null; pendingLevel = null; deferred = null; QuitRequested = false;
-			Time.Reset();
+			Time.Reset(); Random.InitState(1);
 			Application.loadedLevelName = ""; Application.loadedLevel = -1;
 			if (dataFolder != null) Environment.SetEnvironmentVariable(Application.DataFolderVariable, dataFolder);
 			PlayerPrefs.Reload();
