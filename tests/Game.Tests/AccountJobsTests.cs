@@ -284,7 +284,8 @@ namespace Game.Tests
 			Assert.Equal(1, PlayerPrefs.GetInt("TutorialTowerLoad"));
 			AudioSource music = GameObject.Find("GameManagers").GetComponent<AudioSource>();
 			Assert.True(music.isPlaying);
-			Assert.Equal("fortress_fallout_main_loop", music.clip.name);
+			// The scene's clips follow MusicManager.Themes; the main theme is the first.
+			Assert.Same(GameObject.Find("GameManagers").GetComponent<MusicManager>().mxList[(int)MusicManager.Themes.MAIN_THEME], music.clip);
 			Assert.True(TutorialManager.Instance.panel.activeSelf);
 			Assert.False(BuildScreen.Instance.newsWindow.activeSelf);
 			Assert.Empty(EngineHost.Exceptions);

@@ -9,10 +9,11 @@ namespace Game.Tests
 	/// <summary>J21: buying crystals in the store. The store answers unpaid unless the test lets a purchase through.</summary>
 	public class StoreTests : GameTest
 	{
-		const string UnibillInventory = "{\"items\":[{\"id\":\"com.bluboxgames.crystals500.pack\",\"name\":\"Crystal Pile\",\"description\":\"500|A pile of crystals\",\"price\":\"$4.99\"}]}";
+		// The store lists only the ids that start with the game's product filter.
+		static readonly string UnibillInventory = "{\"items\":[{\"id\":\"" + TelraNex.Config.GarlarelConfig.ProductFilterString + "crystals500.pack\",\"name\":\"Crystal Pile\",\"description\":\"500|A pile of crystals\",\"price\":\"$4.99\"}]}";
 
 		[Fact]
-		public void RefusedPurchaseKeepsCrystalsAndAllowedOneAddsThem()
+		public void J21_RefusedPurchaseKeepsCrystalsAndAllowedOneAddsThem()
 		{
 			EngineHost.RegisterPrefab("unibillInventory", new TextAsset(UnibillInventory));
 			GameObject cell = EngineHost.NewPrefab("StoreCell");

@@ -9,7 +9,7 @@ namespace Game.Tests
 	public class TrophyTests : GameTest
 	{
 		[Fact]
-		public void WinsFillTheTrophyUntilItUnlocks()
+		public void J27_WinsFillTheTrophyUntilItUnlocks()
 		{
 			NetworkAccount account = null;
 			EngineHost.Build(() =>
