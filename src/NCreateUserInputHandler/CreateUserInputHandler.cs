@@ -23,10 +23,10 @@ namespace NCreateUserInputHandler {
 
 			account = NNetworkAccount.NetworkAccount.Instance;
 			// After a clash the counter resets and the upper bound gains a digit, so 900000
-			// becomes 9000000.
+			// becomes 9000000, up to the largest int.
 			if (attempts >= 1 && attempts <= 3) {
 				attempts = 0;
-				maxBase = int .Parse(maxBase.ToString() + "0");
+				maxBase = maxBase > int.MaxValue / 10 ? int.MaxValue : maxBase * 10;
 			} else if (attempts > 3) {
 				maxBase = int.MaxValue;
 			}

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using AgoraGames.Hydra;
 using Host;
 using NEventSystem;
+using NCreateUserInputHandler;
 using NNetworkAccount;
 using NorraRel;
 using UnityEngine;
@@ -72,6 +73,34 @@ namespace Game.Tests
 			Assert.False(NetworkAccount.Instance.InCurrentSession());
 			Assert.False(PlayerPrefs.HasKey("RecoveryMode"));
 			Assert.True(GameObject.Find("LoginScreen/LoginButton").activeSelf);
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		[Fact]
+		public void AGuestNameThatClashesFourTimesStillEndsInAnAccount()
+		{
+			// The names the next four draws give (the bound gains a digit after each clash) are taken.
+			Random.InitState(7);
+			int bound = 900000;
+			for(int clash = 0; clash < 4; clash++, bound *= 10)
+			{
+				HydraServer.AddPlayer("Player" + NGUITools.RandomRange(100, bound));
+			}
+			Random.InitState(7);
+			CreateUserInputHandler create = null;
+			EngineHost.Build(() =>
+			{
+				new GameObject("User").AddComponent<NetworkAccount>();
+				new GameObject("GameManagers").AddComponent<GameDataManager>();
+				create = new GameObject("Login").AddComponent<CreateUserInputHandler>();
+				EngineHost.Set(create, "usernameInput", Scenes.Add<UIInput>(create.transform, "Username"));
+				EngineHost.Set(create, "passwordInput", Scenes.Add<UIInput>(create.transform, "Password"));
+				EngineHost.Set(create, "eventSystem", create.gameObject.AddComponent<EventSystem>());
+			});
+			bool created = false;
+			create.CreateUser(() => created = true);
+			Assert.True(EngineHost.RunUntil(() => created, 20));
+			Assert.True(NetworkAccount.Instance.InCurrentSession());
 			Assert.Empty(EngineHost.Exceptions);
 		}
 
