@@ -17,7 +17,7 @@ namespace NEventSystem
             this.eventType = eventType;
             this.remote = remote;
 
-            // Must run after eventType is set, because the order is chosen from the type.
+            // Leaves the message unnumbered; it takes its number when it is first sent.
             SetNetworkOrder();
         }
 
