@@ -220,7 +220,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J6_AFailedDataRequestIsRetriedAndTheLoginGoesOn()
+		public void AFailedDataRequestIsRetriedAndTheLoginGoesOn()
 		{
 			string file = Path.Combine(AppContext.BaseDirectory, "Hydra", "gamedata.json");
 			File.Move(file, file + ".off");
@@ -260,7 +260,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J7_AShortPauseLogsOutOnlyWhenAnotherDeviceHasTheAccount()
+		public void AShortPauseLogsOutOnlyWhenAnotherDeviceHasTheAccount()
 		{
 			StartToBuild("Sleeper");
 			EngineHost.Pause(true);
@@ -292,7 +292,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J9_AReturningPlayerGetsTheSlotTowerAndTheNewsOnce()
+		public void AReturningPlayerGetsTheSlotTowerAndTheNewsOnce()
 		{
 			string tower = Scenes.StarterTower.Replace("0,2,0,1,", "0,2,0,0,");
 			HydraServer.AddPlayer("Builder", "secret");

@@ -36,7 +36,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J30_in_the_practice_tutorial_the_tutorial_tower_fires_and_the_players_shot_lands()
+		public void J30_InThePracticeTutorialTheTutorialTowerFiresAndThePlayersShotLands()
 		{
 			// The tutorial tower: its core (0,0), wood (2,0) and (3,0), its catapult (3,1) in front.
 			Practice(Battle.Layout, "2,-1,-1,-1, -1,-1,-1,-1, 0,-1,-1,-1, 0,1,-1,-1, 0");
@@ -66,7 +66,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J33_a_pulled_catapult_destroys_the_block_it_hits_and_the_block_above_falls()
+		public void J33_APulledCatapultDestroysTheBlockItHitsAndTheBlockAboveFalls()
 		{
 			// The practice tower copies the player's, facing it: its catapult (3,0) is in front.
 			Practice(Battle.Layout);
@@ -89,7 +89,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J40_moving_the_clock_back_before_a_shot_undoes_its_damage_and_forward_again_redoes_it_once()
+		public void J40_MovingTheClockBackBeforeAShotUndoesItsDamageAndForwardAgainRedoesItOnce()
 		{
 			// The core (0,0); the catapult (3,1) on a wood block of 100 health.
 			Practice("2,-1,-1,-1, -1,-1,-1,-1, -1,-1,-1,-1, 0,1,-1,-1, 0", null, type => type == EBlockType.WOOD ? Battle.BlockPrefab(type, EBlockCategory.BUILDING, 100) : null);
@@ -127,7 +127,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J34_a_shield_applied_to_the_players_blocks_stops_the_physical_damage_of_a_shot()
+		public void J34_AShieldAppliedToThePlayersBlocksStopsThePhysicalDamageOfAShot()
 		{
 			// The core (0,0), a shield block (2,0), the catapult (3,0) under wood (3,1).
 			Practice("2,-1,-1,-1, -1,-1,-1,-1, 5,-1,-1,-1, 1,0,-1,-1, 0");
@@ -147,7 +147,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void Heal_applied_to_a_damaged_block_brings_it_back_to_its_full_health_and_no_further()
+		public void HealAppliedToADamagedBlockBringsItBackToItsFullHealthAndNoFurther()
 		{
 			// As J34, with a healing support block (20 a second for 5 s) and wood of 100 health.
 			Practice("2,-1,-1,-1, -1,-1,-1,-1, 5,-1,-1,-1, 1,0,-1,-1, 0", null, type =>
@@ -174,7 +174,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J35_a_weapon_recharges_faster_beside_the_core_and_levels_up_on_the_clock()
+		public void J35_AWeaponRechargesFasterBesideTheCoreAndLevelsUpOnTheClock()
 		{
 			// The catapult recharges in 4 s, less the core's boost of 1 beside it; it levels up at
 			// 3 s to 100 damage. The core (2,0), the catapult (3,0) under wood (3,1).
@@ -231,7 +231,7 @@ namespace Game.Tests
 		static GameObject Popup(string part) { return GameObject.Find("UI Root/CompletionPopup").transform.Find(part).gameObject; }
 
 		[Fact]
-		public void J38_destroying_the_opponents_core_ends_the_match_in_victory_with_loot_and_experience()
+		public void J38_DestroyingTheOpponentsCoreEndsTheMatchInVictoryWithLootAndExperience()
 		{
 			HydraServer.AddPlayer("alice");
 			HydraServer.AddPlayer("bob");
@@ -307,7 +307,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void Timeline_stops_at_each_action_start_in_order_both_ways_and_replays_an_action_hooked_in_the_past()
+		public void TimelineStopsAtEachActionStartInOrderBothWaysAndReplaysAnActionHookedInThePast()
 		{
 			Timeline timeline = Timeline.Instance;
 			Recorder a = new Recorder(1), b = new Recorder(2);
@@ -335,7 +335,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void Slow_time_applied_to_the_opponents_weapon_lengthens_its_recharge_while_it_lasts()
+		public void SlowTimeAppliedToTheOpponentsWeaponLengthensItsRechargeWhileItLasts()
 		{
 			// The core (0,0), a slow time block (2,0), the catapult (3,0), recharging in 4 s.
 			Practice("2,-1,-1,-1, -1,-1,-1,-1, 7,-1,-1,-1, 1,-1,-1,-1, 0", null, type =>
@@ -358,7 +358,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void The_quick_bar_button_hands_the_slingshot_to_the_next_ready_catapult_and_greys_out_when_all_charge()
+		public void TheQuickBarButtonHandsTheSlingshotToTheNextReadyCatapultAndGreysOutWhenAllCharge()
 		{
 			// Two catapults, (3,0) and (2,0), recharging in 4 s; the core (0,0).
 			Practice("2,-1,-1,-1, -1,-1,-1,-1, 1,-1,-1,-1, 1,-1,-1,-1, 0", null, type =>
@@ -390,7 +390,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void Four_wood_blocks_in_a_square_merge_and_damage_to_one_breaks_the_group_apart()
+		public void FourWoodBlocksInASquareMergeAndDamageToOneBreaksTheGroupApart()
 		{
 			// A square of mergeable wood (0,0)-(1,1), the core (2,0), the catapult (3,0).
 			Practice("0,0,-1,-1, 0,0,-1,-1, 2,-1,-1,-1, 1,-1,-1,-1, 0", null, type =>
@@ -415,7 +415,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void Dragging_the_aiming_handle_back_sets_the_angle_from_its_direction_and_the_speed_from_its_length()
+		public void DraggingTheAimingHandleBackSetsTheAngleFromItsDirectionAndTheSpeedFromItsLength()
 		{
 			Practice(Battle.Layout, null, type =>
 			{
@@ -441,7 +441,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void Null_magic_applied_to_the_players_blocks_stops_the_magical_damage_of_a_shot()
+		public void NullMagicAppliedToThePlayersBlocksStopsTheMagicalDamageOfAShot()
 		{
 			// As J34 with a null magic block (2,0); the catapults' damage is magical.
 			Practice("2,-1,-1,-1, -1,-1,-1,-1, 6,-1,-1,-1, 1,0,-1,-1, 0", null, type =>

@@ -74,7 +74,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J14_a_placed_core_opens_the_disguise_picker_and_a_pick_disguises_it()
+		public void J14_APlacedCoreOpensTheDisguisePickerAndAPickDisguisesIt()
 		{
 			UIToggle coreToggle = null;
 			GameObject picker = null, iron = null;
@@ -152,7 +152,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J16_play_checks_the_tower_and_practice_takes_it_into_battle()
+		public void J16_PlayChecksTheTowerAndPracticeTakesItIntoBattle()
 		{
 			PlayerPrefs.SetInt("TutorialPlayStepDone", 1);
 			ToBuild(PlayUI);
@@ -212,7 +212,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J18_quick_build_buys_the_missing_blocks_and_crystals_buy_a_save_slot()
+		public void J18_QuickBuildBuysTheMissingBlocksAndCrystalsBuyASaveSlot()
 		{
 			SaveSlotList list = null;
 			GameObject popup = null, quickBuild = null, unlock = null;
@@ -282,7 +282,7 @@ namespace Game.Tests
 		static DailyRewardController Daily() { return Object.FindObjectOfType<DailyRewardController>(); }
 
 		[Fact]
-		public void J19_new_news_shows_once_and_closing_it_offers_the_daily_spin()
+		public void J19_NewNewsShowsOnceAndClosingItOffersTheDailySpin()
 		{
 			BBWebViewController web = NewsScreen();
 			EngineHost.RunSeconds(1);
@@ -322,7 +322,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J19_every_spin_draws_a_reward_of_the_bucket()
+		public void EverySpinDrawsARewardOfTheBucket()
 		{
 			ToBuild(DailyOk);
 			DailyRewardController daily = Object.Instantiate(BuildScreen.Instance.dailyPrefab).GetComponent<DailyRewardController>();
@@ -341,7 +341,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J49_the_loading_cover_comes_and_goes_and_a_message_asks_and_answers()
+		public void J49_TheLoadingCoverComesAndGoesAndAMessageAsksAndAnswers()
 		{
 			ToBuild(null);
 			BBPopUpUIController popup = BBPopUpManager.Instance.controller;
@@ -375,7 +375,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J49_a_message_without_buttons_hides_itself_and_a_busy_popup_retries_the_next()
+		public void AMessageWithoutButtonsHidesItselfAndABusyPopupRetriesTheNext()
 		{
 			ToBuild(null);
 			BBPopUpUIController popup = BBPopUpManager.Instance.controller;
@@ -460,7 +460,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J15_a_drag_pans_the_camera_a_scroll_zooms_it_and_the_minimap_follows()
+		public void J15_ADragPansTheCameraAScrollZoomsItAndTheMinimapFollows()
 		{
 			ToBuild(CameraUI);
 			Transform camera = GameObject.Find("BuildScreenUIRoot/Camera").transform;
@@ -507,7 +507,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J15_a_zoomed_out_camera_does_not_drag_until_a_pinch_zooms_it_in()
+		public void AZoomedOutCameraDoesNotDragUntilAPinchZoomsItIn()
 		{
 			PinchInputZMover zoom = null;
 			GameObject pinchArea = null, playPopup = null;
@@ -558,7 +558,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J15_holding_the_eraser_shows_the_brush_minimap_until_release()
+		public void HoldingTheEraserShowsTheBrushMinimapUntilRelease()
 		{
 			CameraFollow follow = null;
 			ToBuild(() =>
@@ -593,7 +593,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J15_in_battle_a_grid_drag_pans_the_camera_except_while_aiming()
+		public void InBattleAGridDragPansTheCameraExceptWhileAiming()
 		{
 			Transform camera = null;
 			GameObject tower = null;
@@ -653,7 +653,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J16_a_floating_block_fails_the_check_and_the_first_play_goes_straight_to_practice()
+		public void AFloatingBlockFailsTheCheckAndTheFirstPlayGoesStraightToPractice()
 		{
 			ToBuild(() =>
 			{
@@ -678,7 +678,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J18_without_the_resources_quick_build_buys_nothing_and_without_the_crystals_unlock_opens_the_store()
+		public void WithoutTheResourcesQuickBuildBuysNothingAndWithoutTheCrystalsUnlockOpensTheStore()
 		{
 			SaveSlotList list = null;
 			GameObject popup = null, quickBuild = null, unlock = null, store = null;
@@ -719,7 +719,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J14_only_the_enemy_sees_the_disguise_and_the_first_hit_reveals_the_core()
+		public void OnlyTheEnemySeesTheDisguiseAndTheFirstHitRevealsTheCore()
 		{
 			GameObject own = null, enemy = null;
 			EngineHost.Build(() =>

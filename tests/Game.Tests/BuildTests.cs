@@ -62,7 +62,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J10_a_click_on_the_grid_places_the_selected_block_and_the_counters_move()
+		public void J10_AClickOnTheGridPlacesTheSelectedBlockAndTheCountersMove()
 		{
 			BuildScene();
 			Click(2, 0);
@@ -80,7 +80,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J11_a_hold_on_empty_space_picks_the_eraser_and_a_drag_erases()
+		public void J11_AHoldOnEmptySpacePicksTheEraserAndADragErases()
 		{
 			BuildScene();
 			Click(4, 0);
@@ -101,7 +101,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J12_an_icon_dragged_onto_the_tower_places_its_block()
+		public void J12_AnIconDraggedOntoTheTowerPlacesItsBlock()
 		{
 			GameObject icon = null;
 			BuildScene(() =>
@@ -138,7 +138,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J13_a_block_toggle_changes_the_type_that_a_click_places()
+		public void J13_ABlockToggleChangesTheTypeThatAClickPlaces()
 		{
 			GameObject brickButton = null;
 			BuildScene(() =>
@@ -164,7 +164,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J17_a_tower_saved_to_a_slot_loads_back_after_a_restart()
+		public void J17_ATowerSavedToASlotLoadsBackAfterARestart()
 		{
 			BuildScene(() => new GameObject("User").AddComponent<NetworkAccount>());
 			bool? created = null;
@@ -200,7 +200,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J47_the_weapons_tab_moves_the_build_tutorial_on_a_step()
+		public void J47_TheWeaponsTabMovesTheBuildTutorialOnAStep()
 		{
 			TabButtons tabs = null;
 			UIButton weapons = null;

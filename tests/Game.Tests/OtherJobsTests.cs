@@ -158,7 +158,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J8_bundles_listed_on_the_cdn_are_downloaded_and_their_assets_served()
+		public void J8_BundlesListedOnTheCdnAreDownloadedAndTheirAssetsServed()
 		{
 			using (var cdn = new LocalServer("cdn.gamecontent.example"))
 			{
@@ -189,7 +189,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J8_a_bundle_is_kept_for_its_version_a_new_version_clears_the_cache_and_a_missing_bundle_is_skipped()
+		public void ABundleIsKeptForItsVersionANewVersionClearsTheCacheAndAMissingBundleIsSkipped()
 		{
 			using (var cdn = new LocalServer("cdn.gamecontent.example"))
 			{
@@ -233,7 +233,7 @@ namespace Game.Tests
 		const string Android = "Android OS 4.4.2 / API-19 (KOT49H)";
 
 		[Fact]
-		public void J44_a_logged_game_event_reaches_google_analytics_as_a_hit()
+		public void J44_ALoggedGameEventReachesGoogleAnalyticsAsAHit()
 		{
 			string os = SystemInfo.operatingSystem;
 			SystemInfo.operatingSystem = Android;
@@ -261,7 +261,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J44_retention_counts_whole_days_from_midnight_and_reads_a_twelve_hour_first_login()
+		public void RetentionCountsWholeDaysFromMidnightAndReadsATwelveHourFirstLogin()
 		{
 			string os = SystemInfo.operatingSystem;
 			SystemInfo.operatingSystem = Android;
@@ -294,7 +294,7 @@ namespace Game.Tests
 		// ---- J45: the codex ----
 
 		[Fact]
-		public void J45_the_codex_lists_the_server_categories_and_scrolls_to_the_one_clicked()
+		public void J45_TheCodexListsTheServerCategoriesAndScrollsToTheOneClicked()
 		{
 			LogIn();
 			GameObject section = EngineHost.NewPrefab("Section");
@@ -355,7 +355,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J41_the_menu_leads_through_the_loading_cover_to_another_scene_and_back()
+		public void J41_TheMenuLeadsThroughTheLoadingCoverToAnotherSceneAndBack()
 		{
 			var scenes = new List<string>();
 			EngineHost.SceneLoaded += scenes.Add;
@@ -436,7 +436,7 @@ namespace Game.Tests
 		static void Click(Component parent, string name) { UICamera.Click(parent.transform.Find(name).gameObject, Vector2.zero); }
 
 		[Fact]
-		public void J42_settings_toggles_are_saved_and_shown_again_and_the_tabs_switch()
+		public void J42_SettingsTogglesAreSavedAndShownAgainAndTheTabsSwitch()
 		{
 			PastTheTutorialsToBuild();
 			MenuManager menu = OpenMenu();
@@ -488,7 +488,7 @@ namespace Game.Tests
 		// ---- J46: the flappy mini-game ----
 
 		[Fact]
-		public void J46_flappy_scores_a_passed_obstacle_and_pays_the_crystals_on_a_crash()
+		public void J46_FlappyScoresAPassedObstacleAndPaysTheCrystalsOnACrash()
 		{
 			NetworkAccount account = LogIn();
 			int crystals = account.GetCurrenceyBalance();
@@ -556,7 +556,7 @@ namespace Game.Tests
 		// ---- J48: in-game debug tuning ----
 
 		[Fact]
-		public void J48_debug_tuning_sets_recharge_and_angles_on_both_towers_and_skips_bad_input()
+		public void J48_DebugTuningSetsRechargeAndAnglesOnBothTowersAndSkipsBadInput()
 		{
 			LogIn();
 			GameObject prefab = TowerPrefab();

@@ -57,7 +57,7 @@ namespace Game.Tests
 		// ---- J22 ----
 
 		[Fact]
-		public void J22_crystals_win_back_the_items_lost_in_battle()
+		public void J22_CrystalsWinBackTheItemsLostInBattle()
 		{
 			OnBuild(20);
 			GameObject row = EngineHost.NewPrefab("ItemLostEntry");
@@ -130,7 +130,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J23_a_background_is_bought_equipped_and_shown_behind_the_screen()
+		public void J23_ABackgroundIsBoughtEquippedAndShownBehindTheScreen()
 		{
 			Texture2D snow = new Texture2D(4, 4) { name = "bg_snow" };
 			EngineHost.Build(() =>
@@ -184,7 +184,7 @@ namespace Game.Tests
 		// ---- J24 ----
 
 		[Fact]
-		public void J24_a_trophy_title_chosen_from_the_list_sets_the_title_and_avatar()
+		public void J24_ATrophyTitleChosenFromTheListSetsTheTitleAndAvatar()
 		{
 			OnBuild();
 			EngineHost.Build(() => new GameObject("TrophyManager").AddComponent<TrophyManager>());
@@ -265,7 +265,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J25_friends_are_added_accepted_declined_and_removed()
+		public void J25_FriendsAreAddedAcceptedDeclinedAndRemoved()
 		{
 			foreach (string name in new[] { "bob", "carol", "dave" }) HydraServer.AddPlayer(name);
 			OnBuild();
@@ -325,7 +325,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J32_an_online_friend_picked_from_the_invite_list_gets_a_match()
+		public void J32_AnOnlineFriendPickedFromTheInviteListGetsAMatch()
 		{
 			HydraServer.AddPlayer("bob");
 			HydraServer.AddPlayer("carol");
@@ -354,7 +354,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J32_a_friends_invite_marks_the_button_and_play_starts_that_match()
+		public void AFriendsInviteMarksTheButtonAndPlayStartsThatMatch()
 		{
 			HydraServer.AddPlayer("bob");
 			OnBuild();
@@ -420,7 +420,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J26_the_leaderboard_ranks_the_players_and_marks_the_player()
+		public void J26_TheLeaderboardRanksThePlayersAndMarksThePlayer()
 		{
 			HydraServer.AddPlayer("bob");
 			HydraServer.AddPlayer("carol");
@@ -443,7 +443,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J26_a_board_without_the_player_keeps_the_no_rank_label_and_stays_usable()
+		public void ABoardWithoutThePlayerKeepsTheNoRankLabelAndStaysUsable()
 		{
 			HydraServer.AddPlayer("bob");
 			OnBuild();
@@ -463,7 +463,7 @@ namespace Game.Tests
 		// ---- J28, J29 ----
 
 		[Fact]
-		public void J28_a_cancelled_facebook_login_changes_nothing_and_sharing_opens_twitter()
+		public void J28_ACancelledFacebookLoginChangesNothingAndSharingOpensTwitter()
 		{
 			OnBuild();
 			BBFacebookLogin fb = null;
@@ -499,7 +499,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J29_help_opens_the_faq_for_the_player_and_rating_opens_the_store_page()
+		public void J29_HelpOpensTheFaqForThePlayerAndRatingOpensTheStorePage()
 		{
 			OnBuild();
 			OpenMenu();
