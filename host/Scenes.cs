@@ -160,6 +160,7 @@ namespace Host
 			block.AddComponent<EventSystem>();
 			block.AddComponent<SharedVisualization>();
 			block.AddComponent<UIWidget>();
+			block.AddComponent<NBlockConnection.BlockConnection>();
 			if (type == EBlockType.CORE)
 				EngineHost.Set(block.AddComponent<NBlockDisguise.BlockDisguise>(), "disguises", new List<string> { "Block_Core", "Block_Wood_CoreCover", "block_iron_P", "block_brass_P" });
 			return block;
@@ -183,7 +184,7 @@ namespace Host
 
 			var prefabs = new List<BlockCreationPrefabs>();
 			GameObject visualization = EngineHost.NewPrefab("BlockVisualization");
-			visualization.AddComponent<UIWidget>();
+			visualization.AddComponent<UISprite>();
 			foreach (EBlockType type in Enum.GetValues(typeof(EBlockType)))
 			{
 				var entry = new BlockCreationPrefabs();

@@ -633,24 +633,6 @@ namespace Game.Tests
 			Assert.Empty(EngineHost.Exceptions);
 		}
 
-		/// <summary>The host's tower prefab with more on each block prefab, and sprites on the block visualizations.</summary>
-		static GameObject TowerPrefab(Action<GameObject> eachBlock)
-		{
-			GameObject tower = Host.Scenes.TowerPrefab(), vis = EngineHost.NewPrefab("Vis");
-			vis.AddComponent<UISprite>();
-			var prefabs = new List<BlockCreationPrefabs>();
-			foreach (EBlockType type in Enum.GetValues(typeof(EBlockType)))
-			{
-				GameObject block = Host.Scenes.BlockPrefab(type);
-				eachBlock(block);
-				var entry = new BlockCreationPrefabs();
-				EngineHost.Set(entry, "blockPrefab", block);
-				EngineHost.Set(entry, "blockVisualizationPrefab", vis);
-				prefabs.Add(entry);
-			}
-			EngineHost.Set(tower.GetComponent<BlockCreator>(), "prefabs", prefabs);
-			return tower;
-		}
 
 		[Fact]
 		public void AFloatingBlockFailsTheCheckAndTheFirstPlayGoesStraightToPractice()
@@ -659,8 +641,7 @@ namespace Game.Tests
 			{
 				PlayUI();
 				// Blocks that know whether they rest on the ground, as the game's block prefabs do.
-				EngineHost.Set(GameObject.Find("BuildScreenUIRoot").GetComponentInChildren<BuildScreen>(), "towerPrefab", TowerPrefab(b => b.AddComponent<BlockConnection>()));
-			});
+							});
 			Place(woodToggle, 1, 1);
 			UICamera.Click(play, Vector2.zero);
 			Assert.Equal(LocalizationController.Instance().LocalizedString("LOC_KEY_Warning_Base"), failures[0].text);
@@ -725,7 +706,7 @@ namespace Game.Tests
 			EngineHost.Build(() =>
 			{
 				new GameObject("GameDataManager").AddComponent<GameDataManager>();
-				GameObject prefab = TowerPrefab(b => { });
+				GameObject prefab = Host.Scenes.TowerPrefab();
 				Transform root = new GameObject("Battle").transform;
 				own = Object.Instantiate(prefab, root);
 				enemy = Object.Instantiate(prefab, root);
