@@ -290,10 +290,16 @@ namespace NNetworkAccount
 
 		public void AddBlukCraftingResources(Dictionary<CraftingResources, int> resources, Action callback)
 		{
+			AddBulk("Resources.", resources, callback);
+		}
+
+		/// <summary>Changes several inventory counts under one key prefix in one store.</summary>
+		private void AddBulk<T>(string prefix, Dictionary<T, int> counts, Action callback)
+		{
 			Commands commands = new Commands();
-			foreach(KeyValuePair<CraftingResources, int> pair in resources)
+			foreach(KeyValuePair<T, int> pair in counts)
 			{
-				Change(commands, Inventory + "Resources." + pair.Key, pair.Value);
+				Change(commands, Inventory + prefix + pair.Key, pair.Value);
 			}
 			Store(commands, callback);
 		}
@@ -310,12 +316,7 @@ namespace NNetworkAccount
 
 		public void AddPlaceableItemBluk(Dictionary<PlaceableItems, int> items, Action callback)
 		{
-			Commands commands = new Commands();
-			foreach(KeyValuePair<PlaceableItems, int> pair in items)
-			{
-				Change(commands, Inventory + "Items." + pair.Key, pair.Value);
-			}
-			Store(commands, callback);
+			AddBulk("Items.", items, callback);
 		}
 
 		/// <summary>
