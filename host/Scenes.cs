@@ -228,11 +228,7 @@ namespace Host
 			EngineHost.Set(screen, "towerPrefab", TowerPrefab());
 			EngineHost.Set(screen, "buildScreenUI", ui);
 			EngineHost.Set(screen, "buildCamera", camera.transform);
-			screen.mManager = Add<MenuManager>(root.transform, "Menu");
-			screen.mManager.mainPanel = Child(screen.mManager.transform, "MainPanel");
-			screen.mManager.shade = Add<UISprite>(screen.mManager.transform, "Shade");
-			screen.mManager.playerCount = Add<UILabel>(screen.mManager.transform, "PlayersOnline");
-			screen.mManager.gameObject.SetActive(false);
+			screen.mManager = Menu(root.transform);
 			screen.newsWindow = Child(root.transform, "News", false);
 			DailyRewardController daily = EngineHost.NewPrefab("DailyReward").AddComponent<DailyRewardController>();
 			daily.spinScreen = Child(daily.transform, "Spin", false);
@@ -242,6 +238,17 @@ namespace Host
 			daily.winLabel = Add<UILabel>(daily.transform, "WinLabel");
 			daily.winSprite = Add<UISprite>(daily.transform, "WinSprite");
 			screen.dailyPrefab = daily.gameObject;
+		}
+
+		/// <summary>The build screen's side menu, hidden until its button shows it.</summary>
+		public static MenuManager Menu(Transform root)
+		{
+			MenuManager menu = Add<MenuManager>(root, "Menu");
+			menu.mainPanel = Child(menu.transform, "MainPanel");
+			menu.shade = Add<UISprite>(menu.transform, "Shade");
+			menu.playerCount = Add<UILabel>(menu.transform, "PlayersOnline");
+			menu.gameObject.SetActive(false);
+			return menu;
 		}
 
 		/// <summary>The popups and the loading cover that BBPopUpManager loads.</summary>
