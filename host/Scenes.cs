@@ -12,6 +12,18 @@ using NBuildingSaver;
 using NBuildScreen;
 using NBuildScreenUI;
 using NBuildVersion;
+using NBlockSelection;
+using NBlocksPlacedTextUpdater;
+using NBuildingMirror;
+using NCameraDragHandler;
+using NDisguiseButton;
+using NImageDragDrop;
+using NPinchInput;
+using NPinchInputZMover;
+using NPlayButton;
+using NTabbedRegion;
+using NTabButtons;
+using NTabLabel;
 using NGridBlocks;
 using NGridBuilding;
 using NGridBuildingVisualization;
@@ -38,6 +50,10 @@ namespace Host
 			EngineHost.RegisterScene("Login", Login);
 			EngineHost.RegisterScene("BuildLoader", () => new GameObject("BuildLoader").AddComponent<BuildLoader>());
 			EngineHost.RegisterScene("Build", Build);
+			for (int tab = 0; tab < BlockLists.Length; tab++)
+				EngineHost.RegisterPrefab("Prefabs/UI/BuildScreen/" + ListNames[tab] + "SelectionList", BlockList(tab));
+			EngineHost.RegisterPrefab("Prefabs/Tower/UnlockedSaveSlots", SaveSlotPrefab(false));
+			EngineHost.RegisterPrefab("Prefabs/Tower/LockedSaveSlots", SaveSlotPrefab(true));
 			EngineHost.RegisterPrefab("Prefabs/UI/PersistentRoot", PersistentRoot());
 		}
 
@@ -149,6 +165,25 @@ namespace Host
 			+ "-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,"
 			+ "-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,-1,0";
 
+		/// <summary>The block types of the build screen's four lists, in tab order: weapons, support,
+		/// special, building.</summary>
+		public static readonly EBlockType[][] BlockLists =
+		{
+			new[] { EBlockType.CATAPULT, EBlockType.ARCHER, EBlockType.BALLISTA, EBlockType.LIGHTNING_STORM, EBlockType.DRAGONS_FIRE },
+			new[] { EBlockType.MYSTIC_SHIELD, EBlockType.NULL_MAGIC, EBlockType.SLOW_TIME },
+			new[] { EBlockType.CORE },
+			new[] { EBlockType.WOOD, EBlockType.BRICK, EBlockType.STONE, EBlockType.COPPER, EBlockType.LEAD, EBlockType.BRASS, EBlockType.BRONZE, EBlockType.IRON, EBlockType.SILVER, EBlockType.GOLD },
+		};
+		static readonly EBlockCategory[] ListCategories = { EBlockCategory.WEAPON, EBlockCategory.SUPPORT, EBlockCategory.SPECIAL, EBlockCategory.BUILDING };
+		static readonly string[] ListNames = { "Weapon", "Support", "Special", "Building" };
+
+		public static EBlockCategory CategoryOf(EBlockType type)
+		{
+			for (int i = 0; i < BlockLists.Length; i++)
+				if (Array.IndexOf(BlockLists[i], type) >= 0) return ListCategories[i];
+			return EBlockCategory.BUILDING;
+		}
+
 		/// <summary>A block of one type, as the block prefabs hold it.</summary>
 		public static GameObject BlockPrefab(EBlockType type)
 		{
@@ -156,6 +191,7 @@ namespace Host
 			GridBlock gridBlock = block.AddComponent<GridBlock>();
 			EngineHost.Set(gridBlock, "dimensions", new IntVector2(1, 1));
 			EngineHost.Set(gridBlock, "blockType", type);
+			EngineHost.Set(gridBlock, "blockCategory", CategoryOf(type));
 			EngineHost.Set(gridBlock, "cost", 1 + (int)type);
 			block.AddComponent<EventSystem>();
 			block.AddComponent<SharedVisualization>();
@@ -166,21 +202,25 @@ namespace Host
 			return block;
 		}
 
-		/// <summary>The player's tower: the grid, the block creator with a prefab for each block
-		/// type (in EBlockType order), the editor's input, the loader and the saver.</summary>
-		public static GameObject TowerPrefab()
+		/// <summary>A tower's grid, its look and its block creator with a prefab for each block type
+		/// (in EBlockType order): what the player's tower, its save-slot previews and the minimap share.</summary>
+		static GameObject Tower(string name, Transform parent = null)
 		{
-			GameObject tower = EngineHost.NewPrefab("Tower");
+			GameObject tower = parent != null ? Child(parent, name) : EngineHost.NewPrefab(name);
 			tower.AddComponent<EventSystem>();
 			GridBuilding building = tower.AddComponent<GridBuilding>();
 			EngineHost.Set(building, "width", TowerWidth);
 			EngineHost.Set(building, "height", TowerHeight);
-			tower.AddComponent<BoxCollider>();
+			var limits = new List<int>();
+			foreach (EBlockType type in Enum.GetValues(typeof(EBlockType)))
+				limits.Add(type == EBlockType.CORE ? 1 : CategoryOf(type) == EBlockCategory.BUILDING ? 100 : 3);
+			EngineHost.Set(building, "blockLimits", limits);
 			GridBuildingVisualization vis = tower.AddComponent<GridBuildingVisualization>();
 			EngineHost.Set(vis, "width", (float)(TowerWidth * Cell));
 			EngineHost.Set(vis, "height", (float)(TowerHeight * Cell));
 			EngineHost.Set(vis, "blockWidth", (float)Cell);
 			EngineHost.Set(vis, "blockHeight", (float)Cell);
+			EngineHost.Set(vis, "gridLinePrefab", EngineHost.NewPrefab("GridLine").AddComponent<LineRenderer>());
 
 			var prefabs = new List<BlockCreationPrefabs>();
 			GameObject visualization = EngineHost.NewPrefab("BlockVisualization");
@@ -192,18 +232,34 @@ namespace Host
 				EngineHost.Set(entry, "blockVisualizationPrefab", visualization);
 				prefabs.Add(entry);
 			}
-			BlockCreator creator = tower.AddComponent<BlockCreator>();
-			EngineHost.Set(creator, "prefabs", prefabs);
-			EngineHost.Set(tower.AddComponent<GridInput>(), "holdTime", 0.5f);
+			EngineHost.Set(tower.AddComponent<BlockCreator>(), "prefabs", prefabs);
+			return tower;
+		}
+
+		/// <summary>The player's tower: a tower with the editor's input and pinch, the loader and the saver.</summary>
+		public static GameObject TowerPrefab()
+		{
+			GameObject tower = Tower("Tower");
+			tower.AddComponent<BoxCollider>();
+			tower.AddComponent<PinchInput>();
+			GridInput input = tower.AddComponent<GridInput>();
+			EngineHost.Set(input, "holdTime", 0.5f);
+			EngineHost.Set(input, "pinchInput", tower.GetComponent<PinchInput>());
 			PaintIndicator paint = Add<PaintIndicator>(tower.transform, "PaintIndicator");
 			paint.gameObject.AddComponent<UISprite>();
+			EngineHost.Set(paint, "paintImage", "UI_build_paint");
+			EngineHost.Set(paint, "eraseImage", "UI_build_erase");
 			paint.gameObject.SetActive(false);
 			BuildingEditorInputHandler editor = tower.AddComponent<BuildingEditorInputHandler>();
-			EngineHost.Set(editor, "blockCreator", creator);
+			EngineHost.Set(editor, "blockCreator", tower.GetComponent<BlockCreator>());
 			EngineHost.Set(editor, "paintIndicator", paint);
 			var lookup = new List<EBuildingEditorSelections>();
 			for (var e = EBuildingEditorSelections.FREE_MOVE; e <= EBuildingEditorSelections.ERASE; e++) lookup.Add(e);
 			EngineHost.Set(editor, "blockTypeLookup", lookup);
+			var paintable = new List<bool>();
+			foreach (EBlockType type in Enum.GetValues(typeof(EBlockType)))
+				paintable.Add(CategoryOf(type) == EBlockCategory.BUILDING);
+			EngineHost.Set(editor, "paintableBlockTypes", paintable);
 			tower.AddComponent<RadioButtonHandler>().buttons = new List<UIToggle>();
 			tower.AddComponent<BuildingMode>();
 			tower.AddComponent<BuildingSaver>();
@@ -211,25 +267,244 @@ namespace Host
 			return tower;
 		}
 
-		/// <summary>The build screen: the camera, the tower made from its prefab, the screen's UI and menu.</summary>
+		/// <summary>A toggle of a block list: it selects its block type, shows the type's counts and
+		/// stats, and drags its icon onto the tower.</summary>
+		static void BlockToggle(Transform list, EBlockType type)
+		{
+			UIToggle toggle = Add<UIToggle>(list, type.ToString());
+			toggle.group = 1;
+			toggle.gameObject.AddComponent<UISprite>().spriteName = type.ToString();
+			toggle.gameObject.AddComponent<BoxCollider>();
+			OnButtonRadioHandler radio = toggle.gameObject.AddComponent<OnButtonRadioHandler>();
+			radio.valueID = (int)type + 1;
+			EventDelegate onChange = new EventDelegate(radio, "OnValueChange");
+			onChange.parameters[0].obj = toggle;
+			toggle.onChange.Add(onChange);
+			BlockSelection selection = toggle.gameObject.AddComponent<BlockSelection>();
+			EngineHost.Set(selection, "blockType", type);
+			foreach (string label in new[] { "blockNameLabel", "blockCanPlaceLabel", "blockCraftedLabel", "healthLabel", "damageLabel", "coolDownLabel", "buildCostLabel" })
+				EngineHost.Set(selection, label, Add<UILabel>(toggle.transform, label));
+			EngineHost.Set(selection, "grayedOut", Child(toggle.transform, "GrayedOut", false));
+			EngineHost.Set(selection, "background", Child(toggle.transform, "Background"));
+			GameObject icon = EngineHost.NewPrefab(type + "Icon");
+			icon.AddComponent<UISprite>().spriteName = type.ToString();
+			EngineHost.Set(icon.AddComponent<BlockType>(), "blockType", type);
+			ImageDragDrop drag = toggle.gameObject.AddComponent<ImageDragDrop>();
+			EngineHost.Set(drag, "dragObjectPrefab", icon.transform);
+			EngineHost.Set(drag, "dragThreshold", 10f);
+		}
+
+		/// <summary>The block list of a tab, loaded by the tabbed region.</summary>
+		static GameObject BlockList(int tab)
+		{
+			GameObject list = EngineHost.NewPrefab(ListNames[tab] + "SelectionList");
+			list.AddComponent<UIPanel>();
+			list.AddComponent<UIScrollView>();
+			foreach (EBlockType type in BlockLists[tab]) BlockToggle(list.transform, type);
+			return list;
+		}
+
+		/// <summary>A slot of the save and load carousel: unlocked it previews its tower and loads it.</summary>
+		static GameObject SaveSlotPrefab(bool locked)
+		{
+			GameObject slot = EngineHost.NewPrefab(locked ? "LockedSaveSlots" : "UnlockedSaveSlots");
+			SaveSlot saveSlot = slot.AddComponent<SaveSlot>();
+			Add<UILabel>(slot.transform, "Name");
+			slot.AddComponent<BoxCollider>();
+			slot.AddComponent<UIButton>().onClick.Add(new EventDelegate(saveSlot, locked ? "UnlockPopup" : "LoadPopup"));
+			if (!locked)
+			{
+				EngineHost.Set(saveSlot, "usibilitySymbol", Add<UISprite>(slot.transform, "Usable"));
+				EngineHost.Set(saveSlot, "usableSprite", "UI_save_ok");
+				EngineHost.Set(saveSlot, "unusableSprite", "UI_save_missing");
+				EngineHost.Set(saveSlot, "missingBlocksCannotCraftOverlay", Child(slot.transform, "CannotCraft", false));
+				EngineHost.Set(saveSlot, "missingBlocksCanCraftOverlay", Child(slot.transform, "CanCraft", false));
+				GameObject preview = Tower("Preview");
+				preview.AddComponent<BuildingLoader>();
+				preview.transform.SetParent(slot.transform, false);
+			}
+			return slot;
+		}
+
+		/// <summary>A popup under the root, hidden, with a button that closes it.</summary>
+		static GameObject Popup(Transform root, string name)
+		{
+			GameObject popup = Child(root, name, false);
+			UIButtonActivate close = Add<UIButtonActivate>(popup.transform, "Close");
+			close.target = popup;
+			close.state = false;
+			return popup;
+		}
+
+		/// <summary>A button that shows a hidden object.</summary>
+		static GameObject Opens(Transform parent, string name, GameObject target)
+		{
+			UIButtonActivate button = Add<UIButtonActivate>(parent, name);
+			button.target = target;
+			return button.gameObject;
+		}
+
+		/// <summary>The build screen: the camera, the tower made from its prefab, the block bar, the
+		/// counters, the popups, the save slots, the camera's drag, pinch and minimap, the news and the
+		/// daily spin, the menu.</summary>
 		public static void Build()
 		{
 			var root = new GameObject("BuildScreenUIRoot");
-			Camera camera = Add<Camera>(root.transform, "Camera");
+			Transform r = root.transform;
+			Camera camera = Add<Camera>(r, "Camera");
 			camera.orthographicSize = Screen.height / 2f;
 			camera.gameObject.AddComponent<UICamera>();
 
-			BuildScreenUI ui = Add<BuildScreenUI>(root.transform, "BuildScreenUI");
+			BuildScreenUI ui = Add<BuildScreenUI>(r, "BuildScreenUI");
 			EngineHost.Set(ui, "radioButtons", new List<UIToggle>());
 			ui.playerLabel = Add<UILabel>(ui.transform, "PlayerName");
 			ui.playerTitleLabel = Add<UILabel>(ui.transform, "PlayerTitle");
+			Add<UILabel>(r, "BlocksPlaced").gameObject.AddComponent<BlocksPlacedTextUpdater>();
 
-			BuildScreen screen = Add<BuildScreen>(root.transform, "BuildScreen");
+			// The block bar: four tabs, the label of the chosen one, and the lists they show.
+			UIWidget bar = Add<UIWidget>(r, "BlockBar");
+			bar.width = 700;
+			EventSystem barEvents = bar.gameObject.AddComponent<EventSystem>();
+			TabButtons tabs = bar.gameObject.AddComponent<TabButtons>();
+			var tabButtons = new List<UIButton>();
+			foreach (string name in new[] { "WeaponsTab", "SupportTab", "SpecialTab", "BuildingTab" })
+			{
+				UIButton tab = Add<UIButton>(bar.transform, name);
+				tab.gameObject.AddComponent<BoxCollider>();
+				EventDelegate press = new EventDelegate(tabs, "ButtonPress");
+				press.parameters[0].obj = tab;
+				tab.onClick.Add(press);
+				tabButtons.Add(tab);
+			}
+			EngineHost.Set(tabs, "buttons", tabButtons);
+			EngineHost.Set(tabs, "selectedButtonArt", Child(bar.transform, "SelectedTab"));
+			EngineHost.Set(tabs, "eventSystem", barEvents);
+			EngineHost.Set(tabs, "selectedButtonIndex", 3);
+			tabs.tabGraphic = Add<UISprite>(bar.transform, "TabGraphic");
+			TabLabel tabLabel = Add<UILabel>(bar.transform, "TabLabel").gameObject.AddComponent<TabLabel>();
+			EngineHost.Set(tabLabel, "labels", new List<string> { "LOC_KEY_Tab_Weapons", "LOC_KEY_Tab_Support", "LOC_KEY_Tab_Special", "LOC_KEY_Tab_Building" });
+			EngineHost.Set(tabLabel, "eventSystem", barEvents);
+			TabbedRegion regions = Add<TabbedRegion>(bar.transform, "Regions");
+			regions.regions = new List<UIPanel> { null, null, null, null };
+			EngineHost.Set(regions, "eventSystem", barEvents);
+
+			// Play: the check, the invalid tower popup, and the play popup's practice, match and friend buttons.
+			GameObject play = Button(r, "Play", ui, "ValidateTower");
+			GameObject invalidContainer = Popup(r, "InvalidTower");
+			InvalidTowerPopup invalid = Add<InvalidTowerPopup>(invalidContainer.transform, "Popup");
+			EngineHost.Set(invalid, "failureLabels", new List<UILabel> { Add<UILabel>(invalid.transform, "Failure0"), Add<UILabel>(invalid.transform, "Failure1") });
+			EngineHost.Set(ui, "invalidPopupContainer", invalidContainer);
+			EngineHost.Set(ui, "invalidPopup", invalid);
+			ui.playPopup = Popup(r, "PlayPopup");
+			PlayButton practice = PlayButton(ui.playPopup.transform, "Practice", "Practice", "Play");
+			EngineHost.Set(ui, "practiceButton", practice);
+			EngineHost.Set(ui, "playButton", PlayButton(ui.playPopup.transform, "Battle", "Play", "Play"));
+			ui.infoPopupContainer = Popup(r, "Info");
+			EngineHost.Set(ui, "infoText", Add<UILabel>(ui.infoPopupContainer.transform, "Text"));
+			ui.noCraftedPopupContainer = Popup(r, "NoCrafted");
+			Button(ui.noCraftedPopupContainer.transform, "Crafting", ui, "CraftingPressed");
+
+			// The core's disguise picker, opened when a core is placed.
+			CorePopup core = Add<CorePopup>(r, "CoreDisguise");
+			ui.coreDisguisePanel = Child(core.transform, "Picker", false);
+			string[] disguises = { "Block_Core", "Block_Wood_CoreCover", "block_iron_P", "block_brass_P" };
+			for (int i = 0; i < disguises.Length; i++)
+			{
+				UISprite sprite = Add<UISprite>(ui.coreDisguisePanel.transform, disguises[i]);
+				sprite.spriteName = disguises[i];
+				DisguiseButton disguise = sprite.gameObject.AddComponent<DisguiseButton>();
+				EngineHost.Set(disguise, "disguiseIndex", i);
+				EngineHost.Set(disguise, "corePopup", core);
+				sprite.gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(disguise, "Press"));
+			}
+
+			// Erasing the whole tower: a hold on the eraser asks, yes erases.
+			BuildScreen screen = Add<BuildScreen>(r, "BuildScreen");
+			EraserHold eraser = Add<EraserHold>(r, "Eraser");
+			eraser.erasePanel = Popup(r, "ErasePanel");
+			UIEventTrigger hold = eraser.gameObject.AddComponent<UIEventTrigger>();
+			hold.onPress.Add(new EventDelegate(eraser, "Pressed"));
+			hold.onRelease.Add(new EventDelegate(eraser, "Released"));
+			UIButtonActivate yes = Button(eraser.erasePanel.transform, "Yes", screen, "EraseTower").AddComponent<UIButtonActivate>();
+			yes.target = eraser.erasePanel;
+			yes.state = false;
+
+			// The save and load popup: the carousel of slots, save, quick build, unlock and the load confirmation.
+			ui.saveLoadPopup = Popup(r, "SaveLoadPopup");
+			Opens(r, "SaveLoad", ui.saveLoadPopup);
+			Transform saveLoad = ui.saveLoadPopup.transform;
+			UIScrollView slots = Add<UIScrollView>(saveLoad, "Slots");
+			slots.gameObject.AddComponent<UIPanel>();
+			slots.movement = UIScrollView.Movement.Horizontal;
+			SaveSlotList list = Add<SaveSlotList>(slots.transform, "List");
+			list.gameObject.AddComponent<UICenterOnChild>();
+			EngineHost.Set(list, "saveButton", Button(saveLoad, "Save", list, "Save").GetComponent<UIButton>());
+			Button(saveLoad, "QuickBuild", list, "QuickBuild");
+			GameObject unlock = Popup(saveLoad, "UnlockPopup");
+			EngineHost.Set(list, "unlockPopup", unlock);
+			EngineHost.Set(list, "purchaseSlotText", Add<UILabel>(unlock.transform, "Text"));
+			Button(unlock.transform, "Unlock", list, "Unlock");
+			LoadConfirmation confirm = Add<LoadConfirmation>(saveLoad, "LoadConfirmation");
+			confirm.gameObject.SetActive(false);
+			Button(confirm.transform, "Yes", confirm, "Yes");
+			Button(confirm.transform, "No", confirm, "No");
+			EngineHost.Set(list, "loadConfirmation", confirm);
+
+			// The camera: its drag screen and bounds, its zoom by the tower's pinch, and the minimaps that
+			// mirror the tower and frame the camera.
+			UISprite dragScreen = Add<UISprite>(r, "CameraDragScreen");
+			UIWidget bounds = Add<UIWidget>(r, "CameraBounds");
+			bounds.width = 400;
+			bounds.height = 600;
+			CameraDragHandler drag = dragScreen.gameObject.AddComponent<CameraDragHandler>();
+			EngineHost.Set(drag, "cameraBounds", bounds);
+			PinchInputZMover zoom = camera.gameObject.AddComponent<PinchInputZMover>();
+			EngineHost.Set(zoom, "minCameraZ", -1000f);
+			EngineHost.Set(zoom, "maxCameraZ", -200f);
+			EngineHost.Set(zoom, "zoomRate", 1f);
+			EngineHost.Set(zoom, "cameraBounds", bounds);
+			EngineHost.Set(zoom, "cameraDragHandler", drag);
+
+			GameObject frame = Child(r, "Minimap");
+			GameObject mirror = Tower("MinimapTower", frame.transform);
+			BuildingMirror minimap = mirror.AddComponent<BuildingMirror>();
+			var locator = new LineRenderer[4];
+			for (int i = 0; i < 4; i++) locator[i] = Add<LineRenderer>(frame.transform, "Locator" + i);
+			EngineHost.Set(minimap, "locator", locator);
+			EngineHost.Set(minimap, "locatorTransform", camera.transform);
+			EngineHost.Set(minimap, "locatorBaseWidth", 0.1f);
+			EngineHost.Set(minimap, "locatorBaseHeight", 0.2f);
+			UIWidget map = Add<UIWidget>(frame.transform, "MapBounds");
+			map.width = 120;
+			map.height = 180;
+			EngineHost.Set(minimap, "minimapBounds", map);
+			EngineHost.Set(minimap, "cameraHandler", drag);
+			EngineHost.Set(ui, "minimap", minimap);
+			GameObject brush = Child(r, "BrushMinimap", false);
+			brush.AddComponent<MiniMapScaler>();
+			CameraFollow follow = Add<CameraFollow>(r, "BrushCamera");
+			follow.gameObject.AddComponent<Camera>();
+			follow.minimap = brush;
+			follow.cam = camera;
+
+			ResolutionController resolution = Add<ResolutionController>(r, "Resolution");
+			resolution.rtAnchor = bar;
+			resolution.tabRegions = regions;
+			resolution.playButton = play;
+			resolution.topPanel = Add<UIWidget>(r, "TopPanel");
+
 			EngineHost.Set(screen, "towerPrefab", TowerPrefab());
 			EngineHost.Set(screen, "buildScreenUI", ui);
 			EngineHost.Set(screen, "buildCamera", camera.transform);
-			screen.mManager = Menu(root.transform);
-			screen.newsWindow = Child(root.transform, "News", false);
+			EngineHost.Set(screen, "cameraDragScreen", dragScreen);
+			screen.mManager = Menu(r);
+
+			// The news page (its own page, then on to the daily spin) and the daily spin's prefab.
+			screen.newsWindow = Child(r, "News", false);
+			BBWebViewController web = screen.newsWindow.AddComponent<BBWebViewController>();
+			web.newsHolder = Child(screen.newsWindow.transform, "NewsHolder", false);
+			Button(screen.newsWindow.transform, "Page", web, "LoadWebView");
+			Button(screen.newsWindow.transform, "Close", web, "CloseButton");
 			DailyRewardController daily = EngineHost.NewPrefab("DailyReward").AddComponent<DailyRewardController>();
 			daily.spinScreen = Child(daily.transform, "Spin", false);
 			daily.winScreen = Child(daily.transform, "Win", false);
@@ -237,7 +512,19 @@ namespace Host
 			daily.bigWin = Child(daily.transform, "BigWin", false);
 			daily.winLabel = Add<UILabel>(daily.transform, "WinLabel");
 			daily.winSprite = Add<UISprite>(daily.transform, "WinSprite");
+			Button(daily.transform, "Ok", daily, "OkayButton");
 			screen.dailyPrefab = daily.gameObject;
+		}
+
+		/// <summary>A button of the play popup that takes the tower to a scene.</summary>
+		static PlayButton PlayButton(Transform popup, string name, string scene, string method)
+		{
+			PlayButton button = Add<PlayButton>(popup, name);
+			EngineHost.Set(button, "nextScene", scene);
+			button.gameObject.AddComponent<UISprite>();
+			button.gameObject.AddComponent<BoxCollider>();
+			button.gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(button, method));
+			return button;
 		}
 
 		/// <summary>The build screen's side menu, hidden until its button shows it.</summary>

@@ -1,6 +1,8 @@
 // Stand-in for NGUI's controls: UIInput (a text value shown on its label), UIToggle (a checkbox
 // or, with a group number, a radio button; a change runs its onChange delegates), UIButton (its
-// colour and enabled state; a click runs its onClick delegates), UIProgressBar and UITextList.
+// colour and enabled state; a click runs its onClick delegates), UIButtonActivate (a click shows or
+// hides its target), UIEventTrigger (a press and a release run their delegates), UIProgressBar and
+// UITextList.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -143,6 +145,22 @@ public class UIButton : MonoBehaviour
 		EventDelegate.Execute(onClick);
 		current = previous;
 	}
+}
+
+public class UIButtonActivate : MonoBehaviour
+{
+	public GameObject target;
+	public bool state = true;
+
+	void OnClick() { if (target != null) target.SetActive(state); }
+}
+
+public class UIEventTrigger : MonoBehaviour
+{
+	public List<EventDelegate> onPress = new List<EventDelegate>();
+	public List<EventDelegate> onRelease = new List<EventDelegate>();
+
+	void OnPress(bool pressed) { EventDelegate.Execute(pressed ? onPress : onRelease); }
 }
 
 public class UIProgressBar : MonoBehaviour

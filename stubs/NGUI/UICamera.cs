@@ -41,6 +41,9 @@ public class UICamera : MonoBehaviour
 	void OnEnable() { list.Add(this); }
 	void OnDisable() { list.Remove(this); }
 
+	/// <summary>NGUI handles the mouse every frame, which sets the event camera before any touch.</summary>
+	void Update() { if (list[0] == this) currentCamera = mainCamera; }
+
 	/// <summary>Sends a message to the object (when it is active) the way NGUI does.</summary>
 	public static void Notify(GameObject go, string funcName, object obj)
 	{

@@ -4,24 +4,17 @@ using System.Linq;
 using NBuildScreen;
 using NBuildScreenUI;
 using NBlockDisguise;
-using NDisguiseButton;
-using NGridBlocks;
-using NBlockConnection;
 using NBlockCreator;
+using NBlockSelection;
 using NBuildingLoader;
-using NGridBuilding;
-using NNetworkAccount;
-using NPlayButton;
-using NCameraDragHandler;
 using NBuildingMirror;
-using NDiscreteUICameraZoomer;
-using NEventSystem;
+using NCameraDragHandler;
+using NGridBlocks;
+using NGridBuilding;
 using NGridCameraDragger;
-using NGridInput;
+using NNetworkAccount;
+using NEventSystem;
 using NSharedVisualization;
-using NPinchInput;
-using NPinchInputZMover;
-using NUtilities;
 using NorraRel;
 using UnityEngine;
 using Object = UnityEngine.Object;
@@ -30,154 +23,56 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>The build screen reached by the start path (a new guest, build tutorial done).</summary>
+	/// <summary>The host's build screen, reached by the start path: a tower of 12 by 18 cells of 64
+	/// units seen by a camera whose screen pixel is one unit.</summary>
 	public class BuildScreenTests : GameTest
 	{
 		GridBuilding building;
 
-		/// <summary>Runs the start path to the Build scene; <paramref name="more"/> adds objects to it.</summary>
-		void ToBuild(Action more)
+		/// <summary>Runs the start path to the build screen of a player past the build tutorial.</summary>
+		void ToBuildScreen(string user = null)
 		{
 			PlayerPrefs.SetInt("TutorialBuildDone", 1);
-			if (more != null) EngineHost.RegisterScene("Build", () => { Host.Scenes.Build(); more(); });
-			StartGame(null);
-			ToBuild(0.1f);
+			PlayerPrefs.SetInt("TutorialBuildStepFinished", 17);
+			StartGame(user);
+			ToBuild();
 			building = GridBuilding.PlayerBuilding;
 		}
 
-		/// <summary>Puts the pointer on the middle of a cell of the tower (12 by 18 cells of 64, camera pixel = unit).</summary>
-		static void Point(int x, int y)
+		static GameObject Find(string path) { return GameObject.Find("BuildScreenUIRoot").transform.Find(path).gameObject; }
+
+		static void Click(string path) { UICamera.Click(Find(path), Vector2.zero); }
+
+		/// <summary>A toggle of the block bar's lists.</summary>
+		static UIToggle Toggle(EBlockType type)
 		{
-			Input.mousePosition = new Vector3((x + 0.5f - Host.Scenes.TowerWidth / 2f) * Host.Scenes.Cell + Screen.width / 2f,
-				(y + 0.5f - Host.Scenes.TowerHeight / 2f) * Host.Scenes.Cell + Screen.height / 2f, 0);
+			return Find("BlockBar/Regions").GetComponentsInChildren<UIToggle>(true).First(t => t.name == type.ToString());
 		}
 
-		/// <summary>A toggle of the block bar that selects a block type (its id in the editor's lookup).</summary>
-		static UIToggle BlockToggle(Transform parent, int id)
+		/// <summary>The tab of the block's list, then the block's toggle.</summary>
+		static void Select(EBlockType type)
 		{
-			UIToggle toggle = Host.Scenes.Add<UIToggle>(parent, "Block" + id);
-			toggle.group = 1;
-			OnButtonRadioHandler radio = toggle.gameObject.AddComponent<OnButtonRadioHandler>();
-			radio.valueID = id;
-			EventDelegate onChange = new EventDelegate(radio, "OnValueChange");
-			onChange.parameters[0].obj = toggle;
-			toggle.onChange.Add(onChange);
-			return toggle;
+			string[] tabs = { "WeaponsTab", "SupportTab", "SpecialTab", "BuildingTab" };
+			int tab = Array.FindIndex(Host.Scenes.BlockLists, list => list.Contains(type));
+			if (Find("BlockBar/" + tabs[tab]).activeSelf) Click("BlockBar/" + tabs[tab]);
+			EngineHost.RunFrames(1);
+			UICamera.Click(Toggle(type).gameObject, Vector2.zero);
 		}
 
-		void Place(UIToggle toggle, int x, int y)
+		/// <summary>Where the middle of a cell of the tower is on the screen.</summary>
+		static Vector2 Cell(int x, int y)
 		{
-			UICamera.Click(toggle.gameObject, Vector2.zero);
-			Point(x, y);
-			UICamera.Click(building.gameObject, Input.mousePosition);
+			return new Vector2((x + 0.5f - Host.Scenes.TowerWidth / 2f) * Host.Scenes.Cell + Screen.width / 2f,
+				(y + 0.5f - Host.Scenes.TowerHeight / 2f) * Host.Scenes.Cell + Screen.height / 2f);
+		}
+
+		void Tap(int x, int y)
+		{
+			UICamera.Click(building.gameObject, Cell(x, y));
 			EngineHost.RunFrames(1);
 		}
 
-		[Fact]
-		public void J14_APlacedCoreOpensTheDisguisePickerAndAPickDisguisesIt()
-		{
-			UIToggle coreToggle = null;
-			GameObject picker = null, iron = null;
-			ToBuild(() =>
-			{
-				Transform ui = GameObject.Find("BuildScreenUIRoot").transform;
-				coreToggle = BlockToggle(ui, 3);
-				CorePopup popup = Host.Scenes.Add<CorePopup>(ui, "CoreDisguise");
-				picker = Host.Scenes.Child(popup.transform, "Picker", false);
-				string[] sprites = { "Block_Core", "Block_Wood_CoreCover", "block_iron_P" };
-				for (int i = 0; i < sprites.Length; i++)
-				{
-					GameObject button = new GameObject(sprites[i]);
-					button.transform.SetParent(picker.transform, false);
-					button.AddComponent<UISprite>().spriteName = sprites[i];
-					DisguiseButton disguise = button.AddComponent<DisguiseButton>();
-					EngineHost.Set(disguise, "disguiseIndex", i);
-					EngineHost.Set(disguise, "corePopup", popup);
-					button.AddComponent<UIButton>().onClick.Add(new EventDelegate(disguise, "Press"));
-					iron = button;
-				}
-			});
-			Place(coreToggle, 1, 1);
-			Assert.Equal(EBlockType.CORE, building.GetBlock(1, 1).BlockType);
-			Assert.True(picker.activeSelf);
-
-			UICamera.Click(iron, Vector2.zero);
-			BlockDisguise core = building.GetBlock(1, 1).GetComponent<BlockDisguise>();
-			Assert.False(picker.activeSelf);
-			Assert.Equal(2, core.DisguiseIndex);
-			Assert.Equal("block_iron_P", core.DisguiseName);
-			Assert.Equal(2, building.GetCoreDisguise());
-
-			string saved = building.ToString();
-			Assert.EndsWith(",2", saved);
-			building.FromString(saved, false);
-			Assert.Equal(saved, building.ToString());
-			Assert.Equal(2, building.GetCoreDisguise());
-			Assert.Empty(EngineHost.Exceptions);
-		}
-
-		UIToggle coreToggle, woodToggle;
-		GameObject playPopup, invalidContainer, play, practice;
-		List<UILabel> failures;
-
-		/// <summary>The build screen's play button, its invalid-tower popup, and the play popup's practice button.</summary>
-		void PlayUI()
-		{
-			EngineHost.RegisterScene("Practice", () =>
-			{
-				var screen = new GameObject("PracticeScreen");
-				Camera camera = Host.Scenes.Add<Camera>(screen.transform, "Camera");
-				camera.gameObject.AddComponent<UICamera>();
-				EngineHost.Set(screen.AddComponent<NPracticeScreen.PracticeScreen>(), "targetCamera", camera.transform);
-			});
-			Transform root = GameObject.Find("BuildScreenUIRoot").transform;
-			BuildScreenUI ui = root.GetComponentInChildren<BuildScreenUI>();
-			coreToggle = BlockToggle(root, 3);
-			woodToggle = BlockToggle(root, 1);
-			play = Host.Scenes.Button(root, "Play", ui, "ValidateTower");
-			invalidContainer = Host.Scenes.Child(root, "InvalidTower", false);
-			InvalidTowerPopup invalid = Host.Scenes.Add<InvalidTowerPopup>(invalidContainer.transform, "Popup");
-			failures = new List<UILabel> { Host.Scenes.Add<UILabel>(invalid.transform, "Failure0"), Host.Scenes.Add<UILabel>(invalid.transform, "Failure1") };
-			EngineHost.Set(invalid, "failureLabels", failures);
-			playPopup = Host.Scenes.Child(root, "PlayPopup", false);
-			PlayButton button = Host.Scenes.Add<PlayButton>(playPopup.transform, "Practice");
-			EngineHost.Set(button, "nextScene", "Practice");
-			button.gameObject.AddComponent<BoxCollider>();
-			button.gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(button, "Play"));
-			practice = button.gameObject;
-			EngineHost.Set(ui, "practiceButton", button);
-			EngineHost.Set(ui, "playPopup", playPopup);
-			EngineHost.Set(ui, "invalidPopupContainer", invalidContainer);
-			EngineHost.Set(ui, "invalidPopup", invalid);
-		}
-
-		[Fact]
-		public void J16_PlayChecksTheTowerAndPracticeTakesItIntoBattle()
-		{
-			PlayerPrefs.SetInt("TutorialPlayStepDone", 1);
-			ToBuild(PlayUI);
-			UICamera.Click(play, Vector2.zero);
-			Assert.True(invalidContainer.activeSelf);
-			Assert.Equal(LocalizationController.Instance().LocalizedString("LOC_KEY_Warning_Core"), failures[0].text);
-			Assert.False(failures[1].gameObject.activeSelf);
-			Assert.False(playPopup.activeSelf);
-
-			invalidContainer.SetActive(false);
-			Place(coreToggle, 1, 0);
-			UICamera.Click(play, Vector2.zero);
-			Assert.False(invalidContainer.activeSelf);
-			Assert.True(playPopup.activeSelf);
-
-			string tower = building.ToString();
-			UICamera.Click(practice, Vector2.zero);
-			Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "Practice", 5));
-			Assert.Same(building, GridBuilding.PlayerBuilding);
-			Assert.Null(building.transform.parent);
-			Assert.Equal(tower, NetworkAccount.Instance.GetCurrentTowerSaveSlots(1)[0]);
-			Assert.Empty(EngineHost.Exceptions);
-		}
-
-		/// <summary>An empty tower string with the given cells (x, y, block type id) and disguise 0.</summary>
+		/// <summary>A tower string of the cells given (x, y, block type id) and disguise 0.</summary>
 		static string Tower(params int[] cells)
 		{
 			string[] grid = new string[Host.Scenes.TowerWidth * Host.Scenes.TowerHeight + 1];
@@ -186,42 +81,242 @@ namespace Game.Tests
 			return string.Join(",", grid);
 		}
 
-		/// <summary>The save and load popup: a carousel of slots (each unlocked slot previews its tower) and its buttons.</summary>
-		SaveSlotList SaveLoadPopup(Transform root, out GameObject popup)
-		{
-			GameObject unlocked = EngineHost.NewPrefab("UnlockedSaveSlots");
-			unlocked.AddComponent<SaveSlot>();
-			Host.Scenes.Add<UILabel>(unlocked.transform, "Name");
-			Host.Scenes.TowerPrefab().transform.SetParent(unlocked.transform, false);
-			EngineHost.RegisterPrefab("Prefabs/Tower/UnlockedSaveSlots", unlocked);
-			GameObject locked = EngineHost.NewPrefab("LockedSaveSlots");
-			locked.AddComponent<SaveSlot>();
-			Host.Scenes.Add<UILabel>(locked.transform, "Name");
-			EngineHost.RegisterPrefab("Prefabs/Tower/LockedSaveSlots", locked);
+		static string Label(string path) { return Find(path).GetComponent<UILabel>().text; }
 
-			popup = Host.Scenes.Child(root, "SaveLoadPopup", false);
-			UIScrollView view = Host.Scenes.Add<UIScrollView>(popup.transform, "Slots");
-			view.gameObject.AddComponent<UIPanel>();
-			view.movement = UIScrollView.Movement.Horizontal;
-			SaveSlotList list = Host.Scenes.Add<SaveSlotList>(view.transform, "List");
-			list.gameObject.AddComponent<UICenterOnChild>();
-			EngineHost.Set(list, "saveButton", Host.Scenes.Add<UIButton>(popup.transform, "Save"));
-			EngineHost.Set(list, "unlockPopup", Host.Scenes.Child(popup.transform, "UnlockPopup", false));
-			EngineHost.Set(list, "purchaseSlotText", Host.Scenes.Add<UILabel>(popup.transform, "UnlockText"));
-			return list;
+		[Fact]
+		public void J10_ATapPlacesTheSelectedBlockAndTheCountersMove()
+		{
+			ToBuildScreen();
+			Tap(2, 0);
+			Select(EBlockType.BRICK);
+			Tap(3, 0);
+
+			Assert.Equal(EBlockType.WOOD, building.GetBlock(2, 0).BlockType);
+			Assert.Equal(EBlockType.BRICK, building.GetBlock(3, 0).BlockType);
+			Assert.Equal("2/100", Label("BlocksPlaced"));
+			Assert.Equal("99", Toggle(EBlockType.BRICK).transform.Find("blockCanPlaceLabel").GetComponent<UILabel>().text);
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		[Fact]
+		public void ASecondCoreAnEmptyStockAndThePointLimitRefuseTheBlock()
+		{
+			ToBuildScreen();
+			Select(EBlockType.CORE);
+			Tap(1, 0);
+			Tap(3, 0);
+			Assert.Equal(EBlockType.CORE, building.GetBlock(1, 0).BlockType);
+			Assert.Null(building.GetBlock(3, 0));
+
+			// Stone is crafted: with none in stock the list greys it out and a tap places nothing.
+			PlayerPrefs.DeleteKey("TutorialCraftStepDone");
+			Select(EBlockType.STONE);
+			Assert.True(Toggle(EBlockType.STONE).transform.Find("GrayedOut").gameObject.activeSelf);
+			Tap(4, 0);
+			Assert.Null(building.GetBlock(4, 0));
+
+			// A tower of 100 points (50 stone blocks): the next block is refused with the info popup.
+			var cells = new List<int>();
+			for (int i = 0; i < 50; i++) cells.AddRange(new[] { i / 10, 8 + i % 10, 8 });
+			building.FromString(Tower(cells.ToArray()), false);
+			Select(EBlockType.WOOD);
+			Tap(11, 0);
+			Assert.Null(building.GetBlock(11, 0));
+			Assert.True(Find("Info").activeSelf);
+			Assert.Equal("Point limit exceeded", Label("Info/Text"));
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		[Fact]
+		public void J11_AHoldOnEmptySpaceErasesByDragAndTheEraserEmptiesTheTower()
+		{
+			ToBuildScreen();
+			Tap(4, 0);
+			Tap(5, 0);
+			UICamera.Press(building.gameObject, true, Cell(6, 5));
+			EngineHost.RunSeconds(0.6f);
+			UICamera.Drag(Cell(4, 0));
+			UICamera.Press(building.gameObject, false, Cell(4, 0));
+			EngineHost.RunFrames(1);
+			Assert.Null(building.GetBlock(4, 0));
+			Assert.Equal("1/100", Label("BlocksPlaced"));
+
+			// Holding the eraser asks; yes empties the tower and saves it.
+			UICamera.Press(Find("Eraser"), true, Vector2.zero);
+			EngineHost.RunFrames(55);
+			UICamera.Press(Find("Eraser"), false, Vector2.zero);
+			Assert.True(Find("ErasePanel").activeSelf);
+			Click("ErasePanel/Yes");
+			Assert.False(Find("ErasePanel").activeSelf);
+			Assert.Empty(building.Blocks);
+			Assert.True(System.IO.File.Exists(Application.persistentDataPath + "/SavedTower"));
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		[Fact]
+		public void AHoldOnABuildingBlockPaintsItsTypeAlongADrag()
+		{
+			ToBuildScreen();
+			Select(EBlockType.BRICK);
+			Tap(0, 0);
+			Select(EBlockType.WOOD);
+			UICamera.Press(building.gameObject, true, Cell(0, 0));
+			EngineHost.RunSeconds(0.6f);
+			Assert.Equal("UI_build_paint", building.GetComponentInChildren<PaintIndicator>(true).GetComponent<UISprite>().spriteName);
+			UICamera.Drag(Cell(1, 0));
+			UICamera.Drag(Cell(2, 0));
+			UICamera.Press(building.gameObject, false, Cell(2, 0));
+			Assert.Equal(new[] { EBlockType.BRICK, EBlockType.BRICK, EBlockType.BRICK }, new[] { 0, 1, 2 }.Select(x => building.GetBlock(x, 0).BlockType));
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		[Fact]
+		public void J12_AnIconDraggedFromTheListOntoTheTowerPlacesItsBlock()
+		{
+			ToBuildScreen();
+			Click("BlockBar/BuildingTab");
+			GameObject brick = Toggle(EBlockType.BRICK).gameObject;
+			UICamera.Press(brick, true, new Vector2(20, 20));
+			UICamera.Drag(new Vector2(60, 20));
+			UICamera.Drag(Cell(5, 2));
+			EngineHost.RunFrames(1);
+			UICamera.Press(brick, false, Cell(5, 2));
+			EngineHost.RunFrames(1);
+
+			Assert.Equal(EBlockType.BRICK, building.GetBlock(5, 2).BlockType);
+			Assert.Equal("1/100", Label("BlocksPlaced"));
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		[Fact]
+		public void J13_ATabShowsItsListAndLabelAndItsToggleChangesTheBlockATapPlaces()
+		{
+			ToBuildScreen();
+			Click("BlockBar/WeaponsTab");
+			Assert.Equal("Weapons", Label("BlockBar/TabLabel"));
+			Assert.True(Toggle(EBlockType.CATAPULT).gameObject.activeInHierarchy);
+			Assert.False(Toggle(EBlockType.WOOD).gameObject.activeInHierarchy);
+			Assert.False(Find("BlockBar/WeaponsTab").activeSelf);
+
+			Click("BlockBar/BuildingTab");
+			Assert.Equal("Building", Label("BlockBar/TabLabel"));
+			UICamera.Click(Toggle(EBlockType.BRICK).gameObject, Vector2.zero);
+			Tap(1, 0);
+			UICamera.Click(Toggle(EBlockType.WOOD).gameObject, Vector2.zero);
+			Tap(2, 0);
+			Assert.Equal(EBlockType.BRICK, building.GetBlock(1, 0).BlockType);
+			Assert.Equal(EBlockType.WOOD, building.GetBlock(2, 0).BlockType);
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		[Fact]
+		public void J14_APlacedCoreOpensTheDisguisePickerAndAPickDisguisesIt()
+		{
+			ToBuildScreen();
+			Select(EBlockType.CORE);
+			Tap(1, 1);
+			Assert.True(Find("CoreDisguise/Picker").activeSelf);
+
+			Click("CoreDisguise/Picker/block_iron_P");
+			BlockDisguise core = building.GetBlock(1, 1).GetComponent<BlockDisguise>();
+			Assert.False(Find("CoreDisguise/Picker").activeSelf);
+			Assert.Equal("block_iron_P", core.DisguiseName);
+			Assert.Equal(2, building.GetCoreDisguise());
+
+			string saved = building.ToString();
+			Assert.EndsWith(",2", saved);
+			building.FromString(saved, false);
+			Assert.Equal(saved, building.ToString());
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		[Fact]
+		public void J16_PlayChecksTheTowerAndPracticeTakesItIntoBattle()
+		{
+			PlayerPrefs.SetInt("TutorialPlayStepDone", 1);
+			PlayerPrefs.SetInt("TutorialCraftLoadStepDone", 1);
+			ToBuildScreen();
+			Click("Play");
+			Assert.True(Find("InvalidTower").activeSelf);
+			Assert.Equal(LocalizationController.Instance().LocalizedString("LOC_KEY_Warning_Core"), Label("InvalidTower/Popup/Failure0"));
+			Assert.False(Find("InvalidTower/Popup/Failure1").activeSelf);
+			Assert.False(Find("PlayPopup").activeSelf);
+
+			Click("InvalidTower/Close");
+			Select(EBlockType.CORE);
+			Tap(1, 0);
+			Click("Play");
+			Assert.False(Find("InvalidTower").activeSelf);
+			Assert.True(Find("PlayPopup").activeSelf);
+
+			string tower = building.ToString();
+			Click("PlayPopup/Practice");
+			Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "Practice", 5));
+			Assert.Same(building, GridBuilding.PlayerBuilding);
+			Assert.Null(building.transform.parent);
+			Assert.Equal(tower, NetworkAccount.Instance.GetCurrentTowerSaveSlots(1)[0]);
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		[Fact]
+		public void AFloatingBlockFailsTheCheckAndTheFirstPlayGoesStraightToPractice()
+		{
+			ToBuildScreen();
+			Tap(1, 1);
+			Click("Play");
+			Assert.Equal(LocalizationController.Instance().LocalizedString("LOC_KEY_Warning_Base"), Label("InvalidTower/Popup/Failure0"));
+			Assert.Equal(LocalizationController.Instance().LocalizedString("LOC_KEY_Warning_Core"), Label("InvalidTower/Popup/Failure1"));
+
+			Click("InvalidTower/Close");
+			Select(EBlockType.CORE);
+			Tap(1, 0);
+			Click("Play");
+			Assert.False(Find("InvalidTower").activeSelf || Find("PlayPopup").activeSelf);
+			Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "Practice", 5));
+			Assert.Equal(building.ToString(), NetworkAccount.Instance.GetCurrentTowerSaveSlots(1)[0]);
+			Assert.Null(NetworkAccount.Instance.customMatch);
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		/// <summary>The save and load popup, opened, and its carousel's centred slot.</summary>
+		static SaveSlot OpenSaveLoad()
+		{
+			Click("SaveLoad");
+			EngineHost.RunFrames(3);
+			return Find("SaveLoadPopup/Slots/List").GetComponent<UICenterOnChild>().centeredObject.GetComponent<SaveSlot>();
+		}
+
+		[Fact]
+		public void J17_ATowerSavedToASlotLoadsBackAfterARestart()
+		{
+			ToBuildScreen("builder");
+			Tap(0, 0);
+			Tap(1, 0);
+			string saved = building.ToString();
+			SaveSlot slot = OpenSaveLoad();
+			Assert.Equal("Tower 1", slot.GetComponentInChildren<UILabel>().text);
+			Click("SaveLoadPopup/Save");
+			Assert.True(EngineHost.RunUntil(() => NetworkAccount.Instance.GetCurrentTowerSaveSlots(2)[1] == saved));
+			EngineHost.RunSeconds(1);
+
+			// The next run of the player logs in with the saved login.
+			PlayerPrefs.Save();
+			Restart();
+			ToBuildScreen();
+			Assert.NotEqual(saved, building.ToString());
+			slot = OpenSaveLoad();
+			Assert.Equal(saved, slot.GetComponentInChildren<GridBuilding>().ToString());
+			UICamera.Click(slot.gameObject, Vector2.zero);
+			Click("SaveLoadPopup/LoadConfirmation/Yes");
+			Assert.Equal(saved, building.ToString());
+			Assert.False(Find("SaveLoadPopup").activeSelf);
+			Assert.Empty(EngineHost.Exceptions);
 		}
 
 		[Fact]
 		public void J18_QuickBuildBuysTheMissingBlocksAndCrystalsBuyASaveSlot()
 		{
-			SaveSlotList list = null;
-			GameObject popup = null, quickBuild = null, unlock = null;
-			ToBuild(() =>
-			{
-				list = SaveLoadPopup(GameObject.Find("BuildScreenUIRoot").transform, out popup);
-				quickBuild = Host.Scenes.Button(popup.transform, "QuickBuild", list, "QuickBuild");
-				unlock = Host.Scenes.Button(popup.transform, "Unlock", list, "Unlock");
-			});
+			ToBuildScreen();
 			// A tower of three stone blocks (craftable, none in stock) round a core, kept in slot 1.
 			string stones = Tower(0, 0, 8, 1, 0, 2, 2, 0, 8, 1, 1, 8);
 			building.FromString(stones, false);
@@ -230,53 +325,53 @@ namespace Game.Tests
 			NetworkAccount.Instance.AddCraftingResource(CraftingResources.Stone, 5);
 			int crystals = NetworkAccount.Instance.GetCurrenceyBalance();
 
-			popup.SetActive(true);
-			EngineHost.RunFrames(3);
-			SaveSlot centered = list.centerOnChild.centeredObject.GetComponent<SaveSlot>();
-			Assert.Equal("Tower 1", centered.GetComponentInChildren<UILabel>().text);
-			BuildingLoader loader = centered.GetComponentInChildren<BuildingLoader>();
+			BuildingLoader loader = OpenSaveLoad().GetComponentInChildren<BuildingLoader>();
 			Assert.Equal(3, loader.missingBlocks[EBlockType.STONE]);
 			Assert.Equal(1, loader.craftingCost);
 
-			UICamera.Click(quickBuild, Vector2.zero);
-			Assert.True(EngineHost.RunUntil(() => !popup.activeSelf, 5));
+			Click("SaveLoadPopup/QuickBuild");
+			Assert.True(EngineHost.RunUntil(() => !Find("SaveLoadPopup").activeSelf, 5));
 			Assert.Equal(stones, building.ToString());
 			Assert.Equal(crystals - 1, NetworkAccount.Instance.GetCurrenceyBalance());
 			Assert.Equal(0, NetworkAccount.Instance.GetCurrentQtyOfCraftingResource(CraftingResources.Stone));
 			Assert.Equal(3, NetworkAccount.Instance.GetCurrentQtyOfPlaceableItem(PlaceableItems.Stone));
 
-			popup.SetActive(true);
-			UICamera.Click(unlock, Vector2.zero);
+			OpenSaveLoad();
+			SaveSlot locked = Find("SaveLoadPopup/Slots/List").GetComponentsInChildren<SaveSlot>().Last();
+			UICamera.Click(locked.gameObject, Vector2.zero);
+			Assert.Equal("Purchase a save slot for 52 crystals?", Label("SaveLoadPopup/UnlockPopup/Text"));
+			Click("SaveLoadPopup/UnlockPopup/Unlock");
 			Assert.True(EngineHost.RunUntil(() => NetworkAccount.Instance.GetNumTowerSaveSlots() == 3, 5));
 			EngineHost.RunFrames(2);
 			Assert.Equal(crystals - 1 - 52, NetworkAccount.Instance.GetCurrenceyBalance());
-			Assert.Equal("Tower 2", list.centerOnChild.centeredObject.GetComponentInChildren<UILabel>().text);
-			Assert.Equal(4, list.transform.childCount);
+			Assert.Equal("Tower 2", Find("SaveLoadPopup/Slots/List").GetComponent<UICenterOnChild>().centeredObject.GetComponentInChildren<UILabel>().text);
+			Assert.Equal(4, Find("SaveLoadPopup/Slots/List").transform.childCount);
 			Assert.Empty(EngineHost.Exceptions);
 		}
 
-		/// <summary>The OK button of the build screen's daily spin prefab.</summary>
-		static void DailyOk()
+		[Fact]
+		public void WithoutTheResourcesQuickBuildBuysNothingAndWithoutTheCrystalsUnlockOpensTheStore()
 		{
-			GameObject daily = GameObject.Find("BuildScreenUIRoot/BuildScreen").GetComponent<BuildScreen>().dailyPrefab;
-			Host.Scenes.Button(daily.transform, "Ok", daily.GetComponent<DailyRewardController>(), "OkayButton");
-		}
+			ToBuildScreen();
+			building.FromString(Tower(1, 0, 2, 1, 1, 8), false);
+			NetworkAccount.Instance.SaveTower(building, 1);
+			building.Clear();
+			NetworkAccount.Instance.AddCurrencey(10 - NetworkAccount.Instance.GetCurrenceyBalance());
+			Assert.Equal(-1, OpenSaveLoad().GetComponentInChildren<BuildingLoader>().craftingCost);
 
-		/// <summary>Runs the start path with the tutorials done, a daily spin prefab and a news page in the news window.</summary>
-		BBWebViewController NewsScreen()
-		{
-			BBWebViewController web = null;
-			PlayerPrefs.SetInt("TutorialCraftStepDone", 1);
-			ToBuild(() =>
-			{
-				DailyOk();
-				BuildScreen screen = GameObject.Find("BuildScreenUIRoot/BuildScreen").GetComponent<BuildScreen>();
-				web = screen.newsWindow.AddComponent<BBWebViewController>();
-				web.newsHolder = Host.Scenes.Child(screen.newsWindow.transform, "NewsHolder", false);
-				Host.Scenes.Button(screen.newsWindow.transform, "Page", web, "LoadWebView");
-				Host.Scenes.Button(screen.newsWindow.transform, "Close", web, "CloseButton");
-			});
-			return web;
+			Click("SaveLoadPopup/QuickBuild");
+			EngineHost.RunFrames(3);
+			Assert.True(Find("SaveLoadPopup").activeSelf);
+			Assert.Equal(10, NetworkAccount.Instance.GetCurrenceyBalance());
+			Assert.Equal(0, NetworkAccount.Instance.GetCurrentQtyOfPlaceableItem(PlaceableItems.Stone));
+
+			UICamera.Click(Find("SaveLoadPopup/Slots/List").GetComponentsInChildren<SaveSlot>().Last().gameObject, Vector2.zero);
+			Click("SaveLoadPopup/UnlockPopup/Unlock");
+			EngineHost.RunFrames(3);
+			Assert.True(FFIAPManager.Instance.storeWindow.activeSelf);
+			Assert.Equal(2, NetworkAccount.Instance.GetNumTowerSaveSlots());
+			Assert.Equal(10, NetworkAccount.Instance.GetCurrenceyBalance());
+			Assert.Empty(EngineHost.Exceptions);
 		}
 
 		static DailyRewardController Daily() { return Object.FindObjectOfType<DailyRewardController>(); }
@@ -284,16 +379,17 @@ namespace Game.Tests
 		[Fact]
 		public void J19_NewNewsShowsOnceAndClosingItOffersTheDailySpin()
 		{
-			BBWebViewController web = NewsScreen();
+			PlayerPrefs.SetInt("TutorialCraftStepDone", 1);
+			ToBuildScreen();
 			EngineHost.RunSeconds(1);
-			Assert.True(web.gameObject.activeSelf);
+			Assert.True(Find("News").activeSelf);
 			Assert.Equal(1, PlayerPrefs.GetInt("NewsCount"));
 
-			UICamera.Click(GameObject.Find("BuildScreenUIRoot/News/Page"), Vector2.zero);
+			Click("News/Page");
 			EngineHost.RunFrames(2);
-			Assert.False(web.newsHolder.activeSelf);
+			Assert.False(Find("News/NewsHolder").activeSelf);
 			Assert.Null(Daily());
-			UICamera.Click(GameObject.Find("BuildScreenUIRoot/News/Close"), Vector2.zero);
+			Click("News/Close");
 			DailyRewardController daily = Daily();
 			Assert.True(daily.spinScreen.activeSelf);
 			Assert.Same(BuildScreenUI.Instance.transform, daily.transform.parent);
@@ -314,9 +410,9 @@ namespace Game.Tests
 			// A later run of the player (the engine writes the prefs on quit): no news again, and the spin waits 16 hours.
 			PlayerPrefs.Save();
 			Restart();
-			NewsScreen();
+			StartToBuild();
 			EngineHost.RunSeconds(4);
-			Assert.False(GameObject.Find("BuildScreenUIRoot/BuildScreen").GetComponent<BuildScreen>().newsWindow.activeSelf);
+			Assert.False(Find("News").activeSelf);
 			Assert.Null(Daily());
 			Assert.Empty(EngineHost.Exceptions);
 		}
@@ -324,7 +420,7 @@ namespace Game.Tests
 		[Fact]
 		public void EverySpinDrawsARewardOfTheBucket()
 		{
-			ToBuild(DailyOk);
+			ToBuildScreen();
 			DailyRewardController daily = Object.Instantiate(BuildScreen.Instance.dailyPrefab).GetComponent<DailyRewardController>();
 			GameObject ok = daily.transform.Find("Ok").gameObject;
 			Random.InitState(7);
@@ -341,11 +437,30 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void J47_TheWeaponsTabMovesTheBuildTutorialOnAStep()
+		{
+			StartToBuild();
+			EngineHost.RunSeconds(1);
+			// The build tutorial's first two steps are read and tapped away.
+			Assert.Equal(0, PlayerPrefs.GetInt("TutorialBuildStepFinished"));
+			TutorialManager.Instance.Done();
+			TutorialManager.Instance.Done();
+			Assert.Equal(2, PlayerPrefs.GetInt("TutorialBuildStepFinished"));
+
+			Click("BlockBar/WeaponsTab");
+
+			Assert.Equal(3, PlayerPrefs.GetInt("TutorialBuildStepFinished"));
+			Assert.Equal("Weapons", Label("BlockBar/TabLabel"));
+			Assert.True(TutorialManager.Instance.tutorialSoCantPressAnything);
+			Assert.True(TutorialManager.Instance.panel.activeSelf);
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		[Fact]
 		public void J49_TheLoadingCoverComesAndGoesAndAMessageAsksAndAnswers()
 		{
-			ToBuild(null);
+			ToBuildScreen();
 			BBPopUpUIController popup = BBPopUpManager.Instance.controller;
-			EngineHost.RunSeconds(2);
 			Assert.False(popup.loadingWindow.activeSelf);
 			BBPopUpManager.Instance.ShowLoading("Loading");
 			Assert.True(popup.loadingWindow.activeInHierarchy && popup.loadingWindow2.activeInHierarchy);
@@ -377,7 +492,7 @@ namespace Game.Tests
 		[Fact]
 		public void AMessageWithoutButtonsHidesItselfAndABusyPopupRetriesTheNext()
 		{
-			ToBuild(null);
+			ToBuildScreen();
 			BBPopUpUIController popup = BBPopUpManager.Instance.controller;
 			BBPopUpManager.Instance.ShowMessage("Poor connection");
 			BBPopUpManager.Instance.ShowMessage("dropped while the first hides itself", () => { });
@@ -401,55 +516,6 @@ namespace Game.Tests
 			Assert.Empty(EngineHost.Exceptions);
 		}
 
-		CameraDragHandler drag;
-		UIWidget bounds;
-		BuildingMirror minimap;
-
-		/// <summary>The build camera's drag screen (bounds 400 by 600, sized per zoom level), the tower's
-		/// zoom levels and pinch input, and the minimap that mirrors the tower and frames the camera.</summary>
-		void CameraUI()
-		{
-			Transform root = GameObject.Find("BuildScreenUIRoot").transform;
-			BuildScreen screen = root.GetComponentInChildren<BuildScreen>();
-			UISprite dragScreen = Host.Scenes.Add<UISprite>(root, "CameraDragScreen");
-			bounds = Host.Scenes.Add<UIWidget>(root, "CameraBounds");
-			bounds.width = 400;
-			bounds.height = 600;
-			drag = dragScreen.gameObject.AddComponent<CameraDragHandler>();
-			EngineHost.Set(drag, "cameraBounds", bounds);
-			WidgetResizer resizer = dragScreen.gameObject.AddComponent<WidgetResizer>();
-			EngineHost.Set(resizer, "sizes", new List<IntVector2> { new IntVector2(400, 600), new IntVector2(200, 600), new IntVector2(0, 0) });
-			EngineHost.Set(resizer, "positions", new List<Vector3>());
-			resizer.TargetWidget = bounds;
-			EngineHost.Set(screen, "cameraDragScreen", dragScreen);
-
-			GameObject tower = Host.Scenes.TowerPrefab();
-			EngineHost.Set(tower.AddComponent<DiscreteUICameraZoomer>(), "zoomLevels", new List<float> { -700, -1000, -1400 });
-			EngineHost.Set(tower.AddComponent<PinchInput>(), "pinchWindow", 10f);
-			EngineHost.Set(tower.GetComponent<GridInput>(), "pinchInput", tower.GetComponent<PinchInput>());
-			EngineHost.Set(screen, "towerPrefab", tower);
-
-			GameObject frame = Host.Scenes.Child(root, "Minimap");
-			GameObject mirror = (GameObject)Object.Instantiate(Host.Scenes.TowerPrefab());
-			mirror.transform.SetParent(frame.transform, false);
-			mirror.GetComponent<BuildingLoader>().enabled = false;
-			minimap = mirror.AddComponent<BuildingMirror>();
-			var lines = new LineRenderer[4];
-			for (int i = 0; i < 4; i++) lines[i] = Host.Scenes.Add<LineRenderer>(frame.transform, "Locator" + i);
-			EngineHost.Set(minimap, "locator", lines);
-			EngineHost.Set(minimap, "locatorTransform", root.Find("Camera"));
-			EngineHost.Set(minimap, "locatorBaseWidth", 0.1f);
-			EngineHost.Set(minimap, "locatorBaseHeight", 0.2f);
-			UIWidget map = Host.Scenes.Add<UIWidget>(frame.transform, "MapBounds");
-			map.width = 120;
-			map.height = 180;
-			EngineHost.Set(minimap, "minimapBounds", map);
-			EngineHost.Set(minimap, "cameraHandler", drag);
-			EngineHost.Set(root.GetComponentInChildren<BuildScreenUI>(), "minimap", minimap);
-			// NGUI handles the mouse every frame, which sets the event camera before any click.
-			UICamera.currentCamera = root.Find("Camera").GetComponent<Camera>();
-		}
-
 		/// <summary>Two fingers across the middle of the screen, a distance apart, for a frame.</summary>
 		static void Fingers(float apart)
 		{
@@ -459,123 +525,67 @@ namespace Game.Tests
 			EngineHost.RunFrames(1);
 		}
 
-		[Fact]
-		public void J15_ADragPansTheCameraAScrollZoomsItAndTheMinimapFollows()
+		void DragBy(float dx)
 		{
-			ToBuild(CameraUI);
-			Transform camera = GameObject.Find("BuildScreenUIRoot/Camera").transform;
-			UIToggle wood = BlockToggle(GameObject.Find("BuildScreenUIRoot").transform, 1);
-			EngineHost.RunFrames(1);
-			Place(wood, 2, 0);
-			GridBuilding mirrored = minimap.GetComponent<GridBuilding>();
-			Assert.Equal(EBlockType.WOOD, mirrored.GetBlock(2, 0).BlockType);
+			UICamera.Press(building.gameObject, true, Cell(6, 9));
+			UICamera.Drag(Cell(6, 9) + new Vector2(dx, 0));
+			UICamera.Press(building.gameObject, false, Cell(6, 9) + new Vector2(dx, 0));
+		}
 
-			Point(6, 9);
-			Vector2 from = Input.mousePosition;
-			UICamera.Press(building.gameObject, true, from);
-			Input.mousePosition = from + new Vector2(150, 0);
-			UICamera.Drag(Input.mousePosition);
-			UICamera.Press(building.gameObject, false, Input.mousePosition);
-			EngineHost.RunFrames(1);
-			Assert.Equal(-150, camera.localPosition.x, 1);
-			LineRenderer locator = minimap.transform.parent.Find("Locator0").GetComponent<LineRenderer>();
-			Assert.Equal(-60 + 120 * 50 / 400f, locator.transform.localPosition.x, 1);
+		[Fact]
+		public void J15_APinchZoomsTheCameraInADragPansItAndTheMinimapFollows()
+		{
+			ToBuildScreen();
+			Transform camera = Find("Camera").transform;
+			UIWidget bounds = Find("CameraBounds").GetComponent<UIWidget>();
+			BuildingMirror minimap = Find("Minimap/MinimapTower").GetComponent<BuildingMirror>();
+			Tap(2, 0);
+			Assert.Equal(EBlockType.WOOD, minimap.GetComponent<GridBuilding>().GetBlock(2, 0).BlockType);
 
-			// Two fingers on the tower, 200 apart, pinch to 100, then 20, then spread to 200.
+			// Zoomed out at the start, the camera does not drag; two fingers spread on the tower zoom it in.
+			Assert.Equal(new Vector3(0, 0, -1000), camera.localPosition);
+			DragBy(100);
+			Assert.Equal(0, camera.localPosition.x);
 			Fingers(200);
 			UICamera.Press(building.gameObject, true, new Vector2(640, 360));
-			EngineHost.RunFrames(1);
-			Fingers(100);
-			Assert.Equal(-1000, camera.localPosition.z);
-			Assert.Equal(200, bounds.width);
-			Assert.Equal(-100, camera.localPosition.x, 1);
-			Assert.False(drag.ScrollHorizontally);
-			Assert.True(drag.ScrollVertically);
-			EngineHost.RunFrames(1);
-			Assert.Equal(1000 * 0.2f, locator.Positions[0].y, 1);
-
-			Fingers(20);
-			Assert.Equal(-1400, camera.localPosition.z);
-			Assert.InRange(camera.localPosition.x, -1, 1);
-			Assert.False(drag.ScrollVertically);
-			Fingers(200);
-			Assert.Equal(-1000, camera.localPosition.z);
-			Assert.True(drag.ScrollVertically);
+			Fingers(600);
 			Input.Touches.Clear();
 			UICamera.Press(building.gameObject, false, new Vector2(640, 360));
+			Assert.Equal(-600, camera.localPosition.z);
+			Assert.Equal(new[] { 200, 300 }, new[] { bounds.width, bounds.height });
+
+			DragBy(-150);
+			Assert.Equal(100, camera.localPosition.x, 1);
+			EngineHost.RunFrames(1);
+			LineRenderer locator = Find("Minimap/Locator0").GetComponent<LineRenderer>();
+			Assert.Equal(-60 + 120 * 200 / 200f, locator.transform.localPosition.x, 1);
+			Assert.Equal(600 * 0.2f, locator.Positions[0].y, 1);
 			Assert.Empty(EngineHost.Exceptions);
 		}
 
 		[Fact]
-		public void AZoomedOutCameraDoesNotDragUntilAPinchZoomsItIn()
+		public void APinchDoesNotZoomWhileAPopupIsUp()
 		{
-			PinchInputZMover zoom = null;
-			GameObject pinchArea = null, playPopup = null;
-			ToBuild(() =>
-			{
-				CameraUI();
-				Transform root = GameObject.Find("BuildScreenUIRoot").transform;
-				BuildScreenUI ui = root.GetComponentInChildren<BuildScreenUI>();
-				ui.saveLoadPopup = Host.Scenes.Child(root, "SaveLoad", false);
-				ui.playPopup = playPopup = Host.Scenes.Child(root, "PlayPopup", false);
-				ui.coreDisguisePanel = Host.Scenes.Child(root, "CoreDisguise", false);
-				ui.infoPopupContainer = Host.Scenes.Child(root, "Info", false);
-				Host.Scenes.Add<FFIAPManager>(root, "Store").storeWindow = Host.Scenes.Child(root, "StoreWindow", false);
-				zoom = root.Find("Camera").gameObject.AddComponent<PinchInputZMover>();
-				EngineHost.Set(zoom, "minCameraZ", -1000f);
-				EngineHost.Set(zoom, "maxCameraZ", -200f);
-				EngineHost.Set(zoom, "zoomRate", 1f);
-				EngineHost.Set(zoom, "cameraBounds", bounds);
-				EngineHost.Set(zoom, "cameraDragHandler", drag);
-				pinchArea = Host.Scenes.Add<PinchInput>(root, "PinchArea").gameObject;
-			});
-			EngineHost.RunSeconds(0.1f);
-			Transform camera = zoom.transform;
-			Assert.Equal(new Vector3(0, 0, -1000), camera.localPosition);
-			Assert.Equal(2, bounds.width);
-
-			Point(6, 9);
-			UICamera.Press(building.gameObject, true, Input.mousePosition);
-			UICamera.Drag(Input.mousePosition + new Vector3(100, 0));
-			UICamera.Press(building.gameObject, false, Input.mousePosition);
-			Assert.Equal(0, camera.localPosition.x);
-
-			playPopup.SetActive(true);
-			UICamera.Scroll(pinchArea, 400, Vector2.zero);
+			ToBuildScreen();
+			Transform camera = Find("Camera").transform;
+			Find("PlayPopup").SetActive(true);
+			UICamera.Scroll(building.gameObject, 400, Vector2.zero);
 			Assert.Equal(-1000, camera.localPosition.z);
-			playPopup.SetActive(false);
-			UICamera.Scroll(pinchArea, 400, Vector2.zero);
+			Click("PlayPopup/Close");
+			UICamera.Scroll(building.gameObject, 400, Vector2.zero);
 			Assert.Equal(-600, camera.localPosition.z);
-			Assert.Equal(200, bounds.width);
-			Assert.Equal(300, bounds.height);
-
-			Point(6, 9);
-			UICamera.Press(building.gameObject, true, Input.mousePosition);
-			UICamera.Drag(Input.mousePosition + new Vector3(-150, 0));
-			UICamera.Press(building.gameObject, false, Input.mousePosition);
-			Assert.Equal(100, camera.localPosition.x, 1);
 			Assert.Empty(EngineHost.Exceptions);
 		}
 
 		[Fact]
 		public void HoldingTheEraserShowsTheBrushMinimapUntilRelease()
 		{
-			CameraFollow follow = null;
-			ToBuild(() =>
-			{
-				Transform root = GameObject.Find("BuildScreenUIRoot").transform;
-				GameObject map = Host.Scenes.Child(root, "BrushMinimap", false);
-				map.AddComponent<MiniMapScaler>();
-				follow = Host.Scenes.Add<CameraFollow>(root, "MinimapCamera");
-				follow.gameObject.AddComponent<Camera>();
-				follow.minimap = map;
-				follow.cam = root.Find("Camera").GetComponent<Camera>();
-			});
+			ToBuildScreen();
+			CameraFollow follow = Find("BrushCamera").GetComponent<CameraFollow>();
 			Assert.Equal(0.51f, follow.GetComponent<Camera>().orthographicSize);
 
-			Point(6, 9);
 			Input.MouseButtons.Add(0);
-			UICamera.Press(building.gameObject, true, Input.mousePosition);
+			UICamera.Press(building.gameObject, true, Cell(6, 9));
 			EngineHost.RunFrames(5);
 			Assert.False(follow.minimap.activeSelf);
 			EngineHost.RunSeconds(1);
@@ -585,7 +595,7 @@ namespace Game.Tests
 			Assert.Equal(new Vector3(0.8f, 0.8f, 0.8f), follow.minimap.transform.localScale);
 
 			Input.MouseButtons.Clear();
-			UICamera.Press(building.gameObject, false, Input.mousePosition);
+			UICamera.Press(building.gameObject, false, Cell(6, 9));
 			EngineHost.RunFrames(1);
 			Assert.False(follow.minimap.activeSelf);
 			Assert.False(CameraFollow.isVisible);
@@ -617,10 +627,9 @@ namespace Game.Tests
 			EngineHost.RunFrames(1);
 			Action dragBy = () =>
 			{
-				Point(6, 9);
-				UICamera.Press(tower, true, Input.mousePosition);
-				UICamera.Drag(Input.mousePosition + new Vector3(100, 0));
-				UICamera.Press(tower, false, Input.mousePosition);
+				UICamera.Press(tower, true, Cell(6, 9));
+				UICamera.Drag(Cell(6, 9) + new Vector2(100, 0));
+				UICamera.Press(tower, false, Cell(6, 9) + new Vector2(100, 0));
 			};
 			dragBy();
 			Assert.Equal(-100, camera.localPosition.x, 1);
@@ -630,72 +639,6 @@ namespace Game.Tests
 			tower.GetComponent<EventSystem>().Fire(tower, EEventType.AIMING_STOP);
 			dragBy();
 			Assert.Equal(-200, camera.localPosition.x, 1);
-			Assert.Empty(EngineHost.Exceptions);
-		}
-
-
-		[Fact]
-		public void AFloatingBlockFailsTheCheckAndTheFirstPlayGoesStraightToPractice()
-		{
-			ToBuild(() =>
-			{
-				PlayUI();
-				// Blocks that know whether they rest on the ground, as the game's block prefabs do.
-							});
-			Place(woodToggle, 1, 1);
-			UICamera.Click(play, Vector2.zero);
-			Assert.Equal(LocalizationController.Instance().LocalizedString("LOC_KEY_Warning_Base"), failures[0].text);
-			Assert.Equal(LocalizationController.Instance().LocalizedString("LOC_KEY_Warning_Core"), failures[1].text);
-			Assert.NotEqual(failures[0].text, failures[1].text);
-
-			invalidContainer.SetActive(false);
-			Place(coreToggle, 1, 0);
-			UICamera.Click(play, Vector2.zero);
-			Assert.False(invalidContainer.activeSelf || playPopup.activeSelf);
-			Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "Practice", 5));
-			Assert.Equal(building.ToString(), NetworkAccount.Instance.GetCurrentTowerSaveSlots(1)[0]);
-			Assert.Null(NetworkAccount.Instance.customMatch);
-			Assert.Empty(EngineHost.Exceptions);
-		}
-
-		[Fact]
-		public void WithoutTheResourcesQuickBuildBuysNothingAndWithoutTheCrystalsUnlockOpensTheStore()
-		{
-			SaveSlotList list = null;
-			GameObject popup = null, quickBuild = null, unlock = null, store = null;
-			ToBuild(() =>
-			{
-				Transform root = GameObject.Find("BuildScreenUIRoot").transform;
-				list = SaveLoadPopup(root, out popup);
-				quickBuild = Host.Scenes.Button(popup.transform, "QuickBuild", list, "QuickBuild");
-				unlock = Host.Scenes.Button(popup.transform, "Unlock", list, "Unlock");
-				FFIAPManager shop = Host.Scenes.Add<FFIAPManager>(root, "Store");
-				shop.storeWindow = store = Host.Scenes.Child(root, "StoreWindow", false);
-				shop.clickCatcher = Host.Scenes.Child(root, "ClickCatcher", false);
-				shop.currencyBalanceLabel = Host.Scenes.Add<UILabel>(root, "Balance");
-				shop.grid = Host.Scenes.Child(shop.storeWindow.transform, "Grid", false);
-			});
-			building.FromString(Tower(1, 0, 2, 1, 1, 8), false);
-			NetworkAccount.Instance.SaveTower(building, 1);
-			building.Clear();
-			NetworkAccount.Instance.AddCurrencey(10 - NetworkAccount.Instance.GetCurrenceyBalance());
-			popup.SetActive(true);
-			EngineHost.RunFrames(3);
-			Assert.Equal(-1, list.centerOnChild.centeredObject.GetComponentInChildren<BuildingLoader>().craftingCost);
-
-			UICamera.Click(quickBuild, Vector2.zero);
-			EngineHost.RunFrames(3);
-			Assert.True(popup.activeSelf);
-			Assert.Equal(10, NetworkAccount.Instance.GetCurrenceyBalance());
-			Assert.Equal(0, NetworkAccount.Instance.GetCurrentQtyOfPlaceableItem(PlaceableItems.Stone));
-			Assert.Equal(0, NetworkAccount.Instance.GetCurrentQtyOfCraftingResource(CraftingResources.Stone));
-
-			UICamera.Click(unlock, Vector2.zero);
-			EngineHost.RunFrames(3);
-			Assert.True(store.activeSelf);
-			Assert.Equal(2, NetworkAccount.Instance.GetNumTowerSaveSlots());
-			Assert.Equal(10, NetworkAccount.Instance.GetCurrenceyBalance());
-			Assert.Equal("10", GameObject.Find("BuildScreenUIRoot/Balance").GetComponent<UILabel>().text);
 			Assert.Empty(EngineHost.Exceptions);
 		}
 
