@@ -18,8 +18,10 @@ using NGridBuildingVisualization;
 using NGridInput;
 using NRadioButtonHandler;
 using NSharedVisualization;
+using NCodexScreen;
 using NCreateUserInputHandler;
 using NEventSystem;
+using NFlurry;
 using NLoginInputHandler;
 using NLoginScreen;
 using NNetworkAccount;
@@ -39,6 +41,10 @@ namespace Host
 			EngineHost.RegisterScene("BuildLoader", () => new GameObject("BuildLoader").AddComponent<BuildLoader>());
 			EngineHost.RegisterScene("Build", Build);
 			EngineHost.RegisterPrefab("Prefabs/UI/PersistentRoot", PersistentRoot());
+			EngineHost.RegisterScene("Crafting", Crafting);
+			EngineHost.RegisterScene("Codex", Codex);
+			EngineHost.RegisterPrefab("Prefabs/UI/FriendEntry", FriendEntryPrefab());
+			RegisterCraftingPrefabs();
 		}
 
 		/// <summary>A child object with a component, under a parent.</summary>
@@ -100,6 +106,7 @@ namespace Host
 			var user = new GameObject("User");
 			user.AddComponent<Persistent>();
 			user.AddComponent<NetworkAccount>();
+			Managers(managers);
 
 			new GameObject("StartUpLoader").AddComponent<StartUpLoader>();
 		}
@@ -130,6 +137,7 @@ namespace Host
 			login.TransferCodeLabel = Add<UILabel>(login.codeBtn.transform, "Label");
 			login.LoginLabel = Add<UILabel>(login.loginBtn.transform, "Label");
 			login.createHandler = create;
+			EngineHost.Set(Add<UILabel>(t, "Status").gameObject.AddComponent<LocalizedLabel>(), "StringKey", "LOC_KEY_Connecting");
 			login.droidIAPWindow = Child(t, "StoreNoticeWindow", false);
 			Button(login.droidIAPWindow.transform, "OkButton", login, "IAPok");
 		}
@@ -240,14 +248,25 @@ namespace Host
 			screen.dailyPrefab = daily.gameObject;
 		}
 
-		/// <summary>The build screen's side menu, hidden until its button shows it.</summary>
+		/// <summary>The build screen's side menu, hidden until the back button shows it, with the
+		/// windows its buttons open; and the screen's other objects that lead off the build jobs.</summary>
 		public static MenuManager Menu(Transform root)
 		{
 			MenuManager menu = Add<MenuManager>(root, "Menu");
 			menu.mainPanel = Child(menu.transform, "MainPanel");
+			menu.mainPanel.transform.localPosition = new Vector3(-400f, 0f, 0f);
 			menu.shade = Add<UISprite>(menu.transform, "Shade");
 			menu.playerCount = Add<UILabel>(menu.transform, "PlayersOnline");
+			Transform panel = menu.mainPanel.transform;
+			foreach (string button in new[] { "Crafting", "Friends", "Leaderboard", "Store", "Codex", "Trophy", "Settings", "HelpShift" })
+				Button(panel, button, menu, button + "Pressed");
+			Button(panel, "Close", menu, "Hide");
+			TitleSelect(panel);
+			menu.settingsPrefab = SettingsPrefab();
+			menu.friendsPrefab = FriendsPrefab();
+			menu.trophyPrefab = TrophyPrefab();
 			menu.gameObject.SetActive(false);
+			BuildScreenObjects(root);
 			return menu;
 		}
 
@@ -274,6 +293,376 @@ namespace Host
 			popup.trophyTitle = Add<UILabel>(popup.trophyWindow.transform, "Title");
 			popup.trophySprite = Add<UISprite>(popup.trophyWindow.transform, "Icon");
 			return root;
+		}
+
+		// ---- the managers of StartUp, the build screen's menu and windows, Crafting and Codex ----
+
+		/// <summary>Labels for a script's fields, each on a child named as its field.</summary>
+		static void Labels(Component target, params string[] fields)
+		{
+			foreach (string field in fields)
+				EngineHost.Set(target, field, Add<UILabel>(target.transform, field));
+		}
+
+		static void Sprites(Component target, params string[] fields)
+		{
+			foreach (string field in fields)
+				EngineHost.Set(target, field, Add<UISprite>(target.transform, field));
+		}
+
+		static void Objects(Component target, params string[] fields)
+		{
+			foreach (string field in fields)
+				EngineHost.Set(target, field, Child(target.transform, field));
+		}
+
+		/// <summary>Makes an object a button that runs a method of a script when clicked.</summary>
+		static GameObject Clicks(GameObject go, MonoBehaviour target, string method)
+		{
+			go.AddComponent<UIButton>().onClick.Add(new EventDelegate(target, method));
+			return go;
+		}
+
+		/// <summary>A scroll view with a grid in it.</summary>
+		static UIGrid Grid(Transform parent, string name)
+		{
+			UIScrollView scroll;
+			return Grid(parent, name, out scroll);
+		}
+
+		static UIGrid Grid(Transform parent, string name, out UIScrollView scroll)
+		{
+			scroll = Add<UIScrollView>(parent, name);
+			return Add<UIGrid>(scroll.transform, "Grid");
+		}
+
+		/// <summary>The managers that the scripts reach by a static instance in every scene: beside
+		/// the game managers, the trophies, levels, sound effects, Google Analytics and the store.
+		/// (Flurry listens on the global event system of its own scene, which a scene load replaces:
+		/// it sits in the scenes whose events it logs.)</summary>
+		static void Managers(GameObject managers)
+		{
+			managers.AddComponent<BBLocalNotification>();
+			LeaderboardManager boards = managers.AddComponent<LeaderboardManager>();
+			boards.LeaderboardWindowPrefab = LeaderboardWindowPrefab();
+			boards.LeaderboardEntryPrefab = LeaderboardEntryPrefab();
+
+			new GameObject("TrophyManager").AddComponent<TrophyManager>();
+			new GameObject("LevelManager").AddComponent<LevelManager>();
+
+			var sound = new GameObject("SoundManager");
+			sound.AddComponent<Persistent>();
+			sound.AddComponent<AudioSource>();
+			sound.AddComponent<CSSoundManager>();
+
+			GoogleAnalytics google = new GameObject("GoogleAnalytics").AddComponent<GoogleAnalytics>();
+			google.propertyID = "UA-1-1";
+			google.appName = "Tower Game";
+			google.appVersion = "1.0";
+
+			FFIAPManager store = new GameObject("Store").AddComponent<FFIAPManager>();
+			store.gameObject.AddComponent<Persistent>();
+			store.clickCatcher = Child(store.transform, "ClickCatcher", false);
+			store.storeWindow = Child(store.transform, "StoreWindow", false);
+			Transform w = store.storeWindow.transform;
+			store.grid = Child(w, "Grid", false);
+			store.currencyBalanceLabel = Add<UILabel>(w, "Crystals");
+			store.workingPanel = Child(w, "Working", false);
+			store.workingLabel = Add<UILabel>(store.workingPanel.transform, "Label");
+			Button(w, "Close", store, "CloseStore");
+			GameObject cell = EngineHost.NewPrefab("StoreCell");
+			cell.AddComponent<UISprite>();
+			StoreCellController c = cell.AddComponent<StoreCellController>();
+			Labels(c, "itemTitleLabel", "itemMarketingLabel", "priceLabel");
+			c.itemSprite = Add<UISprite>(cell.transform, "Icon");
+			Button(cell.transform, "Buy", c, "BuyButtonPressed");
+			store.storeItemPrefab = cell;
+		}
+
+		/// <summary>The leaderboard window that LeaderboardManager opens under the build screen.</summary>
+		static GameObject LeaderboardWindowPrefab()
+		{
+			GameObject window = EngineHost.NewPrefab("LeaderboardWindow");
+			LeaderboardUIController ui = window.AddComponent<LeaderboardUIController>();
+			Labels(ui, "noRankLabel", "playerNameLabel", "playerTitleLabel", "playerRankLabel", "playerValueLabel", "tabLabel");
+			Sprites(ui, "playerAvatar", "topBarSprite");
+			ui.tabObject = Child(window.transform, "Tab");
+			string[][] buttons = {
+				new[] { "globalButton", "OverallPressed" }, new[] { "youButton", "YouPressed" }, new[] { "friendsButton", "FriendsPressed" },
+				new[] { "allTimeButton", "AllTimePressed" }, new[] { "thisWeekButton", "WeeklyPressed" }, new[] { "thisMonthButton", "MonthlyPressed" } };
+			foreach (string[] b in buttons)
+			{
+				UISprite sprite = Add<UISprite>(window.transform, b[0]);
+				Clicks(sprite.gameObject, ui, b[1]);
+				EngineHost.Set(ui, b[0], sprite);
+			}
+			foreach (string board in new[] { "Wins", "Elo", "Rank", "AP" })
+				Button(window.transform, board, ui, "Show" + board + "Leaderboard");
+			Button(window.transform, "Close", ui, "CloseButton");
+			Grid(window.transform, "Scroll");
+			return window;
+		}
+
+		static GameObject LeaderboardEntryPrefab()
+		{
+			GameObject row = EngineHost.NewPrefab("LeaderboardEntry");
+			LeaderboardEntryController entry = row.AddComponent<LeaderboardEntryController>();
+			Labels(entry, "rankLabel", "nameLabel", "scoreLabel");
+			entry.bg = Add<UISprite>(row.transform, "bg");
+			return row;
+		}
+
+		/// <summary>The objects of the build screen that lead off the build jobs: the back button
+		/// that opens the menu, the store button, the analytics of the screen's events, the
+		/// background behind the screen and the background shop.</summary>
+		static void BuildScreenObjects(Transform root)
+		{
+			Button(root, "Back", root.GetComponentInChildren<BuildScreen>(), "BackButton");
+			StoreButton store = Add<StoreButton>(root, "StoreButton");
+			store.currenceyLabel = Add<UILabel>(store.transform, "Crystals");
+			Clicks(store.gameObject, store, "OpenStore");
+
+			Flurry flurry = Add<Flurry>(root, "Analytics");
+			EngineHost.Set(flurry, "loggedEvents", new List<EEventType> { EEventType.BUILD_START, EEventType.BUILD_END });
+			EngineHost.Set(flurry, "timedEventsBegin", new List<EEventType>());
+			EngineHost.Set(flurry, "timedEventsEnd", new List<EEventType>());
+
+			UITexture background = Add<UITexture>(root, "Background");
+			background.gameObject.AddComponent<ChangeBackground>().thisTexture = background;
+
+			GameObject cell = EngineHost.NewPrefab("BackgroundCell");
+			BackgroundCellObject c = cell.AddComponent<BackgroundCellObject>();
+			Labels(c, "costLabel", "titleLabel");
+			c.bgPreview = Add<UISprite>(cell.transform, "Preview");
+			Clicks(c.bgPreview.gameObject, c, "PreviewPressed");
+			c.costSprite = Child(cell.transform, "CostIcon");
+			c.equipped = Child(cell.transform, "Equipped", false);
+			foreach (string button in new[] { "Buy", "Equip", "Unequip" })
+			{
+				GameObject b = Button(cell.transform, button, c, button + "Pressed");
+				b.SetActive(button == "Buy");
+				EngineHost.Set(c, button.ToLower() + "Button", b);
+			}
+			BackgroundSelector shop = Child(root, "Backgrounds", false).AddComponent<BackgroundSelector>();
+			shop.currencyLabel = Add<UILabel>(shop.transform, "Crystals");
+			shop.grid = Grid(shop.transform, "Scroll", out shop.scrollView);
+			shop.bgPreviewPrefab = cell;
+			shop.previewPanel = Child(shop.transform, "PreviewPanel", false);
+			shop.previewTexture = Add<UITexture>(shop.previewPanel.transform, "Texture");
+			Button(shop.previewPanel.transform, "Close", shop, "ClosePreview");
+			Button(shop.transform, "Close", shop, "CloseButton");
+		}
+
+		/// <summary>The player's title and avatar in the menu, with the list of won titles.</summary>
+		static void TitleSelect(Transform panel)
+		{
+			GameObject row = EngineHost.NewPrefab("TitleRow");
+			TitleObject title = row.AddComponent<TitleObject>();
+			title.label = Add<UILabel>(row.transform, "Label");
+			title.bg = Child(row.transform, "Background");
+			Clicks(row, title, "Pressed");
+			TitleSelectController select = Add<TitleSelectController>(panel, "Titles");
+			select.titleObjectPrefab = row;
+			select.panelShow = Child(select.transform, "Dropdown");
+			select.grid = Grid(select.panelShow.transform, "Scroll", out select.scrollView);
+			select.arrowButton = Add<UISprite>(select.transform, "Arrow");
+			Clicks(select.arrowButton.gameObject, select, "ArrowButtonPressed");
+			select.titleLabel = Add<UILabel>(select.transform, "Title");
+			select.avatar = Add<UISprite>(select.transform, "Avatar");
+		}
+
+		/// <summary>The settings window: its tabs (settings, credits, terms, privacy, account) with
+		/// their windows; the account tab holds the account settings and the Facebook link.</summary>
+		static GameObject SettingsPrefab()
+		{
+			GameObject prefab = EngineHost.NewPrefab("Settings");
+			Transform t = prefab.transform;
+			SettingsManager tabs = prefab.AddComponent<SettingsManager>();
+			tabs.titleLabel = Add<UILabel>(t, "Title");
+			foreach (string tab in new[] { "Settings", "Credits", "Eula", "Privacy", "Account" })
+			{
+				UISprite button = Add<UISprite>(t, tab + "Button");
+				Clicks(button.gameObject, tabs, tab + "Pressed");
+				EngineHost.Set(tabs, char.ToLower(tab[0]) + tab.Substring(1) + "Button", button);
+			}
+			Button(t, "Restore", tabs, "RestorePressed");
+			Button(t, "Close", tabs, "SettingsClosed");
+			tabs.debugButton = Child(t, "Debug", false);
+
+			tabs.settingsWindow = Add<SettingsWindow>(t, "SettingsWindow");
+			Transform w = tabs.settingsWindow.transform;
+			tabs.settingsWindow.supportLabel = Add<UILabel>(w, "Support");
+			foreach (string toggle in new[] { "music", "sound", "build", "game", "ar", "evp" })
+			{
+				EngineHost.Set(tabs.settingsWindow, toggle + "Sprite", Add<UISprite>(w, toggle));
+				EngineHost.Set(tabs.settingsWindow, toggle + "OnLabel", Add<UILabel>(w, toggle + "On"));
+				EngineHost.Set(tabs.settingsWindow, toggle + "OffLabel", Add<UILabel>(w, toggle + "Off"));
+			}
+			foreach (string press in new[] { "MusicPressed", "SoundPressed", "BuildMinimapPressed", "GameMinimapPressed", "ArFriendPressed", "EverplayPressed" })
+				Button(w, press, tabs.settingsWindow, press);
+
+			tabs.creditsWindow = Add<CreditsWindow>(t, "Credits");
+			tabs.creditsWindow.label = Add<UILabel>(tabs.creditsWindow.transform, "Text");
+			tabs.creditsWindow.text = new TextAsset("Design, code and art");
+			tabs.creditsWindow.yResetCord = 1000;
+			tabs.eulaWindow = Add<EulaWindow>(t, "Eula");
+			tabs.eulaWindow.label = Add<UILabel>(tabs.eulaWindow.transform, "Text");
+			tabs.eulaWindow.text = new TextAsset("Terms of use");
+			tabs.privacyWindow = Add<PrivacyWindow>(t, "Privacy");
+			tabs.privacyWindow.label = Add<UILabel>(tabs.privacyWindow.transform, "Text");
+			tabs.privacyWindow.text = new TextAsset("Privacy policy");
+
+			tabs.accountWindow = Child(t, "Account");
+			Transform a = tabs.accountWindow.transform;
+			SettingsController account = tabs.accountWindow.AddComponent<SettingsController>();
+			account.userNameLabel = Add<UILabel>(a, "Username");
+			account.passwordLabel = Add<UIInput>(a, "Password");
+			account.emailLabel = Add<UILabel>(a, "Email");
+			foreach (string method in new[] { "SetPassword", "UpdateUsername", "SetRecoveryEmail", "RecoverAccount", "LoadLoginHandler", "GenerateCode" })
+				Button(a, method, account, method);
+			BBFacebookLogin fb = Add<BBFacebookLogin>(a, "Facebook");
+			fb.playerImage = Add<UITexture>(fb.transform, "Picture");
+			fb.connectedLabel = Add<UILabel>(fb.transform, "Connected");
+			fb.fbWarningLabel = Add<UILabel>(fb.transform, "Warning");
+			fb.loginBtn = Button(fb.transform, "Login", fb, "BtnLogin");
+			fb.loginBtnLabel = Add<UILabel>(fb.loginBtn.transform, "Label");
+			return prefab;
+		}
+
+		/// <summary>The friends window: the list four levels above its rows, as FriendController
+		/// reaches it.</summary>
+		public static GameObject FriendsPrefab()
+		{
+			GameObject screen = EngineHost.NewPrefab("Friends");
+			FriendsListController list = screen.AddComponent<FriendsListController>();
+			Transform panel = Child(screen.transform, "Panel").transform;
+			list.grid = Grid(panel, "Scroll", out list.scrollView);
+			list.usernameField = Add<UILabel>(panel, "Username");
+			list.empty = Child(panel, "Empty", false);
+			foreach (string button in new[] { "AddFriend", "Refresh", "Close" })
+				Button(panel, button, list, button + "Pressed");
+			return screen;
+		}
+
+		/// <summary>A row of the friends list: a request with yes and no, or a friend with its status.</summary>
+		static GameObject FriendEntryPrefab()
+		{
+			GameObject entry = EngineHost.NewPrefab("FriendEntry");
+			FriendController f = entry.AddComponent<FriendController>();
+			Clicks(entry, f, "InvitePressed");
+			f.nameLabel = Add<UILabel>(entry.transform, "Name");
+			f.statusLabel = Add<UISprite>(entry.transform, "Status");
+			f.bg = Child(entry.transform, "Background");
+			f.yesButton = Button(entry.transform, "Yes", f, "YesPressed");
+			f.noButton = Button(entry.transform, "No", f, "NoPressed");
+			f.removeButton = Button(entry.transform, "Remove", f, "RemovePressed");
+			f.selectedSprite = Child(entry.transform, "Selected", false);
+			return entry;
+		}
+
+		/// <summary>The trophy window: a row a trophy (name, description, progress, icon) and the points.</summary>
+		static GameObject TrophyPrefab()
+		{
+			GameObject row = EngineHost.NewPrefab("TrophyRow");
+			foreach (string label in new[] { "Name", "Description", "Progress" })
+				Add<UILabel>(row.transform, label);
+			Add<UISprite>(row.transform, "Icon");
+			GameObject prefab = EngineHost.NewPrefab("Trophies");
+			AchievementPanel panel = prefab.AddComponent<AchievementPanel>();
+			panel.grid = Grid(prefab.transform, "Scroll", out panel.scrollView);
+			panel.pointsLabel = Add<UILabel>(prefab.transform, "Points");
+			panel.trophyObjectPrefab = row;
+			return prefab;
+		}
+
+		/// <summary>The prefabs that CraftingManager loads by path: an item, a resource, a slot.</summary>
+		static void RegisterCraftingPrefabs()
+		{
+			PlaceableItemController item = EngineHost.NewPrefab("PlaceableItemPrefab").AddComponent<PlaceableItemController>();
+			item.gameObject.AddComponent<TutorialPointObject>();
+			Labels(item, "nameLabel", "craftYeildAmountLabel", "canBePlacedLabel", "userInventoryAmountLabel", "healthLabel", "cooldownLabel", "damageLabel", "healLabel", "defenceLabel");
+			Objects(item, "backgroundA", "backgroundB", "health", "cooldown", "damage", "heal", "defence", "highlight");
+			item.itemSprite = Add<UISprite>(item.transform, "itemSprite");
+			EngineHost.RegisterPrefab("Prefabs/Crafting/PlaceableItemPrefab", item.gameObject);
+
+			CraftingResourceController resource = EngineHost.NewPrefab("CraftingResourceItemPrefab").AddComponent<CraftingResourceController>();
+			Labels(resource, "debegResourceNameLabel", "userInventoryAmountLabel");
+			resource.iconSprite = Add<UISprite>(resource.transform, "iconSprite");
+			EngineHost.RegisterPrefab("Prefabs/Crafting/CraftingResourceItemPrefab", resource.gameObject);
+
+			CraftingSlotController slot = EngineHost.NewPrefab("CraftingSlotPrefab").AddComponent<CraftingSlotController>();
+			slot.gameObject.AddComponent<BoxCollider>();
+			Labels(slot, "debugLabel", "timeRemainingLabel", "quickCompLabel");
+			Objects(slot, "normalSprite", "lockSprite", "glowSprite");
+			slot.quickCompleteButton = Button(slot.transform, "quickCompleteButton", slot, "QuickCompleteButton");
+			slot.iconSprite = Add<UISprite>(slot.transform, "iconSprite");
+			EngineHost.RegisterPrefab("Prefabs/Crafting/CraftingSlotPrefab", slot.gameObject);
+		}
+
+		/// <summary>The crafting screen: the item, resource and slot lists, the chosen item with
+		/// its recipe and craft button, the hurry and unlock confirmation and the stats window.</summary>
+		public static void Crafting()
+		{
+			CraftingManager manager = new GameObject("Crafting").AddComponent<CraftingManager>();
+			Transform t = manager.transform;
+			manager.placeableItemGrid = Grid(t, "Items");
+			manager.craftingResourceGrid = Grid(t, "Resources");
+			manager.craftingSlotGrid = Grid(t, "Slots");
+			manager.mainItemView = Child(t, "MainItem");
+			manager.mainItemInvQty = Add<UILabel>(t, "InventoryCount");
+			manager.mainItemName = Add<UILabel>(t, "Name");
+			manager.mainItemBuildTime = Add<UILabel>(t, "BuildTime");
+			manager.mainItemCraftingBtnLabel = Add<UILabel>(t, "CraftLabel");
+			manager.currenceyLabel = Add<UILabel>(t, "Crystals");
+			manager.recipeMakesLabel = Add<UILabel>(t, "Makes");
+			manager.mainItemSprite = Add<UISprite>(t, "Sprite");
+			manager.mainItemCraftButton = Button(t, "CraftButton", manager, "CraftCurrentItem");
+			manager.mainItemCraftButton.AddComponent<BoxCollider>();
+			manager.mainItemCraftButton.AddComponent<UISprite>();
+			Add<UILabel>(manager.mainItemCraftButton.transform, "Label");
+			manager.mainItemResourcesReq = new List<GameObject>();
+			for (int i = 0; i < 3; i++)
+			{
+				ResourceClick need = Add<ResourceClick>(t, "Need" + i);
+				need.gameObject.AddComponent<UISprite>();
+				need.label = Add<UILabel>(need.transform, "Label");
+				manager.mainItemResourcesReq.Add(need.gameObject);
+			}
+			manager.hideDuringStats = new List<GameObject> { manager.mainItemView };
+			Button(t, "Back", manager, "BackToMenu");
+			Button(t, "Stats", manager, "StatsButtonPressed");
+			Button(t, "Store", manager, "OpenIAPStore");
+
+			manager.confirmController = Add<ConfirmationController>(t, "Confirm");
+			Labels(manager.confirmController, "costLabel", "purchaseLabel");
+			Button(manager.confirmController.transform, "Ok", manager.confirmController, "ConfirmButtonPressed");
+			Button(manager.confirmController.transform, "Cancel", manager.confirmController, "PurchaseCancelPressed");
+			manager.confirmController.gameObject.SetActive(false);
+			manager.statsController = Add<StatsManager>(t, "Stats");
+			Labels(manager.statsController, "titleLabel", "hitPointsLabel", "costLabel", "sizeLabel", "physicalDamageLabel", "magicDamageLabel", "durationLabel", "towerLimitLabel", "chargeTimeLabel", "rechargeTimeLabel");
+			Button(manager.statsController.transform, "Close", manager.statsController, "ClosePressed");
+			manager.statsController.gameObject.SetActive(false);
+		}
+
+		/// <summary>The codex: a category button a server category, and the sections they scroll to.</summary>
+		public static void Codex()
+		{
+			var root = new GameObject("CodexRoot");
+			CodexBody body = Add<CodexBody>(root.transform, "Body");
+			body.gameObject.AddComponent<UIPanel>();
+			GameObject section = EngineHost.NewPrefab("CodexSection");
+			section.AddComponent<UILabel>().height = 100;
+			EngineHost.Set(body, "codexSectionPrefab", section);
+			GameObject category = EngineHost.NewPrefab("CodexCategory");
+			category.AddComponent<UILabel>();
+			CodexCategoryButton button = category.AddComponent<CodexCategoryButton>();
+			button.bg = Add<UISprite>(category.transform, "Background").gameObject;
+			Clicks(category, button, "Select");
+			CodexScreen screen = Add<CodexScreen>(root.transform, "CodexScreen");
+			EngineHost.Set(screen, "categoryPrefab", category.transform);
+			EngineHost.Set(screen, "categoryParent", Add<UIWidget>(root.transform, "Categories").gameObject);
+			EngineHost.Set(screen, "body", body);
+			Button(root.transform, "Back", screen, "BackButton");
 		}
 	}
 }

@@ -1,5 +1,5 @@
 // Jobs J4 (recovery and transfer codes), J5 (account settings), J6 (server game data), J7 (pause,
-// resume, quit) and J9 (opening the build screen), run from the start path of host/Scenes.cs.
+// resume, quit) and J9 (opening the build screen), on the host's scenes.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -16,25 +16,22 @@ namespace Game.Tests
 {
 	public class AccountJobsTests : GameTest
 	{
-		/// <summary>The menu's settings panel with its labels and buttons, opened.</summary>
-		static SettingsController Settings()
+		const string Account = "BuildScreenUIRoot/Settings(Clone)/Account/";
+
+		/// <summary>Starts as the player past the build tutorial (which holds the back button).</summary>
+		static void ToBuildPastTutorial(string user = null)
 		{
-			GameObject panel = Scenes.Child(GameObject.Find("BuildScreenUIRoot").transform, "Settings", false);
-			SettingsController s = panel.AddComponent<SettingsController>();
-			s.userNameLabel = Scenes.Add<UILabel>(panel.transform, "Username");
-			s.passwordLabel = Scenes.Add<UIInput>(panel.transform, "Password");
-			s.emailLabel = Scenes.Add<UILabel>(panel.transform, "Email");
-			foreach(string method in new[] { "SetPassword", "UpdateUsername", "SetRecoveryEmail", "RecoverAccount", "LoadLoginHandler", "GenerateCode" })
-			{
-				Scenes.Button(panel.transform, method, s, method);
-			}
-			panel.SetActive(true);
-			return s;
+			PlayerPrefs.SetInt("TutorialBuildDone", 1);
+			StartToBuild(user);
 		}
 
-		static void Click(string path)
+		/// <summary>The account tab of the settings window, opened from the side menu.</summary>
+		static SettingsController Settings()
 		{
-			UICamera.Click(GameObject.Find(path), Vector2.zero);
+			OpenMenu();
+			MenuButton("Settings");
+			Click("BuildScreenUIRoot/Settings(Clone)/AccountButton");
+			return GameObject.Find(Account.TrimEnd('/')).GetComponent<SettingsController>();
 		}
 
 		static string Message()
@@ -58,19 +55,19 @@ namespace Game.Tests
 		[Fact]
 		public void J4_ARecoveryCodeAndATransferCodeLogInOnAnotherDevice()
 		{
-			StartToBuild("Owner");
+			ToBuildPastTutorial("Owner");
 			SettingsController settings = Settings();
 			settings.emailLabel.text = "owner@example.com";
-			Click("BuildScreenUIRoot/Settings/SetRecoveryEmail");
+			Click(Account + "SetRecoveryEmail");
 			Assert.True(Shows("LOC_KEY_Email_Updated"));
-			Click("BuildScreenUIRoot/Settings/RecoverAccount");
+			Click(Account + "RecoverAccount");
 			Assert.True(Shows("LOC_KEY_Email_Sent"));
 			string recovery = HydraServer.RecoveryCode("owner@example.com");
 			Assert.NotNull(recovery);
 
 			// The transfer code becomes the account's password.
 			NativeDialogs.ChosenButton = "Generate";
-			Click("BuildScreenUIRoot/Settings/GenerateCode");
+			Click(Account + "GenerateCode");
 			Assert.True(EngineHost.RunUntil(() => PlayerPrefs.GetString("SavedPassword") != "secret"));
 			string code = PlayerPrefs.GetString("SavedPassword");
 			Assert.Matches("^[a-z0-9]{10}$", code);
@@ -78,9 +75,9 @@ namespace Game.Tests
 			// Another device: a guest, who logs out to the login screen and enters the code.
 			Restart();
 			PlayerPrefs.DeleteAll();
-			StartToBuild();
+			ToBuildPastTutorial();
 			Settings();
-			Click("BuildScreenUIRoot/Settings/LoadLoginHandler");
+			Click(Account + "LoadLoginHandler");
 			Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "Login"));
 			EngineHost.RunFrames(2);
 			Click("LoginScreen/TransferCodeButton");
@@ -93,7 +90,7 @@ namespace Game.Tests
 
 			// The recovery code from the e-mail logs in and sets a temporary password.
 			Settings();
-			Click("BuildScreenUIRoot/Settings/LoadLoginHandler");
+			Click(Account + "LoadLoginHandler");
 			Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "Login"));
 			EngineHost.RunFrames(2);
 			// No script shows the recovery inputs and button (Start hides them): the scene would.
@@ -115,17 +112,17 @@ namespace Game.Tests
 		[Fact]
 		public void J5_PasswordNameAndEmailChangeThenLogOutToLogin()
 		{
-			StartToBuild("Keeper");
+			ToBuildPastTutorial("Keeper");
 			SettingsController settings = Settings();
 			Assert.Equal("Keeper", settings.userNameLabel.text);
 			settings.passwordLabel.value = "newpass";
-			Click("BuildScreenUIRoot/Settings/SetPassword");
+			Click(Account + "SetPassword");
 			Assert.True(Shows("LOC_KEY_Pass_Updated"));
 			Assert.Equal("newpass", PlayerPrefs.GetString("SavedPassword"));
 
 			// A new name ends the session; the login screen logs in with the new name and password.
 			settings.userNameLabel.text = "Keeper2";
-			Click("BuildScreenUIRoot/Settings/UpdateUsername");
+			Click(Account + "UpdateUsername");
 			Assert.True(Shows("LOC_KEY_User_Updated"));
 			ToBuild();
 			Assert.Equal("Keeper2", Client.Instance.MyAccount.Identity.UserName);
@@ -133,12 +130,12 @@ namespace Game.Tests
 
 			settings = Settings();
 			settings.emailLabel.text = "keeper@example.com";
-			Click("BuildScreenUIRoot/Settings/SetRecoveryEmail");
+			Click(Account + "SetRecoveryEmail");
 			Assert.True(Shows("LOC_KEY_Email_Updated"));
 			Assert.Equal("keeper@example.com", Client.Instance.MyAccount.Identity.Email);
 
 			// Logging out shows the login screen with its login button, without logging in again.
-			Click("BuildScreenUIRoot/Settings/LoadLoginHandler");
+			Click(Account + "LoadLoginHandler");
 			Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "Login"));
 			EngineHost.RunSeconds(3);
 			Assert.Equal("Login", Application.loadedLevelName);
@@ -151,17 +148,17 @@ namespace Game.Tests
 		public void SettingsRefuseBlankTakenAndUnknownValues()
 		{
 			HydraServer.AddPlayer("Taken");
-			StartToBuild("Keeper");
+			ToBuildPastTutorial("Keeper");
 			SettingsController settings = Settings();
-			Click("BuildScreenUIRoot/Settings/SetPassword");
+			Click(Account + "SetPassword");
 			Assert.True(Shows("LOC_KEY_Pass_Blank"));
 			settings.userNameLabel.text = "Taken";
-			Click("BuildScreenUIRoot/Settings/UpdateUsername");
+			Click(Account + "UpdateUsername");
 			Assert.True(Shows("LOC_KEY_Username_Taken"));
 			settings.emailLabel.text = "nobody@example.com";
-			Click("BuildScreenUIRoot/Settings/RecoverAccount");
+			Click(Account + "RecoverAccount");
 			Assert.True(Shows("LOC_KEY_Email_Error"));
-			Click("BuildScreenUIRoot/Settings/GenerateCode");
+			Click(Account + "GenerateCode");
 			EngineHost.RunSeconds(2);
 			Assert.Equal("Keeper", Client.Instance.MyAccount.Identity.UserName);
 			Assert.Equal("secret", PlayerPrefs.GetString("SavedPassword"));
@@ -172,9 +169,9 @@ namespace Game.Tests
 		[Fact]
 		public void ACancelledTransferStaysOnLoginAndClosingTheWindowRestoresTheSavedLogin()
 		{
-			StartToBuild("Owner");
+			ToBuildPastTutorial("Owner");
 			Settings();
-			Click("BuildScreenUIRoot/Settings/LoadLoginHandler");
+			Click(Account + "LoadLoginHandler");
 			Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "Login"));
 			EngineHost.RunFrames(2);
 			Click("LoginScreen/TransferCodeButton");

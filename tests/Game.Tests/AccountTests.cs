@@ -1,8 +1,7 @@
 // Jobs J2 (a guest account on first launch), J3 (logging in with the saved credentials) and J20
-// (crafting an item and collecting it), through the game's own classes on the stand-ins.
+// (crafting an item and collecting it), on the host's scenes.
 using System.Collections.Generic;
 using AgoraGames.Hydra;
-using Host;
 using NEventSystem;
 using NCreateUserInputHandler;
 using NNetworkAccount;
@@ -14,12 +13,6 @@ namespace Game.Tests
 {
 	public class AccountTests : GameTest
 	{
-		public AccountTests()
-		{
-			EngineHost.RegisterScene("Crafting", CraftingScene);
-			RegisterCraftingPrefabs();
-		}
-
 		/// <summary>Starts the game and runs until the LOGIN event; false if it does not come.</summary>
 		bool StartAndLogIn(System.Action onLogin = null)
 		{
@@ -39,7 +32,7 @@ namespace Game.Tests
 		public void J2_FirstLaunchMakesAGuestAccountAndLogsIn()
 		{
 			// The first launch shows the store notice; its OK button goes on to make the guest account.
-			Assert.True(StartAndLogIn(() => UICamera.Click(GameObject.Find("LoginScreen/StoreNoticeWindow/OkButton"), Vector2.zero)));
+			Assert.True(StartAndLogIn(() => Click("LoginScreen/StoreNoticeWindow/OkButton")));
 
 			string name = PlayerPrefs.GetString("SavedUsername");
 			Assert.StartsWith("Player", name);
@@ -86,17 +79,12 @@ namespace Game.Tests
 			{
 				HydraServer.AddPlayer("Player" + NGUITools.RandomRange(100, bound));
 			}
+			// The first launch waits on the store notice; the login screen's handler makes the guest.
+			EngineHost.LoadScene("StartUp");
+			Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "Login", 5));
+			EngineHost.RunFrames(1);
 			Random.InitState(7);
-			CreateUserInputHandler create = null;
-			EngineHost.Build(() =>
-			{
-				new GameObject("User").AddComponent<NetworkAccount>();
-				new GameObject("GameManagers").AddComponent<GameDataManager>();
-				create = new GameObject("Login").AddComponent<CreateUserInputHandler>();
-				EngineHost.Set(create, "usernameInput", Scenes.Add<UIInput>(create.transform, "Username"));
-				EngineHost.Set(create, "passwordInput", Scenes.Add<UIInput>(create.transform, "Password"));
-				EngineHost.Set(create, "eventSystem", create.gameObject.AddComponent<EventSystem>());
-			});
+			CreateUserInputHandler create = GameObject.Find("LoginScreen").GetComponent<CreateUserInputHandler>();
 			bool created = false;
 			create.CreateUser(() => created = true);
 			Assert.True(EngineHost.RunUntil(() => created, 20));
@@ -107,12 +95,9 @@ namespace Game.Tests
 		[Fact]
 		public void J20_CraftAnItemAndCollectIt()
 		{
-			HydraServer.AddPlayer("Crafter", "secret");
-			PlayerPrefs.SetInt("FirstLaunchCheck", 1);
+			PlayerPrefs.SetInt("TutorialBuildDone", 1);
 			PlayerPrefs.SetInt("TutorialCraftStepDone", 1);
-			PlayerPrefs.SetString("SavedUsername", "Crafter");
-			PlayerPrefs.SetString("SavedPassword", "secret");
-			Assert.True(StartAndLogIn());
+			StartToBuild("Crafter");
 			NetworkAccount account = NetworkAccount.Instance;
 			bool ready = false;
 			account.AddCraftingSlot(() => account.AddBlukCraftingResources(new Dictionary<CraftingResources, int> { { CraftingResources.Stone, 5 } }, () => ready = true));
@@ -120,12 +105,13 @@ namespace Game.Tests
 			ItemModel stone = GameDataManager.Instance().placeableItemsDictionary[PlaceableItems.Stone];
 
 			// The menu's crafting button, through the loading scene.
-			GameObject.Find("GameManagers").SendMessage("LoadScene", "Crafting");
+			OpenMenu();
+			MenuButton("Crafting");
 			Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "Crafting"));
 			EngineHost.RunSeconds(4);
 
 			// Stone is shown first; the craft button starts it in the open slot.
-			UICamera.Click(GameObject.Find("Crafting/CraftButton"), Vector2.zero);
+			Click("Crafting/CraftButton");
 			Assert.True(EngineHost.RunUntil(() => account.CheckForOpenCraftingSlots() == 0));
 			Assert.Equal(0, account.GetCurrentQtyOfCraftingResource(CraftingResources.Stone));
 
@@ -136,82 +122,6 @@ namespace Game.Tests
 			Assert.Equal(1, account.CheckForOpenCraftingSlots());
 			Assert.True(EngineHost.RunUntil(() => GameObject.Find("Crafting/InventoryCount").GetComponent<UILabel>().text == stone.craftingQuantity.ToString()));
 			Assert.Empty(EngineHost.Exceptions);
-		}
-
-		// ---- the crafting screen and its prefabs, as the scene and the prefabs hold them ----
-
-		static void Labels(Component target, params string[] fields)
-		{
-			foreach(string field in fields)
-			{
-				EngineHost.Set(target, field, Scenes.Add<UILabel>(target.transform, field));
-			}
-		}
-
-		static void Objects(Component target, params string[] fields)
-		{
-			foreach(string field in fields)
-			{
-				EngineHost.Set(target, field, Scenes.Child(target.transform, field));
-			}
-		}
-
-		static void RegisterCraftingPrefabs()
-		{
-			PlaceableItemController item = EngineHost.NewPrefab("PlaceableItemPrefab").AddComponent<PlaceableItemController>();
-			item.gameObject.AddComponent<TutorialPointObject>();
-			Labels(item, "nameLabel", "craftYeildAmountLabel", "canBePlacedLabel", "userInventoryAmountLabel", "healthLabel", "cooldownLabel", "damageLabel", "healLabel", "defenceLabel");
-			Objects(item, "backgroundA", "backgroundB", "health", "cooldown", "damage", "heal", "defence", "highlight");
-			item.itemSprite = Scenes.Add<UISprite>(item.transform, "itemSprite");
-			EngineHost.RegisterPrefab("Prefabs/Crafting/PlaceableItemPrefab", item.gameObject);
-
-			CraftingResourceController resource = EngineHost.NewPrefab("CraftingResourceItemPrefab").AddComponent<CraftingResourceController>();
-			Labels(resource, "debegResourceNameLabel", "userInventoryAmountLabel");
-			resource.iconSprite = Scenes.Add<UISprite>(resource.transform, "iconSprite");
-			EngineHost.RegisterPrefab("Prefabs/Crafting/CraftingResourceItemPrefab", resource.gameObject);
-
-			CraftingSlotController slot = EngineHost.NewPrefab("CraftingSlotPrefab").AddComponent<CraftingSlotController>();
-			slot.gameObject.AddComponent<BoxCollider>();
-			Labels(slot, "debugLabel", "timeRemainingLabel", "quickCompLabel");
-			Objects(slot, "normalSprite", "lockSprite", "glowSprite", "quickCompleteButton");
-			slot.iconSprite = Scenes.Add<UISprite>(slot.transform, "iconSprite");
-			EngineHost.RegisterPrefab("Prefabs/Crafting/CraftingSlotPrefab", slot.gameObject);
-		}
-
-		static UIGrid Grid(Transform parent, string name)
-		{
-			return Scenes.Add<UIGrid>(Scenes.Add<UIScrollView>(parent, name).transform, "Grid");
-		}
-
-		static void CraftingScene()
-		{
-			new GameObject("LocalNotifications").AddComponent<BBLocalNotification>();
-			CraftingManager manager = new GameObject("Crafting").AddComponent<CraftingManager>();
-			Transform t = manager.transform;
-			manager.placeableItemGrid = Grid(t, "Items");
-			manager.craftingResourceGrid = Grid(t, "Resources");
-			manager.craftingSlotGrid = Grid(t, "Slots");
-			manager.mainItemView = Scenes.Child(t, "MainItem");
-			manager.mainItemInvQty = Scenes.Add<UILabel>(t, "InventoryCount");
-			manager.mainItemName = Scenes.Add<UILabel>(t, "Name");
-			manager.mainItemBuildTime = Scenes.Add<UILabel>(t, "BuildTime");
-			manager.mainItemCraftingBtnLabel = Scenes.Add<UILabel>(t, "CraftLabel");
-			manager.currenceyLabel = Scenes.Add<UILabel>(t, "Crystals");
-			manager.recipeMakesLabel = Scenes.Add<UILabel>(t, "Makes");
-			manager.mainItemSprite = Scenes.Add<UISprite>(t, "Sprite");
-			manager.mainItemCraftButton = Scenes.Button(t, "CraftButton", manager, "CraftCurrentItem");
-			manager.mainItemCraftButton.AddComponent<BoxCollider>();
-			manager.mainItemCraftButton.AddComponent<UISprite>();
-			Scenes.Add<UILabel>(manager.mainItemCraftButton.transform, "Label");
-			manager.mainItemResourcesReq = new List<GameObject>();
-			for(int i = 0; i < 3; i++)
-			{
-				ResourceClick need = Scenes.Add<ResourceClick>(t, "Need" + i);
-				need.gameObject.AddComponent<UISprite>();
-				need.label = Scenes.Add<UILabel>(need.transform, "Label");
-				manager.mainItemResourcesReq.Add(need.gameObject);
-			}
-			manager.hideDuringStats = new List<GameObject>();
 		}
 	}
 }

@@ -56,6 +56,26 @@ namespace Game.Tests
 			EngineHost.RunSeconds(settle);
 		}
 
+		/// <summary>A tap on the object at a path.</summary>
+		protected static void Click(string path)
+		{
+			UICamera.Click(GameObject.Find(path), Vector2.zero);
+		}
+
+		/// <summary>Opens the build screen's side menu with its back button and waits for it to slide in.</summary>
+		protected static MenuManager OpenMenu()
+		{
+			Click("BuildScreenUIRoot/Back");
+			EngineHost.RunSeconds(0.5f);
+			return MenuManager.instance;
+		}
+
+		/// <summary>A button of the open side menu, by name (Crafting, Friends, Leaderboard, Store, Codex, Trophy, Settings, HelpShift).</summary>
+		protected static void MenuButton(string name)
+		{
+			Click("BuildScreenUIRoot/Menu/MainPanel/" + name);
+		}
+
 		/// <summary>A new run of the player on the same data folder.</summary>
 		protected void Restart()
 		{

@@ -14,7 +14,6 @@ using NBlockCreator;
 using NBuildScreen;
 using NCodexScreen;
 using NEventSystem;
-using NFlurry;
 using NGridBlocks;
 using NGridBuilding;
 using NInGameDebugSettings;
@@ -211,29 +210,10 @@ namespace Game.Tests
 
 		// ---- J44: analytics ----
 
-		/// <summary>The analytics object: Google Analytics, and Flurry logging one game event.</summary>
-		static void Analytics(bool deviceInfo = true)
-		{
-			EngineHost.Build(() =>
-			{
-				var analytics = new GameObject("Analytics");
-				GoogleAnalytics google = analytics.AddComponent<GoogleAnalytics>();
-				google.propertyID = "UA-1-1";
-				google.appName = "Tower Game";
-				google.appVersion = "1.0";
-				google.AutoLogDeviceInfo = deviceInfo;
-				Flurry flurry = analytics.AddComponent<Flurry>();
-				EngineHost.Set(flurry, "loggedEvents", new List<EEventType> { EEventType.MATCHMAKING_COMPLETE });
-				EngineHost.Set(flurry, "timedEventsBegin", new List<EEventType>());
-				EngineHost.Set(flurry, "timedEventsEnd", new List<EEventType>());
-			});
-			EngineHost.RunFrames(1);
-		}
-
 		const string Android = "Android OS 4.4.2 / API-19 (KOT49H)";
 
 		[Fact]
-		public void J44_ALoggedGameEventReachesGoogleAnalyticsAsAHit()
+		public void J44_TheStartAndABuildScreenEventReachGoogleAnalyticsAsHits()
 		{
 			string os = SystemInfo.operatingSystem;
 			SystemInfo.operatingSystem = Android;
@@ -241,16 +221,17 @@ namespace Game.Tests
 			{
 				using (var ga = new LocalServer("www.google-analytics.com"))
 				{
-					Analytics();
+					StartToBuild();
 					Assert.True(RunUntilAnswered(() => ga.Hits.Count == 11));
 					Assert.Contains(ga.Hits, h => h.Contains("&ec=Session&ea=SessionStart&sc=start"));
 					Assert.Contains(ga.Hits, h => h.Contains("&ea=OSVersion&ec=Stats&el=4.4.2+%2F+API-19+%28KOT49H%29"));
 					Assert.Contains(ga.Hits, h => h.Contains("&ea=Day0&ec=Retention&el=Launched"));
 
-					EventSystem.GlobalFire(this, EEventType.MATCHMAKING_COMPLETE);
+					// The build time that the build screen sends as the player leaves it for battle.
+					EventSystem.GlobalFire(this, new BuildEndMessage(42));
 					Assert.True(RunUntilAnswered(() => ga.Hits.Count == 12));
 					Assert.StartsWith("/collect?v=1&ul=English&t=event&sr=1280x720&an=Tower+Game&tid=UA-1-1&aid=&cid=device-0001&av=1.0"
-						+ "&ea=Event+MATCHMAKING_COMPLETE&ec=General&el=Unknown+user&qt=2500&z=", ga.Hits.Last());
+						+ "&ea=Build+time&ec=General&el=42&qt=2500&z=", ga.Hits.Last());
 					EngineHost.Pause(true);
 					Assert.True(RunUntilAnswered(() => ga.Hits.Count == 13));
 					Assert.Contains("&ec=Session&ea=SessionEnd&sc=end", ga.Hits.Last());
@@ -281,8 +262,8 @@ namespace Game.Tests
 						Restart();
 						PlayerPrefs.SetString("FirstLogin", c.Key);
 						int before = ga.Hits.Count;
-						Analytics(false);
-						Assert.True(RunUntilAnswered(() => ga.Hits.Count == before + 2));
+						EngineHost.LoadScene("StartUp");
+						Assert.True(RunUntilAnswered(() => ga.Hits.Skip(before).Any(h => h.Contains("&ec=Retention"))));
 						Assert.Contains(ga.Hits.Skip(before), h => h.Contains("&ea=" + c.Value + "&ec=Retention"));
 					}
 				}
@@ -345,15 +326,6 @@ namespace Game.Tests
 			EngineHost.RunSeconds(1);
 		}
 
-		/// <summary>Opens the build screen's menu with its back button, as the player does.</summary>
-		static MenuManager OpenMenu()
-		{
-			MenuManager menu = BuildScreen.Instance.mManager;
-			UICamera.Click(Button(BuildScreen.Instance.transform, "Back", BuildScreen.Instance, "BackButton"), Vector2.zero);
-			EngineHost.RunSeconds(0.5f);
-			return menu;
-		}
-
 		[Fact]
 		public void J41_TheMenuLeadsThroughTheLoadingCoverToAnotherSceneAndBack()
 		{
@@ -373,7 +345,7 @@ namespace Game.Tests
 
 			MenuManager menu = OpenMenu();
 			Assert.True(menu.mainPanel.activeInHierarchy);
-			UICamera.Click(Button(menu.mainPanel.transform, "Crafting", menu, "CraftingPressed"), Vector2.zero);
+			MenuButton("Crafting");
 			Assert.True(cover.activeSelf);
 			Assert.Equal("Crafting", GameDataManager.Instance().NextScene);
 			Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "Crafting", 2));
@@ -393,46 +365,6 @@ namespace Game.Tests
 
 		// ---- J42: settings ----
 
-		/// <summary>The settings prefab: the tabs' manager and buttons, the toggles' window, the
-		/// credits, terms and privacy windows, the account window.</summary>
-		static GameObject SettingsPrefab()
-		{
-			GameObject prefab = EngineHost.NewPrefab("Settings");
-			Transform t = prefab.transform;
-			SettingsManager tabs = prefab.AddComponent<SettingsManager>();
-			tabs.titleLabel = Add<UILabel>(t, "Title");
-			foreach (string tab in new[] { "settings", "credits", "eula", "privacy", "account" })
-			{
-				UISprite button = Add<UISprite>(t, tab + "Button");
-				button.gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(tabs, char.ToUpper(tab[0]) + tab.Substring(1) + "Pressed"));
-				EngineHost.Set(tabs, tab + "Button", button);
-			}
-			Button(t, "Close", tabs, "SettingsClosed");
-			tabs.debugButton = Child(t, "Debug");
-			tabs.accountWindow = Child(t, "Account");
-			tabs.settingsWindow = Add<SettingsWindow>(t, "SettingsWindow");
-			Transform w = tabs.settingsWindow.transform;
-			EngineHost.Set(tabs.settingsWindow, "supportLabel", Add<UILabel>(w, "Support"));
-			foreach (string toggle in new[] { "music", "sound", "build", "game", "ar", "evp" })
-			{
-				EngineHost.Set(tabs.settingsWindow, toggle + "Sprite", Add<UISprite>(w, toggle));
-				EngineHost.Set(tabs.settingsWindow, toggle + "OnLabel", Add<UILabel>(w, toggle + "On"));
-				EngineHost.Set(tabs.settingsWindow, toggle + "OffLabel", Add<UILabel>(w, toggle + "Off"));
-			}
-			foreach (string press in new[] { "MusicPressed", "SoundPressed", "ArFriendPressed" })
-				Button(w, press, tabs.settingsWindow, press);
-			tabs.creditsWindow = Add<CreditsWindow>(t, "Credits");
-			tabs.creditsWindow.label = Add<UILabel>(tabs.creditsWindow.transform, "Text");
-			tabs.creditsWindow.text = new TextAsset("Design, code and art");
-			tabs.creditsWindow.yResetCord = 10;
-			tabs.eulaWindow = Add<EulaWindow>(t, "Eula");
-			tabs.eulaWindow.label = Add<UILabel>(tabs.eulaWindow.transform, "Text");
-			tabs.eulaWindow.text = new TextAsset("Terms of use");
-			tabs.privacyWindow = Add<PrivacyWindow>(t, "Privacy");
-			tabs.privacyWindow.label = Add<UILabel>(tabs.privacyWindow.transform, "Text");
-			return prefab;
-		}
-
 		static void Click(Component parent, string name) { UICamera.Click(parent.transform.Find(name).gameObject, Vector2.zero); }
 
 		[Fact]
@@ -440,8 +372,7 @@ namespace Game.Tests
 		{
 			PastTheTutorialsToBuild();
 			MenuManager menu = OpenMenu();
-			menu.settingsPrefab = SettingsPrefab();
-			UICamera.Click(Button(menu.mainPanel.transform, "Settings", menu, "SettingsPressed"), Vector2.zero);
+			MenuButton("Settings");
 			SettingsManager tabs = menu.transform.parent.GetComponentInChildren<SettingsManager>();
 			SettingsWindow toggles = tabs.settingsWindow;
 			EngineHost.RunFrames(1);
@@ -461,21 +392,22 @@ namespace Game.Tests
 			Assert.False(CSSoundManager.sfxOn);
 			Assert.Equal(1, PlayerPrefs.GetInt("FriendAutoReject"));
 
-			Click(tabs, "creditsButton");
+			Click(tabs, "CreditsButton");
 			Assert.Equal("Credits", tabs.titleLabel.text);
 			Assert.False(toggles.gameObject.activeSelf);
 			Assert.Equal("Design, code and art", tabs.creditsWindow.label.text);
 			EngineHost.RunFrames(3);
 			Assert.Equal(-250 + 6f, tabs.creditsWindow.label.transform.localPosition.y);
-			EngineHost.RunFrames(4);
+			// Past its reset mark (2 a frame up to 1000) the text starts again at the bottom.
+			EngineHost.RunFrames(499);
 			Assert.Equal(-250 + 2f, tabs.creditsWindow.label.transform.localPosition.y);
 
-			Click(tabs, "settingsButton");
+			Click(tabs, "SettingsButton");
 			Assert.Equal(new[] { "Button_Toggle_Off", "Button_Toggle_Off", "Button_Toggle_On" },
 				new[] { toggles.musicSprite.spriteName, toggles.soundSprite.spriteName, toggles.arSprite.spriteName });
 			Click(toggles, "SoundPressed");
 			Assert.True(CSSoundManager.sfxOn);
-			Click(tabs, "eulaButton");
+			Click(tabs, "EulaButton");
 			Assert.Equal("http://www.game-site.example/terms", Application.OpenedUrls.Last());
 
 			Click(tabs, "Close");

@@ -35,14 +35,6 @@ namespace Game.Tests
 			}
 		}
 
-		/// <summary>The side menu slid in, as its button opens it.</summary>
-		void OpenMenu()
-		{
-			menu.gameObject.SetActive(true);
-			menu.Show();
-			EngineHost.RunSeconds(0.5f);
-		}
-
 		static void Click(GameObject button) { UICamera.Click(button, Vector2.zero); EngineHost.RunFrames(1); }
 
 		/// <summary>Waits for the popup whose message holds the text, and clicks its accept button.</summary>
@@ -94,39 +86,23 @@ namespace Game.Tests
 
 		// ---- J23 ----
 
-		BackgroundSelector shop;
-
-		void BuildBackgroundShop()
+		/// <summary>The build screen's background once the screen has loaded again (it is read at the start).</summary>
+		static UITexture BackgroundOfANewBuildScreen()
 		{
-			GameObject cell = EngineHost.NewPrefab("BackgroundCell");
-			BackgroundCellObject c = cell.AddComponent<BackgroundCellObject>();
-			c.costLabel = Add<UILabel>(cell.transform, "Cost");
-			c.titleLabel = Add<UILabel>(cell.transform, "Title");
-			c.bgPreview = Add<UISprite>(cell.transform, "Preview");
-			c.costSprite = Child(cell.transform, "CostIcon");
-			c.equipped = Child(cell.transform, "Equipped", false);
-			c.buyButton = Child(cell.transform, "Buy");
-			c.equipButton = Child(cell.transform, "Equip", false);
-			c.unequipButton = Child(cell.transform, "Unequip", false);
-			shop = Child(root, "Backgrounds", false).AddComponent<BackgroundSelector>();
-			shop.currencyLabel = Add<UILabel>(shop.transform, "Crystals");
-			shop.scrollView = Add<UIScrollView>(shop.transform, "Scroll");
-			shop.grid = Add<UIGrid>(shop.scrollView.transform, "Grid");
-			shop.bgPreviewPrefab = cell;
-			shop.previewPanel = Child(shop.transform, "PreviewPanel", false);
-			shop.previewTexture = Add<UITexture>(shop.previewPanel.transform, "Texture");
+			GameObject.Find("GameManagers").SendMessage("LoadScene", "Build");
+			Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "BuildLoader"));
+			Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "Build"));
+			EngineHost.RunFrames(2);
+			return GameObject.Find("BuildScreenUIRoot/Background").GetComponent<UITexture>();
 		}
 
-		static UITexture Background()
+		/// <summary>The background shop; no script opens it (a button of the scene would).</summary>
+		BackgroundCellObject[] OpenShop()
 		{
-			UITexture texture = null;
-			EngineHost.Build(() =>
-			{
-				texture = new GameObject("Background").AddComponent<UITexture>();
-				texture.gameObject.AddComponent<ChangeBackground>().thisTexture = texture;
-			});
+			BackgroundSelector shop = GameObject.Find("BuildScreenUIRoot").transform.Find("Backgrounds").GetComponent<BackgroundSelector>();
+			shop.gameObject.SetActive(true);
 			EngineHost.RunFrames(1);
-			return texture;
+			return shop.grid.GetComponentsInChildren<BackgroundCellObject>();
 		}
 
 		[Fact]
@@ -144,35 +120,31 @@ namespace Game.Tests
 			try
 			{
 				OnBuild(15);
-				BuildBackgroundShop();
-				shop.gameObject.SetActive(true);
-				EngineHost.RunFrames(1);
-				BackgroundCellObject[] cells = shop.grid.GetComponentsInChildren<BackgroundCellObject>();
+				BackgroundCellObject[] cells = OpenShop();
+				BackgroundSelector shop = cells[0].GetComponentInParent<BackgroundSelector>();
 				Assert.Equal(new[] { "bg_forest", "bg_snow" }, cells.Select(c => c.titleLabel.text));
 				Assert.Equal("10", cells[1].costLabel.text);
 				Assert.Equal("15", shop.currencyLabel.text);
 
-				cells[1].BuyPressed();
+				Click(cells[1].buyButton);
 				Assert.True(EngineHost.RunUntil(() => cells[1].equipButton.activeSelf));
 				Assert.False(cells[1].buyButton.activeSelf);
 				Assert.Equal("5", shop.currencyLabel.text);
-				cells[0].BuyPressed();
+				Click(cells[0].buyButton);
 				EngineHost.RunSeconds(1);
 				Assert.True(cells[0].buyButton.activeSelf);
 				Assert.Equal(5, NetworkAccount.Instance.GetCurrenceyBalance());
 
-				cells[0].EquipPressed();
-				cells[1].EquipPressed();
+				Click(cells[1].equipButton);
 				Assert.True(cells[1].equipped.activeSelf && cells[1].unequipButton.activeSelf);
 				Assert.False(cells[0].equipped.activeSelf);
-				cells[1].PreviewPressed();
+				Click(cells[1].bgPreview.gameObject);
 				Assert.Same(snow, shop.previewTexture.mainTexture);
 				Assert.True(shop.previewPanel.activeSelf);
-				Assert.Same(snow, Background().mainTexture);
+				Assert.Same(snow, BackgroundOfANewBuildScreen().mainTexture);
 
-				cells[1].UnequipPressed();
-				Assert.False(cells[1].equipped.activeSelf);
-				Assert.Null(Background().mainTexture);
+				Click(OpenShop()[1].unequipButton);
+				Assert.Null(BackgroundOfANewBuildScreen().mainTexture);
 				Assert.Empty(EngineHost.Exceptions);
 			}
 			finally
@@ -187,71 +159,30 @@ namespace Game.Tests
 		public void J24_ATrophyTitleChosenFromTheListSetsTheTitleAndAvatar()
 		{
 			OnBuild();
-			EngineHost.Build(() => new GameObject("TrophyManager").AddComponent<TrophyManager>());
-			EngineHost.RunFrames(1);
 			Trophy trophy = TrophyManager.achievements[1];
 			PlayerPrefs.SetString("UnlockedTitles", "Recruit,X,,Veteran," + trophy.Name);
-
-			GameObject row = EngineHost.NewPrefab("TitleRow");
-			TitleObject title = row.AddComponent<TitleObject>();
-			title.label = Add<UILabel>(row.transform, "Label");
-			title.bg = Child(row.transform, "Background");
-			TitleSelectController select = null;
-			EngineHost.Build(() =>
-			{
-				select = Child(root, "Titles").AddComponent<TitleSelectController>();
-				select.titleObjectPrefab = row;
-				select.scrollView = Add<UIScrollView>(select.transform, "Scroll");
-				select.grid = Add<UIGrid>(select.scrollView.transform, "Grid");
-				select.panelShow = Child(select.transform, "Dropdown");
-				select.arrowButton = Add<UISprite>(select.transform, "Arrow");
-				select.titleLabel = Add<UILabel>(select.transform, "Title");
-				select.avatar = Add<UISprite>(select.transform, "Avatar");
-			});
-			EngineHost.RunFrames(1);
+			OpenMenu();
+			TitleSelectController select = menu.GetComponentInChildren<TitleSelectController>();
 			Assert.Equal("Recruit", select.titleLabel.text);
 			Assert.False(select.panelShow.activeSelf);
 
-			select.ArrowButtonPressed();
+			Click(select.arrowButton.gameObject);
 			TitleObject[] rows = select.grid.GetComponentsInChildren<TitleObject>(true);
 			Assert.Equal(new[] { "Recruit", "Veteran", trophy.Name }, rows.Select(r => r.label.text));
 			Assert.Equal(new[] { true, true, false }, rows.Select(r => r.bg.activeSelf));
 
-			rows[2].Pressed();
+			Click(rows[2].gameObject);
 			Assert.Equal(trophy.Name, select.titleLabel.text);
 			Assert.Equal(trophy.spriteName, select.avatar.spriteName);
 			Assert.False(select.panelShow.activeSelf);
 
-			rows[1].Pressed();
+			Click(select.arrowButton.gameObject);
+			Click(rows[1].gameObject);
 			Assert.Equal("Veteran", PlayerPrefs.GetString("PlayerTitle"));
 			Assert.Equal(trophy.spriteName, PlayerPrefs.GetString("PlayerAvatar"));
 			Assert.Empty(EngineHost.Exceptions);
 		}
 		// ---- J25, J32 ----
-
-		/// <summary>The friends screen as its prefab holds it: the list four levels above its rows.</summary>
-		static GameObject FriendsPrefab()
-		{
-			GameObject entry = EngineHost.NewPrefab("FriendEntry");
-			FriendController f = entry.AddComponent<FriendController>();
-			f.nameLabel = Add<UILabel>(entry.transform, "Name");
-			f.statusLabel = Add<UISprite>(entry.transform, "Status");
-			f.bg = Child(entry.transform, "Background");
-			f.yesButton = Child(entry.transform, "Yes");
-			f.noButton = Child(entry.transform, "No");
-			f.removeButton = Child(entry.transform, "Remove", false);
-			f.selectedSprite = Child(entry.transform, "Selected", false);
-			EngineHost.RegisterPrefab("Prefabs/UI/FriendEntry", entry);
-
-			GameObject screen = EngineHost.NewPrefab("Friends");
-			FriendsListController list = screen.AddComponent<FriendsListController>();
-			Transform panel = Child(screen.transform, "Panel").transform;
-			list.scrollView = Add<UIScrollView>(panel, "Scroll");
-			list.grid = Add<UIGrid>(list.scrollView.transform, "Grid");
-			list.usernameField = Add<UILabel>(panel, "Username");
-			list.empty = Child(panel, "Empty", false);
-			return screen;
-		}
 
 		static string Rows(FriendsListController list)
 		{
@@ -272,28 +203,27 @@ namespace Game.Tests
 			HydraServer.Befriend("carol", me);
 			// Requests are kept on the device; nothing in the scripts writes them yet.
 			PlayerPrefs.SetString("FriendRequests", "carol,dave,");
-			menu.friendsPrefab = FriendsPrefab();
 			OpenMenu();
-			menu.FriendsPressed();
+			MenuButton("Friends");
 			FriendsListController list = root.GetComponentInChildren<FriendsListController>();
 			Assert.True(EngineHost.RunUntil(() => Rows(list) == "carol?,dave?"));
 
 			list.usernameField.text = "bob";
-			list.AddFriendPressed();
+			Click(list.transform.Find("Panel/AddFriend").gameObject);
 			Accept("sent");
 			Assert.Equal("carol?,dave?,bob-", Rows(list));
 			Assert.Equal("", list.usernameField.text);
 			HydraServer.Befriend("bob", me);
-			list.RefreshPressed();
+			Click(list.transform.Find("Panel/Refresh").gameObject);
 			Assert.True(EngineHost.RunUntil(() => Rows(list) == "carol?,dave?,bob+"));
 
-			Row(list, "carol").YesPressed();
+			Click(Row(list, "carol").yesButton);
 			Assert.True(EngineHost.RunUntil(() => Rows(list) == "dave?,bob+,carol+"));
-			Row(list, "dave").NoPressed();
+			Click(Row(list, "dave").noButton);
 			Assert.True(EngineHost.RunUntil(() => Rows(list) == "bob+,carol+"));
 			Assert.Equal("", PlayerPrefs.GetString("FriendRequests"));
 
-			Row(list, "bob").RemovePressed();
+			Click(Row(list, "bob").removeButton);
 			Accept("bob");
 			Assert.True(EngineHost.RunUntil(() => Rows(list) == "carol+"));
 			Assert.False(NetworkAccount.Instance.IsFriendAlready("bob"));
@@ -372,35 +302,6 @@ namespace Game.Tests
 		}
 		// ---- J26 ----
 
-		/// <summary>The leaderboard manager with its window (the controller over a scroll view and grid) and row prefabs.</summary>
-		static LeaderboardManager BuildLeaderboards()
-		{
-			GameObject window = EngineHost.NewPrefab("LeaderboardWindow");
-			LeaderboardUIController ui = window.AddComponent<LeaderboardUIController>();
-			foreach (string field in new[] { "noRankLabel", "playerNameLabel", "playerTitleLabel", "playerRankLabel", "playerValueLabel", "tabLabel" })
-				EngineHost.Set(ui, field, Add<UILabel>(window.transform, field));
-			foreach (string field in new[] { "playerAvatar", "thisMonthButton", "thisWeekButton", "allTimeButton", "globalButton", "youButton", "friendsButton", "topBarSprite" })
-				EngineHost.Set(ui, field, Add<UISprite>(window.transform, field));
-			ui.tabObject = Child(window.transform, "Tab");
-			Add<UIGrid>(Add<UIScrollView>(window.transform, "Scroll").transform, "Grid");
-
-			GameObject row = EngineHost.NewPrefab("LeaderboardEntry");
-			LeaderboardEntryController entry = row.AddComponent<LeaderboardEntryController>();
-			entry.rankLabel = Add<UILabel>(row.transform, "Rank");
-			entry.nameLabel = Add<UILabel>(row.transform, "Name");
-			entry.scoreLabel = Add<UILabel>(row.transform, "Score");
-			entry.bg = Add<UISprite>(row.transform, "Background");
-
-			LeaderboardManager manager = null;
-			EngineHost.Build(() =>
-			{
-				manager = new GameObject("LeaderboardManager").AddComponent<LeaderboardManager>();
-				manager.LeaderboardWindowPrefab = window;
-				manager.LeaderboardEntryPrefab = row;
-			});
-			return manager;
-		}
-
 		static string Board(LeaderboardUIController ui)
 		{
 			return string.Join(",", ui.GetComponentsInChildren<LeaderboardEntryController>().Select(e =>
@@ -410,9 +311,8 @@ namespace Game.Tests
 		/// <summary>The menu's leaderboard button, as the build screen holds the window's root.</summary>
 		LeaderboardUIController OpenBoard()
 		{
-			BuildLeaderboards();
 			OpenMenu();
-			menu.LeaderboardPressed();
+			MenuButton("Leaderboard");
 			LeaderboardUIController ui = null;
 			Assert.True(EngineHost.RunUntil(() => (ui = root.GetComponentInChildren<LeaderboardUIController>()) != null && Board(ui).Length > 0));
 			EngineHost.RunFrames(1);
@@ -437,7 +337,7 @@ namespace Game.Tests
 			Assert.Equal("Recruit", ui.playerTitleLabel.text);
 			Assert.False(ui.noRankLabel.gameObject.activeSelf);
 
-			ui.FriendsPressed();
+			Click(ui.friendsButton.gameObject);
 			Assert.True(EngineHost.RunUntil(() => Board(ui) == "1 " + me + " 5 B,2 bob 3 A"));
 			Assert.Empty(EngineHost.Exceptions);
 		}
@@ -451,12 +351,12 @@ namespace Game.Tests
 			LeaderboardUIController ui = OpenBoard();
 			Assert.Equal("1 bob 3 B", Board(ui));
 
-			ui.YouPressed();
+			Click(ui.youButton.gameObject);
 			Assert.True(EngineHost.RunUntil(() => Board(ui) == ""));
 			EngineHost.RunSeconds(1);
 			Assert.True(ui.noRankLabel.gameObject.activeSelf);
 
-			ui.OverallPressed();
+			Click(ui.globalButton.gameObject);
 			Assert.True(EngineHost.RunUntil(() => Board(ui) == "1 bob 3 B"));
 			Assert.Empty(EngineHost.Exceptions);
 		}
@@ -466,18 +366,13 @@ namespace Game.Tests
 		public void J28_ACancelledFacebookLoginChangesNothingAndSharingOpensTwitter()
 		{
 			OnBuild();
-			BBFacebookLogin fb = null;
+			OpenMenu();
+			MenuButton("Settings");
+			Click("BuildScreenUIRoot/Settings(Clone)/AccountButton");
+			BBFacebookLogin fb = root.GetComponentInChildren<BBFacebookLogin>();
+			// Sharing sits with the end of a match (CompletionPopup, in Play).
 			SocialManager social = null;
-			EngineHost.Build(() =>
-			{
-				fb = Child(root, "Facebook").AddComponent<BBFacebookLogin>();
-				fb.playerImage = Add<UITexture>(fb.transform, "Picture");
-				fb.connectedLabel = Add<UILabel>(fb.transform, "Connected");
-				fb.fbWarningLabel = Add<UILabel>(fb.transform, "Warning");
-				fb.loginBtn = Button(fb.transform, "Login", fb, "BtnLogin");
-				fb.loginBtnLabel = Add<UILabel>(fb.loginBtn.transform, "Label");
-				social = Add<SocialManager>(root, "Share");
-			});
+			EngineHost.Build(() => social = Add<SocialManager>(root, "Share"));
 			EngineHost.RunFrames(1);
 
 			Click(fb.loginBtn);
@@ -506,7 +401,7 @@ namespace Game.Tests
 			StringWriter log = new StringWriter();
 			TextWriter console = Console.Out;
 			Console.SetOut(log);
-			try { menu.HelpShiftPressed(); }
+			try { MenuButton("HelpShift"); }
 			finally { Console.SetOut(console); }
 			Assert.Contains("[Helpshift] setUserIdentifier " + me, log.ToString());
 			Assert.Contains("[Helpshift] showFAQs", log.ToString());

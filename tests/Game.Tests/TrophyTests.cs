@@ -5,21 +5,14 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>J27: a trophy's progress reaches its count, it unlocks and its popup shows.</summary>
+	/// <summary>J27: a trophy's progress reaches its count, it unlocks, its popup shows and the trophy window counts it.</summary>
 	public class TrophyTests : GameTest
 	{
 		[Fact]
 		public void J27_WinsFillTheTrophyUntilItUnlocks()
 		{
-			NetworkAccount account = null;
-			EngineHost.Build(() =>
-			{
-				account = new GameObject("User").AddComponent<NetworkAccount>();
-				new GameObject("TrophyManager").AddComponent<TrophyManager>();
-			});
-			bool loggedIn = false;
-			account.CreateAccount("winner", "secret", ok => loggedIn = ok);
-			Assert.True(EngineHost.RunUntil(() => loggedIn));
+			PlayerPrefs.SetInt("TutorialBuildDone", 1);
+			StartToBuild();
 
 			TrophyManager.UpdateProgress(TrophyManager.TrophyType.Wins, 1);
 			Assert.True(TrophyManager.achievements[0].Unlocked);
@@ -31,7 +24,14 @@ namespace Game.Tests
 			Assert.True(TrophyManager.achievements[1].Unlocked);
 			Assert.False(TrophyManager.achievements[2].Unlocked);
 			Assert.Equal(TrophyManager.achievements[1].Name, BBPopUpManager.Instance.controller.trophyLabel.text);
-			Assert.Equal(TrophyManager.achievements[0].Points + TrophyManager.achievements[1].Points, PlayerPrefs.GetInt("AchievementPoints"));
+			int points = TrophyManager.achievements[0].Points + TrophyManager.achievements[1].Points;
+			Assert.Equal(points, PlayerPrefs.GetInt("AchievementPoints"));
+
+			OpenMenu();
+			MenuButton("Trophy");
+			AchievementPanel panel = Object.FindObjectOfType<AchievementPanel>();
+			Assert.Equal(points.ToString(), panel.pointsLabel.text);
+			Assert.Equal(TrophyManager.achievements.Count, panel.grid.transform.childCount);
 			Assert.Empty(EngineHost.Exceptions);
 		}
 	}
