@@ -34,6 +34,7 @@ public class CodexScreen : MonoBehaviour
            tempObject.GetComponent< UILabel >().text = kvp.Key;
            body.AddSection( kvp.Value );           
        }
+       NSceneLoader.SceneLoader.Instance.AnimateOut( 0.0f );
 	}
 
     public void BackButton()

@@ -277,29 +277,14 @@ namespace Game.Tests
 		[Fact]
 		public void J45_TheCodexListsTheServerCategoriesAndScrollsToTheOneClicked()
 		{
-			LogIn();
-			GameObject section = EngineHost.NewPrefab("Section");
-			section.AddComponent<UILabel>().height = 100;
-			GameObject category = EngineHost.NewPrefab("Category");
-			category.AddComponent<UILabel>();
-			CodexCategoryButton button = category.AddComponent<CodexCategoryButton>();
-			button.bg = Add<UISprite>(category.transform, "Background").gameObject;
-			category.AddComponent<UIButton>().onClick.Add(new EventDelegate(button, "Select"));
-			CodexBody body = null;
-			GameObject list = null;
-			EngineHost.Build(() =>
-			{
-				var root = new GameObject("UI Root");
-				body = Add<CodexBody>(root.transform, "Body");
-				body.gameObject.AddComponent<UIPanel>();
-				EngineHost.Set(body, "codexSectionPrefab", section);
-				list = Add<UIWidget>(root.transform, "Categories").gameObject;
-				CodexScreen screen = Add<CodexScreen>(root.transform, "CodexScreen");
-				EngineHost.Set(screen, "categoryPrefab", category.transform);
-				EngineHost.Set(screen, "categoryParent", list);
-				EngineHost.Set(screen, "body", body);
-			});
-			EngineHost.RunFrames(1);
+			StartToBuild();
+			// Only MainMenu's info button (no script loads MainMenu) loads the codex, through the loading cover.
+			GameObject.Find("GameManagers").SendMessage("LoadScene", "Codex");
+			Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "Codex"));
+			EngineHost.RunSeconds(2);
+			Assert.False(NorraRel.BBPopUpManager.Instance.controller.loadingWindow.activeSelf);
+			GameObject list = GameObject.Find("CodexRoot/Categories");
+			CodexBody body = GameObject.Find("CodexRoot/Body").GetComponent<CodexBody>();
 
 			List<Transform> rows = list.transform.Cast<Transform>().ToList();
 			Assert.Equal(new[] { "Building", "Weapons", "Support", "Crafting" }, rows.Select(r => r.GetComponent<UILabel>().text));
