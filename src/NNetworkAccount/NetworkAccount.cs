@@ -101,8 +101,17 @@ namespace NNetworkAccount
 						callback(false);
 						return;
 					}
-					int crystals = GameDataManager.Instance() != null ? GameDataManager.Instance().startingCrystals : 0;
-					Store(new Commands(), Inventory + "Crystals", crystals, () => callback(true));
+					// The starting crystals are the server data's, which is read at login: it may not be read yet.
+					GameDataManager data = GameDataManager.Instance();
+					Action give = () => Store(new Commands(), Inventory + "Crystals", data != null ? data.startingCrystals : 0, () => callback(true));
+					if(data != null)
+					{
+						data.GetRemoteGamePlayData(give);
+					}
+					else
+					{
+						give();
+					}
 				});
 			});
 		}

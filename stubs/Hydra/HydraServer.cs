@@ -45,6 +45,8 @@ namespace AgoraGames.Hydra
 		static readonly Dictionary<string, List<byte[]>> sent = new Dictionary<string, List<byte[]>>();
 		internal static readonly Dictionary<string, Match> liveMatches = new Dictionary<string, Match>();
 		internal static readonly List<MatchMakingRequest> pending = new List<MatchMakingRequest>();
+		// values that a test set in a broadcast channel's message, by channel and dotted key
+		internal static readonly Dictionary<string, Dictionary<string, string>> channelValues = new Dictionary<string, Dictionary<string, string>>();
 
 		static string FilePath { get { return Path.Combine(Application.persistentDataPath, "hydra.json"); } }
 
@@ -75,6 +77,7 @@ namespace AgoraGames.Hydra
 			sent.Clear();
 			liveMatches.Clear();
 			pending.Clear();
+			channelValues.Clear();
 		}
 
 		internal static string NewId()
@@ -226,6 +229,13 @@ namespace AgoraGames.Hydra
 		{
 			Apply(FindByName(username).Data, new Commands().SetValue(key, value));
 			Save();
+		}
+
+		/// <summary>Sets a value of a broadcast channel's message, in place of its file's ("gamedata", "Settings.StartingCrystals").</summary>
+		public static void SetChannelValue(string channel, string key, string value)
+		{
+			if (!channelValues.ContainsKey(channel)) channelValues[channel] = new Dictionary<string, string>();
+			channelValues[channel][key] = value;
 		}
 
 		/// <summary>The player adds another as a friend (mutual once both have added each other).</summary>

@@ -179,7 +179,7 @@ namespace AgoraGames.Hydra.Services
 		}
 	}
 
-	// Channels are JSON files beside the stand-in: "gamedata" is gamedata.json, one message whose Data is its content.
+	// Channels are JSON files beside the stand-in: "gamedata" is gamedata.json, one message whose Data is its content (with the values a test set through HydraServer.SetChannelValue).
 	public class BroadcastNotificationsService
 	{
 		public delegate void BroadcastChannelHandler(BroadcastChannel channel, Request request);
@@ -194,10 +194,24 @@ namespace AgoraGames.Hydra.Services
 				using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(file)))
 				{
 					channel = new BroadcastChannel { Id = name, Name = name };
-					channel.messages = new List<BroadcastMessage> { new BroadcastMessage { Id = name + "-1", Data = Nested(doc.RootElement) } };
+					Dictionary<object, object> data = (Dictionary<object, object>)Nested(doc.RootElement);
+					Dictionary<string, string> set;
+					if (HydraServer.channelValues.TryGetValue(name, out set))
+						foreach (var v in set) Put(data, v.Key.Split('.'), v.Value);
+					channel.messages = new List<BroadcastMessage> { new BroadcastMessage { Id = name + "-1", Data = data } };
 				}
 				return Request.Ok();
 			}, r => handler(channel, r));
+		}
+
+		static void Put(Dictionary<object, object> data, string[] path, string value)
+		{
+			for (int i = 0; i < path.Length - 1; i++)
+			{
+				if (!(data.ContainsKey(path[i]) && data[path[i]] is Dictionary<object, object>)) data[path[i]] = new Dictionary<object, object>();
+				data = (Dictionary<object, object>)data[path[i]];
+			}
+			data[path[path.Length - 1]] = value;
 		}
 
 		// Objects become Dictionary<object, object>; every other value its text, as the readers parse it.

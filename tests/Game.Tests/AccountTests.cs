@@ -38,6 +38,7 @@ namespace Game.Tests
 		[Fact]
 		public void J2_FirstLaunchMakesAGuestAccountAndLogsIn()
 		{
+			HydraServer.SetChannelValue("gamedata", "Settings.StartingCrystals", "250");
 			// The first launch shows the store notice; its OK button goes on to make the guest account.
 			Assert.True(StartAndLogIn(() => UICamera.Click(GameObject.Find("LoginScreen/StoreNoticeWindow/OkButton"), Vector2.zero)));
 
@@ -46,7 +47,7 @@ namespace Game.Tests
 			Assert.Equal(name, Client.Instance.MyAccount.Identity.UserName);
 			Assert.True(NetworkAccount.Instance.InCurrentSession());
 			Assert.Equal(1, NetworkAccount.Instance.CheckForOpenCraftingSlots());
-			Assert.Equal(GameDataManager.Instance().startingCrystals, NetworkAccount.Instance.GetCurrenceyBalance());
+			Assert.Equal(250, NetworkAccount.Instance.GetCurrenceyBalance());
 			Assert.Empty(EngineHost.Exceptions);
 		}
 
