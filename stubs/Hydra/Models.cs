@@ -42,16 +42,17 @@ namespace AgoraGames.Hydra.Models
 			}, handler);
 		}
 
-		// A new user name must be free; the e-mail is stored as given.
+		// A new user name must be free; a field that the identity leaves null stays as stored.
 		public void UpdateIdentity(Identity identity, Client.HydraRequestHandler handler)
 		{
 			string name = identity.UserName, email = identity.Email;
 			HydraServer.Answer(() =>
 			{
+				name = name ?? record.UserName;
 				AccountRecord other = HydraServer.FindByName(name);
 				if (string.IsNullOrEmpty(name) || (other != null && other != record)) return Request.Fail("Username is taken", ErrorCode.AlreadyExists);
 				record.UserName = name;
-				record.Email = email;
+				record.Email = email ?? record.Email;
 				Identity = new Identity(record);
 				return Request.Ok();
 			}, handler);

@@ -123,19 +123,21 @@ namespace Game.Tests
 			Assert.True(Shows("LOC_KEY_Pass_Updated"));
 			Assert.Equal("newpass", PlayerPrefs.GetString("SavedPassword"));
 
+			settings.emailLabel.text = "keeper@example.com";
+			Click("BuildScreenUIRoot/Settings/SetRecoveryEmail");
+			Assert.True(Shows("LOC_KEY_Email_Updated"));
+
 			// A new name ends the session; the login screen logs in with the new name and password.
+			// The recovery e-mail stays.
 			settings.userNameLabel.text = "Keeper2";
 			Click("BuildScreenUIRoot/Settings/UpdateUsername");
 			Assert.True(Shows("LOC_KEY_User_Updated"));
 			ToBuild();
 			Assert.Equal("Keeper2", Client.Instance.MyAccount.Identity.UserName);
 			Assert.Equal("Keeper2", NetworkAccount.Instance.Username);
-
-			settings = Settings();
-			settings.emailLabel.text = "keeper@example.com";
-			Click("BuildScreenUIRoot/Settings/SetRecoveryEmail");
-			Assert.True(Shows("LOC_KEY_Email_Updated"));
 			Assert.Equal("keeper@example.com", Client.Instance.MyAccount.Identity.Email);
+
+			Settings();
 
 			// Logging out shows the login screen with its login button, without logging in again.
 			Click("BuildScreenUIRoot/Settings/LoadLoginHandler");
