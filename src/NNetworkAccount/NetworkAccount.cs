@@ -160,7 +160,7 @@ namespace NNetworkAccount
 
 		/// <summary>
 		/// When the profile names another device, that device has the account now: this one goes
-		/// back to the login screen.
+		/// back to the login screen and waits there (recovery mode) instead of logging in again.
 		/// </summary>
 		public void MultiDeviceCheck(string deviceId)
 		{
@@ -170,6 +170,8 @@ namespace NNetworkAccount
 			}
 			Debug.LogError("Account in use on another device");
 			inSession = false;
+			PlayerPrefs.SetString("RecoveryMode", "true");
+			PlayerPrefs.Save();
 			Client.Instance.EndSession((Request req) => {
 				Client.Instance.Logout();
 				NSceneLoader.SceneLoader.Instance.LoadScene("Login");

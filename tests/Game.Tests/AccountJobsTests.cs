@@ -275,6 +275,11 @@ namespace Game.Tests
 			EngineHost.Pause(true);
 			EngineHost.Pause(false);
 			Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "Login"));
+			// It stays there with the login button, rather than taking the account back.
+			EngineHost.RunSeconds(3);
+			Assert.Equal("Login", Application.loadedLevelName);
+			Assert.True(GameObject.Find("LoginScreen/LoginButton").activeSelf);
+			Assert.False(NetworkAccount.Instance.InCurrentSession());
 			Assert.Empty(EngineHost.Exceptions);
 		}
 
