@@ -674,6 +674,14 @@ namespace Game.Tests
 				shop.clickCatcher = Host.Scenes.Child(root, "ClickCatcher", false);
 				shop.currencyBalanceLabel = Host.Scenes.Add<UILabel>(root, "Balance");
 				shop.grid = Host.Scenes.Child(shop.storeWindow.transform, "Grid", false);
+				// The store lists the shipped packs in cells of its prefab.
+				StoreCellController cell = EngineHost.NewPrefab("StoreCell").AddComponent<StoreCellController>();
+				cell.gameObject.AddComponent<UISprite>();
+				cell.itemSprite = Host.Scenes.Add<UISprite>(cell.transform, "Icon");
+				cell.itemTitleLabel = Host.Scenes.Add<UILabel>(cell.transform, "Title");
+				cell.itemMarketingLabel = Host.Scenes.Add<UILabel>(cell.transform, "Marketing");
+				cell.priceLabel = Host.Scenes.Add<UILabel>(cell.transform, "Price");
+				shop.storeItemPrefab = cell.gameObject;
 			});
 			building.FromString(Tower(1, 0, 2, 1, 1, 8), false);
 			NetworkAccount.Instance.SaveTower(building, 1);

@@ -9,13 +9,9 @@ namespace Game.Tests
 	/// <summary>J21: buying crystals in the store. The store answers unpaid unless the test lets a purchase through.</summary>
 	public class StoreTests : GameTest
 	{
-		// The store lists only the ids that start with the game's product filter.
-		static readonly string UnibillInventory = "{\"items\":[{\"id\":\"" + TelraNex.Config.GarlarelConfig.ProductFilterString + "crystals500.pack\",\"name\":\"Crystal Pile\",\"description\":\"500|A pile of crystals\",\"price\":\"$4.99\"}]}";
-
 		[Fact]
 		public void J21_RefusedPurchaseKeepsCrystalsAndAllowedOneAddsThem()
 		{
-			EngineHost.RegisterPrefab("unibillInventory", new TextAsset(UnibillInventory));
 			GameObject cell = EngineHost.NewPrefab("StoreCell");
 			cell.AddComponent<UISprite>();
 			StoreCellController cellController = cell.AddComponent<StoreCellController>();
@@ -43,12 +39,15 @@ namespace Game.Tests
 			bool loggedIn = false;
 			account.CreateAccount("buyer", "secret", ok => loggedIn = ok);
 			Assert.True(EngineHost.RunUntil(() => loggedIn));
-			Assert.True(EngineHost.RunUntil(() => GarlarelInAppLib.Instance.productInventory.Count() == 1));
+			Assert.True(EngineHost.RunUntil(() => GarlarelInAppLib.Instance.productInventory.Count() == 5));
 
 			FFIAPManager.Instance.ShowStore();
 			EngineHost.RunSeconds(0.5f);
+			// The packs of the shipped inventory (Resources unibillInventory), in its order.
+			Assert.Equal(5, grid.GetComponentsInChildren<StoreCellController>().Length);
 			StoreCellController item = grid.GetComponentInChildren<StoreCellController>();
-			Assert.Equal("Crystal Pile", item.itemTitleLabel.text);
+			Assert.Equal("Crystal Handful", item.itemTitleLabel.text);
+			Assert.Equal("$0.99", item.priceLabel.text);
 			int before = account.GetCurrenceyBalance();
 
 			item.BuyButtonPressed();
@@ -57,7 +56,7 @@ namespace Game.Tests
 
 			Unibiller.AllowNextPurchase();
 			item.BuyButtonPressed();
-			Assert.True(EngineHost.RunUntil(() => account.GetCurrenceyBalance() == before + 500));
+			Assert.True(EngineHost.RunUntil(() => account.GetCurrenceyBalance() == before + 100));
 			Assert.Empty(EngineHost.Exceptions);
 		}
 	}
