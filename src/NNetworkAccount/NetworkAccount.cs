@@ -536,6 +536,10 @@ namespace NNetworkAccount
 			return friends.Exists(f => f.Identity.UserName == username);
 		}
 
+		/// <summary>
+		/// Loads the friends, then the players who have added this one: those not added back are
+		/// friend requests (PlayerPrefs "FriendRequests", which the friends list shows).
+		/// </summary>
 		public void RefreshFriendsList(Action callback)
 		{
 			Client.Instance.Friends.All((List<Friend> list, Request request) => {
@@ -547,11 +551,46 @@ namespace NNetworkAccount
 				{
 					friends = list;
 				}
-				if(callback != null)
-				{
-					callback();
-				}
+				Client.Instance.Friends.Followers((List<Friend> followers, Request followersRequest) => {
+					if(followersRequest.HasError())
+					{
+						Debug.LogError("Friend requests error: " + followersRequest.ErrorMessage);
+					}
+					else
+					{
+						NoteFriendRequests(followers);
+					}
+					if(callback != null)
+					{
+						callback();
+					}
+				});
 			});
+		}
+
+		/// <summary>
+		/// Each player who adds this one is seen once (PlayerPrefs "FriendRequestsSeen", by id): a
+		/// request answered No, or a friend removed, does not come back.
+		/// </summary>
+		private void NoteFriendRequests(List<Friend> followers)
+		{
+			string requests = PlayerPrefs.GetString("FriendRequests");
+			List<string> seen = new List<string>(PlayerPrefs.GetString("FriendRequestsSeen").Split(','));
+			foreach(Friend follower in followers)
+			{
+				if(seen.Contains(follower.Id))
+				{
+					continue;
+				}
+				seen.Add(follower.Id);
+				if(!IsFriendAlready(follower.Identity.UserName))
+				{
+					requests += follower.Identity.UserName + ",";
+				}
+			}
+			PlayerPrefs.SetString("FriendRequests", requests);
+			PlayerPrefs.SetString("FriendRequestsSeen", string.Join(",", seen));
+			PlayerPrefs.Save();
 		}
 
 		public void AddFriend(string username, Action callback)

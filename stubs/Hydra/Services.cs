@@ -154,6 +154,20 @@ namespace AgoraGames.Hydra.Services
 			}, r => handler(friends, r));
 		}
 
+		// The players who have added this one as a friend.
+		public void Followers(FriendsListHandler handler)
+		{
+			List<Friend> followers = new List<Friend>();
+			HydraServer.Answer(() =>
+			{
+				AccountRecord me = Client.Instance.Me();
+				if (me == null) return Request.Fail("Not logged in", ErrorCode.NotLoggedIn);
+				foreach (AccountRecord f in HydraServer.Data.Accounts.Values.Where(a => a.Friends.Contains(me.Id)))
+					followers.Add(new Friend { Id = f.Id, Identity = new Identity(f), IsMutualFriend = me.Friends.Contains(f.Id), Presence = f.Sessions.Count > 0 ? Presence.Online : Presence.Offline });
+				return Request.Ok();
+			}, r => handler(followers, r));
+		}
+
 		// By user name.
 		public void Add(string username, Client.HydraRequestHandler handler)
 		{

@@ -269,9 +269,9 @@ namespace Game.Tests
 		{
 			foreach (string name in new[] { "bob", "carol", "dave" }) HydraServer.AddPlayer(name);
 			OnBuild();
+			// Players who add this one on the server are its friend requests.
 			HydraServer.Befriend("carol", me);
-			// Requests are kept on the device; nothing in the scripts writes them yet.
-			PlayerPrefs.SetString("FriendRequests", "carol,dave,");
+			HydraServer.Befriend("dave", me);
 			menu.friendsPrefab = FriendsPrefab();
 			OpenMenu();
 			menu.FriendsPressed();
