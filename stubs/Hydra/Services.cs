@@ -73,14 +73,21 @@ namespace AgoraGames.Hydra.Services
 		}
 	}
 
-	// A board ranks the players that have its value: "elo…" boards read "stats.elo", others "stats.<last word of the slug>" ("overall-wins" → "stats.wins").
+	// A board ranks the players that have its value, as the server's board settings name it; a "-weekly" or "-monthly" board ranks its base board's value.
 	public class LeaderboardsService
 	{
 		public delegate void LeaderboardEntriesListHandler(List<LeaderboardEntry> entries, Request request);
 
+		static readonly Dictionary<string, string> boards = new Dictionary<string, string>
+		{
+			{ "elo", "stats.elo" }, { "overall-wins", "stats.wins" }, { "rank", "data.inventory.PlayerRank" },
+			{ "achievement-points", "data.inventory.AchievementPoints" }, { "ap", "data.inventory.AchievementPoints" }
+		};
+
 		static string Stat(string slug)
 		{
-			return "stats." + (slug.StartsWith("elo") ? "elo" : slug.Substring(slug.LastIndexOf('-') + 1));
+			string board = slug.Replace("-weekly", "").Replace("-monthly", ""), key;
+			return boards.TryGetValue(board, out key) ? key : "stats." + board;
 		}
 
 		static List<LeaderboardEntry> Ranked(string slug)

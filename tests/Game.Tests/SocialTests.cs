@@ -439,6 +439,17 @@ namespace Game.Tests
 
 			ui.FriendsPressed();
 			Assert.True(EngineHost.RunUntil(() => Board(ui) == "1 " + me + " 5 B,2 bob 3 A"));
+
+			// The achievement-points board and its weekly one rank the points the game writes.
+			NetworkAccount.Instance.ChangeAchievementPoints(40);
+			HydraServer.SetValue("bob", "data.inventory.AchievementPoints", 60);
+			EngineHost.RunFrames(1);
+			ui.ShowAPLeaderboard();
+			Assert.True(EngineHost.RunUntil(() => Board(ui) == "1 bob 60 B,2 " + me + " 40 A"));
+			EngineHost.RunFrames(1);
+			NetworkAccount.Instance.ChangeAchievementPoints(90);
+			ui.WeeklyPressed();
+			Assert.True(EngineHost.RunUntil(() => Board(ui) == "1 " + me + " 90 B,2 bob 60 A"));
 			Assert.Empty(EngineHost.Exceptions);
 		}
 
