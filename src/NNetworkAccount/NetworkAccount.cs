@@ -450,8 +450,29 @@ namespace NNetworkAccount
 				int made = GameDataManager.Instance().placeableItemsDictionary[slot.itemInSlot].craftingQuantity;
 				Change(commands, Inventory + "Items." + slot.itemInSlot, Math.Max(made, 1));
 				SetSlot(commands, slot.slotName, OpenSlot, DateTime.MinValue);
+				CountCrafted(slot.itemInSlot, Math.Max(made, 1));
 			}
 			Store(commands, callback);
+		}
+
+		/// <summary>
+		/// Collected items count toward the crafting trophies, and the first of each type toward
+		/// CraftEachTrophy (PlayerPrefs "CraftGottenTrophy" lists the types, as "LootGottenTrophy"
+		/// lists the loot's). Only where a TrophyManager keeps the trophies.
+		/// </summary>
+		private static void CountCrafted(PlaceableItems item, int count)
+		{
+			if(FindObjectOfType<TrophyManager>() == null)
+			{
+				return;
+			}
+			TrophyManager.UpdateProgress(TrophyManager.TrophyType.ItemsCrafted, count);
+			string crafted = PlayerPrefs.GetString("CraftGottenTrophy");
+			if(Array.IndexOf(crafted.Split(','), item.ToString()) < 0)
+			{
+				PlayerPrefs.SetString("CraftGottenTrophy", crafted + item + ",");
+				TrophyManager.UpdateProgress(TrophyManager.TrophyType.Other, 1, "CraftEachTrophy");
+			}
 		}
 		#endregion
 

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using NNetworkAccount;
 using NorraRel;
 using UnityEngine;
@@ -16,6 +17,7 @@ namespace Game.Tests
 			{
 				account = new GameObject("User").AddComponent<NetworkAccount>();
 				new GameObject("TrophyManager").AddComponent<TrophyManager>();
+				new GameObject("GameManagers").AddComponent<GameDataManager>();
 			});
 			bool loggedIn = false;
 			account.CreateAccount("winner", "secret", ok => loggedIn = ok);
@@ -32,6 +34,20 @@ namespace Game.Tests
 			Assert.False(TrophyManager.achievements[2].Unlocked);
 			Assert.Equal(TrophyManager.achievements[1].Name, BBPopUpManager.Instance.controller.trophyLabel.text);
 			Assert.Equal(TrophyManager.achievements[0].Points + TrophyManager.achievements[1].Points, PlayerPrefs.GetInt("AchievementPoints"));
+
+			// Collected crafted items count toward the crafting trophies; each item type once toward CraftEachTrophy.
+			bool ready = false;
+			account.AddCraftingSlot(() => account.AddBlukCraftingResources(new Dictionary<CraftingResources, int> { { CraftingResources.Stone, 10 } }, () => ready = true));
+			Assert.True(EngineHost.RunUntil(() => ready));
+			for(int craft = 0; craft < 2; craft++)
+			{
+				bool collected = false;
+				account.CraftItem(PlaceableItems.Stone, () => account.ProccessCraftingSlots(account.GetCurrentCraftingSlots()[0], () => collected = true, true));
+				Assert.True(EngineHost.RunUntil(() => collected));
+			}
+			Assert.Equal(20, PlayerPrefs.GetInt("CraftTrophy"));
+			Assert.True(TrophyManager.achievements[11].Unlocked);
+			Assert.Equal(0.1f, TrophyManager.achievements[25].currentProgress);
 			Assert.Empty(EngineHost.Exceptions);
 		}
 	}
