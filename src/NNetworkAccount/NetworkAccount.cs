@@ -101,8 +101,17 @@ namespace NNetworkAccount
 						callback(false);
 						return;
 					}
-					int crystals = GameDataManager.Instance() != null ? GameDataManager.Instance().startingCrystals : 0;
-					Store(new Commands(), Inventory + "Crystals", crystals, () => callback(true));
+					// The starting crystals are the server data's, which is read at login: it may not be read yet.
+					GameDataManager data = GameDataManager.Instance();
+					Action give = () => Store(new Commands(), Inventory + "Crystals", data != null ? data.startingCrystals : 0, () => callback(true));
+					if(data != null)
+					{
+						data.GetRemoteGamePlayData(give);
+					}
+					else
+					{
+						give();
+					}
 				});
 			});
 		}
@@ -151,7 +160,7 @@ namespace NNetworkAccount
 
 		/// <summary>
 		/// When the profile names another device, that device has the account now: this one goes
-		/// back to the login screen.
+		/// back to the login screen and waits there (recovery mode) instead of logging in again.
 		/// </summary>
 		public void MultiDeviceCheck(string deviceId)
 		{
@@ -161,6 +170,8 @@ namespace NNetworkAccount
 			}
 			Debug.LogError("Account in use on another device");
 			inSession = false;
+			PlayerPrefs.SetString("RecoveryMode", "true");
+			PlayerPrefs.Save();
 			Client.Instance.EndSession((Request req) => {
 				Client.Instance.Logout();
 				NSceneLoader.SceneLoader.Instance.LoadScene("Login");
@@ -439,8 +450,29 @@ namespace NNetworkAccount
 				int made = GameDataManager.Instance().placeableItemsDictionary[slot.itemInSlot].craftingQuantity;
 				Change(commands, Inventory + "Items." + slot.itemInSlot, Math.Max(made, 1));
 				SetSlot(commands, slot.slotName, OpenSlot, DateTime.MinValue);
+				CountCrafted(slot.itemInSlot, Math.Max(made, 1));
 			}
 			Store(commands, callback);
+		}
+
+		/// <summary>
+		/// Collected items count toward the crafting trophies, and the first of each type toward
+		/// CraftEachTrophy (PlayerPrefs "CraftGottenTrophy" lists the types, as "LootGottenTrophy"
+		/// lists the loot's). Only where a TrophyManager keeps the trophies.
+		/// </summary>
+		private static void CountCrafted(PlaceableItems item, int count)
+		{
+			if(FindObjectOfType<TrophyManager>() == null)
+			{
+				return;
+			}
+			TrophyManager.UpdateProgress(TrophyManager.TrophyType.ItemsCrafted, count);
+			string crafted = PlayerPrefs.GetString("CraftGottenTrophy");
+			if(Array.IndexOf(crafted.Split(','), item.ToString()) < 0)
+			{
+				PlayerPrefs.SetString("CraftGottenTrophy", crafted + item + ",");
+				TrophyManager.UpdateProgress(TrophyManager.TrophyType.Other, 1, "CraftEachTrophy");
+			}
 		}
 		#endregion
 
@@ -525,6 +557,10 @@ namespace NNetworkAccount
 			return friends.Exists(f => f.Identity.UserName == username);
 		}
 
+		/// <summary>
+		/// Loads the friends, then the players who have added this one: those not added back are
+		/// friend requests (PlayerPrefs "FriendRequests", which the friends list shows).
+		/// </summary>
 		public void RefreshFriendsList(Action callback)
 		{
 			Client.Instance.Friends.All((List<Friend> list, Request request) => {
@@ -536,11 +572,46 @@ namespace NNetworkAccount
 				{
 					friends = list;
 				}
-				if(callback != null)
-				{
-					callback();
-				}
+				Client.Instance.Friends.Followers((List<Friend> followers, Request followersRequest) => {
+					if(followersRequest.HasError())
+					{
+						Debug.LogError("Friend requests error: " + followersRequest.ErrorMessage);
+					}
+					else
+					{
+						NoteFriendRequests(followers);
+					}
+					if(callback != null)
+					{
+						callback();
+					}
+				});
 			});
+		}
+
+		/// <summary>
+		/// Each player who adds this one is seen once (PlayerPrefs "FriendRequestsSeen", by id): a
+		/// request answered No, or a friend removed, does not come back.
+		/// </summary>
+		private void NoteFriendRequests(List<Friend> followers)
+		{
+			string requests = PlayerPrefs.GetString("FriendRequests");
+			List<string> seen = new List<string>(PlayerPrefs.GetString("FriendRequestsSeen").Split(','));
+			foreach(Friend follower in followers)
+			{
+				if(seen.Contains(follower.Id))
+				{
+					continue;
+				}
+				seen.Add(follower.Id);
+				if(!IsFriendAlready(follower.Identity.UserName))
+				{
+					requests += follower.Identity.UserName + ",";
+				}
+			}
+			PlayerPrefs.SetString("FriendRequests", requests);
+			PlayerPrefs.SetString("FriendRequestsSeen", string.Join(",", seen));
+			PlayerPrefs.Save();
 		}
 
 		public void AddFriend(string username, Action callback)

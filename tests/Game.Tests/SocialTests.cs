@@ -200,9 +200,9 @@ namespace Game.Tests
 		{
 			foreach (string name in new[] { "bob", "carol", "dave" }) HydraServer.AddPlayer(name);
 			OnBuild();
+			// Players who add this one on the server are its friend requests.
 			HydraServer.Befriend("carol", me);
-			// Requests are kept on the device; nothing in the scripts writes them yet.
-			PlayerPrefs.SetString("FriendRequests", "carol,dave,");
+			HydraServer.Befriend("dave", me);
 			OpenMenu();
 			MenuButton("Friends");
 			FriendsListController list = root.GetComponentInChildren<FriendsListController>();
@@ -339,6 +339,17 @@ namespace Game.Tests
 
 			Click(ui.friendsButton.gameObject);
 			Assert.True(EngineHost.RunUntil(() => Board(ui) == "1 " + me + " 5 B,2 bob 3 A"));
+
+			// The achievement-points board and its weekly one rank the points the game writes.
+			NetworkAccount.Instance.ChangeAchievementPoints(40);
+			HydraServer.SetValue("bob", "data.inventory.AchievementPoints", 60);
+			EngineHost.RunFrames(1);
+			Click(ui.transform.Find("AP").gameObject);
+			Assert.True(EngineHost.RunUntil(() => Board(ui) == "1 bob 60 B,2 " + me + " 40 A"));
+			EngineHost.RunFrames(1);
+			NetworkAccount.Instance.ChangeAchievementPoints(90);
+			Click(ui.thisWeekButton.gameObject);
+			Assert.True(EngineHost.RunUntil(() => Board(ui) == "1 " + me + " 90 B,2 bob 60 A"));
 			Assert.Empty(EngineHost.Exceptions);
 		}
 
