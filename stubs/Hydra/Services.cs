@@ -73,14 +73,21 @@ namespace AgoraGames.Hydra.Services
 		}
 	}
 
-	// A board ranks the players that have its value: "elo…" boards read "stats.elo", others "stats.<last word of the slug>" ("overall-wins" → "stats.wins").
+	// A board ranks the players that have its value, as the server's board settings name it; a "-weekly" or "-monthly" board ranks its base board's value.
 	public class LeaderboardsService
 	{
 		public delegate void LeaderboardEntriesListHandler(List<LeaderboardEntry> entries, Request request);
 
+		static readonly Dictionary<string, string> boards = new Dictionary<string, string>
+		{
+			{ "elo", "stats.elo" }, { "overall-wins", "stats.wins" }, { "rank", "data.inventory.PlayerRank" },
+			{ "achievement-points", "data.inventory.AchievementPoints" }, { "ap", "data.inventory.AchievementPoints" }
+		};
+
 		static string Stat(string slug)
 		{
-			return "stats." + (slug.StartsWith("elo") ? "elo" : slug.Substring(slug.LastIndexOf('-') + 1));
+			string board = slug.Replace("-weekly", "").Replace("-monthly", ""), key;
+			return boards.TryGetValue(board, out key) ? key : "stats." + board;
 		}
 
 		static List<LeaderboardEntry> Ranked(string slug)
@@ -154,6 +161,20 @@ namespace AgoraGames.Hydra.Services
 			}, r => handler(friends, r));
 		}
 
+		// The players who have added this one as a friend.
+		public void Followers(FriendsListHandler handler)
+		{
+			List<Friend> followers = new List<Friend>();
+			HydraServer.Answer(() =>
+			{
+				AccountRecord me = Client.Instance.Me();
+				if (me == null) return Request.Fail("Not logged in", ErrorCode.NotLoggedIn);
+				foreach (AccountRecord f in HydraServer.Data.Accounts.Values.Where(a => a.Friends.Contains(me.Id)))
+					followers.Add(new Friend { Id = f.Id, Identity = new Identity(f), IsMutualFriend = me.Friends.Contains(f.Id), Presence = f.Sessions.Count > 0 ? Presence.Online : Presence.Offline });
+				return Request.Ok();
+			}, r => handler(followers, r));
+		}
+
 		// By user name.
 		public void Add(string username, Client.HydraRequestHandler handler)
 		{
@@ -179,7 +200,7 @@ namespace AgoraGames.Hydra.Services
 		}
 	}
 
-	// Channels are JSON files beside the stand-in: "gamedata" is gamedata.json, one message whose Data is its content.
+	// Channels are JSON files beside the stand-in: "gamedata" is gamedata.json, one message whose Data is its content (with the values a test set through HydraServer.SetChannelValue).
 	public class BroadcastNotificationsService
 	{
 		public delegate void BroadcastChannelHandler(BroadcastChannel channel, Request request);
@@ -194,10 +215,24 @@ namespace AgoraGames.Hydra.Services
 				using (JsonDocument doc = JsonDocument.Parse(File.ReadAllText(file)))
 				{
 					channel = new BroadcastChannel { Id = name, Name = name };
-					channel.messages = new List<BroadcastMessage> { new BroadcastMessage { Id = name + "-1", Data = Nested(doc.RootElement) } };
+					Dictionary<object, object> data = (Dictionary<object, object>)Nested(doc.RootElement);
+					Dictionary<string, string> set;
+					if (HydraServer.channelValues.TryGetValue(name, out set))
+						foreach (var v in set) Put(data, v.Key.Split('.'), v.Value);
+					channel.messages = new List<BroadcastMessage> { new BroadcastMessage { Id = name + "-1", Data = data } };
 				}
 				return Request.Ok();
 			}, r => handler(channel, r));
+		}
+
+		static void Put(Dictionary<object, object> data, string[] path, string value)
+		{
+			for (int i = 0; i < path.Length - 1; i++)
+			{
+				if (!(data.ContainsKey(path[i]) && data[path[i]] is Dictionary<object, object>)) data[path[i]] = new Dictionary<object, object>();
+				data = (Dictionary<object, object>)data[path[i]];
+			}
+			data[path[path.Length - 1]] = value;
 		}
 
 		// Objects become Dictionary<object, object>; every other value its text, as the readers parse it.

@@ -371,6 +371,7 @@ namespace Game.Tests
 			Assert.True(FFIAPManager.Instance.storeWindow.activeSelf);
 			Assert.Equal(2, NetworkAccount.Instance.GetNumTowerSaveSlots());
 			Assert.Equal(10, NetworkAccount.Instance.GetCurrenceyBalance());
+			Assert.Equal("10", FFIAPManager.Instance.currencyBalanceLabel.text);
 			Assert.Empty(EngineHost.Exceptions);
 		}
 
