@@ -406,7 +406,16 @@ namespace Host
 			ui.playPopup = Popup(r, "PlayPopup");
 			PlayButton practice = PlayButton(ui.playPopup.transform, "Practice", "Practice", "Play");
 			EngineHost.Set(ui, "practiceButton", practice);
-			EngineHost.Set(ui, "playButton", PlayButton(ui.playPopup.transform, "Battle", "Play", "Play"));
+			PlayButton battle = PlayButton(ui.playPopup.transform, "Battle", "Play", "Play");
+			EngineHost.Set(ui, "playButton", battle);
+			// A friend's invite leaves only the friend button, whose label names the friend.
+			PlayButton friend = PlayButton(ui.playPopup.transform, "PlayFriend", "Play", "PlayFriend");
+			EngineHost.Set(battle, "playFriendsLabel", Add<UILabel>(friend.transform, "Label"));
+			EngineHost.Set(battle, "praticeButton", practice.gameObject);
+			friend.friendPanel = UnityEngine.Object.Instantiate(FriendsPrefab(), r);
+			friend.friendPanel.name = "InviteFriends";
+			friend.friendPanel.GetComponent<FriendsListController>().invitePanel = true;
+			friend.friendPanel.SetActive(false);
 			ui.infoPopupContainer = Popup(r, "Info");
 			EngineHost.Set(ui, "infoText", Add<UILabel>(ui.infoPopupContainer.transform, "Text"));
 			ui.noCraftedPopupContainer = Popup(r, "NoCrafted");
@@ -701,7 +710,7 @@ namespace Host
 
 		/// <summary>The objects of the build screen that lead off the build jobs: the back button
 		/// that opens the menu, the store button, the analytics of the screen's events, the
-		/// background behind the screen and the background shop.</summary>
+		/// background behind the screen and the background shop with the button that opens it.</summary>
 		static void BuildScreenObjects(Transform root)
 		{
 			Button(root, "Back", root.GetComponentInChildren<BuildScreen>(), "BackButton");
@@ -738,6 +747,7 @@ namespace Host
 			shop.previewTexture = Add<UITexture>(shop.previewPanel.transform, "Texture");
 			Button(shop.previewPanel.transform, "Close", shop, "ClosePreview");
 			Button(shop.transform, "Close", shop, "CloseButton");
+			Opens(root, "BackgroundsButton", shop.gameObject);
 		}
 
 		/// <summary>The player's title and avatar in the menu, with the list of won titles.</summary>

@@ -458,14 +458,10 @@ namespace NNetworkAccount
 		/// <summary>
 		/// Collected items count toward the crafting trophies, and the first of each type toward
 		/// CraftEachTrophy (PlayerPrefs "CraftGottenTrophy" lists the types, as "LootGottenTrophy"
-		/// lists the loot's). Only where a TrophyManager keeps the trophies.
+		/// lists the loot's).
 		/// </summary>
 		private static void CountCrafted(PlaceableItems item, int count)
 		{
-			if(FindObjectOfType<TrophyManager>() == null)
-			{
-				return;
-			}
 			TrophyManager.UpdateProgress(TrophyManager.TrophyType.ItemsCrafted, count);
 			string crafted = PlayerPrefs.GetString("CraftGottenTrophy");
 			if(Array.IndexOf(crafted.Split(','), item.ToString()) < 0)

@@ -221,6 +221,7 @@ namespace Game.Tests
 			{
 				using (var ga = new LocalServer("www.google-analytics.com"))
 				{
+					PlayerPrefs.SetInt("TutorialBuildDone", 1);
 					StartToBuild();
 					Assert.True(RunUntilAnswered(() => ga.Hits.Count == 11));
 					Assert.Contains(ga.Hits, h => h.Contains("&ec=Session&ea=SessionStart&sc=start"));
@@ -228,10 +229,12 @@ namespace Game.Tests
 					Assert.Contains(ga.Hits, h => h.Contains("&ea=Day0&ec=Retention&el=Launched"));
 
 					// The build time that the build screen sends as the player leaves it for battle.
-					EventSystem.GlobalFire(this, new BuildEndMessage(42));
+					GridBuilding.PlayerBuilding.FromString(StarterTower, false);
+					UICamera.Click(GameObject.Find("BuildScreenUIRoot/Play"), Vector2.zero);
+					int buildTime = BuildScreen.Instance.EndTime - BuildScreen.Instance.StartTime;
 					Assert.True(RunUntilAnswered(() => ga.Hits.Count == 12));
 					Assert.StartsWith("/collect?v=1&ul=English&t=event&sr=1280x720&an=Tower+Game&tid=UA-1-1&aid=&cid=device-0001&av=1.0"
-						+ "&ea=Build+time&ec=General&el=42&qt=2500&z=", ga.Hits.Last());
+						+ "&ea=Build+time&ec=General&el=" + buildTime + "&qt=2500&z=", ga.Hits.Last());
 					EngineHost.Pause(true);
 					Assert.True(RunUntilAnswered(() => ga.Hits.Count == 13));
 					Assert.Contains("&ec=Session&ea=SessionEnd&sc=end", ga.Hits.Last());

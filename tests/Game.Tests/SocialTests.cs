@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using AgoraGames.Hydra;
 using NBuildScreen;
+using NGridBuilding;
 using NNetworkAccount;
 using NorraRel;
 using NPlayButton;
@@ -96,12 +97,12 @@ namespace Game.Tests
 			return GameObject.Find("BuildScreenUIRoot/Background").GetComponent<UITexture>();
 		}
 
-		/// <summary>The background shop; no script opens it (a button of the scene would).</summary>
+		/// <summary>The background shop, opened by its button.</summary>
 		BackgroundCellObject[] OpenShop()
 		{
-			BackgroundSelector shop = GameObject.Find("BuildScreenUIRoot").transform.Find("Backgrounds").GetComponent<BackgroundSelector>();
-			shop.gameObject.SetActive(true);
-			EngineHost.RunFrames(1);
+			Transform screen = GameObject.Find("BuildScreenUIRoot").transform;
+			Click(screen.Find("BackgroundsButton").gameObject);
+			BackgroundSelector shop = screen.Find("Backgrounds").GetComponent<BackgroundSelector>();
 			return shop.grid.GetComponentsInChildren<BackgroundCellObject>();
 		}
 
@@ -230,28 +231,13 @@ namespace Game.Tests
 			Assert.Empty(EngineHost.Exceptions);
 		}
 
-		PlayButton play;
-		UILabel playLabel;
-
-		void BuildPlayButton()
+		/// <summary>The play popup, as the build screen's play button opens it for a player past the
+		/// tutorials whose tower has a core.</summary>
+		void OpenPlayPopup()
 		{
-			EngineHost.Build(() =>
-			{
-				play = Add<PlayButton>(root, "PlayFriend");
-				play.gameObject.AddComponent<UISprite>();
-				play.gameObject.AddComponent<BoxCollider>();
-				EngineHost.Set(play, "nextScene", "Play");
-				EngineHost.Set(play, "playFriendsLabel", playLabel = Add<UILabel>(play.transform, "Label"));
-				GameObject practice = Child(root, "Practice");
-				practice.AddComponent<UISprite>();
-				practice.AddComponent<BoxCollider>();
-				EngineHost.Set(play, "praticeButton", practice);
-				play.friendPanel = (GameObject)UnityEngine.Object.Instantiate(FriendsPrefab());
-				play.friendPanel.transform.SetParent(root, false);
-				play.friendPanel.SetActive(false);
-				play.friendPanel.GetComponent<FriendsListController>().invitePanel = true;
-			});
-			EngineHost.RunFrames(1);
+			GridBuilding.PlayerBuilding.FromString(StarterTower, false);
+			Click(root.Find("Play").gameObject);
+			Assert.True(root.Find("PlayPopup").gameObject.activeSelf);
 		}
 
 		[Fact]
@@ -259,6 +245,8 @@ namespace Game.Tests
 		{
 			HydraServer.AddPlayer("bob");
 			HydraServer.AddPlayer("carol");
+			PlayerPrefs.SetInt("TutorialPlayStepDone", 1);
+			PlayerPrefs.SetInt("TutorialCraftLoadStepDone", 1);
 			OnBuild();
 			foreach (string name in new[] { "bob", "carol" })
 			{
@@ -266,16 +254,16 @@ namespace Game.Tests
 				HydraServer.Befriend(me, name);
 			}
 			HydraServer.SetOnline("carol", false);
-			BuildPlayButton();
+			OpenPlayPopup();
 
-			play.PlayFriend();
-			FriendsListController list = play.friendPanel.GetComponent<FriendsListController>();
+			Click(root.Find("PlayPopup/PlayFriend").gameObject);
+			FriendsListController list = root.Find("InviteFriends").GetComponent<FriendsListController>();
 			Assert.True(EngineHost.RunUntil(() => Rows(list) == "bob+,carol-"));
-			Row(list, "carol").InvitePressed();
+			Click(Row(list, "carol").gameObject);
 			EngineHost.RunSeconds(1);
 			Assert.Null(NetworkAccount.Instance.customMatch);
 
-			Row(list, "bob").InvitePressed();
+			Click(Row(list, "bob").gameObject);
 			Assert.True(BBPopUpManager.Instance.controller.loadingWindow.activeSelf);
 			Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "BuildLoader"));
 			Assert.Equal("Play", GameDataManager.Instance().NextScene);
@@ -284,17 +272,19 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void AFriendsInviteMarksTheButtonAndPlayStartsThatMatch()
+		public void AFriendsInviteLeavesOnlyTheFriendButtonAndItStartsThatMatch()
 		{
 			HydraServer.AddPlayer("bob");
+			PlayerPrefs.SetInt("TutorialPlayStepDone", 1);
+			PlayerPrefs.SetInt("TutorialCraftLoadStepDone", 1);
 			OnBuild();
 			string id = HydraServer.Invite("bob", "two-player-friend");
 			Assert.True(EngineHost.RunUntil(() => NetworkAccount.Instance.customMatch != null));
-			BuildPlayButton();
-			Assert.EndsWith(" (bob)", playLabel.text);
-			Assert.False(play.GetComponent<BoxCollider>().enabled);
+			OpenPlayPopup();
+			Assert.EndsWith(" (bob)", root.Find("PlayPopup/PlayFriend/Label").GetComponent<UILabel>().text);
+			Assert.False(root.Find("PlayPopup/Battle").GetComponent<BoxCollider>().enabled || root.Find("PlayPopup/Practice").GetComponent<BoxCollider>().enabled);
 
-			play.PlayFriend();
+			Click(root.Find("PlayPopup/PlayFriend").gameObject);
 			Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "BuildLoader"));
 			Assert.Equal("Play", GameDataManager.Instance().NextScene);
 			Assert.Equal(id, NetworkAccount.Instance.customMatch.Id);
