@@ -48,7 +48,9 @@ namespace UnityEngine
 		public static void DontDestroyOnLoad(Object o)
 		{
 			GameObject go = o as GameObject ?? (o as Component)?.gameObject;
-			if (go != null) go.transform.root.gameObject.keepOnLoad = true;
+			// As in Unity, only a root object is kept; a child goes with its root (a projectile pool
+			// kept under a block goes with its tower).
+			if (go != null && go.transform.parent == null) go.keepOnLoad = true;
 		}
 
 		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }

@@ -20,7 +20,8 @@ namespace UnityEngine
 		public bool enabled { get; set; } = true;
 		public bool isTrigger { get; set; }
 	}
-	public class BoxCollider2D : Collider2D { public Vector2 size { get; set; } = Vector2.one; public Vector2 offset { get; set; } }
+	// Its size and offset are serialized, as Unity's are, so a copy of a prefab keeps them.
+	public class BoxCollider2D : Collider2D { [field: SerializeField] public Vector2 size { get; set; } = Vector2.one; [field: SerializeField] public Vector2 offset { get; set; } }
 	public class CircleCollider2D : Collider2D { public float radius { get; set; } = 0.5f; }
 
 	public class Rigidbody : Component
