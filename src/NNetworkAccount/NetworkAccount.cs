@@ -633,7 +633,9 @@ namespace NNetworkAccount
 		}
 
 		/// <summary>
-		/// Makes a friend match with the user on the backend; it is played from customMatch.
+		/// Makes a friend match with the user on the backend; it is played from customMatch, in a
+		/// Photon room of this side's whose name the match keeps in its data ("room") for the
+		/// invited side to join.
 		/// </summary>
 		public void StartMatchWithUser(string username, Action onFail, Action onCreated)
 		{
@@ -653,7 +655,23 @@ namespace NNetworkAccount
 						return;
 					}
 					customMatch = match;
-					onCreated();
+					string room = PunsNetworkManager.Instance().CreateNewRoom();
+					if(room == null)
+					{
+						Debug.LogError("Friend match: not in the Photon lobby");
+						customMatch = null;
+						onFail();
+						return;
+					}
+					match.Update(new Commands().SetValue("data.room", room), (Request update) => {
+						if(update.HasError())
+						{
+							Debug.LogError("Friend match room error: " + update.ErrorMessage);
+							onFail();
+							return;
+						}
+						onCreated();
+					});
 				});
 			});
 		}

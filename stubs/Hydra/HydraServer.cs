@@ -290,6 +290,19 @@ namespace AgoraGames.Hydra
 			if (liveMatches.TryGetValue(matchId, out live)) live.OtherJoined(a);
 		}
 
+		/// <summary>A value of a match as the server keeps it ("data.room"), for the other player.</summary>
+		public static object MatchValue(string matchId, string key)
+		{
+			return Get(Data.Matches[matchId].Data, key);
+		}
+
+		/// <summary>The other player sets a value of a match ("data.room").</summary>
+		public static void SetMatchValue(string matchId, string key, object value)
+		{
+			Apply(Data.Matches[matchId].Data, new Commands().SetValue(key, value));
+			Save();
+		}
+
 		/// <summary>The player sends bytes over the match's realtime session to this client.</summary>
 		public static void SendMessage(string username, string matchId, byte[] data)
 		{

@@ -191,7 +191,8 @@ namespace AgoraGames.Hydra.Models
 
 	public delegate bool MatchPlayerNotificationHandler(MatchPlayerNotificationArgs args);
 
-	// One live object per match id for this client; its values are the server's.
+	// One live object per match id for this client; its values are the server's as last loaded,
+	// joined or updated. Data is the match's data part, which commands address as "data.<key>".
 	public class Match
 	{
 		public enum Access { Public, Private }
@@ -215,7 +216,7 @@ namespace AgoraGames.Hydra.Models
 		public string Id { get { return record.Id; } }
 		public string Name { get { return record.Name; } }
 		public MatchTemplate Template { get { return new MatchTemplate { Slug = record.Template }; } }
-		public Dictionary<string, object> Data { get { return data; } }
+		public Dictionary<string, object> Data { get { return HydraServer.Get(data, "data") as Dictionary<string, object> ?? new Dictionary<string, object>(); } }
 		public List<MatchPlayer> Players { get { return PlayersOf(record.Players); } }
 		public List<MatchPlayer> CurrentPlayers { get { return PlayersOf(record.Players.Where(p => !record.Left.Contains(p))); } }
 		public RealtimeSession RealtimeSession { get; private set; }
@@ -252,6 +253,7 @@ namespace AgoraGames.Hydra.Models
 				if (!record.Players.Contains(me.Id)) record.Players.Add(me.Id);
 				record.Left.Remove(me.Id);
 				record.Invited.Remove(me.Id);
+				data = HydraServer.Copy(record.Data);
 				return Request.Ok();
 			}, handler);
 		}
