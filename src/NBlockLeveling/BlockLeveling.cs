@@ -9,6 +9,7 @@ using NLevelingAction;
 using NBlockCharge;
 using NProjectileShooter;
 using NBlockDamage;
+using NTimeline;
 
 namespace NBlockLeveling
 {
@@ -46,6 +47,12 @@ internal class BlockLeveling : ListeningComponent
     /// Built in Start, with one pool for each prefab, in the same order as projectilePrefabs.
     /// </summary>
     List<GameObjectPool> projectilePools;
+
+    /// <summary>
+    /// The timeline that the level-ups are scheduled on. A block made in Build starts on Build's,
+    /// which goes with that scene, so the match's start schedules them again on the match's.
+    /// </summary>
+    Timeline timeline;
 
     public BlockLeveling()
     {
@@ -98,6 +105,15 @@ internal class BlockLeveling : ListeningComponent
         {
             index = Util.Clamp(level, 0, fireSounds.Count - 1);
             SetFireSound(fireSounds[index]);
+        }
+    }
+
+    void OnStartMatch(object sender, EventMessage message)
+    {
+        if(timeline != Timeline.Instance)
+        {
+            timeline = Timeline.Instance;
+            new LevelingAction(0f, gameObject, levelingTimes);
         }
     }
 
@@ -209,6 +225,8 @@ internal class BlockLeveling : ListeningComponent
         {
             system.Listen(EEventType.LEVELING, OnLeveling);
         }
+
+        EventSystem.GlobalListen(EEventType.START_MATCH, OnStartMatch);
     }
 
     protected override void StopListening()
@@ -219,6 +237,8 @@ internal class BlockLeveling : ListeningComponent
         {
             system.StopListening(EEventType.LEVELING, OnLeveling);
         }
+
+        EventSystem.GlobalStopListening(EEventType.START_MATCH, OnStartMatch);
     }
 
     #endregion
@@ -228,6 +248,7 @@ internal class BlockLeveling : ListeningComponent
         base.Start();
 
         // Level-ups are scheduled from time 0 using levelingTimes.
+        timeline = Timeline.Instance;
         new LevelingAction(0f, gameObject, levelingTimes);
 
         if(projectilePrefabs != null)
