@@ -3,7 +3,42 @@
 // same registrations.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
+using NAimingAngle;
+using NAimingInput;
+using NAimingLaunchSpeed;
+using NBlockCharge;
+using NBlockDamage;
+using NBlockHeal;
+using NBlockHealth;
+using NBlockInput;
+using NBlockLeveling;
+using NBlockNullMagic;
+using NBlockProximityChargeBoost;
+using NBlockShield;
+using NBlockSlowTime;
+using NBuildingReplicator;
+using NCompletionPopup;
+using NDamageState;
+using NGridCameraDragger;
+using NInGameDebugSettings;
+using NMergeableBlock;
+using NNetworkMatch;
+using NNetworkStatusUpdater;
+using NOpponentBuilding;
+using NPlayScreen;
+using NPracticeScreen;
+using NProjectile;
+using NProjectileShooter;
+using NQuickBar;
+using NRemoteBuilding;
+using NSelectApplyInput;
+using NSelfDestructBlock;
+using NSlingshotInput;
+using NSlingshotVisualization;
+using NTimeline;
+using PathologicalGames;
 using NBlockCreator;
 using NBuildingEditorInputHandler;
 using NBuildingLoader;
@@ -61,6 +96,8 @@ namespace Host
 			EngineHost.RegisterScene("Codex", Codex);
 			EngineHost.RegisterPrefab("Prefabs/UI/FriendEntry", FriendEntryPrefab());
 			RegisterCraftingPrefabs();
+			EngineHost.RegisterScene("Practice", Practice);
+			EngineHost.RegisterScene("Play", Play);
 		}
 
 		/// <summary>A child object with a component, under a parent.</summary>
@@ -118,6 +155,7 @@ namespace Host
 			tutorial.brickHighlight3 = Child(tutorial.transform, "BrickHighlight3", false);
 			tutorial.brickHighlight4 = Child(tutorial.transform, "BrickHighlight4", false);
 			tutorial.coreGameHighlight = Child(tutorial.transform, "CoreHighlight", false);
+			EngineHost.Set(tutorial, "oppTower", TutorialTower);
 
 			var user = new GameObject("User");
 			user.AddComponent<Persistent>();
@@ -207,6 +245,7 @@ namespace Host
 			block.AddComponent<NBlockConnection.BlockConnection>();
 			if (type == EBlockType.CORE)
 				EngineHost.Set(block.AddComponent<NBlockDisguise.BlockDisguise>(), "disguises", new List<string> { "Block_Core", "Block_Wood_CoreCover", "block_iron_P", "block_brass_P" });
+			BattleParts(block, type);
 			return block;
 		}
 
@@ -233,6 +272,10 @@ namespace Host
 			var prefabs = new List<BlockCreationPrefabs>();
 			GameObject visualization = EngineHost.NewPrefab("BlockVisualization");
 			visualization.AddComponent<UISprite>();
+			var states = new List<UISprite>();
+			foreach (string state in new[] { "Broken", "Damaged", "Pristine" })
+				states.Add(Add<UISprite>(visualization.transform, state));
+			EngineHost.Set(visualization.AddComponent<DamageState>(), "damageStates", states);
 			foreach (EBlockType type in Enum.GetValues(typeof(EBlockType)))
 			{
 				var entry = new BlockCreationPrefabs();
@@ -272,6 +315,12 @@ namespace Host
 			tower.AddComponent<BuildingMode>();
 			tower.AddComponent<BuildingSaver>();
 			EngineHost.Set(tower.AddComponent<BuildingLoader>(), "starterTower", StarterTower);
+			// The battle: block taps and the camera's drag on the grid wait, switched off, for
+			// BuildingMode; the layout goes to the opponent when the match starts.
+			BattleTower(tower);
+			tower.GetComponent<BlockInput>().enabled = false;
+			tower.AddComponent<GridCameraDragger>().enabled = false;
+			tower.AddComponent<BuildingReplicator>();
 			return tower;
 		}
 
@@ -408,14 +457,17 @@ namespace Host
 			EngineHost.Set(ui, "practiceButton", practice);
 			PlayButton battle = PlayButton(ui.playPopup.transform, "Battle", "Play", "Play");
 			EngineHost.Set(ui, "playButton", battle);
-			// A friend's invite leaves only the friend button, whose label names the friend.
-			PlayButton friend = PlayButton(ui.playPopup.transform, "PlayFriend", "Play", "PlayFriend");
+			// The friend button runs the match button's PlayFriend, so the tower goes with a friend's
+			// match too; a friend's invite leaves only the friend button, whose label names the friend.
+			GameObject friend = Add<UISprite>(ui.playPopup.transform, "PlayFriend").gameObject;
+			friend.AddComponent<BoxCollider>();
+			Clicks(friend, battle, "PlayFriend");
 			EngineHost.Set(battle, "playFriendsLabel", Add<UILabel>(friend.transform, "Label"));
 			EngineHost.Set(battle, "praticeButton", practice.gameObject);
-			friend.friendPanel = UnityEngine.Object.Instantiate(FriendsPrefab(), r);
-			friend.friendPanel.name = "InviteFriends";
-			friend.friendPanel.GetComponent<FriendsListController>().invitePanel = true;
-			friend.friendPanel.SetActive(false);
+			battle.friendPanel = UnityEngine.Object.Instantiate(FriendsPrefab(), r);
+			battle.friendPanel.name = "InviteFriends";
+			battle.friendPanel.GetComponent<FriendsListController>().invitePanel = true;
+			battle.friendPanel.SetActive(false);
 			ui.infoPopupContainer = Popup(r, "Info");
 			EngineHost.Set(ui, "infoText", Add<UILabel>(ui.infoPopupContainer.transform, "Text"));
 			ui.noCraftedPopupContainer = Popup(r, "NoCrafted");
@@ -960,6 +1012,269 @@ namespace Host
 			EngineHost.Set(screen, "categoryParent", Add<UIWidget>(root.transform, "Categories").gameObject);
 			EngineHost.Set(screen, "body", body);
 			Button(root.transform, "Back", screen, "BackButton");
+		}
+
+		// ---- the battle: the blocks' and towers' battle parts, the Practice and Play scenes ----
+
+		/// <summary>A tower string of the cells given (x, y, block type id) and disguise 0, in
+		/// GridBuilding.ToString's order (column by column).</summary>
+		public static string Layout(params int[] cells)
+		{
+			string[] grid = new string[TowerWidth * TowerHeight + 1];
+			for (int i = 0; i < grid.Length; i++) grid[i] = i == grid.Length - 1 ? "0" : "-1";
+			for (int i = 0; i < cells.Length; i += 3) grid[cells[i] * TowerHeight + cells[i + 1]] = cells[i + 2].ToString();
+			return string.Join(",", grid);
+		}
+
+		/// <summary>The practice opponent of the play tutorial: its core (8,0) at the back, wood (10,0)
+		/// and (11,0), a catapult (11,1) in front.</summary>
+		public static readonly string TutorialTower = Layout(8, 0, 2, 10, 0, 0, 11, 0, 0, 11, 1, 1);
+
+		public const float Gravity = 300;
+
+		static ParticleSystem Effect(string name) { return EngineHost.NewPrefab(name).AddComponent<ParticleSystem>(); }
+
+		/// <summary>A block's battle parts: its health, its collider, and what its type adds. The
+		/// server's stats (health, damage, charge, aim) replace these values as BlockCreator makes
+		/// the block.</summary>
+		static void BattleParts(GameObject block, EBlockType type)
+		{
+			EBlockCategory category = CategoryOf(type);
+			UIWidget widget = block.GetComponent<UIWidget>();
+			widget.width = Cell;
+			widget.height = Cell;
+			BlockHealth health = block.AddComponent<BlockHealth>();
+			health.health = type == EBlockType.CORE ? 100 : category == EBlockCategory.WEAPON ? 40 : 50;
+			EngineHost.Set(health, "damageStates", new GameObject[0]);
+			block.AddComponent<BoxCollider2D>().size = new Vector2(Cell, Cell);
+			if (category == EBlockCategory.WEAPON)
+				Weapon(block, type);
+			else if (category == EBlockCategory.SUPPORT)
+				Support(block, type);
+			else if (type == EBlockType.CORE)
+			{
+				block.AddComponent<SelfDestructBlock>();
+				block.AddComponent<BlockCharge>();
+				EngineHost.Set(block.AddComponent<BlockProximityChargeBoost>(), "chargeBoost", 1f);
+			}
+			else if (type == EBlockType.WOOD)
+			{
+				MergeableBlock merge = block.AddComponent<MergeableBlock>();
+				EngineHost.Set(merge, "spriteNames", new[] { "Merged0", "Merged1", "Merged2", "Merged3", "Pair0", "Pair1" });
+				EngineHost.Set(merge, "defaultImage", "Wood");
+			}
+		}
+
+		/// <summary>A weapon: its shooter and projectile, its aim, damage and charge, the slingshot
+		/// that a press on it shows; the catapult also levels up on the clock and has an aiming handle.</summary>
+		static void Weapon(GameObject block, EBlockType type)
+		{
+			GameObject projectile = EngineHost.NewPrefab(type + "Projectile");
+			EngineHost.Set(projectile.AddComponent<Projectile>(), "hitEffect", new List<ParticleSystem>());
+			ProjectileShooter shooter = block.AddComponent<ProjectileShooter>();
+			EngineHost.Set(shooter, "projectilePrefab", projectile);
+			EngineHost.Set(shooter, "acceleration", new Vector3(0, -Gravity, 0));
+			EngineHost.Set(shooter, "aoe", EAoe.ONE_BY_ONE);
+			EngineHost.Set(shooter, "fireClearance", 40f);
+			AimingAngle angle = block.AddComponent<AimingAngle>();
+			EngineHost.Set(angle, "minAngle", -45f);
+			EngineHost.Set(angle, "maxAngle", 90f);
+			AimingLaunchSpeed speed = block.AddComponent<AimingLaunchSpeed>();
+			EngineHost.Set(speed, "minLaunchSpeed", 500f);
+			EngineHost.Set(speed, "maxLaunchSpeed", 3000f);
+			BlockDamage damage = block.AddComponent<BlockDamage>();
+			damage.PhysicalDamage = 60;
+			EngineHost.Set(damage, "damageSpread", new float[0]);
+			block.AddComponent<BlockCharge>();
+
+			GameObject sling = EngineHost.NewPrefab("Slingshot");
+			sling.SetActive(false);
+			sling.AddComponent<UISprite>();
+			GameObject line = Child(sling.transform, "Line");
+			SlingshotInput input = sling.AddComponent<SlingshotInput>();
+			EngineHost.Set(input, "launchSpeedLine", Add<UISprite>(line.transform, "SpeedLine"));
+			EngineHost.Set(input, "maxSlingshotExtension", 200f);
+			EngineHost.Set(block.AddComponent<SlingshotVisualization>(), "slingshotPrefab", sling);
+			if (type != EBlockType.CATAPULT)
+				return;
+			BlockLeveling leveling = block.AddComponent<BlockLeveling>();
+			EngineHost.Set(leveling, "levelingTimes", new List<float> { 10 });
+			EngineHost.Set(leveling, "rechargeTimes", new List<float> { 4 });
+			EngineHost.Set(leveling, "aoeSizes", new List<EAoe> { EAoe.ONE_BY_ONE });
+			EngineHost.Set(leveling, "physicalDamages", new List<int> { 60, 100 });
+			UISprite handle = Add<UISprite>(block.transform, "AimHandle");
+			EngineHost.Set(handle.gameObject.AddComponent<AimingInput>(), "launchSpeedLine", handle);
+		}
+
+		/// <summary>A support block: selected, then applied to a block of either tower, its effect
+		/// lasting 5 s; it recharges. The mystic shield shields and, where the server says so, heals.</summary>
+		static void Support(GameObject block, EBlockType type)
+		{
+			EngineHost.Set(block.AddComponent<SelectApplyInput>(), "selectedIconPrefab", EngineHost.NewPrefab("SelectedIcon"));
+			block.AddComponent<BlockCharge>();
+			if (type == EBlockType.MYSTIC_SHIELD)
+			{
+				block.AddComponent<BlockShield>().duration = 5;
+				block.AddComponent<BlockHeal>().duration = 5;
+			}
+			else if (type == EBlockType.NULL_MAGIC)
+				EngineHost.Set(block.AddComponent<BlockNullMagic>(), "duration", 5f);
+			else
+				block.AddComponent<BlockSlowTime>().duration = 5;
+		}
+
+		/// <summary>What every tower of a battle has: its size as a widget (the sprite that the
+		/// visualization sizes), the effect of a destroyed block, block taps, its opponent.</summary>
+		static void BattleTower(GameObject tower)
+		{
+			tower.AddComponent<UISprite>();
+			EngineHost.Set(tower.GetComponent<GridBuildingVisualization>(), "blockDestroyEffectPrefab", Effect("BlockDestroyed"));
+			tower.AddComponent<BlockInput>();
+			tower.AddComponent<OpponentBuilding>();
+		}
+
+		/// <summary>The opponent's tower in a battle scene, tapped as the player's is.</summary>
+		static GameObject OpponentTower(string name, Transform parent)
+		{
+			GameObject tower = Tower(name, parent);
+			// Facing the player's tower, at its scale.
+			tower.transform.localRotation = Quaternion.Euler(0, 180, 0);
+			tower.transform.localScale = new Vector3(1.625f, 1.625f, 1);
+			tower.AddComponent<BoxCollider>();
+			EngineHost.Set(tower.AddComponent<GridInput>(), "holdTime", 0.5f);
+			BattleTower(tower);
+			return tower;
+		}
+
+		/// <summary>What both battle scenes hold under their root: the camera with its drag screen and
+		/// bounds, the effects pool, the clock, the quick bar with a button for each weapon and
+		/// support block.</summary>
+		static Transform BattleRoot(string name, out Camera camera, out CameraDragHandler drag)
+		{
+			// Scaled as NGUI's UI Root, a screen's height two units: what the projectiles' collider
+			// probes measure in.
+			Transform r = new GameObject(name).transform;
+			r.localScale = Vector3.one * (2f / Screen.height);
+			camera = Add<Camera>(r, "Camera");
+			camera.orthographicSize = Screen.height / 2f;
+			camera.gameObject.AddComponent<UICamera>();
+			UIWidget bounds = Add<UIWidget>(r, "CameraBounds");
+			bounds.width = 3000;
+			bounds.height = 1000;
+			drag = Add<UISprite>(r, "CameraDragScreen").gameObject.AddComponent<CameraDragHandler>();
+			EngineHost.Set(drag, "cameraBounds", bounds);
+
+			SpawnPool pool = Add<SpawnPool>(r, "FXPool");
+			foreach (string effect in new[] { "CatapultHitNew", "Dudesflying", "BrickBlockBreak", "WoodBlockBreak", "CoreDestruction", "FireHit", "Disentegrate" })
+				pool.prefabs.Add(Effect(effect).transform);
+			DudeFlyingScript dudes = pool.prefabs[1].gameObject.AddComponent<DudeFlyingScript>();
+			dudes.thisPart = dudes.GetComponent<ParticleSystem>();
+			Add<UILabel>(r, "Time").gameObject.AddComponent<TimeLabel>();
+
+			QuickBar bar = Add<UIWidget>(r, "QuickBar").gameObject.AddComponent<QuickBar>();
+			EngineHost.Set(bar, "transitionTime", 0.3f);
+			GameObject open = Add<UIWidget>(r, "QuickBarOpen").gameObject;
+			Clicks(open, bar, "Toggle");
+			EngineHost.Set(bar, "openButton", open);
+			Button(bar.transform, "Close", bar, "Toggle");
+			foreach (EBlockType type in BlockLists[0].Concat(BlockLists[1]))
+			{
+				QuickBarButton button = Add<QuickBarButton>(bar.transform, type.ToString());
+				EngineHost.Set(button, "blockType", type);
+				Objects(button, "selection", "activeIcon", "deactiveIcon", "destroyedIcon", "countBackground");
+				Labels(button, "countLabel");
+			}
+			return r;
+		}
+
+		/// <summary>Practice: the player's tower (carried from Build) against the practice tower,
+		/// which copies it or, in the play tutorial, is the tutorial's tower that the AI fires; the
+		/// back button; the debug panel that tunes both towers.</summary>
+		public static void Practice()
+		{
+			Camera camera;
+			CameraDragHandler drag;
+			Transform r = BattleRoot("PracticeUIRoot", out camera, out drag);
+			PracticeScreen screen = Add<PracticeScreen>(r, "PracticeScreen");
+			GameObject opponent = OpponentTower("PracticeTower", screen.transform);
+			opponent.AddComponent<TutorialAITower>().fakeArcher = Child(opponent.transform, "FakeArcher", false);
+			EngineHost.Set(screen, "practiceTower", opponent);
+			EngineHost.Set(screen, "targetCamera", camera.transform);
+			EngineHost.Set(screen, "cameraDragHandler", drag);
+			screen.backButton = Button(r, "Back", screen, "Back");
+
+			InGameDebugSettings debug = Add<InGameDebugSettings>(r, "DebugSettings");
+			foreach (string field in new[] { "archerRecharge", "catapultRecharge", "shieldRecharge", "coreRecharge", "catapultMinAngle", "catapultMaxAngle" })
+				EngineHost.Set(debug, field, Add<UIInput>(debug.transform, field));
+			Button(debug.transform, "Apply", debug, "UpdateRecharges");
+		}
+
+		/// <summary>Play: the match (matchmaking or the friend's match, the intro, the pings and the
+		/// network status), the player's tower against the opponent's, rebuilt from what the
+		/// opponent sends; quitting with its confirmation; the end of the match with its loot, XP
+		/// and sharing.</summary>
+		public static void Play()
+		{
+			Camera camera;
+			CameraDragHandler drag;
+			Transform r = BattleRoot("PlayUIRoot", out camera, out drag);
+			PlayScreen screen = Add<PlayScreen>(r, "PlayScreen");
+			GameObject remote = OpponentTower("RemoteTower", screen.transform);
+			remote.AddComponent<RemoteBuilding>();
+			EngineHost.Set(screen, "remoteTower", remote);
+			EngineHost.Set(screen, "playCamera", camera.transform);
+			EngineHost.Set(screen, "cameraDragHandler", drag);
+			Button(r, "Quit", screen, "QuitPressed");
+			QuitConfirmPopup quit = Add<QuitConfirmPopup>(r, "QuitConfirm");
+			quit.desc = Add<UILabel>(quit.transform, "Text");
+			Button(quit.transform, "Yes", quit, "YesPressed");
+			Button(quit.transform, "No", quit, "NoPressed");
+			quit.gameObject.SetActive(false);
+			screen.quitScreen = quit.gameObject;
+
+			IntroManager intro = Add<IntroManager>(r, "Intro");
+			Labels(intro, "playerOneLabel", "playerOneRankLabel", "playerOneTitleLabel", "playerTwoLabel", "playerTwoRankLabel", "playerTwoTitleLabel", "countdownLabel");
+			Sprites(intro, "playerOneBanner", "playerTwoBanner");
+			intro.gameObject.SetActive(false);
+
+			NetworkMatch match = Add<NetworkMatch>(r, "NetworkMatch");
+			Labels(match, "networkTypeLabel", "networkStatusDetailed", "desyncText");
+			match.matchMakingPopup = Child(r, "Matchmaking");
+			EngineHost.Set(match, "networkStatus", Add<UILabel>(match.matchMakingPopup.transform, "Status"));
+			Add<UILabel>(match.matchMakingPopup.transform, "NetworkStatus").gameObject.AddComponent<NetworkStatusUpdater>();
+			EngineHost.Set(match, "reflectedEvents", new List<EEventType> { EEventType.PING, EEventType.PING_REPLY, EEventType.HEARTBEAT,
+				EEventType.REQUEST_RESEND, EEventType.BUILDING, EEventType.AIMING_ANGLE_CHANGED, EEventType.LAUNCH_SPEED_CHANGED,
+				EEventType.FIRE_PROJECTILES, EEventType.TARGET_FIRE, EEventType.HEALTH_RECORD, EEventType.CORE_DESTROYED, EEventType.LEAVE_MATCH });
+			EngineHost.Set(match, "heartbeatFrequency", 1f);
+			match.introManager = intro;
+			foreach (bool opponent in new[] { false, true })
+			{
+				PingManager ping = Add<PingManager>(r, opponent ? "OpponentPing" : "Ping");
+				ping.isOpponentPing = opponent;
+				ping.bar = Add<UISprite>(ping.transform, "Bar");
+				ping.pingLabel = Add<UILabel>(ping.transform, "Label");
+			}
+
+			CompletionPopup completion = Add<CompletionPopup>(r, "CompletionPopup");
+			foreach (string part in new[] { "completionBackground", "completionScreen", "victoryBanner", "defeatBanner", "victoryPopup", "defeatPopup" })
+				EngineHost.Set(completion, part, Child(completion.transform, part, false));
+			Transform end = completion.transform.Find("completionScreen");
+			foreach (string label in new[] { "opponentNameLabel", "ratingPointLabel", "ratingPointValue" })
+				EngineHost.Set(completion, label, Add<UILabel>(end, label));
+			var loot = new UILabel[Enum.GetValues(typeof(CraftingResources)).Length - 1];
+			for (int i = 0; i < loot.Length; i++) loot[i] = Add<UILabel>(end, "Loot" + i);
+			EngineHost.Set(completion, "resourcesCollected", loot);
+			EngineHost.Set(completion, "opponentTower", remote);
+			EngineHost.Set(completion, "startDelay", 1f);
+			Button(end, "Finish", completion, "Finish");
+			LevelBarManager level = Add<LevelBarManager>(end, "Level");
+			level.bar = Child(level.transform, "Bar");
+			level.xpLabel = Add<UILabel>(level.transform, "XP");
+			level.levelLabel = Add<UILabel>(level.transform, "Level");
+			SocialManager social = Add<SocialManager>(end, "Share");
+			Button(social.transform, "Facebook", social, "FacebookPressed");
+			Button(social.transform, "Twitter", social, "TwitterPressed");
+			completion.evButton = Button(social.transform, "Everyplay", social, "EveryplayPressed");
 		}
 	}
 }

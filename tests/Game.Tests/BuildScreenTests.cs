@@ -72,15 +72,6 @@ namespace Game.Tests
 			EngineHost.RunFrames(1);
 		}
 
-		/// <summary>A tower string of the cells given (x, y, block type id) and disguise 0.</summary>
-		static string Tower(params int[] cells)
-		{
-			string[] grid = new string[Host.Scenes.TowerWidth * Host.Scenes.TowerHeight + 1];
-			for (int i = 0; i < grid.Length; i++) grid[i] = i == grid.Length - 1 ? "0" : "-1";
-			for (int i = 0; i < cells.Length; i += 3) grid[cells[i] * Host.Scenes.TowerHeight + cells[i + 1]] = cells[i + 2].ToString();
-			return string.Join(",", grid);
-		}
-
 		static string Label(string path) { return Find(path).GetComponent<UILabel>().text; }
 
 		[Fact]
@@ -603,78 +594,58 @@ namespace Game.Tests
 			Assert.Empty(EngineHost.Exceptions);
 		}
 
+		/// <summary>Practice with a tower of the core (1,0) under wood (1,1) and wood (6,0), its core
+		/// disguised as wood (disguise 1).</summary>
+		static void ToPractice()
+		{
+			PlayerPrefs.SetInt("TutorialPlayStepDone", 1);
+			string tower = Tower(1, 0, 2, 1, 1, 0, 6, 0, 0);
+			ToBattle(tower.Substring(0, tower.Length - 1) + "1");
+			Assert.True(EngineHost.RunUntil(() => GridBuilding.EnemyBuilding.Blocks != null && GridBuilding.EnemyBuilding.Blocks.Count > 0));
+			EngineHost.RunFrames(2);
+		}
+
 		[Fact]
 		public void InBattleAGridDragPansTheCameraExceptWhileAiming()
 		{
-			Transform camera = null;
-			GameObject tower = null;
-			EngineHost.Build(() =>
+			ToPractice();
+			GameObject tower = GridBuilding.PlayerBuilding.gameObject;
+			GridBlock archer = GridBuilding.PlayerBuilding.GetBlock(12, 0);
+			Transform camera = UICamera.mainCamera.transform;
+			float x = camera.localPosition.x;
+			// A drag from the tower's empty middle (6,9), then from its charged archer, which aims.
+			Action<int, int> dragFrom = (cellX, cellY) =>
 			{
-				new GameObject("GameDataManager").AddComponent<GameDataManager>();
-				var root = new GameObject("Battle");
-				camera = Host.Scenes.Add<Camera>(root.transform, "Camera").transform;
-				camera.gameObject.AddComponent<UICamera>();
-				camera.GetComponent<Camera>().orthographicSize = Screen.height / 2f;
-				UIWidget area = Host.Scenes.Add<UIWidget>(root.transform, "CameraBounds");
-				area.width = 1000;
-				area.height = 1000;
-				CameraDragHandler handler = Host.Scenes.Add<CameraDragHandler>(root.transform, "DragScreen");
-				EngineHost.Set(handler, "cameraBounds", area);
-				GameObject prefab = Host.Scenes.TowerPrefab();
-				EngineHost.Set(prefab.AddComponent<GridCameraDragger>(), "cameraDrag", handler);
-				tower = (GameObject)Object.Instantiate(prefab);
-				tower.transform.SetParent(root.transform, false);
-			});
-			EngineHost.RunFrames(1);
-			Action dragBy = () =>
-			{
-				UICamera.Press(tower, true, Cell(6, 9));
-				UICamera.Drag(Cell(6, 9) + new Vector2(100, 0));
-				UICamera.Press(tower, false, Cell(6, 9) + new Vector2(100, 0));
+				Vector3 p = UICamera.mainCamera.WorldToScreenPoint(tower.transform.TransformPoint(new Vector3((cellX - 6.5f) * 64, (cellY - 8.5f) * 64, 0)));
+				Vector2 at = new Vector2(p.x, p.y);
+				UICamera.Press(tower, true, at);
+				UICamera.Drag(at - new Vector2(100, 0));
+				UICamera.Press(tower, false, at - new Vector2(100, 0));
 			};
-			dragBy();
-			Assert.Equal(-100, camera.localPosition.x, 1);
-			tower.GetComponent<EventSystem>().Fire(tower, EEventType.AIMING_START);
-			dragBy();
-			Assert.Equal(-100, camera.localPosition.x, 1);
-			tower.GetComponent<EventSystem>().Fire(tower, EEventType.AIMING_STOP);
-			dragBy();
-			Assert.Equal(-200, camera.localPosition.x, 1);
+			dragFrom(6, 9);
+			Assert.Equal(x + 100, camera.localPosition.x, 1);
+			Assert.True(EngineHost.RunUntil(() => archer.GetComponent<NBlockCharge.BlockCharge>().Cooldown == 0));
+			dragFrom(12, 0);
+			Assert.Equal(x + 100, camera.localPosition.x, 1);
+			dragFrom(6, 9);
+			Assert.Equal(x + 200, camera.localPosition.x, 1);
 			Assert.Empty(EngineHost.Exceptions);
 		}
 
 		[Fact]
 		public void OnlyTheEnemySeesTheDisguiseAndTheFirstHitRevealsTheCore()
 		{
-			GameObject own = null, enemy = null;
-			EngineHost.Build(() =>
-			{
-				new GameObject("GameDataManager").AddComponent<GameDataManager>();
-				GameObject prefab = Host.Scenes.TowerPrefab();
-				Transform root = new GameObject("Battle").transform;
-				own = Object.Instantiate(prefab, root);
-				enemy = Object.Instantiate(prefab, root);
-			});
-			EngineHost.RunFrames(1);
-			GridBuilding.EnemyBuilding = enemy.GetComponent<GridBuilding>();
+			ToPractice();
 			var sprites = new List<UISprite>();
-			foreach (GameObject tower in new[] { own, enemy })
-			{
-				GridBlock core = tower.GetComponent<BlockCreator>().CreateBlock(1, 0, (int)EBlockType.CORE, false);
-				UISprite sprite = core.GetComponent<SharedVisualization>().Visualization.GetComponent<UISprite>();
-				sprite.spriteName = "Block_Core";
-				core.GetComponent<BlockDisguise>().DisguiseIndex = 1;
-				sprites.Add(sprite);
-			}
-			Assert.Equal("Block_Core", sprites[0].spriteName);
+			foreach (GridBuilding tower in new[] { GridBuilding.PlayerBuilding, GridBuilding.EnemyBuilding })
+				sprites.Add(tower.GetBlock(1, 0).GetComponent<SharedVisualization>().Visualization.GetComponent<UISprite>());
+			Assert.NotEqual("Block_Wood_CoreCover", sprites[0].spriteName);
 			Assert.Equal("Block_Wood_CoreCover", sprites[1].spriteName);
 
-			EngineHost.RunFrames(1);
-			GameObject enemyCore = enemy.GetComponent<GridBuilding>().GetBlock(1, 0).gameObject;
+			GameObject enemyCore = GridBuilding.EnemyBuilding.GetBlock(1, 0).gameObject;
 			enemyCore.GetComponent<EventSystem>().Fire(enemyCore, EEventType.DAMAGE_BLOCK);
 			Assert.False(sprites[1].enabled);
 			Assert.True(sprites[0].enabled);
-			GridBuilding.EnemyBuilding = null;
 			Assert.Empty(EngineHost.Exceptions);
 		}
 	}

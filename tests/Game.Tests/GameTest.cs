@@ -1,6 +1,9 @@
 using System;
 using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
 using AgoraGames.Hydra;
+using NEventSystem;
+using NGridBuilding;
 using UnityEngine;
 using Xunit;
 
@@ -54,6 +57,35 @@ namespace Game.Tests
 				return Application.loadedLevelName == "Build";
 			}, 20));
 			EngineHost.RunSeconds(settle);
+		}
+
+		/// <summary>A tower string of the cells given (x, y, block type id) and disguise 0.</summary>
+		protected static string Tower(params int[] cells) { return Host.Scenes.Layout(cells); }
+
+		/// <summary>The start path of a player past the build and craft tutorials to the build screen,
+		/// the tower set there, then Play and the play popup's button (the first play, in the play
+		/// tutorial, goes straight to practice), up to the battle scene.</summary>
+		protected static void ToBattle(string tower, string button = "Practice", string user = null)
+		{
+			PlayerPrefs.SetInt("TutorialBuildDone", 1);
+			PlayerPrefs.SetInt("TutorialCraftLoadStepDone", 1);
+			PlayerPrefs.SetInt("ReloadPractice", 2);
+			StartToBuild(user);
+			GridBuilding.PlayerBuilding.FromString(tower, false);
+			Click("BuildScreenUIRoot/Play");
+			if (GameObject.Find("BuildScreenUIRoot/PlayPopup") != null) Click("BuildScreenUIRoot/PlayPopup/" + button);
+			string scene = button == "Practice" ? "Practice" : "Play";
+			Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == scene, 10));
+		}
+
+		/// <summary>Another player's message as that player's NetworkMatch relays it.</summary>
+		protected static byte[] Relayed(string user, EventMessage message, int order)
+		{
+			message.Username = user;
+			message.NetworkOrder = order;
+			var stream = new MemoryStream();
+			new BinaryFormatter().Serialize(stream, message);
+			return stream.ToArray();
 		}
 
 		/// <summary>A tap on the object at a path.</summary>

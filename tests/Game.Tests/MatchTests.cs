@@ -4,90 +4,41 @@ using System.Linq;
 using System.Runtime.Serialization.Formatters.Binary;
 using AgoraGames.Hydra;
 using ExitGames.Client.Photon;
+using NBlockCharge;
 using NEventSystem;
+using NGridBlocks;
 using NGridBuilding;
 using NNetworkAccount;
 using NNetworkMatch;
-using NPlayScreen;
-using NSceneLoader;
+using NTimeline;
 using NUtilities;
 using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>Online matches: alice plays here; bob, the second player, is played by the test
-	/// through the Photon and Hydra stand-ins.</summary>
+	/// <summary>Online matches from the build screen's play popup: alice plays here; bob, the second
+	/// player, is played by the test through the Photon and Hydra stand-ins.</summary>
 	public class MatchTests : GameTest
 	{
 		NetworkMatch match;
-		IntroManager intro;
 		PhotonPlayer bob;
 		int bobsOrder;
 
-		static UILabel Label(string name) { return new GameObject(name).AddComponent<UILabel>(); }
+		byte[] FromBob(EventMessage message) { return Relayed("bob", message, bobsOrder++); }
 
-		/// <summary>Alice logs in, gets the game data and connects to Photon; bob waits in an Elo room;
-		/// the Play screen's NetworkMatch starts matchmaking.</summary>
-		void StartMatchmaking()
+		/// <summary>Bob waits in an Elo room; alice builds her tower (the core (9,0), the catapult
+		/// (11,1) on wood, wood around) and presses the play popup's battle button; the Play screen's
+		/// NetworkMatch finds bob's room and sends him the Hydra match; he joins it and pings.</summary>
+		void PlayMatch()
 		{
-			HydraServer.AddPlayer("alice");
 			HydraServer.AddPlayer("bob");
-			EventSystem.Reset();
-			GameObject user = new GameObject("User");
-			NetworkAccount account = user.AddComponent<NetworkAccount>();
-			GameObject managers = new GameObject("GameManagers");
-			managers.AddComponent<Persistent>();
-			managers.AddComponent<SceneLoader>();
-			managers.AddComponent<GameDataManager>();
-			managers.AddComponent<PunsNetworkManager>();
-			managers.AddComponent<PhotonView>();
-			managers.AddComponent<LevelManager>();
-			bool loggedIn = false, loaded = false;
-			account.Login("alice", "password", ok => loggedIn = ok);
-			Assert.True(EngineHost.RunUntil(() => loggedIn));
-			GameDataManager.Instance().GetRemoteGamePlayData(() => loaded = true);
-			PunsNetworkManager.Instance().ConnectToPhoton();
-			Assert.True(EngineHost.RunUntil(() => loaded && PunsNetworkManager.Instance().isInLobby));
-
 			Room room = PhotonServer.HostRoom("bob", new RoomOptions { maxPlayers = 2, customRoomProperties = new Hashtable { { "C0", 1000 }, { "C1", 1 } },
 				customRoomPropertiesForLobby = new[] { "C0", "C1" } }, new TypedLobby("elolobby", LobbyType.SqlLobby));
 			bob = room.Players[0];
-
-			EngineHost.Build(() =>
-			{
-				GridBuilding.PlayerBuilding = new GameObject("PlayerTower").AddComponent<GridBuilding>();
-				intro = new GameObject("Intro").AddComponent<IntroManager>();
-				foreach (string field in new[] { "playerOneLabel", "playerOneRankLabel", "playerOneTitleLabel", "playerTwoLabel", "playerTwoRankLabel", "playerTwoTitleLabel", "countdownLabel" })
-					EngineHost.Set(intro, field, Label(field));
-				EngineHost.Set(intro, "playerOneBanner", new GameObject("banner1").AddComponent<UISprite>());
-				EngineHost.Set(intro, "playerTwoBanner", new GameObject("banner2").AddComponent<UISprite>());
-				intro.gameObject.SetActive(false);
-
-				match = new GameObject("NetworkMatch").AddComponent<NetworkMatch>();
-				foreach (string field in new[] { "networkTypeLabel", "networkStatus", "desyncText" })
-					EngineHost.Set(match, field, Label(field));
-				EngineHost.Set(match, "reflectedEvents", new List<EEventType> { EEventType.PING, EEventType.PING_REPLY, EEventType.HEARTBEAT,
-					EEventType.REQUEST_RESEND, EEventType.FIRE_PROJECTILES, EEventType.LEAVE_MATCH });
-				EngineHost.Set(match, "heartbeatFrequency", 1f);
-				EngineHost.Set(match, "introManager", intro);
-			});
-		}
-
-		/// <summary>Bob's side of a relayed message, as his NetworkMatch sends it.</summary>
-		byte[] FromBob(EventMessage message)
-		{
-			message.Username = "bob";
-			message.NetworkOrder = bobsOrder++;
-			var stream = new MemoryStream();
-			new BinaryFormatter().Serialize(stream, message);
-			return stream.ToArray();
-		}
-
-		/// <summary>Alice finds bob's room, sends him the Hydra match; he joins it and pings.</summary>
-		void PlayMatch()
-		{
-			StartMatchmaking();
+			PlayerPrefs.SetInt("TutorialPlayStepDone", 1);
+			ToBattle(Tower(8, 0, 0, 8, 1, 0, 9, 0, 2, 11, 0, 0, 11, 1, 1, 11, 2, 0), "Battle", "alice");
+			match = NetworkMatch.GetNetworkMatch();
 			PhotonServer.Message sent = null;
 			Assert.True(EngineHost.RunUntil(() => (sent = PhotonServer.Sent.FirstOrDefault(m => m.Rpc == "HydraMatchToJoin")) != null));
 			HydraServer.JoinMatch("bob", (string)((object[])sent.Content)[0]);
@@ -101,14 +52,20 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void J31_MatchmakingEndsInAMatchOnceASecondPlayerJoins()
+		public void J31_MatchmakingEndsInAMatchWithThePlayersTowerOnceASecondPlayerJoins()
 		{
 			PlayMatch();
+			IntroManager intro = match.introManager;
 
 			Assert.True(EngineHost.RunUntil(() => match.matchStarted, 20));
 			Assert.Equal("alice", intro.playerOneLabel.text);
 			Assert.Equal("bob", intro.playerTwoLabel.text);
 			Assert.Contains(SentToBob(), m => m.EventType == (int)EEventType.PING_REPLY);
+			// Bob gets alice's tower as she built it (with the archer of the battle's extra column).
+			IntVector2[,] tower = SentToBob().OfType<BuildingMessage>().Single().GetGrid();
+			Assert.Equal((int)EBlockType.CORE, tower[9, 0].X);
+			Assert.Equal((int)EBlockType.CATAPULT, tower[11, 1].X);
+			Assert.Equal((int)EBlockType.ARCHER, tower[12, 0].X);
 			Assert.Empty(EngineHost.Exceptions);
 		}
 
@@ -138,16 +95,9 @@ namespace Game.Tests
 		{
 			PlayMatch();
 			Assert.True(EngineHost.RunUntil(() => match.matchStarted, 20));
-			PingManager opponentPing = null;
-			EngineHost.Build(() =>
-			{
-				opponentPing = new GameObject("OpponentPing").AddComponent<PingManager>();
-				opponentPing.isOpponentPing = true;
-				opponentPing.bar = new GameObject("bar").AddComponent<UISprite>();
-				opponentPing.pingLabel = Label("pingLabel");
-			});
-			PhotonServer.RaiseEvent(bob, 0, FromBob(new HeartbeatMessage(NTimeline.Timeline.Instance.CurrentTime, 100)));
-			EngineHost.RunSeconds(3);
+			PingManager opponentPing = GameObject.Find("PlayUIRoot/OpponentPing").GetComponent<PingManager>();
+			PhotonServer.RaiseEvent(bob, 0, FromBob(new HeartbeatMessage(Timeline.Instance.CurrentTime, 100)));
+			EngineHost.RunSeconds(5);
 			Assert.Equal("100 ms", opponentPing.pingLabel.text);
 			Assert.False(match.desyncText.gameObject.activeSelf);
 
@@ -156,25 +106,73 @@ namespace Game.Tests
 			Assert.True(match.desyncText.gameObject.activeSelf);
 			Assert.Equal("2000 ms", opponentPing.pingLabel.text);
 		}
+
 		[Fact]
 		public void J39_LeavingAMatchTellsTheOtherSideAndReturnsToBuild()
 		{
 			PlayMatch();
 			Assert.True(EngineHost.RunUntil(() => match.matchStarted, 20));
-			QuitConfirmPopup quit = null;
-			EngineHost.Build(() =>
-			{
-				new GameObject("PlayScreen").AddComponent<PlayScreen>();
-				quit = new GameObject("QuitConfirmPopup").AddComponent<QuitConfirmPopup>();
-				quit.desc = Label("desc");
-			});
-			EngineHost.RunFrames(2);
 
-			quit.YesPressed();
+			Click("PlayUIRoot/Quit");
+			Click("PlayUIRoot/QuitConfirm/Yes");
 
 			Assert.Contains(SentToBob(), m => m.EventType == (int)EEventType.LEAVE_MATCH);
 			Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "Build", 10));
 			Assert.False(PhotonNetwork.inRoom);
+		}
+
+		/// <summary>The player's crafting resources and crystals, all counted together (the loot is random).</summary>
+		static int Wealth()
+		{
+			return NetworkAccount.Instance.GetCurrenceyBalance() + System.Enum.GetValues(typeof(CraftingResources)).Cast<CraftingResources>()
+				.Sum(r => NetworkAccount.Instance.GetCurrentQtyOfCraftingResource(r));
+		}
+
+		static GameObject Popup(string part) { return GameObject.Find("PlayUIRoot/CompletionPopup").transform.Find(part).gameObject; }
+
+		[Fact]
+		public void J38_DestroyingTheOpponentsCoreEndsTheMatchInVictoryWithLootAndExperience()
+		{
+			// The battle's catapult stats; the server's core has 100 health.
+			Battle.Stats();
+			Battle.Stat("building.MagicCore.hp=100");
+			PlayerPrefs.SetInt("PlayerExperience", 90);
+			PlayMatch();
+			Assert.True(EngineHost.RunUntil(() => match.matchStarted, 20));
+			int wealth = Wealth();
+			// Bob's tower as it arrives: his core (11,0) in front under wood (11,1), his catapult
+			// (10,0), wood (8,0).
+			var grid = new IntVector2[Host.Scenes.TowerWidth, Host.Scenes.TowerHeight];
+			for (int x = 0; x < grid.GetLength(0); x++)
+				for (int y = 0; y < grid.GetLength(1); y++) grid[x, y] = new IntVector2(-1, -1);
+			grid[11, 0] = new IntVector2((int)EBlockType.CORE, 0);
+			grid[11, 1] = new IntVector2((int)EBlockType.WOOD, 1);
+			grid[10, 0] = new IntVector2((int)EBlockType.CATAPULT, 2);
+			grid[8, 0] = new IntVector2((int)EBlockType.WOOD, 3);
+			PhotonServer.RaiseEvent(bob, 0, FromBob(new BuildingMessage(grid, 0)));
+			EngineHost.RunFrames(3);
+
+			GameObject tower = GridBuilding.PlayerBuilding.gameObject, opponent = GridBuilding.EnemyBuilding.gameObject;
+			GridBlock core = Battle.Block(opponent, 11, 0), catapult = Battle.Block(tower, 11, 1);
+			for (int shot = 0; shot < 3 && core.gameObject.activeSelf; shot++)
+			{
+				Assert.True(EngineHost.RunUntil(() => catapult.GetComponent<BlockCharge>().Cooldown == 0));
+				Battle.PullAndRelease(tower, catapult, core);
+				EngineHost.RunSeconds(1.5f);
+			}
+			Assert.True(EngineHost.RunUntil(() => Popup("completionScreen").activeSelf, 15));
+
+			Assert.False(core.gameObject.activeSelf);
+			Assert.True(Popup("victoryBanner").activeSelf);
+			Assert.False(Popup("defeatBanner").activeSelf);
+			Assert.False(Timeline.Instance.Running);
+			int earned = LevelManager.ExpEarnedThisGame;
+			Assert.True(earned > GameDataManager.Instance().winXPBonus);
+			Assert.Equal(90 + earned, PlayerPrefs.GetInt("PlayerExperience"));
+			Assert.Equal("+" + earned + "XP", Popup("completionScreen/ratingPointValue").GetComponent<UILabel>().text);
+			Assert.True(Wealth() > wealth);
+			Assert.Empty(EngineHost.Exceptions);
+			NCompletionPopup.CompletionPopup.isVisible = false; // as the next match's intro clears it
 		}
 	}
 }

@@ -478,54 +478,18 @@ namespace Game.Tests
 		[Fact]
 		public void J48_DebugTuningSetsRechargeAndAnglesOnBothTowersAndSkipsBadInput()
 		{
-			LogIn();
-			GameObject prefab = TowerPrefab();
-			var prefabs = new List<BlockCreationPrefabs>();
-			GameObject visualization = EngineHost.NewPrefab("BlockVisualization");
-			visualization.AddComponent<UIWidget>();
-			foreach (EBlockType type in Enum.GetValues(typeof(EBlockType)))
-			{
-				GameObject block = BlockPrefab(type);
-				if (type == EBlockType.CATAPULT || type == EBlockType.ARCHER || type == EBlockType.MYSTIC_SHIELD || type == EBlockType.CORE)
-					block.AddComponent<BlockCharge>();
-				if (type == EBlockType.CATAPULT)
-					block.AddComponent<AimingAngle>();
-				var entry = new BlockCreationPrefabs();
-				EngineHost.Set(entry, "blockPrefab", block);
-				EngineHost.Set(entry, "blockVisualizationPrefab", visualization);
-				prefabs.Add(entry);
-			}
-			EngineHost.Set(prefab.GetComponent<BlockCreator>(), "prefabs", prefabs);
-			var inputs = new Dictionary<string, UIInput>();
-			InGameDebugSettings panel = null;
-			EngineHost.Build(() =>
-			{
-				var root = new GameObject("UI Root");
-				Add<Camera>(root.transform, "Camera").gameObject.AddComponent<UICamera>();
-				GridBuilding.PlayerBuilding = UnityEngine.Object.Instantiate(prefab, root.transform).GetComponent<GridBuilding>();
-				GridBuilding.EnemyBuilding = UnityEngine.Object.Instantiate(prefab, root.transform).GetComponent<GridBuilding>();
-				panel = new GameObject("DebugSettings").AddComponent<InGameDebugSettings>();
-				foreach (string field in new[] { "archerRecharge", "catapultRecharge", "shieldRecharge", "coreRecharge", "catapultMinAngle", "catapultMaxAngle" })
-					EngineHost.Set(panel, field, inputs[field] = Add<UIInput>(panel.transform, field));
-			});
-			EngineHost.RunFrames(1);
-			foreach (GridBuilding tower in new[] { GridBuilding.PlayerBuilding, GridBuilding.EnemyBuilding })
-			{
-				BlockCreator creator = tower.GetComponent<BlockCreator>();
-				creator.CreateBlock(1, 1, EBlockType.CORE, false);
-				creator.CreateBlock(2, 1, EBlockType.CATAPULT, false);
-				creator.CreateBlock(3, 1, EBlockType.ARCHER, false);
-				creator.CreateBlock(4, 1, EBlockType.MYSTIC_SHIELD, false);
-			}
-			EngineHost.RunFrames(1);
+			// In practice the tower of the core (9,0), a shield (10,0) and the catapult (11,1) on
+			// wood, with the battle's archer, faces its copy.
+			PlayerPrefs.SetInt("TutorialPlayStepDone", 1);
+			ToBattle(Tower(9, 0, 2, 10, 0, 5, 11, 0, 0, 11, 1, 1));
+			Assert.True(EngineHost.RunUntil(() => GridBuilding.EnemyBuilding.Blocks != null && GridBuilding.EnemyBuilding.GetBlocksByType(EBlockType.ARCHER).Count > 0));
 			float shield = GridBuilding.EnemyBuilding.GetBlocksByType(EBlockType.MYSTIC_SHIELD)[0].GetComponent<BlockCharge>().BaseRechargeTime;
 			float catapult = GridBuilding.EnemyBuilding.GetBlocksByType(EBlockType.CATAPULT)[0].GetComponent<BlockCharge>().BaseRechargeTime;
-			inputs["archerRecharge"].value = "2.5";
-			inputs["catapultRecharge"].value = "fast";
-			inputs["coreRecharge"].value = "0.5";
-			inputs["catapultMinAngle"].value = "10";
-			inputs["catapultMaxAngle"].value = "80";
-			UICamera.Click(Button(panel.transform, "Apply", panel, "UpdateRecharges"), Vector2.zero);
+			Transform panel = GameObject.Find("PracticeUIRoot/DebugSettings").transform;
+			foreach (string[] input in new[] { new[] { "archerRecharge", "2.5" }, new[] { "catapultRecharge", "fast" }, new[] { "coreRecharge", "0.5" },
+				new[] { "catapultMinAngle", "10" }, new[] { "catapultMaxAngle", "80" } })
+				panel.Find(input[0]).GetComponent<UIInput>().value = input[1];
+			Click("PracticeUIRoot/DebugSettings/Apply");
 
 			foreach (GridBuilding tower in new[] { GridBuilding.PlayerBuilding, GridBuilding.EnemyBuilding })
 			{

@@ -4,8 +4,10 @@ using System.IO;
 using System.Linq;
 using AgoraGames.Hydra;
 using NBuildScreen;
+using NEventSystem;
 using NGridBuilding;
 using NNetworkAccount;
+using NNetworkMatch;
 using NorraRel;
 using NPlayButton;
 using UnityEngine;
@@ -265,9 +267,16 @@ namespace Game.Tests
 
 			Click(Row(list, "bob").gameObject);
 			Assert.True(BBPopUpManager.Instance.controller.loadingWindow.activeSelf);
-			Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "BuildLoader"));
-			Assert.Equal("Play", GameDataManager.Instance().NextScene);
+			Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "Play"));
 			Assert.Equal("two-player-friend", NetworkAccount.Instance.customMatch.Template.Slug);
+
+			// Bob joins the match and the Photon room that its data names, and pings.
+			string id = NetworkAccount.Instance.customMatch.Id;
+			HydraServer.JoinMatch("bob", id);
+			Assert.True(EngineHost.RunUntil(() => PhotonNetwork.inRoom));
+			Assert.Equal(PhotonNetwork.room.name, HydraServer.MatchValue(id, "data.room"));
+			PhotonServer.RaiseEvent(PhotonServer.AddPlayer("bob"), 0, Relayed("bob", new PingMessage(EEventType.PING, "bob"), 0));
+			Assert.True(EngineHost.RunUntil(() => NetworkMatch.GetNetworkMatch().matchStarted, 20));
 			Assert.Empty(EngineHost.Exceptions);
 		}
 
@@ -279,15 +288,21 @@ namespace Game.Tests
 			PlayerPrefs.SetInt("TutorialCraftLoadStepDone", 1);
 			OnBuild();
 			string id = HydraServer.Invite("bob", "two-player-friend");
+			// Bob waits in his Photon room, which his match names.
+			Room room = PhotonServer.HostRoom("bob", new RoomOptions { maxPlayers = 2 }, null);
+			HydraServer.SetMatchValue(id, "data.room", room.name);
 			Assert.True(EngineHost.RunUntil(() => NetworkAccount.Instance.customMatch != null));
 			OpenPlayPopup();
 			Assert.EndsWith(" (bob)", root.Find("PlayPopup/PlayFriend/Label").GetComponent<UILabel>().text);
 			Assert.False(root.Find("PlayPopup/Battle").GetComponent<BoxCollider>().enabled || root.Find("PlayPopup/Practice").GetComponent<BoxCollider>().enabled);
 
 			Click(root.Find("PlayPopup/PlayFriend").gameObject);
-			Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "BuildLoader"));
-			Assert.Equal("Play", GameDataManager.Instance().NextScene);
+			Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "Play"));
 			Assert.Equal(id, NetworkAccount.Instance.customMatch.Id);
+			// The match's Play screen joins bob's room and pings; bob answers.
+			Assert.True(EngineHost.RunUntil(() => PhotonNetwork.room == room));
+			PhotonServer.RaiseEvent(room.Players[0], 0, Relayed("bob", new PingMessage(EEventType.PING_REPLY, "bob"), 0));
+			Assert.True(EngineHost.RunUntil(() => NetworkMatch.GetNetworkMatch().matchStarted, 20));
 			Assert.Empty(EngineHost.Exceptions);
 		}
 		// ---- J26 ----
@@ -366,22 +381,26 @@ namespace Game.Tests
 		[Fact]
 		public void J28_ACancelledFacebookLoginChangesNothingAndSharingOpensTwitter()
 		{
+			PlayerPrefs.SetInt("TutorialPlayStepDone", 1);
+			PlayerPrefs.SetInt("TutorialCraftLoadStepDone", 1);
 			OnBuild();
 			OpenMenu();
 			MenuButton("Settings");
 			Click("BuildScreenUIRoot/Settings(Clone)/AccountButton");
-			BBFacebookLogin fb = root.GetComponentInChildren<BBFacebookLogin>();
-			// Sharing sits with the end of a match (CompletionPopup, in Play).
-			SocialManager social = null;
-			EngineHost.Build(() => social = Add<SocialManager>(root, "Share"));
-			EngineHost.RunFrames(1);
-
-			Click(fb.loginBtn);
-			social.FacebookPressed();
+			Click(root.GetComponentInChildren<BBFacebookLogin>().loginBtn);
 			EngineHost.RunSeconds(3);
 			Assert.Equal("Build", Application.loadedLevelName);
-			Assert.False(BBPopUpManager.Instance.controller.loadingWindow.activeSelf);
 			Assert.Equal(0, PlayerPrefs.GetInt("UnlinkFacebook"));
+
+			// Sharing sits with the end of a match, in Play's completion popup.
+			OpenPlayPopup();
+			Click(root.Find("PlayPopup/Battle").gameObject);
+			Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "Play"));
+			SocialManager social = GameObject.Find("PlayUIRoot/CompletionPopup").GetComponentInChildren<SocialManager>(true);
+			social.FacebookPressed();
+			EngineHost.RunSeconds(3);
+			Assert.Equal("Play", Application.loadedLevelName);
+			Assert.False(BBPopUpManager.Instance.controller.loadingWindow.activeSelf);
 
 			SocialManager.playerWon = true;
 			social.TwitterPressed();
