@@ -410,7 +410,9 @@ namespace Game.Tests
 		[Fact]
 		public void J46_FlappyScoresAPassedObstacleAndPaysTheCrystalsOnACrash()
 		{
-			NetworkAccount account = LogIn();
+			// Nothing in this version opens the mini-game: the test builds it on the build screen.
+			StartToBuild();
+			NetworkAccount account = NetworkAccount.Instance;
 			int crystals = account.GetCurrenceyBalance();
 			PlayerPrefs.SetInt("FlappyScore", 0);
 			FlappyControls bird = null;
