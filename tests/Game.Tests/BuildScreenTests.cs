@@ -41,7 +41,8 @@ namespace Game.Tests
 
 		static GameObject Find(string path) { return GameObject.Find("BuildScreenUIRoot").transform.Find(path).gameObject; }
 
-		static void Click(string path) { UICamera.Click(Find(path), Vector2.zero); }
+		/// <summary>A tap on an object of the build screen (by its path under the root, hidden parts too).</summary>
+		static new void Click(string path) { UICamera.Click(Find(path), Vector2.zero); }
 
 		/// <summary>A toggle of the block bar's lists.</summary>
 		static UIToggle Toggle(EBlockType type)

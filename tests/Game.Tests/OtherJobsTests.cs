@@ -95,29 +95,6 @@ namespace Game.Tests
 			return ms.ToArray();
 		}
 
-		/// <summary>The managers that live through every scene; a new player logs in and gets the
-		/// server's game data.</summary>
-		NetworkAccount LogIn()
-		{
-			NetworkAccount account = null;
-			EngineHost.Build(() =>
-			{
-				var managers = new GameObject("GameManagers");
-				managers.AddComponent<Persistent>();
-				managers.AddComponent<SceneLoader>();
-				managers.AddComponent<GameDataManager>();
-				managers.AddComponent<AudioSource>();
-				managers.AddComponent<MusicManager>().mxList = new List<AudioClip>();
-				account = Add<NetworkAccount>(managers.transform, "User");
-			});
-			bool? created = null, loaded = null;
-			account.CreateAccount("player", "secret", ok => created = ok);
-			Assert.True(EngineHost.RunUntil(() => created == true));
-			GameDataManager.Instance().GetRemoteGamePlayData(() => loaded = true);
-			Assert.True(EngineHost.RunUntil(() => loaded == true));
-			return account;
-		}
-
 		// ---- J8: extra content from the CDN ----
 
 		AssetBundleManager manager;
