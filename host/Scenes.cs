@@ -149,6 +149,8 @@ namespace Host
 			TutorialManager tutorial = new GameObject("TutorialManager").AddComponent<TutorialManager>();
 			tutorial.panel = Child(tutorial.transform, "Panel", false);
 			EngineHost.Set(tutorial.panel.AddComponent<TutorialPanel>(), "particleOrigin", tutorial.panel.transform);
+			Add<UILabel>(tutorial.panel.transform, "Text");
+			Button(tutorial.panel.transform, "Ok", tutorial, "Done");
 			tutorial.particles = Child(tutorial.transform, "Particles", false);
 			tutorial.brickHighlight = Child(tutorial.transform, "BrickHighlight", false);
 			tutorial.brickHighlight2 = Child(tutorial.transform, "BrickHighlight2", false);
@@ -193,7 +195,9 @@ namespace Host
 			login.createHandler = create;
 			EngineHost.Set(Add<UILabel>(t, "Status").gameObject.AddComponent<LocalizedLabel>(), "StringKey", "LOC_KEY_Connecting");
 			login.droidIAPWindow = Child(t, "StoreNoticeWindow", false);
-			Button(login.droidIAPWindow.transform, "OkButton", login, "IAPok");
+			UIButtonActivate ok = Button(login.droidIAPWindow.transform, "OkButton", login, "IAPok").AddComponent<UIButtonActivate>();
+			ok.target = login.droidIAPWindow;
+			ok.state = false;
 		}
 
 		public const int TowerWidth = 12, TowerHeight = 18, Cell = 64;
@@ -487,6 +491,12 @@ namespace Host
 				sprite.gameObject.AddComponent<UIButton>().onClick.Add(new EventDelegate(disguise, "Press"));
 			}
 
+			// The analytics of the screen's events, listening before the screen starts.
+			Flurry flurry = Add<Flurry>(r, "Analytics");
+			EngineHost.Set(flurry, "loggedEvents", new List<EEventType> { EEventType.BUILD_START, EEventType.BUILD_END });
+			EngineHost.Set(flurry, "timedEventsBegin", new List<EEventType>());
+			EngineHost.Set(flurry, "timedEventsEnd", new List<EEventType>());
+
 			// Erasing the whole tower: a hold on the eraser asks, yes erases.
 			BuildScreen screen = Add<BuildScreen>(r, "BuildScreen");
 			EraserHold eraser = Add<EraserHold>(r, "Eraser");
@@ -519,9 +529,9 @@ namespace Host
 			Button(confirm.transform, "No", confirm, "No");
 			EngineHost.Set(list, "loadConfirmation", confirm);
 
-			// The camera: its drag screen and bounds, its zoom by the tower's pinch, and the minimaps that
-			// mirror the tower and frame the camera.
-			UISprite dragScreen = Add<UISprite>(r, "CameraDragScreen");
+			// The camera: its drag screen (a plane that rides with it) and bounds, its zoom by the
+			// tower's pinch, and the minimaps that mirror the tower and frame the camera.
+			UISprite dragScreen = Add<UISprite>(camera.transform, "CameraDragScreen");
 			UIWidget bounds = Add<UIWidget>(r, "CameraBounds");
 			bounds.width = 400;
 			bounds.height = 600;
@@ -698,10 +708,16 @@ namespace Host
 			new GameObject("TrophyManager").AddComponent<TrophyManager>();
 			new GameObject("LevelManager").AddComponent<LevelManager>();
 
+			// The sound effects: Sound Manager Pro's manager with a blank clip for each effect's name.
 			var sound = new GameObject("SoundManager");
 			sound.AddComponent<Persistent>();
 			sound.AddComponent<AudioSource>();
-			sound.AddComponent<CSSoundManager>();
+			CSSoundManager effects = sound.AddComponent<CSSoundManager>();
+			SoundManager clips = sound.AddComponent<SoundManager>();
+			MethodInfo effectName = typeof(CSSoundManager).GetMethod("soundToFileName", BindingFlags.NonPublic | BindingFlags.Instance);
+			foreach (CSSoundManager.Sounds effect in Enum.GetValues(typeof(CSSoundManager.Sounds)))
+				if (effect != CSSoundManager.Sounds.NONE)
+					clips.storedSFXs.Add(new AudioClip { name = (string)effectName.Invoke(effects, new object[] { effect }), length = 1 });
 
 			GoogleAnalytics google = new GameObject("GoogleAnalytics").AddComponent<GoogleAnalytics>();
 			google.propertyID = "UA-1-1";
@@ -761,19 +777,14 @@ namespace Host
 		}
 
 		/// <summary>The objects of the build screen that lead off the build jobs: the back button
-		/// that opens the menu, the store button, the analytics of the screen's events, the
-		/// background behind the screen and the background shop with the button that opens it.</summary>
+		/// that opens the menu, the store button, the background behind the screen and the
+		/// background shop with the button that opens it.</summary>
 		static void BuildScreenObjects(Transform root)
 		{
 			Button(root, "Back", root.GetComponentInChildren<BuildScreen>(), "BackButton");
 			StoreButton store = Add<StoreButton>(root, "StoreButton");
 			store.currenceyLabel = Add<UILabel>(store.transform, "Crystals");
 			Clicks(store.gameObject, store, "OpenStore");
-
-			Flurry flurry = Add<Flurry>(root, "Analytics");
-			EngineHost.Set(flurry, "loggedEvents", new List<EEventType> { EEventType.BUILD_START, EEventType.BUILD_END });
-			EngineHost.Set(flurry, "timedEventsBegin", new List<EEventType>());
-			EngineHost.Set(flurry, "timedEventsEnd", new List<EEventType>());
 
 			UITexture background = Add<UITexture>(root, "Background");
 			background.gameObject.AddComponent<ChangeBackground>().thisTexture = background;
@@ -946,6 +957,7 @@ namespace Host
 			slot.quickCompleteButton = Button(slot.transform, "quickCompleteButton", slot, "QuickCompleteButton");
 			slot.iconSprite = Add<UISprite>(slot.transform, "iconSprite");
 			EngineHost.RegisterPrefab("Prefabs/Crafting/CraftingSlotPrefab", slot.gameObject);
+			EngineHost.RegisterPrefab("Prefabs/Crafting/CraftingSlotPrefabLowMem", slot.gameObject);
 		}
 
 		/// <summary>The crafting screen: the item, resource and slot lists, the chosen item with
@@ -1161,7 +1173,7 @@ namespace Host
 			UIWidget bounds = Add<UIWidget>(r, "CameraBounds");
 			bounds.width = 3000;
 			bounds.height = 1000;
-			drag = Add<UISprite>(r, "CameraDragScreen").gameObject.AddComponent<CameraDragHandler>();
+			drag = Add<UISprite>(camera.transform, "CameraDragScreen").gameObject.AddComponent<CameraDragHandler>();
 			EngineHost.Set(drag, "cameraBounds", bounds);
 
 			SpawnPool pool = Add<SpawnPool>(r, "FXPool");

@@ -232,9 +232,12 @@ namespace UnityEngine
 			Time.realtimeSinceStartup += Step;
 			Time.unscaledTime += Step;
 
-			List<MonoBehaviour> scripts = Live().SelectMany(g => g.components).OfType<MonoBehaviour>().ToList();
-			foreach (MonoBehaviour mb in scripts)
-				if (mb.onEnabled && !mb.startCalled && !mb.destroyed) { mb.startCalled = true; Messages.Call(mb, "Start", null, false); }
+			// A script made during the Start pass starts in the same pass, before any Update, as in Unity.
+			List<MonoBehaviour> scripts, starting;
+			while ((starting = (scripts = Live().SelectMany(g => g.components).OfType<MonoBehaviour>().ToList())
+				.Where(mb => mb.onEnabled && !mb.startCalled && !mb.destroyed).ToList()).Count > 0)
+				foreach (MonoBehaviour mb in starting)
+					if (mb.onEnabled && !mb.startCalled && !mb.destroyed) { mb.startCalled = true; Messages.Call(mb, "Start", null, false); }
 			foreach (MonoBehaviour mb in scripts)
 				if (mb.onEnabled && mb.startCalled && !mb.destroyed) Messages.Call(mb, "Update", null, false);
 

@@ -32,8 +32,12 @@ namespace Game.Tests
 		public void J2_FirstLaunchMakesAGuestAccountAndLogsIn()
 		{
 			HydraServer.SetChannelValue("gamedata", "Settings.StartingCrystals", "250");
-			// The first launch shows the store notice; its OK button goes on to make the guest account.
-			Assert.True(StartAndLogIn(() => Click("LoginScreen/StoreNoticeWindow/OkButton")));
+			// The first launch shows the store notice; its OK button closes it and goes on to make the guest account.
+			Assert.True(StartAndLogIn(() =>
+			{
+				Click("LoginScreen/StoreNoticeWindow/OkButton");
+				Assert.Null(GameObject.Find("LoginScreen/StoreNoticeWindow"));
+			}));
 
 			string name = PlayerPrefs.GetString("SavedUsername");
 			Assert.StartsWith("Player", name);
@@ -96,33 +100,40 @@ namespace Game.Tests
 		[Fact]
 		public void J20_CraftAnItemAndCollectIt()
 		{
-			PlayerPrefs.SetInt("TutorialBuildDone", 1);
-			PlayerPrefs.SetInt("TutorialCraftStepDone", 1);
-			StartToBuild("Crafter");
-			NetworkAccount account = NetworkAccount.Instance;
-			bool ready = false;
-			account.AddCraftingSlot(() => account.AddBlukCraftingResources(new Dictionary<CraftingResources, int> { { CraftingResources.Stone, 5 } }, () => ready = true));
-			Assert.True(EngineHost.RunUntil(() => ready && GameDataManager.Instance().isSynced));
-			ItemModel stone = GameDataManager.Instance().placeableItemsDictionary[PlaceableItems.Stone];
+			// On a low-memory device, whose slots come from their own prefab.
+			int memory = SystemInfo.graphicsMemorySize;
+			SystemInfo.graphicsMemorySize = 256;
+			try
+			{
+				PlayerPrefs.SetInt("TutorialBuildDone", 1);
+				PlayerPrefs.SetInt("TutorialCraftStepDone", 1);
+				StartToBuild("Crafter");
+				NetworkAccount account = NetworkAccount.Instance;
+				bool ready = false;
+				account.AddCraftingSlot(() => account.AddBlukCraftingResources(new Dictionary<CraftingResources, int> { { CraftingResources.Stone, 5 } }, () => ready = true));
+				Assert.True(EngineHost.RunUntil(() => ready && GameDataManager.Instance().isSynced));
+				ItemModel stone = GameDataManager.Instance().placeableItemsDictionary[PlaceableItems.Stone];
 
-			// The menu's crafting button, through the loading scene.
-			OpenMenu();
-			MenuButton("Crafting");
-			Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "Crafting"));
-			EngineHost.RunSeconds(4);
+				// The menu's crafting button, through the loading scene.
+				OpenMenu();
+				MenuButton("Crafting");
+				Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "Crafting"));
+				EngineHost.RunSeconds(4);
 
-			// Stone is shown first; the craft button starts it in the open slot.
-			Click("Crafting/CraftButton");
-			Assert.True(EngineHost.RunUntil(() => account.CheckForOpenCraftingSlots() == 0));
-			Assert.Equal(0, account.GetCurrentQtyOfCraftingResource(CraftingResources.Stone));
+				// Stone is shown first; the craft button starts it in the open slot.
+				Click("Crafting/CraftButton");
+				Assert.True(EngineHost.RunUntil(() => account.CheckForOpenCraftingSlots() == 0));
+				Assert.Equal(0, account.GetCurrentQtyOfCraftingResource(CraftingResources.Stone));
 
-			// Once its crafting time has passed, a tap on the slot moves the items into the inventory.
-			EngineHost.RunSeconds(stone.craftingDuration * 60 + 2);
-			UICamera.Click(GameObject.Find("Crafting/Slots/Grid").transform.GetChild(0).gameObject, Vector2.zero);
-			Assert.True(EngineHost.RunUntil(() => account.GetCurrentQtyOfPlaceableItem(PlaceableItems.Stone) == stone.craftingQuantity));
-			Assert.Equal(1, account.CheckForOpenCraftingSlots());
-			Assert.True(EngineHost.RunUntil(() => GameObject.Find("Crafting/InventoryCount").GetComponent<UILabel>().text == stone.craftingQuantity.ToString()));
-			Assert.Empty(EngineHost.Exceptions);
+				// Once its crafting time has passed, a tap on the slot moves the items into the inventory.
+				EngineHost.RunSeconds(stone.craftingDuration * 60 + 2);
+				UICamera.Click(GameObject.Find("Crafting/Slots/Grid").transform.GetChild(0).gameObject, Vector2.zero);
+				Assert.True(EngineHost.RunUntil(() => account.GetCurrentQtyOfPlaceableItem(PlaceableItems.Stone) == stone.craftingQuantity));
+				Assert.Equal(1, account.CheckForOpenCraftingSlots());
+				Assert.True(EngineHost.RunUntil(() => GameObject.Find("Crafting/InventoryCount").GetComponent<UILabel>().text == stone.craftingQuantity.ToString()));
+				Assert.Empty(EngineHost.Exceptions);
+			}
+			finally { SystemInfo.graphicsMemorySize = memory; }
 		}
 	}
 }

@@ -436,8 +436,10 @@ namespace Game.Tests
 			EngineHost.RunSeconds(1);
 			// The build tutorial's first two steps are read and tapped away.
 			Assert.Equal(0, PlayerPrefs.GetInt("TutorialBuildStepFinished"));
-			TutorialManager.Instance.Done();
-			TutorialManager.Instance.Done();
+			Transform panel = TutorialManager.Instance.panel.transform;
+			Assert.Equal("Welcome! Let's build your first tower.", panel.Find("Text").GetComponent<UILabel>().text);
+			UICamera.Click(panel.Find("Ok").gameObject, Vector2.zero);
+			UICamera.Click(panel.Find("Ok").gameObject, Vector2.zero);
 			Assert.Equal(2, PlayerPrefs.GetInt("TutorialBuildStepFinished"));
 
 			Click("BlockBar/WeaponsTab");
@@ -518,10 +520,11 @@ namespace Game.Tests
 			EngineHost.RunFrames(1);
 		}
 
+		/// <summary>A drag across the tower in three moves.</summary>
 		void DragBy(float dx)
 		{
 			UICamera.Press(building.gameObject, true, Cell(6, 9));
-			UICamera.Drag(Cell(6, 9) + new Vector2(dx, 0));
+			for (int move = 1; move <= 3; move++) UICamera.Drag(Cell(6, 9) + new Vector2(dx * move / 3, 0));
 			UICamera.Press(building.gameObject, false, Cell(6, 9) + new Vector2(dx, 0));
 		}
 
@@ -547,11 +550,11 @@ namespace Game.Tests
 			Assert.Equal(-600, camera.localPosition.z);
 			Assert.Equal(new[] { 200, 300 }, new[] { bounds.width, bounds.height });
 
-			DragBy(-150);
-			Assert.Equal(100, camera.localPosition.x, 1);
+			DragBy(-90);
+			Assert.Equal(90, camera.localPosition.x, 1);
 			EngineHost.RunFrames(1);
 			LineRenderer locator = Find("Minimap/Locator0").GetComponent<LineRenderer>();
-			Assert.Equal(-60 + 120 * 200 / 200f, locator.transform.localPosition.x, 1);
+			Assert.Equal(-60 + 120 * 190 / 200f, locator.transform.localPosition.x, 1);
 			Assert.Equal(600 * 0.2f, locator.Positions[0].y, 1);
 			Assert.Empty(EngineHost.Exceptions);
 		}

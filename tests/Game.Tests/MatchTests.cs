@@ -154,10 +154,13 @@ namespace Game.Tests
 
 			GameObject tower = GridBuilding.PlayerBuilding.gameObject, opponent = GridBuilding.EnemyBuilding.gameObject;
 			GridBlock core = Battle.Block(opponent, 11, 0), catapult = Battle.Block(tower, 11, 1);
-			for (int shot = 0; shot < 3 && core.gameObject.activeSelf; shot++)
+			// Each pull fires: the catapult's cooldown starts on its release.
+			for (int shot = 0; shot < 2; shot++)
 			{
 				Assert.True(EngineHost.RunUntil(() => catapult.GetComponent<BlockCharge>().Cooldown == 0));
 				Battle.PullAndRelease(tower, catapult, core);
+				EngineHost.RunFrames(1);
+				Assert.True(catapult.GetComponent<BlockCharge>().Cooldown > 0);
 				EngineHost.RunSeconds(1.5f);
 			}
 			Assert.True(EngineHost.RunUntil(() => Popup("completionScreen").activeSelf, 15));

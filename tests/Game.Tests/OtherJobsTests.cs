@@ -200,20 +200,22 @@ namespace Game.Tests
 				{
 					PlayerPrefs.SetInt("TutorialBuildDone", 1);
 					StartToBuild();
-					Assert.True(RunUntilAnswered(() => ga.Hits.Count == 11));
+					Assert.True(RunUntilAnswered(() => ga.Hits.Count == 12));
 					Assert.Contains(ga.Hits, h => h.Contains("&ec=Session&ea=SessionStart&sc=start"));
 					Assert.Contains(ga.Hits, h => h.Contains("&ea=OSVersion&ec=Stats&el=4.4.2+%2F+API-19+%28KOT49H%29"));
 					Assert.Contains(ga.Hits, h => h.Contains("&ea=Day0&ec=Retention&el=Launched"));
+					// The build screen's start, through the screen's Flurry.
+					Assert.Contains(ga.Hits, h => h.Contains("&ea=Build&ec=General&el=Start"));
 
 					// The build time that the build screen sends as the player leaves it for battle.
 					GridBuilding.PlayerBuilding.FromString(StarterTower, false);
 					UICamera.Click(GameObject.Find("BuildScreenUIRoot/Play"), Vector2.zero);
 					int buildTime = BuildScreen.Instance.EndTime - BuildScreen.Instance.StartTime;
-					Assert.True(RunUntilAnswered(() => ga.Hits.Count == 12));
+					Assert.True(RunUntilAnswered(() => ga.Hits.Count == 13));
 					Assert.StartsWith("/collect?v=1&ul=English&t=event&sr=1280x720&an=Tower+Game&tid=UA-1-1&aid=&cid=device-0001&av=1.0"
 						+ "&ea=Build+time&ec=General&el=" + buildTime + "&qt=2500&z=", ga.Hits.Last());
 					EngineHost.Pause(true);
-					Assert.True(RunUntilAnswered(() => ga.Hits.Count == 13));
+					Assert.True(RunUntilAnswered(() => ga.Hits.Count == 14));
 					Assert.Contains("&ec=Session&ea=SessionEnd&sc=end", ga.Hits.Last());
 				}
 			}
