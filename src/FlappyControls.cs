@@ -192,6 +192,7 @@ public class FlappyControls : MonoBehaviour
         if(CollectedThisRun > 0)
         {
           NNetworkAccount.NetworkAccount.Instance.AddCurrencey(CollectedThisRun, null);
+          CollectedThisRun = 0;
         }
 
         resetLabel.SetActive(true);
