@@ -87,7 +87,7 @@ public class FlappyObstacle : MonoBehaviour {
         if (transform.localPosition.x <= -400)
         {
             // y is reset here, then Randomize picks a new one from -230 to 30.
-            transform.localPosition = new Vector3(400, 0, 0);
+            transform.localPosition = new Vector3(transform.localPosition.x + 800, 0, 0);
             Randomize();
         }else if(transform.localPosition.x <= -250 && !addedPoint)
         {
