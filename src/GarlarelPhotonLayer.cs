@@ -147,6 +147,7 @@ public class GarlarelPhotonLayer : MonoBehaviour
 	{
 		Debug.Log(">>>>>>>>>>>>>> Leaving Photon Room");
 		PhotonNetwork.LeaveRoom();
+		PlayerPrefs.DeleteKey("ActiveRoom");
 		isRoomReady = false;
 	}
 
