@@ -96,9 +96,9 @@ public class GoogleAnalytics : MonoBehaviour
         try { to = DateTime.ParseExact (from, "MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture); }
         catch (FormatException) { to = DateTime.ParseExact (from, "MM/dd/yyyy h:mm:ss tt", CultureInfo.InvariantCulture); }
 
-        // Counts from midnight today, so a first launch at 18:00 followed by a launch two calendar
-        // days later gives 1 day 6 hours, which is Day1.
-        int days = (now - to).Days;
+        // Counts whole calendar days from the local date of the first launch to today, so a first
+        // launch at 18:00 followed by a launch two calendar days later is Day2.
+        int days = (now - DateTime.SpecifyKind(to, DateTimeKind.Utc).ToLocalTime().Date).Days;
 
         // A zero or negative count is reported as Day0.
         if (days <= 0) LogEvent("Day0", "Retention", "Launched");

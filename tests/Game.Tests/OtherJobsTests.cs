@@ -224,7 +224,7 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void RetentionCountsWholeDaysFromMidnightAndReadsATwelveHourFirstLogin()
+		public void RetentionCountsCalendarDaysAndReadsATwelveHourFirstLogin()
 		{
 			string os = SystemInfo.operatingSystem;
 			SystemInfo.operatingSystem = Android;
@@ -235,9 +235,9 @@ namespace Game.Tests
 				{
 					var cases = new Dictionary<string, string>
 					{
-						{ DateTime.Today.AddDays(-3).AddHours(6).ToString("MM/dd/yyyy HH:mm:ss", culture), "Day2" },
-						{ DateTime.Today.AddDays(-1).AddHours(18).ToString("MM/dd/yyyy h:mm:ss tt", culture), "Day0" },
-						{ DateTime.Today.AddDays(-30).ToString("MM/dd/yyyy h:mm:ss tt", culture), "Day8andHigher" },
+						{ DateTime.Today.AddDays(-3).AddHours(6).ToUniversalTime().ToString("MM/dd/yyyy HH:mm:ss", culture), "Day3" },
+						{ DateTime.Today.AddDays(-1).AddHours(18).ToUniversalTime().ToString("MM/dd/yyyy h:mm:ss tt", culture), "Day1" },
+						{ DateTime.Today.AddDays(-30).ToUniversalTime().ToString("MM/dd/yyyy h:mm:ss tt", culture), "Day8andHigher" },
 					};
 					foreach (KeyValuePair<string, string> c in cases)
 					{
