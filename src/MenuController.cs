@@ -14,6 +14,7 @@ public class MenuController : MonoBehaviour
 	public GameObject dailyScreen;
 	public GameObject friendScreen;
 	public GameObject trophyScreen;
+	private bool apiRetried;
 
 	void Start()
 	{
@@ -106,7 +107,7 @@ public class MenuController : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Every error retries the same request straight away, with no limit on attempts. A successful
+	/// An error retries the same request straight away, at most once. A successful
 	/// result is ignored.
 	/// </summary>
 	private void APICallback(FBResult result)
@@ -114,6 +115,11 @@ public class MenuController : MonoBehaviour
 		if (result.Error != null)
 		{
 			Debug.LogError(result.Text);
+			if (apiRetried)
+			{
+				return;
+			}
+			apiRetried = true;
 			FB.API("/me?fields=id,first_name,friends.limit(500).fields(first_name,id,installed),apprequests",
 			       Facebook.HttpMethod.GET, APICallback);
 			// Let's just try again
