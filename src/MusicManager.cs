@@ -79,6 +79,7 @@ public class MusicManager : MonoBehaviour {
 	
 	public void StopAudio()
 	{
+		StopAllCoroutines();
 		audio.Stop ();
 		playingMusic = false;
 	}
@@ -111,14 +112,17 @@ public class MusicManager : MonoBehaviour {
 	public void playMusic(Themes music, bool loop=false, float delay = 0f)
 	{
 		if(mxON)
+		{
+			StopAudio();
 			StartCoroutine(playAndLoop(music, loop, delay));
+		}
 	}
 	IEnumerator playAndLoop(Themes music,bool loop=false, float delay = 0f)
 	{
 		//This will make sure we have an audioclip with the same name as the file in question already.
 		if(mxList.Exists(x => x.name == musicToFileName(music)))
 		{
-			// Each call keeps running; after the clip plus delay ends, Update clears playingMusic
+			// Runs until StopAudio or the next playMusic call; after the clip plus delay ends, Update clears playingMusic
 			// and this loop restarts the same clip, so non-looping themes also repeat.
 			while(true)
 			{
