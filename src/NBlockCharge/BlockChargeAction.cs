@@ -86,7 +86,7 @@ namespace NBlockCharge
 				}
 				else if (value >= startTime && value <= chargedTime)
 				{
-					charge.Cooldown = value - startTime;
+					charge.Cooldown = chargedTime - value;
 				}
 
 				currentTime = value;

@@ -154,13 +154,13 @@ namespace Game.Tests
 
 			GameObject tower = GridBuilding.PlayerBuilding.gameObject, opponent = GridBuilding.EnemyBuilding.gameObject;
 			GridBlock core = Battle.Block(opponent, 11, 0), catapult = Battle.Block(tower, 11, 1);
-			// Each pull fires: the catapult's cooldown starts on its release.
+			// Each pull fires: the catapult's 4 s recharge starts counting down on its release.
 			for (int shot = 0; shot < 2; shot++)
 			{
 				Assert.True(EngineHost.RunUntil(() => catapult.GetComponent<BlockCharge>().Cooldown == 0));
 				Battle.PullAndRelease(tower, catapult, core);
 				EngineHost.RunFrames(1);
-				Assert.True(catapult.GetComponent<BlockCharge>().Cooldown > 0);
+				Assert.InRange(catapult.GetComponent<BlockCharge>().Cooldown, 3.9f, 4f);
 				EngineHost.RunSeconds(1.5f);
 			}
 			Assert.True(EngineHost.RunUntil(() => Popup("completionScreen").activeSelf, 15));
