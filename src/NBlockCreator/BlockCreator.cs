@@ -148,7 +148,7 @@ namespace NBlockCreator
 				blockVis.Visualization = blockVisualization.transform;
 			}
 
-			block.SendMessage("SetVisualization", blockVis.Visualization.gameObject, SendMessageOptions.DontRequireReceiver);			
+			block.SendMessage("SetVisualization", blockVisualization, SendMessageOptions.DontRequireReceiver);			
 			EBlockPlaceStatus status = building.PlaceBlock(blockData, x, y, validate);
 			
 			if (status != EBlockPlaceStatus.SUCCESS)
