@@ -165,11 +165,11 @@ public class BlockHealth : MonoBehaviour {
 
         healthDebug = hcur;
 
-        // When health comes out at exactly zero and the block is not yet dead, no branch runs.
+        // When health comes out at zero or below, the death check runs.
         if (hcur > 0) {
             ApplyDamageStateAtTime(NTimeline.Timeline.Instance.CurrentTime);
             UpdateMergeStateAtTime(NTimeline.Timeline.Instance.CurrentTime);
-        } else if (hcur < 0 || blockIsDead) {
+        } else if (hcur <= 0 || blockIsDead) {
             CheckIfBlockIsDead();
         }
     }
@@ -309,13 +309,17 @@ public class BlockHealth : MonoBehaviour {
 
     public float GetHealthAtTime(float gameTime) {
         float currentHealth = health;
-        // Entries are ordered by game time. SortedList throws if two entries share the same time.
+        // Entries are ordered by game time. Entries that share the same time are summed.
         SortedList<float, float> sortedList = new SortedList<float, float>();
         for (int i = 0; i < healthRecords.Count; ++i) {
             BlockHealthRecord record = healthRecords[i];
             for (int j = 0; j < record.Entries.Count; ++j) {
                 BlockHealthRecordEntry entry = record.Entries[j];
-                sortedList.Add(entry.GameTime, entry.DeltaHealth);
+                if (sortedList.ContainsKey(entry.GameTime)) {
+                    sortedList[entry.GameTime] += entry.DeltaHealth;
+                } else {
+                    sortedList.Add(entry.GameTime, entry.DeltaHealth);
+                }
             }
         }
         for (int i = 0; i < sortedList.Count; ++i) {
