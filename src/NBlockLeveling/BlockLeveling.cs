@@ -94,8 +94,8 @@ internal class BlockLeveling : ListeningComponent
             SetSprite(sprites[index]);
         }
 
-        // Null when there are no prefabs, so the shooter keeps its current pool.
-        if(projectilePools != null)
+        // Null or empty when there are no prefabs, so the shooter keeps its current pool.
+        if(projectilePools != null && projectilePools.Count > 0)
         {
             index = Util.Clamp(level, 0, projectilePools.Count - 1);
             SetProjectilePool(projectilePools[index]);
