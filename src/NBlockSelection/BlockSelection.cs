@@ -134,7 +134,7 @@ namespace NBlockSelection
 				}
 
 
-				if(craftedCount == -1 && !GameDataManager.Instance().placeableItemsDictionary[pi].isCraftable)
+				if(craftedCount == -1 && (GameDataManager.Instance() == null || GameDataManager.Instance().placeableItemsDictionary == null || !GameDataManager.Instance().placeableItemsDictionary[pi].isCraftable))
 				{
 					
 					char infinity = '\u221E';
@@ -151,8 +151,8 @@ namespace NBlockSelection
 	
 
 				// Once a limit or the stock is used up, the toggle is cleared. An unlimited -1
-				// compares as used up here too, because any count of zero or more is at least -1.
-				if(count >= limit || count >= craftedCount)
+				// is never treated as used up.
+				if((limit != -1 && count >= limit) || (craftedCount != -1 && count >= craftedCount))
 				{
 					GetComponent<UIToggle>().value = false;
 				}
@@ -220,7 +220,7 @@ namespace NBlockSelection
 			}
 			
 			// A zero build cost formats as an empty string, so "0" is written back in.
-			if(string.IsNullOrEmpty(buildCostLabel.text))
+			if(buildCostLabel != null && string.IsNullOrEmpty(buildCostLabel.text))
 			{
 				buildCostLabel.text = "0";
 			}
