@@ -42,6 +42,7 @@ namespace NBuildScreen
         private Transform buildCamera;
 
         private GameObject tower;
+        private bool profileRequestRetried;
 
         private int startTime;
         private int endTime;
@@ -401,15 +402,18 @@ namespace NBuildScreen
         }
 
         /// <summary>
-        /// On error the same request is sent again right away with no limit, so a lasting error
-        /// repeats it without end.
+        /// On error the same request is sent again once; a further error is only logged.
         /// </summary>
         private void APICallback(FBResult result)
         {
             if (result.Error != null)
             {
                 Debug.LogError(result.Text);
-                FB.API("/me?fields=id,first_name,friends.limit(500).fields(first_name,id,installed),apprequests", HttpMethod.GET, APICallback);
+                if (!profileRequestRetried)
+                {
+                    profileRequestRetried = true;
+                    FB.API("/me?fields=id,first_name,friends.limit(500).fields(first_name,id,installed),apprequests", HttpMethod.GET, APICallback);
+                }
                 return;
             }
         }
