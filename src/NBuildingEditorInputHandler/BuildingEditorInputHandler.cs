@@ -280,8 +280,8 @@ namespace NBuildingEditorInputHandler
 				zoomer.ZoomOut();
 			}
 
-			// cameraDragScreen is not null-checked here, unlike above.
-			CameraDragHandler dragHandler = cameraDragScreen.GetComponent<CameraDragHandler>();
+			// cameraDragScreen may be unassigned, as above.
+			CameraDragHandler dragHandler = cameraDragScreen ? cameraDragScreen.GetComponent<CameraDragHandler>() : null;
 			if (dragHandler) {
 				dragHandler.ClampCamera();
 				// Zoom level 0 scrolls both ways. Level 2 locks both axes. Other levels scroll
