@@ -16,7 +16,7 @@ namespace NBuildingSaver
 	public class BuildingSaver : ListeningComponent
 	{
 		/// <summary>
-		/// Stays open between saves and is closed only when listening stops.
+		/// Closed after each save, or when listening stops.
 		/// </summary>
 		FileStream stream = null;
 		
@@ -68,6 +68,8 @@ namespace NBuildingSaver
 			// Truncation lets a reused stream hold only the latest save.
 			stream.SetLength(0);			
 			formatter.Serialize(stream, buildingMessage);
+			stream.Close();
+			stream = null;
 		}
 	}
 }
