@@ -72,7 +72,7 @@ namespace NChargeEffectAction {
                         // charge is turned on
                         TurnOnChargeEffect(value);
                     }
-                    else if (currentTime < deathTime && value >= deathTime) {
+                    else if (currentTime >= startTime && currentTime < deathTime && value >= deathTime) {
                         // charge is turned off
                         TurnOffChargeEffect(value);
                     }
@@ -83,7 +83,7 @@ namespace NChargeEffectAction {
                     }
                 }
                 else if (value < currentTime) {
-                    if (currentTime >= startTime && value < startTime) {
+                    if (currentTime >= startTime && currentTime < deathTime && value < startTime) {
                         TurnOffChargeEffect(value);
                     }
                     else if (currentTime >= deathTime && value < deathTime && value >= startTime) {
@@ -139,18 +139,10 @@ namespace NChargeEffectAction {
         }
 
         private void TurnOffChargeEffect(float newTime) {
-            bool shouldDeactivate = false;
-            if (linkedChargeEffectActions != null) {
-                for (int i = 0; i < linkedChargeEffectActions.Count; i++) {
-                    if (linkedChargeEffectActions[i].currentTime == newTime && linkedChargeEffectActions[i].IsActive) {
-                        shouldDeactivate = true;
-                        break;
-                    }
-                }
-            }
-            // Skips the subtraction under the same linked-action test used on turn-on.
-            if (!shouldDeactivate) {
+            // Subtracts only the increase this action itself added on turn-on.
+            if (isActive) {
                 blockCharge.Debuff -= chargeIncrease;
+                isActive = false;
             }
 
             // Effect
