@@ -12,12 +12,12 @@ public class CodexBody : MonoBehaviour
     [SerializeField]
     private GameObject codexSectionPrefab;
 
-    List< GameObject > codexSections;
+    List< GameObject > codexSections = new List< GameObject >();
     float margin = 5;
 	// Use this for initialization
 	void Start () 
     {
-        codexSections = new List< GameObject >();
+        codexSections = codexSections ?? new List< GameObject >();
 	}
 
     /// <summary>
