@@ -63,8 +63,8 @@ namespace NDestroyBlock
 				destroyParticle.gameObject.transform.localPosition = gameObject.transform.TransformPoint(Vector3.zero);
 				destroyParticle.renderer.sortingLayerName = "foreground";
 				destroyParticle.renderer.sortingOrder = 2;
-				// The spawned particle system is stopped right away.
-				destroyParticle.Stop();
+				// The spawned particle system is played right away.
+				destroyParticle.Play();
 
 				BlockHealth health = self.GetBlockHealth;
 
