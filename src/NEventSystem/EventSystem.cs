@@ -20,8 +20,12 @@ namespace NEventSystem
             {
                 localId = value;
                 // Registering in the setter overwrites any system already stored under that id.
-                // The setter does not update nextLocalId.
+                // The setter also raises nextLocalId past the id.
                 localEventSystems[localId] = this;
+                if (localId != -1 && nextLocalId <= localId)
+                {
+                    nextLocalId = localId + 1;
+                }
             }
         }
 
@@ -206,6 +210,16 @@ namespace NEventSystem
             if (localId != 0 && instance != null)
             {
                 GlobalEventSystem.Fire(gameObject, new EventSystemDestroyMessage(this));
+            }
+
+            if (localEventSystems.ContainsKey(localId) && localEventSystems[localId] == this)
+            {
+                localEventSystems.Remove(localId);
+            }
+
+            if (remoteEventSystems.ContainsKey(remoteId) && remoteEventSystems[remoteId] == this)
+            {
+                remoteEventSystems.Remove(remoteId);
             }
         }
 
