@@ -940,6 +940,11 @@ namespace NGridBuilding
             GridBuilding originalGridBuilding = GetComponent<GridBuilding>();
             originalGridBuilding.FromString(copyString, false);
 
+            if (originalGridBuilding == this)
+            {
+                return;
+            }
+
             if (originalGridBuilding)
             {
                 // Get block creator
@@ -1001,7 +1006,7 @@ namespace NGridBuilding
             // The tutorial path loads a saved opponent layout and skips the copy.
             if (PlayerPrefs.GetInt("TutorialPlayStepDone", 0) != 1 || TutorialManager.Instance.playDebugMode)
             {
-                newGridBuilding.FromString(PlayerPrefs.GetString("TutorialOppTower"), false);
+                FromString(PlayerPrefs.GetString("TutorialOppTower"), false);
                 return;
             }
             if (newGridBuilding)
@@ -1597,7 +1602,7 @@ namespace NGridBuilding
 
             // Last index holds the core disguise index
             string coreDisguiseIndexString = splitBuildingString[splitBuildingString.Length - 1];
-            Util.RemoveAt<string>(splitBuildingString, splitBuildingString.Length - 1);
+            splitBuildingString = Util.RemoveAt<string>(splitBuildingString, splitBuildingString.Length - 1);
 
             int x = 0;
             int y = 0;
