@@ -442,6 +442,7 @@ public class GridBuildingVisualization : MonoBehaviour {
         this.width = blockWidth * gridBuilding.Dimensions.X;
 		
 		PositionGridLines();
+		UpdateComponentSizes();
     }
     
     // Takes the height of each individual block
@@ -452,6 +453,7 @@ public class GridBuildingVisualization : MonoBehaviour {
         this.height = blockHeight * gridBuilding.Dimensions.Y;
 
 		PositionGridLines();
+		UpdateComponentSizes();
     }
     
     /// <summary>
@@ -991,8 +993,10 @@ public class GridBuildingVisualization : MonoBehaviour {
                 gridPositions[ currentIndex++ ] = new IntVector2( gridPositions[ 0 ].X, gridPositions[ 0 ].Y - i );
             }
 
-            gridPositions[ currentIndex++ ] = new IntVector2( gridPositions[ 0 ].X - 1, gridPositions[ 0 ].Y - i );
-            gridPositions[ currentIndex++ ] = new IntVector2( gridPositions[ 0 ].X + 1, gridPositions[ 0 ].Y - i );
+            for ( int j = 1; j <= width / 2; ++j ) {
+                gridPositions[ currentIndex++ ] = new IntVector2( gridPositions[ 0 ].X - j, gridPositions[ 0 ].Y - i );
+                gridPositions[ currentIndex++ ] = new IntVector2( gridPositions[ 0 ].X + j, gridPositions[ 0 ].Y - i );
+            }
         }
         
         return gridPositions;
