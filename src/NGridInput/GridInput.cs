@@ -164,6 +164,7 @@ namespace NGridInput
                 {
                     EventSystem.GlobalListen(EEventType.PINCH, OnPinch);
                     twoTouches = true;
+                    StopCoroutine("WaitForHold");
                 }                
                 
                 return;
