@@ -124,9 +124,12 @@ namespace NImageDragDrop
                 }
 
 
-                // Unlike the guarded lookup above, this line requires the parent to have a
+                // Like the guarded lookup above, this line only acts when the parent has a
                 // UIScrollView.
-                transform.parent.GetComponent<UIScrollView>().ResetPosition();
+                if (scrollView)
+                {
+                    scrollView.ResetPosition();
+                }
                 BuildScreenUI.Instance.dragObject = dragObject.gameObject;
             }
         }
