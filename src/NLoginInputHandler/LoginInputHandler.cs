@@ -3,6 +3,7 @@ using NNetworkAccount;
 using NUtilities;
 using UnityEngine;
 using System.Collections;
+using System.Security.Cryptography;
 using NorraRel;
 
 namespace NLoginInputHandler
@@ -199,6 +200,20 @@ namespace NLoginInputHandler
 		});
 		}
 
+		private static string GenerateTempPassword () {
+			const string chars = "ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789";
+			char[] result = new char[12];
+			byte[] buffer = new byte[1];
+			RNGCryptoServiceProvider rng = new RNGCryptoServiceProvider();
+			int i = 0;
+			while ( i < result.Length ) {
+				rng.GetBytes(buffer);
+				if ( buffer[0] >= 248 ) continue;
+				result[i++] = chars[buffer[0] % chars.Length];
+			}
+			return new string(result);
+		}
+
 		private void AddDeviceID () {
 			var editCmd = new AgoraGames.Hydra.Commands();
 			string key = "data.deviceID";
@@ -223,14 +238,15 @@ namespace NLoginInputHandler
 												{
 													NorraRel.BBPopUpManager.Instance.ShowLoading(LocalizationController.Instance().LocalizedString("LOC_KEY_Pass_Reset"));
 
-												AgoraGames.Hydra.Client.Instance.MyAccount.SetPassword("TempPassword", (AgoraGames.Hydra.Request request) =>
+												string tempPassword = GenerateTempPassword();
+												AgoraGames.Hydra.Client.Instance.MyAccount.SetPassword(tempPassword, (AgoraGames.Hydra.Request request) =>
 												                                                 {
 													if ( request.HasError() ) {
 															NorraRel.BBPopUpManager.Instance.ShowMessage(LocalizationController.Instance().LocalizedString("LOC_KEY_Pass_Error"), Done, null, false, false, null, -1 );
 															NorraRel.BBPopUpManager.Instance.HideLoading();
 														}else{
 															PlayerPrefs.SetString("SavedUsername", AgoraGames.Hydra.Client.Instance.MyAccount.Identity.UserName);
-															PlayerPrefs.SetString("SavedPassword", "TempPassword");
+															PlayerPrefs.SetString("SavedPassword", tempPassword);
 															PlayerPrefs.Save();
 
 															Util.LogDebug(ELogTag.LOGIN_INPUT_HANDLER, "Login success");

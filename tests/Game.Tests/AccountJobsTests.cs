@@ -104,7 +104,8 @@ namespace Game.Tests
 			Click("LoginScreen/RecoveryLoginButton");
 			ToBuild();
 			Assert.Equal("Owner", Client.Instance.MyAccount.Identity.UserName);
-			Assert.Equal("TempPassword", PlayerPrefs.GetString("SavedPassword"));
+			Assert.Matches("^[A-Za-z0-9]{12}$", PlayerPrefs.GetString("SavedPassword"));
+			Assert.NotEqual("TempPassword", PlayerPrefs.GetString("SavedPassword"));
 			Assert.True(Shows("LOC_KEY_Password_Temp"));
 			Assert.Empty(EngineHost.Exceptions);
 		}
