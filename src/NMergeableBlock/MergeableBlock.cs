@@ -119,9 +119,11 @@ namespace NMergeableBlock
                 Merge();
                 for (int i = 0; i < companions.Count; ++i)
                 {
-                    // Unlike BreakGroup, companions are not null-checked here, so a destroyed
-                    // companion throws.
-                    companions[i].Merge();
+                    // As in BreakGroup, destroyed companions are skipped.
+                    if (companions[i] != null)
+                    {
+                        companions[i].Merge();
+                    }
                 }
             }
         }
