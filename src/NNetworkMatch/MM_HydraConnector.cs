@@ -178,6 +178,7 @@ namespace NNetworkMatch {
             if(CurrentMatch != null && CurrentMatch.RealtimeSession != null) {
                 // Unsubscribe before leaving so no message arrives on a session being torn down.
                 CurrentMatch.RealtimeSession.MessageRecieved -= OnNetMessage;
+                matchReady = false;
                 CurrentMatch.RealtimeSession.LeaveSession();
             }
         }
@@ -240,6 +241,9 @@ namespace NNetworkMatch {
                                     HandleErrors(ec);
                                 }
                                 Debug.LogError("Failed to join match");
+                                isJoiningMatch = false;
+                                matchmakeRequest = null;
+                                StartMatchmaking();
                                 return;
                             }
 
