@@ -119,10 +119,13 @@ namespace NNullMagicAction {
 		}
 
 		/// <summary>
-		/// Unlike the health effect, this only moves deathTime. A live effect stays on until the
-		/// next time update crosses the new value.
+		/// Unlike the health effect, this mainly moves deathTime. A live effect is turned off at once
+		/// if the new value is not after the current time.
 		/// </summary>
 		public void Kill(float deathTime) {
+			if (currentTime >= startTime && currentTime < this.deathTime && deathTime <= currentTime) {
+				TurnOffNullMagicEffect();
+			}
 			this.deathTime = deathTime;
 		}
 
