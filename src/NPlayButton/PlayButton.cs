@@ -122,7 +122,7 @@ namespace NPlayButton {
 
 		/// <summary>
 		/// The flag blocks repeat presses until the match is created or fails. If the name is the
-		/// player's own, the flag and the cover stay up.
+		/// player's own, the flag is cleared and the cover removed.
 		/// </summary>
 		public void FriendSelected( string name ) {
 			
@@ -145,6 +145,10 @@ namespace NPlayButton {
 				
 				//Start the match with this guy
 				NetworkAccount.Instance.StartMatchWithUser( name, MatchCreationFailed, MatchCreatedLaunch );
+			}
+			else {
+				friendSelectedPressed = false;
+				NorraRel.BBPopUpManager.Instance.controller.HideFullScreenCover();
 			}
 		}
 
