@@ -22,8 +22,8 @@ namespace NUtilities
         // Use this for initialization
         void Start()
         {
-            // Starts hidden, and nothing in this class shows it again.
-            towerBackground.alpha = 0.0f;
+            // Starts visible.
+            towerBackground.alpha = 1.0f;
 
             // The key only needs to exist; its stored value is never read.
             if (PlayerPrefs.HasKey("BuildMinimapOff"))
@@ -52,6 +52,14 @@ namespace NUtilities
             { 
                 counter = 0;
                 isVisible = true;
+                if (towerBackground.alpha <= 0.0f)
+                {
+                    towerBackground.alpha = 1.0f;
+                    if (buildingVis)
+                    {
+                        buildingVis.ShowingGridLines = rememberdGridLines;
+                    }
+                }
             }
 
             // Counted in frames, not seconds: the hide happens after 10 frames of continuous
@@ -65,6 +73,7 @@ namespace NUtilities
                     towerBackground.alpha = 0.0f;
                     if (buildingVis)
                     {
+                        rememberdGridLines = buildingVis.ShowingGridLines;
                         buildingVis.ShowingGridLines = false;
                     }
                 }
