@@ -57,10 +57,10 @@ namespace NUtilities
         public override int GetHashCode()
         {
             // Multiply-add with 17 and 23, so swapped items usually hash differently. A null item
-            // throws here.
+            // hashes as 0.
             int hash = 17;
-            hash = (hash * 23) + item1.GetHashCode();
-            return (hash * 23) + item2.GetHashCode();
+            hash = (hash * 23) + (item1 == null ? 0 : item1.GetHashCode());
+            return (hash * 23) + (item2 == null ? 0 : item2.GetHashCode());
         }
 
         /// <summary>
@@ -99,9 +99,17 @@ namespace NUtilities
         /// <returns>True if the contents of the Tuples are equal to one another; false otherwise</returns>
         public static bool operator == (Tuple<T1, T2> a, Tuple<T1, T2> b)
         {
-            // Items are compared with Equals. If either operand is null, or a's item is null, this
-            // throws instead of returning false. That includes writing t == null.
-            return a.item1.Equals(b.item1) && a.item2.Equals(b.item2);
+            // Items are compared with Equals. Two null operands are equal; one null operand is not
+            // equal to a Tuple. Null items are equal only to null items.
+            if (ReferenceEquals(a, b))
+            {
+                return true;
+            }
+            if (ReferenceEquals(a, null) || ReferenceEquals(b, null))
+            {
+                return false;
+            }
+            return object.Equals(a.item1, b.item1) && object.Equals(a.item2, b.item2);
         }
 
         /// <summary>
