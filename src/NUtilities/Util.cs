@@ -269,7 +269,7 @@ namespace NUtilities
             Vector3 position = widgetTransform.localPosition;
             Vector2 size = new Vector2(widget.width, widget.height);
             Vector3 offset = widget.pivotOffset;
-            offset.y -= size.y;
+            offset.y -= 1f;
             offset.x *= size.x * scale.x;
             offset.y *= size.y * scale.y;
             return new Rect(position.x + offset.x, position.y + offset.y, size.x * scale.x, size.y * scale.y);
