@@ -248,6 +248,8 @@ namespace NorraRel
             // Stops any running hide tween so the show tween is not fought by a pending slide-out.
             iTween.Stop(loadingWindow);
             iTween.Stop(loadingWindow2);
+            CancelInvoke("HideAll");
+            isAnimating = false;
 
             loadingWindow.SetActive(true);
             loadingWindow2.SetActive(true);

@@ -481,6 +481,13 @@ namespace Game.Tests
 			Assert.Equal("no", answer);
 			EngineHost.RunSeconds(0.6f);
 			Assert.False(BBPopUpManager.Instance.isPopupVisable());
+
+			// A cover shown again while the last one is still going away stays up.
+			BBPopUpManager.Instance.ShowLoading("Loading");
+			BBPopUpManager.Instance.HideLoading();
+			BBPopUpManager.Instance.ShowLoading("Saving");
+			EngineHost.RunSeconds(2);
+			Assert.True(popup.loadingWindow.activeSelf && popup.loadingWindow2.activeSelf);
 			Assert.Empty(EngineHost.Exceptions);
 		}
 
