@@ -26,12 +26,12 @@ public class PaintIndicator : MonoBehaviour {
 		if (Input.touchCount >=2) {
 			CameraFollow.isPaintBrush = false; 
 			CameraFollow.isVisible = false;
-			this.gameObject.SetActive(false);
+			this.GetComponent<UISprite>().enabled = false;
 		}
 		else if (isOn) {
 			CameraFollow.isPaintBrush = true;
 			CameraFollow.isVisible = true;
-			this.gameObject.SetActive(true);
+			this.GetComponent<UISprite>().enabled = true;
 		}
 		Vector3 mousePos = NUtilities.Util.GetMousePositionOnTransform(this.gameObject.transform.parent.transform);
 		this.gameObject.transform.localPosition = mousePos;
