@@ -117,7 +117,7 @@ public class PunsNetworkManager : Photon.PunBehaviour
 		string[] MM_LocalizationFindText = { LocalizationController.Instance().LocalizedString("LOC_KEY_MM1"),LocalizationController.Instance().LocalizedString("LOC_KEY_MM2"),LocalizationController.Instance().LocalizedString("LOC_KEY_MM3"),LocalizationController.Instance().LocalizedString("LOC_KEY_MM4"),LocalizationController.Instance().LocalizedString("LOC_KEY_MM5")};
 		
 		// anyone can join this room if they have my elo 
-		NetworkMatch.GetNetworkMatch().UpdateStatus(MM_LocalizationFindText[photonConnector.tickCycle]);
+		NetworkMatch.GetNetworkMatch().UpdateStatus(MM_LocalizationFindText[Mathf.Min(photonConnector.tickCycle, MM_LocalizationFindText.Length - 1)]);
 		string eloPath = "matches." + NetworkAccount.Instance.TwoPlayerRegularMatch +".rank";
 
 		int elo;

@@ -54,6 +54,15 @@ namespace Game.Tests
 		[Fact]
 		public void J31_MatchmakingEndsInAMatchWithThePlayersTowerOnceASecondPlayerJoins()
 		{
+			// With five Elo ranges on the server and nobody waiting, each failed join widens the
+			// range, and after the last one alice opens a room of her own.
+			HydraServer.SetChannelValue("gamedata", "Elo.attempts", "5");
+			HydraServer.SetChannelValue("gamedata", "Elo.5", "400");
+			PlayerPrefs.SetInt("TutorialPlayStepDone", 1);
+			ToBattle(Tower(9, 0, 2), "Battle", "alice");
+			Assert.True(EngineHost.RunUntil(() => PhotonNetwork.inRoom, 40));
+			Restart();
+
 			PlayMatch();
 			IntroManager intro = match.introManager;
 
