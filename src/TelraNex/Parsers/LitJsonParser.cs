@@ -55,7 +55,7 @@ namespace TelraNex.Parsers{
 						item.Id = (string)category[i]["id"];
 						item.title = (string)category[i]["name"];
 						item.category = determineCategory(key);
-						item.RawMetadata = category;
+						item.RawMetadata = category[i];
 						try{
 							item.purchaseableAmount = (int)category[i]["quantity"];
 						}catch(Exception){
