@@ -57,8 +57,11 @@ public class TutorialAITower : MonoBehaviour {
 		// Polls every 5 s; once the core is inactive, waits 8 s and returns to the Build scene.
 		while(i==0){
 
-			if(coreWatcher==null)
-				coreWatcher = GetComponentInChildren<SelfDestructBlock>().gameObject;
+			if(coreWatcher==null){
+				SelfDestructBlock watchedBlock = GetComponentInChildren<SelfDestructBlock>(true);
+				if(watchedBlock!=null)
+					coreWatcher = watchedBlock.gameObject;
+			}
 
 			if(coreWatcher!=null)
 			if(!coreWatcher.activeSelf){
