@@ -56,8 +56,10 @@ public class VFXQuickPlayManager : MonoBehaviour
             counter++;
         }
 
-        // If no effect has the given name, counter equals the list length and this index is out of
-        // range.
+        // If no effect has the given name, counter equals the list length and nothing plays.
+        if (counter == fxList.Count) {
+            return;
+        }
         StartCoroutine (Play (fxList [counter], pos, type));
     }
 
