@@ -467,9 +467,9 @@ namespace NBuildScreen
     class BuildStartMessage : EventMessage
     {
         /// <summary>
-        /// Sends event id 55. The meaning of the second argument is defined in EventMessage.
+        /// Sends BUILD_START. The meaning of the second argument is defined in EventMessage.
         /// </summary>
-        public BuildStartMessage() : base(55, false)
+        public BuildStartMessage() : base(EEventType.BUILD_START, false)
         {
 
         }

@@ -132,8 +132,7 @@ namespace NChargeEffectAction {
                 // Z scale is 0 because the two-argument Vector3 constructor leaves z at zero.
                 effect.transform.localScale = new Vector3(0.5f, 0.5f);
             }
-            // Sound value 0 means no sound.
-            if (chargeSound != 0) {
+            if (chargeSound != CSSoundManager.Sounds.NONE) {
                 CSSoundManager.Instance.playSound(chargeSound, 0f, false);
             }
         }

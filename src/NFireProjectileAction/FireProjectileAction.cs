@@ -572,7 +572,7 @@ namespace NFireProjectileAction
                                 blockTargetEventSystem.Fire(target, NEventSystem.EEventType.DESTROY_BLOCK);
                             }
 
-                            if (blockHealth.DestroySound != 0)
+                            if (blockHealth.DestroySound != CSSoundManager.Sounds.NONE)
                             {
                                 if (!Timeline.Instance.InPast)
                                 {
@@ -605,7 +605,7 @@ namespace NFireProjectileAction
 
                             if (blockHealth != null)
                             {
-                                if (blockHealth.DestroySound != 0)
+                                if (blockHealth.DestroySound != CSSoundManager.Sounds.NONE)
                                 {
                                     if (!Timeline.Instance.InPast)
                                     {

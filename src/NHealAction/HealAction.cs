@@ -192,7 +192,7 @@ namespace NHealAction {
 			}
 
 			// The sound plays on every turn-on, including when a death is rewound.
-			if (sound != 0) {
+			if (sound != CSSoundManager.Sounds.NONE) {
 				CSSoundManager.Instance.playSound(sound, 0f, false);
 			}
 		}

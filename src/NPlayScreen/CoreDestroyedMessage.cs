@@ -12,7 +12,7 @@ namespace NPlayScreen
         /// The result is fixed when the message is built; there is no setter.
         /// </summary>
         public CoreDestroyedMessage(bool isVictory)
-            : base(66, false)
+            : base(EEventType.CORE_DESTROYED, false)
         {
             this.isVictory = isVictory;
         }

@@ -12,7 +12,7 @@ namespace NPlayScreen
         /// <summary>
         /// The projectile starts null; assign DamageByProjectile before sending the message.
         /// </summary>
-        public DamageMessage() : base(44, false)
+        public DamageMessage() : base(EEventType.DAMAGE_BLOCK, false)
         {
         }
 

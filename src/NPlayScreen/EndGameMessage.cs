@@ -20,7 +20,7 @@ namespace NPlayScreen
         /// since most are ints and a swap still compiles.
         /// </summary>
         public EndGameMessage(float gameTime, bool victory, int archerShots, int catapultShots, int dragonsFireShots, int lightningStormShots, int ballistaShots, int shieldsUsed, int healsUsed)
-            : base(58, false)
+            : base(EEventType.END_GAME, false)
         {
             this.gameTime = gameTime;
             this.victory = victory;

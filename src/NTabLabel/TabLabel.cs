@@ -29,13 +29,13 @@ namespace NTabLabel
 		
         protected override void Listen() {
             if( eventSystem ) {
-                // Event id 6 carries the ButtonToggleMessage that TabButtons fires.
-                eventSystem.Listen( 6, OnTabSelected, false);
+                // BUTTON_TOGGLE carries the ButtonToggleMessage that TabButtons fires.
+                eventSystem.Listen( EEventType.BUTTON_TOGGLE, OnTabSelected, false);
             } 
         }
         protected override void StopListening() {
             if( eventSystem ) {
-                eventSystem.StopListening( 6, OnTabSelected );
+                eventSystem.StopListening( EEventType.BUTTON_TOGGLE, OnTabSelected );
             }
         }
         

@@ -33,12 +33,12 @@ namespace NTabbedRegion
 		
         protected override void Listen() {
             if( eventSystem ) {
-                eventSystem.Listen( 6, OnTabSelected, false);
+                eventSystem.Listen( EEventType.BUTTON_TOGGLE, OnTabSelected, false);
             } 
         }
         protected override void StopListening() {
             if( eventSystem ) {
-                eventSystem.StopListening( 6, OnTabSelected );
+                eventSystem.StopListening( EEventType.BUTTON_TOGGLE, OnTabSelected );
             }
         }
 		

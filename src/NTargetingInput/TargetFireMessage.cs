@@ -40,7 +40,7 @@ namespace NTargetingInput
         /// Constructor only used for local messages.
         /// </summary>
         public TargetFireMessage(Vector3 targetPosition, float time, float prepareTime, bool isTargetingLocalBuilding) :
-            base(51, false)
+            base(EEventType.TARGET_FIRE, false)
         {
             posX = targetPosition.x;
             posY = targetPosition.y;

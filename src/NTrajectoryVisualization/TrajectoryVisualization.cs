@@ -47,18 +47,18 @@ namespace NTrajectoryVisualization {
 		protected override void Listen() {
 			EventSystem eventSystem = GetComponent<EventSystem>() as EventSystem;
             if(eventSystem) {
-                // Event 37 starts aiming and event 38 stops it; both are listened for on this
+                // AIMING_START starts aiming and AIMING_STOP stops it; both are listened for on this
                 // object's own EventSystem.
-                eventSystem.Listen(37, OnAimStart, false);
-                eventSystem.Listen(38, OnAimStop, false);
+                eventSystem.Listen(EEventType.AIMING_START, OnAimStart, false);
+                eventSystem.Listen(EEventType.AIMING_STOP, OnAimStop, false);
             }
 		}
 
 		protected override void StopListening() {
 			EventSystem eventSystem = GetComponent<EventSystem>() as EventSystem;
             if(eventSystem) {
-                eventSystem.StopListening(37, OnAimStart);
-                eventSystem.StopListening(38, OnAimStop);
+                eventSystem.StopListening(EEventType.AIMING_START, OnAimStart);
+                eventSystem.StopListening(EEventType.AIMING_STOP, OnAimStop);
             }
 		}
 		
