@@ -29,13 +29,13 @@ public class BackgroundCellObject : MonoBehaviour
 		costToOwn = cost;
 		ID = index;
 		controller = cont;
-		titleLabel.text = AssetBundlingConstants.assetBundleNames[ID].ToString();
+		titleLabel.text = AssetBundlingConstants.assetBundleNames[ID];
 		
 		// Owned cells hide the price; the equipped cell swaps its equip button for unequip.
 		if(PlayerPrefs.GetInt("BG_Owned_"+ ID, 0) == 1)
 		{	
 			buyButton.SetActive(false);
-			if(PlayerPrefs.GetString("BG_Equipped", string.Empty).Equals(AssetBundlingConstants.assetBundleNames[ID].ToString()))
+			if(PlayerPrefs.GetString("BG_Equipped", string.Empty).Equals(AssetBundlingConstants.assetBundleNames[ID]))
 			{
 				equipped.SetActive(true);
 				equipButton.SetActive(false);
@@ -69,7 +69,7 @@ public class BackgroundCellObject : MonoBehaviour
 		if(PlayerPrefs.GetInt("BG_Owned_"+ ID, 0) == 1)
 		{	
 			buyButton.SetActive(false);
-			if(PlayerPrefs.GetString("BG_Equipped", string.Empty).Equals(AssetBundlingConstants.assetBundleNames[ID].ToString()))
+			if(PlayerPrefs.GetString("BG_Equipped", string.Empty).Equals(AssetBundlingConstants.assetBundleNames[ID]))
 			{
 				equipped.SetActive(true);
 				equipButton.SetActive(false);
@@ -124,7 +124,7 @@ public class BackgroundCellObject : MonoBehaviour
 		// texture up by that name.
 		if(PlayerPrefs.GetInt("BG_Owned_" + ID, 0) != 1) 
 			return;
-		PlayerPrefs.SetString("BG_Equipped", AssetBundlingConstants.assetBundleNames[ID].ToString());
+		PlayerPrefs.SetString("BG_Equipped", AssetBundlingConstants.assetBundleNames[ID]);
 		// Every sibling must carry BackgroundCellObject, or GetComponent returns null and Refresh
 		// throws.
 		foreach(Transform child in transform.parent)
@@ -135,7 +135,7 @@ public class BackgroundCellObject : MonoBehaviour
 	
 	public void UnequipPressed()
 	{
-		if(!PlayerPrefs.GetString("BG_Equipped", string.Empty).Equals(AssetBundlingConstants.assetBundleNames[ID].ToString())) 
+		if(!PlayerPrefs.GetString("BG_Equipped", string.Empty).Equals(AssetBundlingConstants.assetBundleNames[ID])) 
 			return;
 		// An empty string means no background; ChangeBackground skips empty values.
 		PlayerPrefs.SetString("BG_Equipped", string.Empty);
@@ -156,16 +156,16 @@ public class BackgroundCellObject : MonoBehaviour
 	
 	private void ApplyTexture()
 	{
-		if (AssetBundleManager.Instance.AssetsDownloaded && AssetBundleManager.Instance.assets.ContainsKey(AssetBundlingConstants.assetBundleNames[ID].ToString())) {
-			Texture tex = (Texture)AssetBundleManager.Instance.assets[AssetBundlingConstants.assetBundleNames[ID].ToString()];
+		if (AssetBundleManager.Instance.AssetsDownloaded && AssetBundleManager.Instance.assets.ContainsKey(AssetBundlingConstants.assetBundleNames[ID])) {
+			Texture tex = (Texture)AssetBundleManager.Instance.assets[AssetBundlingConstants.assetBundleNames[ID]];
 			if (tex != null) {
 				controller.previewTexture.mainTexture = tex;
 				controller.previewTexture.MarkAsChanged();
 			} else {
-				Debug.LogError("No Texture asset found with name "+ AssetBundlingConstants.assetBundleNames[ID].ToString());
+				Debug.LogError("No Texture asset found with name "+ AssetBundlingConstants.assetBundleNames[ID]);
 			}
 		} else {
-			Debug.LogError("No asset found with name "+AssetBundlingConstants.assetBundleNames[ID].ToString());
+			Debug.LogError("No asset found with name "+AssetBundlingConstants.assetBundleNames[ID]);
 		}
 	}
 }

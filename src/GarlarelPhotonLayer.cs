@@ -187,9 +187,9 @@ public class GarlarelPhotonLayer : MonoBehaviour
 			options.maxPlayers = MaxClientsPerRoom;
 			options.isOpen = true;
 			
-			if (!PhotonNetwork.CreateRoom(room.ToString(), options, TypedLobby.Default))
+			if (!PhotonNetwork.CreateRoom(room, options, TypedLobby.Default))
 			{
-				Log("Failed to create room: " + room.ToString() + " the room already exists!", LogLevel.Error);
+				Log("Failed to create room: " + room + " the room already exists!", LogLevel.Error);
 				return null;
 			}
 			else
@@ -225,7 +225,7 @@ public class GarlarelPhotonLayer : MonoBehaviour
 			Log("Joining room: " + name);
 			if (!PhotonNetwork.JoinRoom(name))
 			{
-				Log("Failed to join room: " + name.ToString(), LogLevel.Error);
+				Log("Failed to join room: " + name, LogLevel.Error);
 			}
 			
 			CurrentRoom = name;
@@ -284,7 +284,7 @@ public class GarlarelPhotonLayer : MonoBehaviour
 		roomsList = PhotonNetwork.GetRoomList();
 		for (int i=0; i<roomsList.Length; i++)
 		{
-			Log(roomsList[i].name.ToString());
+			Log(roomsList[i].name);
 		}
 	}
 	

@@ -61,7 +61,7 @@ public class LeaderboardUIController : MonoBehaviour {
 		playerNameLabel.text = AgoraGames.Hydra.Client.Instance.MyAccount.Identity.UserName;
 		playerRankLabel.text = "" + LevelManager.GetLevelValue(0);
 		playerTitleLabel.text = PlayerPrefs.GetString("PlayerTitle", "Recruit");
-		playerValueLabel.text = "" + Mathf.RoundToInt((float)NNetworkAccount.NetworkAccount.Instance.Elo);
+		playerValueLabel.text = "" + Mathf.RoundToInt(NNetworkAccount.NetworkAccount.Instance.Elo);
 		playerAvatar.spriteName = PlayerPrefs.GetString("PlayerAvatar", "");
 	}
 

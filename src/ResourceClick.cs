@@ -11,7 +11,7 @@ public class ResourceClick : MonoBehaviour {
 	}
 	public void OnClick () {
 		
-		label.text = sprite.spriteName.ToString().Substring(5);
+		label.text = sprite.spriteName.Substring(5);
 		CancelInvoke("FadeOut");
 		TweenAlpha.Begin(label.gameObject,0.2f,1f);
 		Invoke("FadeOut",2f);

@@ -261,7 +261,7 @@ public class SettingsController : MonoBehaviour {
 			}
 		}
 		
-		return refString.ToString();
+		return refString;
 	}
 	
 	public void MuteMusicHandler()

@@ -60,8 +60,8 @@ public class TitleSelectController : MonoBehaviour {
 				GameObject o  = (GameObject) Instantiate(titleObjectPrefab);
 				o.transform.parent = grid.transform;
 				o.transform.localScale = Vector3.one;
-				o.transform.name = titles[i].ToString();
-				o.GetComponent<TitleObject>().Init(titles[i].ToString(), i, this);
+				o.transform.name = titles[i];
+				o.GetComponent<TitleObject>().Init(titles[i], i, this);
 			}
 
 			grid.repositionNow = true;

@@ -274,8 +274,8 @@ namespace NBuildScreen
 
             if(vis)
             {
-                float width = (float) vis.BlockWidth;
-                float height = (float) vis.BlockHeight;
+                float width = vis.BlockWidth;
+                float height = vis.BlockHeight;
                 
                 // Scales the tower so each block fills 64 units, e.g. a block 32 wide gives an x
                 // scale of 2.

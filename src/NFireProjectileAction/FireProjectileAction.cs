@@ -437,13 +437,13 @@ namespace NFireProjectileAction
 				// hit-building branch below, with only an effect.
 				if (targetEntity.Id >= 0) {
                     GridBlock targetBlock = GridBlock.GetBlock(targetEntity.Id);
-					GameObject target = (targetBlock as Component).gameObject;
+					GameObject target = targetBlock.gameObject;
 
 					targets = new List<GameObject>();
 
 					Vector3 rangeHitPos = Util.ConvertTransformSpace(lastCheckedPosition, projectileParent.transform.parent, target.transform.parent);
-					GridBuilding gridBuilding = (target.transform.parent as Component).gameObject.GetComponent<GridBuilding>();
-					NGridBuildingVisualization.GridBuildingVisualization gridBuildingVisualization = ((target.transform.parent as Component).gameObject.GetComponent<NGridBuildingVisualization.GridBuildingVisualization>());
+					GridBuilding gridBuilding = target.transform.parent.gameObject.GetComponent<GridBuilding>();
+					NGridBuildingVisualization.GridBuildingVisualization gridBuildingVisualization = target.transform.parent.gameObject.GetComponent<NGridBuildingVisualization.GridBuildingVisualization>();
 
 					List<GridBlock> blocksInRange;
 					
@@ -484,12 +484,12 @@ namespace NFireProjectileAction
 						}
 						else
 						{
-							target = (blocksInRange[a] as Component).gameObject;
+							target = blocksInRange[a].gameObject;
 							targets.Add(target);
 
 							// Apply Damage
                             NBlockHealth.BlockHealth blockHealth = target.GetComponent<NBlockHealth.BlockHealth>();
-                            NEventSystem.EventSystem blockEventSystem = (target.transform.parent as Component).gameObject.GetComponent<NEventSystem.EventSystem>();
+                            NEventSystem.EventSystem blockEventSystem = target.transform.parent.gameObject.GetComponent<NEventSystem.EventSystem>();
                             NEventSystem.EventSystem blockTargetEventSystem = target.GetComponent<NEventSystem.EventSystem>();
 
                             NBlockDamage.BlockDamage projectileDamageComponent = projectileParent.GetComponent<NBlockDamage.BlockDamage>();
@@ -501,7 +501,7 @@ namespace NFireProjectileAction
 							    // each block in the area take a different amount.
 							    float damage = -blockHealth.CalculateDamage(projectileDamageComponent.GetPhysicalDamage(a), projectileDamageComponent.GetMagicalDamage(a), hitPos);
 
-                                NGridBuilding.GridBuilding parent = ((target.transform.parent as Component).gameObject.GetComponent<NGridBuilding.GridBuilding>());
+                                NGridBuilding.GridBuilding parent = target.transform.parent.gameObject.GetComponent<NGridBuilding.GridBuilding>();
                                 IntVector2 newPos = parent.GetBlockPosition(blocksInRange[a].BlockId);
 
 							    positions.Add(newPos);

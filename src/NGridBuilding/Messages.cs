@@ -34,7 +34,7 @@ namespace NGridBuilding
 				EBlockType blockType = (EBlockType)i;
 				
 				List<GridBlock> blocks = building.GetBlocksByType(blockType);
-				details[i] = string.Format("{0}: {1}", BlockType.GetBlockTypeName((EBlockType)i), blocks.Count);
+				details[i] = string.Format("{0}: {1}", BlockType.GetBlockTypeName(blockType), blocks.Count);
 			}
 			
 			return details;
@@ -48,7 +48,7 @@ namespace NGridBuilding
 			foreach(NGridBlocks.EBlockType blockType in Enum.GetValues(typeof(NGridBlocks.EBlockType)))
 			{
 				List<GridBlock> blocks = building.GetBlocksByType(blockType);
-				dict[BlockType.GetBlockTypeName((EBlockType)blockType)] = (blocks.Count).ToString();
+				dict[BlockType.GetBlockTypeName(blockType)] = blocks.Count.ToString();
 			}
 			
 			return dict;

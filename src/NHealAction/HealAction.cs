@@ -176,7 +176,7 @@ namespace NHealAction {
 
                 if (tempGridBlock == null)
                 {
-                    tempGridBlock = (blockHealth as Component).GetComponent<GridBlock>();
+                    tempGridBlock = blockHealth.GetComponent<GridBlock>();
                 }
 
 				effect.transform.localPosition = tempGridBlock.PositionOnBlockToPosition(positionOnBlock);
@@ -238,7 +238,7 @@ namespace NHealAction {
 				dict["type"] = "heal";
 				dict["startTime"] = startTime.ToString();
 				dict["deathTime"] = deathTime.ToString();
-				dict["block"] = buildingGo.GetComponent<GridBuilding>().GetBlockPosition((blockHealth as Component).GetComponent<GridBlock>().BlockId).ToString();
+				dict["block"] = buildingGo.GetComponent<GridBuilding>().GetBlockPosition(blockHealth.GetComponent<GridBlock>().BlockId).ToString();
 				dict["positionOnBlock"] = positionOnBlock.ToString();
 				dict["healingPerSecond"] = healingPerSecond.ToString();
 				dict["tower"] = (buildingGo.GetComponent<GridBuilding>() == GridBuilding.PlayerBuilding) ? "player" : "enemy";

@@ -430,24 +430,24 @@ namespace NPlayScreen
 			// Checks run from the widest aspect down and the first match wins, so reordering
 			// changes results. For example, 16:9 (1.778) gets FOV 53, 1.72 gets 54, 1.7005 gets 52
 			// with the camera lowered by 100, and 1.6 gets 60.
-			if( UICamera.mainCamera.aspect >= (float)1.730f )
+			if( UICamera.mainCamera.aspect >= 1.730f )
 			{
 				playCamera.localPosition = new Vector3(playCamera.localPosition.x, 0, playCamera.localPosition.z);
 				playCamera.GetComponent<Camera>().fieldOfView = 53f;
 			}
-			else if( UICamera.mainCamera.aspect >= (float)1.7011f )
+			else if( UICamera.mainCamera.aspect >= 1.7011f )
 			{
 				playCamera.localPosition = new Vector3(playCamera.localPosition.x, 0, playCamera.localPosition.z);
 				playCamera.GetComponent<Camera>().fieldOfView = 54f;
 			}
-			else if( UICamera.mainCamera.aspect >= (float)1.7f ) 
+			else if( UICamera.mainCamera.aspect >= 1.7f ) 
 			{
 
 				playCamera.localPosition = new Vector3(playCamera.localPosition.x, -100, playCamera.localPosition.z);
 				playCamera.GetComponent<Camera>().fieldOfView = 52f;
 
 			}
-			else if( UICamera.mainCamera.aspect >= (float)1.5f ) 
+			else if( UICamera.mainCamera.aspect >= 1.5f ) 
 			{
 
 				playCamera.localPosition = new Vector3(playCamera.localPosition.x, 0, playCamera.localPosition.z);

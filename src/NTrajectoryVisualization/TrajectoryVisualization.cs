@@ -45,7 +45,7 @@ namespace NTrajectoryVisualization {
 		}
 		
 		protected override void Listen() {
-			EventSystem eventSystem = GetComponent<EventSystem>() as EventSystem;
+			EventSystem eventSystem = GetComponent<EventSystem>();
             if(eventSystem) {
                 // AIMING_START starts aiming and AIMING_STOP stops it; both are listened for on this
                 // object's own EventSystem.
@@ -55,7 +55,7 @@ namespace NTrajectoryVisualization {
 		}
 
 		protected override void StopListening() {
-			EventSystem eventSystem = GetComponent<EventSystem>() as EventSystem;
+			EventSystem eventSystem = GetComponent<EventSystem>();
             if(eventSystem) {
                 eventSystem.StopListening(EEventType.AIMING_START, OnAimStart);
                 eventSystem.StopListening(EEventType.AIMING_STOP, OnAimStop);
