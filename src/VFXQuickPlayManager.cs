@@ -10,7 +10,7 @@ using UnityEngine;
 /// </summary>
 public class VFXQuickPlayManager : MonoBehaviour
 {
-    public static VFXQuickPlayManager Instant;
+    public static VFXQuickPlayManager Instance;
 
     public List<ParticleSystem> fxList;
 
@@ -18,7 +18,7 @@ public class VFXQuickPlayManager : MonoBehaviour
 
     void Awake ()
     {
-        Instant = this;
+        Instance = this;
     }
 
     void Start ()

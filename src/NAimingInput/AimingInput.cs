@@ -73,28 +73,28 @@ namespace NAimingInput
 
 			// A point on the angle line always located along the x axis
 			Quaternion rotation = Quaternion.AngleAxis(theta + 180, Vector3.forward);// Work out fwd axis
-			Vector3 angleToMouse = rotation * Vector3.right;
+			Vector3 aimDirection = rotation * Vector3.right;
 			
 			Vector3 handlePosition = Util.GetMousePositionOnTransform(gameObject.transform.parent, null);
 			
 			// If the handle position is in the opposite direction
-			if (Vector3.Dot(angleToMouse, handlePosition) < 0)
+			if (Vector3.Dot(aimDirection, handlePosition) < 0)
 			{
 				// Set the position to zero
 				handlePosition = Vector3.zero;
 			}
 			
 			// Project the angle to the mouse onto the line
-			handlePosition = angleToMouse * handlePosition.magnitude;
+			handlePosition = aimDirection * handlePosition.magnitude;
 			
 			// Find the approximate position of the handle grip
-			Vector3 slideHandlePosition = handlePosition - (angleToMouse * handleOffset);
+			Vector3 slideHandlePosition = handlePosition - (aimDirection * handleOffset);
 			
 			// If the grip is in the opposite direction
-			if (Vector3.Dot(slideHandlePosition, angleToMouse) < 0)
+			if (Vector3.Dot(slideHandlePosition, aimDirection) < 0)
 			{
 				// Set the handle at the line start
-				handlePosition = Vector3.zero + angleToMouse * handleOffset;
+				handlePosition = Vector3.zero + aimDirection * handleOffset;
 				slideHandlePosition = Vector3.zero;
 			}
 			

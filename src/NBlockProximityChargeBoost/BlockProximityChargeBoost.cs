@@ -63,11 +63,11 @@ public class BlockProximityChargeBoost : ListeningComponent
         for(int i = 0; i < blocks.Count; i++)
         {
             GridBlock block = blocks[i];
-            BlockCoreBoost boosted = block.GetComponent<BlockCoreBoost>();
+            BlockCoreBoost coreBoost = block.GetComponent<BlockCoreBoost>();
 
-            if(boosted != null)
+            if(coreBoost != null)
             {
-                boost += boosted.BoostAmount;
+                boost += coreBoost.BoostAmount;
             }
         }
     }

@@ -96,10 +96,10 @@ namespace NBuildingEditorInputHandler
 		/// <summary>
 		/// Update the saved selection of the EBuildingEditorSelections.
 		/// </summary>
-		/// <param name="blockType">The editor selection of the saved block</param>
-		private void HoldSelect(EBuildingEditorSelections blockType)
+		/// <param name="editSelection">The editor selection of the saved block</param>
+		private void HoldSelect(EBuildingEditorSelections editSelection)
 		{
-			holdSelection = blockType;
+			holdSelection = editSelection;
 		}
 
 		private void GridScroll(int x, int y)

@@ -24,7 +24,7 @@ namespace NChargeEffectAction {
         List<ChargeEffectAction> linkedChargeEffectActions;
         bool isActive, isRemote;
         CSSoundManager.Sounds chargeSound;
-        GridBlock tempGridBlock;
+        GridBlock cachedGridBlock;
         bool processingComplete;
 
         public ChargeEffectAction(float startTime, float deathTime, BlockCharge blockCharge, IntVector2 positionOnBlock,
@@ -126,9 +126,9 @@ namespace NChargeEffectAction {
                 effect = PathologicalGames.PoolManager.Pools["FX"].Spawn(effectPrefab.name).gameObject;
                 effect.transform.parent = buildingGo.transform;
                 // GetComponent is looked up once and reused on later turn-ons.
-                if (tempGridBlock == null)  // Cache results
-                    tempGridBlock = blockCharge.GetComponent<GridBlock>();
-                effect.transform.localPosition = tempGridBlock.PositionOnBlockToPosition(positionOnBlock);
+                if (cachedGridBlock == null)  // Cache results
+                    cachedGridBlock = blockCharge.GetComponent<GridBlock>();
+                effect.transform.localPosition = cachedGridBlock.PositionOnBlockToPosition(positionOnBlock);
                 // Z scale is 0 because the two-argument Vector3 constructor leaves z at zero.
                 effect.transform.localScale = new Vector3(0.5f, 0.5f);
             }

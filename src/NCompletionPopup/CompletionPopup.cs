@@ -298,11 +298,11 @@ namespace NCompletionPopup {
 			}
 			
 			
-            CoreDestroyedMessage shout = (CoreDestroyedMessage)message;
+            CoreDestroyedMessage coreMessage = (CoreDestroyedMessage)message;
             // Remote and IsVictory combine as an exclusive or. A remote message saying the sender
             // lost means this player won, and a local message saying victory also means a win. The
             // other two combinations mean defeat.
-            bool isVictory = (shout.Remote && ! shout.IsVictory) || (!shout.Remote && shout.IsVictory);
+            bool isVictory = (coreMessage.Remote && ! coreMessage.IsVictory) || (!coreMessage.Remote && coreMessage.IsVictory);
             if(PlayerPrefs.GetInt("Everyplay",0)==1)
             {
                 evButton.SetActive(true);

@@ -87,8 +87,8 @@ namespace NFireProjectileAction
 
 			Timeline.Instance.AddHook(this, startTime);
 
-			Dictionary<string, string> pushString = ToDict();
-			if (pushString.Count > 0) {
+			Dictionary<string, string> actionDict = ToDict();
+			if (actionDict.Count > 0) {
 				Timeline.AddAction(ToDict());
 			}
 		}
@@ -140,12 +140,12 @@ namespace NFireProjectileAction
 
                     if (projectile)
                     {
-                        if (tempProjectile == null)
+                        if (cachedProjectile == null)
                         {
-                            tempProjectile = projectile.GetComponent<Projectile>();
+                            cachedProjectile = projectile.GetComponent<Projectile>();
                         }
 
-                        Projectile projectileComponent = tempProjectile;
+                        Projectile projectileComponent = cachedProjectile;
                         // Expiry is measured from startTime. Example: with startTime 2 and Expiry
                         // 5, the shot dies at 7 and deathTime is set to 7.
                         if (projectileComponent && projectileComponent.Expiry <= value - startTime)
@@ -317,7 +317,7 @@ namespace NFireProjectileAction
 			                                         currentTime - startTime);
             // When there is nothing in the projectile's area, no rectangle test is done. The only
             // work is adding or removing the 2D physics parts.
-            if (tempProjectile != null && !tempProjectile.CheckAreaForCollisions(projectile.transform.position))
+            if (cachedProjectile != null && !cachedProjectile.CheckAreaForCollisions(projectile.transform.position))
             {
                 // The building's bottom edge is its centre y minus half its height. Integer
                 // division drops any odd half pixel.
@@ -351,16 +351,16 @@ namespace NFireProjectileAction
                 return false;
             }
 
-            if (tempGridBuildingLeft == null)
+            if (cachedLeftGridBuilding == null)
             {
-                tempGridBuildingLeft = leftBuilding.GetComponent<GridBuilding>();
-                tempGridBuildingRight = rightBuilding.GetComponent<GridBuilding>();
+                cachedLeftGridBuilding = leftBuilding.GetComponent<GridBuilding>();
+                cachedRightGridBuilding = rightBuilding.GetComponent<GridBuilding>();
             }
 
             // The candidate rectangles come from both buildings, in the space of the shooter's
             // parent, which is the same space as the trajectory.
-            List<RectangleEntity> collisionProspects = tempGridBuildingLeft.GetCollisionRectangles(projectileParent.transform.parent);
-			collisionProspects.AddRange(tempGridBuildingRight.GetCollisionRectangles(projectileParent.transform.parent));
+            List<RectangleEntity> collisionProspects = cachedLeftGridBuilding.GetCollisionRectangles(projectileParent.transform.parent);
+			collisionProspects.AddRange(cachedRightGridBuilding.GetCollisionRectangles(projectileParent.transform.parent));
 
             float bottom2 = leftBuilding.transform.localPosition.y - leftBuildHeight / 2;
             float yPos2 = pos.y;
@@ -696,8 +696,8 @@ namespace NFireProjectileAction
         /// <summary>
         /// Cached components so GetComponent is not called on every time update.
         /// </summary>
-        Projectile tempProjectile;
+        Projectile cachedProjectile;
 
-        GridBuilding tempGridBuildingLeft, tempGridBuildingRight;
+        GridBuilding cachedLeftGridBuilding, cachedRightGridBuilding;
 	}
 }

@@ -1001,15 +1001,15 @@ namespace NGridBuilding
 
         public void OnCopyBuilding(object sender, NEventSystem.EventMessage message)
         {
-            GameObject originalGridBuilding = (GameObject)sender;
-            GridBuilding newGridBuilding = originalGridBuilding.GetComponent<GridBuilding>();
+            GameObject senderObject = (GameObject)sender;
+            GridBuilding sourceBuilding = senderObject.GetComponent<GridBuilding>();
             // The tutorial path loads a saved opponent layout and skips the copy.
             if (PlayerPrefs.GetInt("TutorialPlayStepDone", 0) != 1 || TutorialManager.Instance.playDebugMode)
             {
                 FromString(PlayerPrefs.GetString("TutorialOppTower"), false);
                 return;
             }
-            if (newGridBuilding)
+            if (sourceBuilding)
             {
                 // Get block creator
                 BlockCreator blockCreator = GetComponent<BlockCreator>();
@@ -1034,8 +1034,8 @@ namespace NGridBuilding
 
                 // The copy reads the sender's grid at its size. Blocks are rebuilt by type through
                 // BlockCreator, and the disguise is copied after.
-                Width = newGridBuilding.grid.GetLength(0);
-                Height = newGridBuilding.grid.GetLength(1);
+                Width = sourceBuilding.grid.GetLength(0);
+                Height = sourceBuilding.grid.GetLength(1);
                 
                 // Set the grid
                 for (int x = 0; x < width; x++)
@@ -1048,16 +1048,16 @@ namespace NGridBuilding
                             continue;
                         }
 
-                        if (newGridBuilding.grid[x,y] != -1)
+                        if (sourceBuilding.grid[x,y] != -1)
                         {
-                            GridBlock block = GridBlock.GetBlock(newGridBuilding.grid[x, y]);
+                            GridBlock block = GridBlock.GetBlock(sourceBuilding.grid[x, y]);
                             EBlockType type = block.BlockType;
 
                             blockCreator.CreateBlock(x, y, (int)type, false);
                         }
                     }
                 }
-                SetCoreDisguise(newGridBuilding.GetCoreDisguise());
+                SetCoreDisguise(sourceBuilding.GetCoreDisguise());
             }
         }
 
@@ -1351,9 +1351,8 @@ namespace NGridBuilding
         }
 
         /// <summary>
-        /// Walks rings around the block, one cell further out each pass. The names differ from what
-        /// they hold: topIndex is the left x, bottomIndex the bottom y, rightIndex the right x and
-        /// leftIndex the top y. Cells off the grid read as empty.
+        /// Walks rings around the block, one cell further out each pass. Cells off the grid read as
+        /// empty.
         /// </summary>
         public List<GridBlock> GetSurroundingBlocks(GridBlock block, int range)
         {
@@ -1364,57 +1363,57 @@ namespace NGridBuilding
 
             IntVector2 position = GetBlockPosition(block.BlockId);
 
-            int topIndex = position.X - 1;
-            int bottomIndex = position.Y - 1;
+            int leftX = position.X - 1;
+            int bottomY = position.Y - 1;
 
-            int rightIndex = position.X + block.Dimensions.X;
-            int leftIndex = position.Y + block.Dimensions.Y;
+            int rightX = position.X + block.Dimensions.X;
+            int topY = position.Y + block.Dimensions.Y;
 
             HashSet<GridBlock> surroundingBlocks = new HashSet<GridBlock>();
 
             for (int i = 0; i < range; i++)
             {
-                for (int y = bottomIndex; y <= leftIndex; y++)
+                for (int y = bottomY; y <= topY; y++)
                 {
-                    GridBlock adjacentBlock = GetBlock(topIndex, y);
+                    GridBlock adjacentBlock = GetBlock(leftX, y);
                     if (adjacentBlock != null)
                     {
                         surroundingBlocks.Add(adjacentBlock);
                     }
                 }
 
-                for (int x = topIndex + 1; x <= rightIndex; x++)
+                for (int x = leftX + 1; x <= rightX; x++)
                 {
-                    GridBlock adjacentBlock = GetBlock(x, leftIndex);
+                    GridBlock adjacentBlock = GetBlock(x, topY);
                     if (adjacentBlock != null)
                     {
                         surroundingBlocks.Add(adjacentBlock);
                     }
                 }
 
-                for (int y = bottomIndex; y <= leftIndex - 1; y++)
+                for (int y = bottomY; y <= topY - 1; y++)
                 {
-                    GridBlock adjacentBlock = GetBlock(rightIndex, y);
+                    GridBlock adjacentBlock = GetBlock(rightX, y);
                     if (adjacentBlock != null)
                     {
                         surroundingBlocks.Add(adjacentBlock);
                     }
                 }
 
-                for (int x = topIndex + 1; x <= rightIndex - 1; x++)
+                for (int x = leftX + 1; x <= rightX - 1; x++)
                 {
-                    GridBlock adjacentBlock = GetBlock(x, bottomIndex);
+                    GridBlock adjacentBlock = GetBlock(x, bottomY);
                     if (adjacentBlock != null)
                     {
                         surroundingBlocks.Add(adjacentBlock);
                     }
                 }
 
-                topIndex--;
-                bottomIndex--;
+                leftX--;
+                bottomY--;
 
-                rightIndex++;
-                leftIndex++;
+                rightX++;
+                topY++;
             }
 
             return surroundingBlocks.ToList<GridBlock>();
@@ -1609,16 +1608,16 @@ namespace NGridBuilding
 
             for (int i = 0; i < splitBuildingString.Length; i++)
             {
-                int blockId = int.Parse(splitBuildingString[i]);
+                int blockTypeId = int.Parse(splitBuildingString[i]);
 
-                if (blockId != -1)
+                if (blockTypeId != -1)
                 {
                     // A multi-cell block created earlier already fills the cells it covers, so a
                     // non-empty cell is skipped rather than creating a second block over the same
                     // area.
                     if (GetBlock(x, y) == null)
                     {
-                        blockCreator.CreateBlock(x, y, blockId, validate);
+                        blockCreator.CreateBlock(x, y, blockTypeId, validate);
                     }
                 }
 

@@ -168,7 +168,7 @@ public class GridBuildingVisualization : MonoBehaviour {
 	}
 
     private bool failSafeTowerCheck = false;
-    private GridBuilding needBuild;
+    private GridBuilding cachedGridBuilding;
     private void Update() {
         //check for particle
         if ( playingParticles != null ) {
@@ -463,12 +463,12 @@ public class GridBuildingVisualization : MonoBehaviour {
     /// found.
     /// </summary>
     public List<Transform> GetBlocksAroundBlock(NGridBlocks.GridBlock block, int radius = 1){
-        if(needBuild == null) {
-            needBuild = GetComponent<GridBuilding>();
+        if(cachedGridBuilding == null) {
+            cachedGridBuilding = GetComponent<GridBuilding>();
         }
-        IntVector2 getblockID = needBuild.GetBlockPosition(block.BlockId);
-        List<Transform> getTransforms = new List<Transform>();
-        List<int> getIDs = new List<int>();
+        IntVector2 blockPosition = cachedGridBuilding.GetBlockPosition(block.BlockId);
+        List<Transform> neighbourTransforms = new List<Transform>();
+        List<int> seenBlockIds = new List<int>();
         int tempX = 0;
         int tempY = 0;
         for(int i = 0; i <= 7; i++) {
@@ -484,16 +484,16 @@ public class GridBuildingVisualization : MonoBehaviour {
                     case 7: tempX = -1 * t; tempY = 1 * t; break;
                     default: break;
                 }
-                if(needBuild.GetBlock(getblockID.X + tempX, getblockID.Y + tempY) != null && needBuild.GetBlock(getblockID.X + tempX, getblockID.Y + tempY).isActiveAndEnabled) {
-                    if(!getIDs.Contains(needBuild.GetBlock(getblockID.X + tempX, getblockID.Y + tempY).BlockId)) {
-                        getTransforms.Add(needBuild.GetBlock(getblockID.X + tempX, getblockID.Y + tempY).transform);
-                        getIDs.Add(needBuild.GetBlock(getblockID.X + tempX, getblockID.Y + tempY).BlockId);
+                if(cachedGridBuilding.GetBlock(blockPosition.X + tempX, blockPosition.Y + tempY) != null && cachedGridBuilding.GetBlock(blockPosition.X + tempX, blockPosition.Y + tempY).isActiveAndEnabled) {
+                    if(!seenBlockIds.Contains(cachedGridBuilding.GetBlock(blockPosition.X + tempX, blockPosition.Y + tempY).BlockId)) {
+                        neighbourTransforms.Add(cachedGridBuilding.GetBlock(blockPosition.X + tempX, blockPosition.Y + tempY).transform);
+                        seenBlockIds.Add(cachedGridBuilding.GetBlock(blockPosition.X + tempX, blockPosition.Y + tempY).BlockId);
                     }
                 }
             }
         }
-        if(getTransforms.Count > 0) {
-            return getTransforms;
+        if(neighbourTransforms.Count > 0) {
+            return neighbourTransforms;
         }
         return null;
     }
@@ -502,15 +502,15 @@ public class GridBuildingVisualization : MonoBehaviour {
     /// A wait this short resumes on the next frame, so roughly one fire effect appears per frame
     /// across the neighbours.
     /// </summary>
-    private IEnumerator CoreDestructAwesome(List<Transform> t) {
-        foreach(Transform tt in t) {
-            Transform t3 = PoolManager.Pools["FX"].Spawn(
+    private IEnumerator CoreDestructAwesome(List<Transform> blocks) {
+        foreach(Transform block in blocks) {
+            Transform fireEffect = PoolManager.Pools["FX"].Spawn(
             "FireHit",
-            tt.TransformPoint(new Vector3(0, 0, -100)),
+            block.TransformPoint(new Vector3(0, 0, -100)),
             Quaternion.identity);
-            t3.localPosition = tt.TransformPoint(new Vector3(0, 0, -100));
-            t3.GetComponent<ParticleSystem>().renderer.sortingLayerName = "foreground";
-            t3.GetComponent<ParticleSystem>().renderer.sortingOrder = 2;
+            fireEffect.localPosition = block.TransformPoint(new Vector3(0, 0, -100));
+            fireEffect.GetComponent<ParticleSystem>().renderer.sortingLayerName = "foreground";
+            fireEffect.GetComponent<ParticleSystem>().renderer.sortingOrder = 2;
             yield return new WaitForSeconds(0.003f);
         }
     }
@@ -624,9 +624,9 @@ public class GridBuildingVisualization : MonoBehaviour {
 
                 // Core destroyed effect!
                 if ( !GameDataManager.Instance().isLowMemoryDevice ) {
-                    List<Transform> randomTransforms = GetBlocksAroundBlock(block,4);
-                    if(randomTransforms != null) {
-                        StartCoroutine(CoreDestructAwesome(randomTransforms));
+                    List<Transform> surroundingBlocks = GetBlocksAroundBlock(block,4);
+                    if(surroundingBlocks != null) {
+                        StartCoroutine(CoreDestructAwesome(surroundingBlocks));
                     }
                 }
 

@@ -81,8 +81,8 @@ namespace NHealAction {
 			
 			Timeline.Instance.AddHook(this, startTime);
 
-			Dictionary<string, string> pushString = ToDict();
-			if (pushString.Count > 0) {
+			Dictionary<string, string> actionDict = ToDict();
+			if (actionDict.Count > 0) {
 				Timeline.AddAction(ToDict());
 			}
 		}
@@ -174,12 +174,12 @@ namespace NHealAction {
 				effect = (GameObject)Object.Instantiate(effectPrefab);
 				effect.transform.parent = buildingGo.transform;
 
-                if (tempGridBlock == null)
+                if (cachedGridBlock == null)
                 {
-                    tempGridBlock = blockHealth.GetComponent<GridBlock>();
+                    cachedGridBlock = blockHealth.GetComponent<GridBlock>();
                 }
 
-				effect.transform.localPosition = tempGridBlock.PositionOnBlockToPosition(positionOnBlock);
+				effect.transform.localPosition = cachedGridBlock.PositionOnBlockToPosition(positionOnBlock);
 				effect.transform.localScale = new Vector3(.5f, .5f);
 
 				ParticleSystem particleSystem = effect.GetComponentInChildren<ParticleSystem>();
@@ -248,6 +248,6 @@ namespace NHealAction {
 			return new Dictionary<string, string>();
 		}
 
-        GridBlock tempGridBlock;
+        GridBlock cachedGridBlock;
 	}
 }

@@ -25,7 +25,7 @@ namespace NHealthEffectAction {
 		private Vector3 center;
 		private bool isRemote;
 		private CSSoundManager.Sounds sound;
-		private GridBlock tempGridBlock;
+		private GridBlock cachedGridBlock;
 		private bool processingComplete = false;
 
 		public HealthEffectAction(float startTime, float deathTime, BlockHealth blockHealth, IntVector2 positionOnBlock,
@@ -114,10 +114,10 @@ namespace NHealthEffectAction {
 				effect.transform.parent = buildingGo.transform;
 				// The GridBlock is looked up once and cached, since the effect can be turned on
 				// again after a rewind.
-				if (tempGridBlock == null) {
-					tempGridBlock = blockHealth.GetComponent<GridBlock>();
+				if (cachedGridBlock == null) {
+					cachedGridBlock = blockHealth.GetComponent<GridBlock>();
 				}
-				effect.transform.localPosition = tempGridBlock.PositionOnBlockToPosition(positionOnBlock);
+				effect.transform.localPosition = cachedGridBlock.PositionOnBlockToPosition(positionOnBlock);
 				// Only x and y are given, so the z scale is 0.
 				effect.transform.localScale = new Vector3(0.5f, 0.5f);
 			}

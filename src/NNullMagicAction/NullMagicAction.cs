@@ -22,7 +22,7 @@ namespace NNullMagicAction {
 		private GameObject buildingGo;
 		private Vector3 center;
 		private bool isRemote;
-		private GridBlock tempGridBlock;
+		private GridBlock cachedGridBlock;
 		private bool processingComplete = false;
 
 		public NullMagicAction(float startTime, float deathTime, BlockHealth blockHealth, IntVector2 positionOnBlock,
@@ -97,10 +97,10 @@ namespace NNullMagicAction {
 			if (effectPrefab != null) {
 				effect = PoolManager.Pools["FX"].Spawn(effectPrefab.name).gameObject;
 				effect.transform.parent = buildingGo.transform;
-				if (tempGridBlock == null) {
-					tempGridBlock = blockHealth.GetComponent<GridBlock>();
+				if (cachedGridBlock == null) {
+					cachedGridBlock = blockHealth.GetComponent<GridBlock>();
 				}
-				effect.transform.localPosition = tempGridBlock.PositionOnBlockToPosition(positionOnBlock);
+				effect.transform.localPosition = cachedGridBlock.PositionOnBlockToPosition(positionOnBlock);
 				effect.transform.localScale = new Vector3(0.5f, 0.5f);
 			}
 		}

@@ -150,12 +150,12 @@ namespace NPlayScreen
 			}
 			else
 			{
-				GridBuilding loser = GridBuilding.PlayerBuilding;
+				GridBuilding playerBuilding = GridBuilding.PlayerBuilding;
 				Dictionary<PlaceableItems, ItemModel> myModels = GameDataManager.Instance().placeableItemsDictionary;
 				Dictionary<PlaceableItems, int> itemsToScore = new Dictionary<PlaceableItems, int>();
 				// Every craftable block in the player's own tower is granted once per block. An
 				// item missing from placeableItemsDictionary throws at the lookup.
-				foreach (KeyValuePair< int, GridBlock> pair in loser.Blocks)
+				foreach (KeyValuePair< int, GridBlock> pair in playerBuilding.Blocks)
 				{
 					GridBlock block = pair.Value;
 					PlaceableItems myItem =  GameDataManager.BlockTypeToPlaceableItems(block.BlockType);//get enum from block
@@ -408,10 +408,10 @@ namespace NPlayScreen
 					
 				if(remoteTower)
 				{
-					OpponentBuilding operated = tower.GetComponent<OpponentBuilding>();
-					if(operated)
+					OpponentBuilding towerOpponent = tower.GetComponent<OpponentBuilding>();
+					if(towerOpponent)
 					{
-						operated.Building = remoteTower;
+						towerOpponent.Building = remoteTower;
 					}
 					OpponentBuilding playerOpponent = remoteTower.GetComponent<OpponentBuilding>();
 					if(playerOpponent)

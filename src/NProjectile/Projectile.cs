@@ -251,11 +251,11 @@ namespace NProjectile
         /// </summary>
         public bool CheckAreaForCollisions(Vector3 pos)
         {
-            float i = 1.75f;
-            var hit = Physics2D.Raycast(pos, -Vector2.up, i);
-            var hit2 = Physics2D.Raycast(pos, Vector2.up, i);
-            var hit3 = Physics2D.Raycast(pos, -Vector2.right, i);
-            var hit4 = Physics2D.Raycast(pos, Vector2.right, i);
+            float rayLength = 1.75f;
+            var hit = Physics2D.Raycast(pos, -Vector2.up, rayLength);
+            var hit2 = Physics2D.Raycast(pos, Vector2.up, rayLength);
+            var hit3 = Physics2D.Raycast(pos, -Vector2.right, rayLength);
+            var hit4 = Physics2D.Raycast(pos, Vector2.right, rayLength);
             
             if(hit || hit2 || hit3 || hit4)
             {
@@ -297,16 +297,16 @@ namespace NProjectile
                         }
 
 
-                        var newMyStickyFX = spawn.GetComponent<ParticleSystem>();
+                        var hitParticles = spawn.GetComponent<ParticleSystem>();
                         // Effect is placed 10 units toward the camera from the projectile so it
                         // draws in front.
                         Vector3 PoofPos= gameObject.transform.TransformPoint(new Vector3(0.0f, 0.0f, -10.0f));
-                        newMyStickyFX.gameObject.transform.localPosition = PoofPos;
-                        newMyStickyFX.renderer.sortingLayerName = "foreground"; 
-                        newMyStickyFX.renderer.sortingOrder = 2;
+                        hitParticles.gameObject.transform.localPosition = PoofPos;
+                        hitParticles.renderer.sortingLayerName = "foreground"; 
+                        hitParticles.renderer.sortingOrder = 2;
                         // Stop before Play restarts a reused pooled system from the beginning.
-                        newMyStickyFX.Stop ();
-                        newMyStickyFX.Play();
+                        hitParticles.Stop ();
+                        hitParticles.Play();
                     }
                     isDone = true;
                     

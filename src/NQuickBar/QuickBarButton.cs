@@ -371,8 +371,8 @@ namespace NQuickBar
         /// </summary>
         void OnQuickButtonPressed(object sender, EventMessage message)
         {
-            GameObject me = (GameObject)sender;
-            if (me == gameObject)
+            GameObject pressedButton = (GameObject)sender;
+            if (pressedButton == gameObject)
             {
                 return;
             }

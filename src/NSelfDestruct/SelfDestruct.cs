@@ -75,10 +75,10 @@ public class SelfDestruct : ListeningComponent
 		        Invoke("DelayTut",2f);
             }
 
-          var poofPrefab = PoolManager.Pools["FX"].Spawn("Disentegrate");
-          poofPrefab.parent = gridBlock.GetSharedVisualization.Visualization.transform;
-          poofPrefab.localPosition = Vector3.zero;
-          poofPrefab.localScale = Vector3.one;
+          var poof = PoolManager.Pools["FX"].Spawn("Disentegrate");
+          poof.parent = gridBlock.GetSharedVisualization.Visualization.transform;
+          poof.localPosition = Vector3.zero;
+          poof.localScale = Vector3.one;
 					
           // Hides the block at once; the visualization then fades to zero over 0.6 s after a 0.5 s
           // delay.

@@ -12,17 +12,17 @@ namespace NSelfDestructBlock {
 			{
 				// Send the self destruct event
 				EventSystem parentSystem = this.transform.parent.gameObject.GetComponent<EventSystem>();
-				EventSystem block = this.transform.gameObject.GetComponent<EventSystem>();
+				EventSystem ownSystem = this.transform.gameObject.GetComponent<EventSystem>();
 				// Events are sent only when the parent has an event system; the block's own event
 				// system is then used without a null check.
 				if (parentSystem) {
 					// Send that we are self-destructing.
 					parentSystem.Fire(this.gameObject, EEventType.SELF_DESTRUCT);
-					block.Fire(this.gameObject, EEventType.SELF_DESTRUCT);
+					ownSystem.Fire(this.gameObject, EEventType.SELF_DESTRUCT);
 					// Be nice, tell our parent we destroyed ourself just in case something is interested.
 					// NOTE: We need to send two in preparation for a bug fix around listening to self and global messages.
 					parentSystem.Fire(this.gameObject, EEventType.DESTROY_BLOCK);
-					block.Fire(this.gameObject, EEventType.DESTROY_BLOCK);
+					ownSystem.Fire(this.gameObject, EEventType.DESTROY_BLOCK);
 				}
 			}
 		}

@@ -601,13 +601,13 @@ namespace NSharedVisualization
         /// If the block is disabled in the meantime, Unity stops the coroutine and the rate stays
         /// at 1.
         /// </summary>
-        private IEnumerator PrepFireSeq(float delay, int frames)
+        private IEnumerator PrepFireSeq(float delay, int framesPerSecond)
         {
             float timeDelay = delay;
 
             yield return new WaitForSeconds(timeDelay);
 
-            this.fireAnim.gameObject.GetComponent<UISpriteAnimation>().framesPerSecond = frames;
+            this.fireAnim.gameObject.GetComponent<UISpriteAnimation>().framesPerSecond = framesPerSecond;
             this.fireAnim.gameObject.GetComponent<UISpriteAnimation>().Reset();
         }
         #endregion BlockVisualization Implementations

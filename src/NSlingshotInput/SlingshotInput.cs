@@ -156,13 +156,13 @@ namespace NSlingshotInput
                 return;
             }
 
-            AimingAngle magnitude = gameObject.transform.parent.gameObject.GetComponent<AimingAngle>();
-            if (!magnitude)
+            AimingAngle aimingAngle = gameObject.transform.parent.gameObject.GetComponent<AimingAngle>();
+            if (!aimingAngle)
             {
                 return;
             }
 
-            float angle = magnitude.Angle;
+            float angle = aimingAngle.Angle;
             // Turning by angle + 180 gives the unit vector pointing back from the aim, the
             // direction the knob is pulled.
             Quaternion rotation = Quaternion.AngleAxis(angle + 180, Vector3.forward);
@@ -298,11 +298,11 @@ namespace NSlingshotInput
                 }
                 launchSpeedLine.gameObject.SetActive(false);
                 // Angle hint sprites are hidden again whenever the aim is not live.
-                if (magnitude.angle1Sprite)
-                    magnitude.angle1Sprite.gameObject.SetActive(false);
+                if (aimingAngle.angle1Sprite)
+                    aimingAngle.angle1Sprite.gameObject.SetActive(false);
 
-                if (magnitude.angle2Sprite)
-                    magnitude.angle2Sprite.gameObject.SetActive(false);
+                if (aimingAngle.angle2Sprite)
+                    aimingAngle.angle2Sprite.gameObject.SetActive(false);
             }
             SetTrajectory();
         }
@@ -557,19 +557,19 @@ namespace NSlingshotInput
         /// </summary>
         protected override void StopListening()
         {
-            EventSystem buildingEventSystem = gameObject.transform.parent.gameObject.GetComponent<EventSystem>();
-            if (buildingEventSystem)
+            EventSystem blockEventSystem = gameObject.transform.parent.gameObject.GetComponent<EventSystem>();
+            if (blockEventSystem)
             {
-                buildingEventSystem.StopListening(EEventType.BLOCK_PRESS, OnBlockPress);
+                blockEventSystem.StopListening(EEventType.BLOCK_PRESS, OnBlockPress);
             }
 
-            EventSystem gridBuildingEventSystem = gameObject.transform.parent.parent.gameObject.GetComponent<EventSystem>();
-            if (gridBuildingEventSystem)
+            EventSystem gridEventSystem = gameObject.transform.parent.parent.gameObject.GetComponent<EventSystem>();
+            if (gridEventSystem)
             {
 
-                gridBuildingEventSystem.StopListening(EEventType.GRID_DRAG, OnBlockDrag);
-                gridBuildingEventSystem.StopListening(EEventType.GRID_HOLD_DRAG, OnBlockDrag);
-                gridBuildingEventSystem.StopListening(EEventType.GRID_PRESS, OnBlockRelease);
+                gridEventSystem.StopListening(EEventType.GRID_DRAG, OnBlockDrag);
+                gridEventSystem.StopListening(EEventType.GRID_HOLD_DRAG, OnBlockDrag);
+                gridEventSystem.StopListening(EEventType.GRID_PRESS, OnBlockRelease);
             }
         }
     }
