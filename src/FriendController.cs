@@ -114,22 +114,22 @@ public class FriendController : MonoBehaviour
 		//For PlayerPrefs friending.
 		//accept the friend request.
 		//move friend from requests to friends
-		string [] tFriends = PlayerPrefs.GetString("FriendRequests").Split(',');
+		string [] requests = PlayerPrefs.GetString("FriendRequests").Split(',');
 		
-		string fS = string.Empty;
-		for(int i = 0; i < tFriends.Length; i++)
+		string remainingRequests = string.Empty;
+		for(int i = 0; i < requests.Length; i++)
 		{	
-			if(tFriends[i] == nameLabel.text)
+			if(requests[i] == nameLabel.text)
 			{
-				tFriends[i] = string.Empty;
+				requests[i] = string.Empty;
 			}
-			if(tFriends[i].Length > 0)
+			if(requests[i].Length > 0)
 			{
-				fS = fS + tFriends[i] + ",";
+				remainingRequests = remainingRequests + requests[i] + ",";
 			}
 		}
 		
-		PlayerPrefs.SetString("FriendRequests", fS);
+		PlayerPrefs.SetString("FriendRequests", remainingRequests);
 		NNetworkAccount.NetworkAccount.Instance.AddFriend(nameLabel.text, ReloadFriends);
 	}
 	/// <summary>
@@ -148,22 +148,22 @@ public class FriendController : MonoBehaviour
 	/// </summary>
 	public void NoPressed()
 	{
-		string [] tFriends = PlayerPrefs.GetString("FriendRequests").Split(',');
+		string [] requests = PlayerPrefs.GetString("FriendRequests").Split(',');
 		
-		string fS = string.Empty;
-		for(int i = 0; i < tFriends.Length; i++)
+		string remainingRequests = string.Empty;
+		for(int i = 0; i < requests.Length; i++)
 		{	
-			if(tFriends[i] == nameLabel.text)
+			if(requests[i] == nameLabel.text)
 			{
-				tFriends[i] = string.Empty;
+				requests[i] = string.Empty;
 			}
-			if(tFriends[i].Length > 0)
+			if(requests[i].Length > 0)
 			{
-				fS = fS + tFriends[i] + ",";
+				remainingRequests = remainingRequests + requests[i] + ",";
 			}
 		}
 
-		PlayerPrefs.SetString("FriendRequests", fS);
+		PlayerPrefs.SetString("FriendRequests", remainingRequests);
 		//refresh friends
 
 		StartCoroutine(transform.parent.transform.parent.transform.parent.transform.parent.GetComponent<FriendsListController>().DelayInit());

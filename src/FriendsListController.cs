@@ -63,11 +63,11 @@ public class FriendsListController : MonoBehaviour
 		}
 
 		//load the requested friends first.
-			string [] fR = PlayerPrefs.GetString("FriendRequests").Split(new char[]{','}, System.StringSplitOptions.RemoveEmptyEntries);
+			string [] friendRequests = PlayerPrefs.GetString("FriendRequests").Split(new char[]{','}, System.StringSplitOptions.RemoveEmptyEntries);
 
 			string prevName = string.Empty;
 
-			foreach (string ubName in fR)
+			foreach (string ubName in friendRequests)
 			{
 				if(!NNetworkAccount.NetworkAccount.Instance.IsFriendAlready(ubName) && ubName != prevName)
 				{

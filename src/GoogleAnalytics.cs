@@ -88,17 +88,17 @@ public class GoogleAnalytics : MonoBehaviour
         if (!PlayerPrefs.HasKey("FirstLogin"))
             PlayerPrefs.SetString("FirstLogin", DateTime.UtcNow.ToString("MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture));
 
-        string from = PlayerPrefs.GetString("FirstLogin");
+        string firstLoginText = PlayerPrefs.GetString("FirstLogin");
         DateTime now = DateTime.Today;
-        DateTime to;
+        DateTime firstLogin;
 
         // The second format also accepts a stored 12-hour time with AM/PM.
-        try { to = DateTime.ParseExact (from, "MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture); }
-        catch (FormatException) { to = DateTime.ParseExact (from, "MM/dd/yyyy h:mm:ss tt", CultureInfo.InvariantCulture); }
+        try { firstLogin = DateTime.ParseExact (firstLoginText, "MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture); }
+        catch (FormatException) { firstLogin = DateTime.ParseExact (firstLoginText, "MM/dd/yyyy h:mm:ss tt", CultureInfo.InvariantCulture); }
 
         // Counts whole calendar days from the local date of the first launch to today, so a first
         // launch at 18:00 followed by a launch two calendar days later is Day2.
-        int days = (now - DateTime.SpecifyKind(to, DateTimeKind.Utc).ToLocalTime().Date).Days;
+        int days = (now - DateTime.SpecifyKind(firstLogin, DateTimeKind.Utc).ToLocalTime().Date).Days;
 
         // A zero or negative count is reported as Day0.
         if (days <= 0) LogEvent("Day0", "Retention", "Launched");

@@ -89,15 +89,15 @@ public class LeaderboardManager : MonoBehaviour {
 
 				foreach(AgoraGames.Hydra.Models.LeaderboardEntry e in entries){
 					GameObject o = NGUITools.AddChild(grid.gameObject, LeaderboardEntryPrefab);
-					LeaderboardEntryController n = o.GetComponent<LeaderboardEntryController>();
-					n.nameLabel.text = e.Profile.Account.Identity.UserName;
+					LeaderboardEntryController entry = o.GetComponent<LeaderboardEntryController>();
+					entry.nameLabel.text = e.Profile.Account.Identity.UserName;
 					// The local player's row is highlighted in magenta, matched by user name.
 					if(e.Profile.Account.Identity.UserName.Equals(AgoraGames.Hydra.Client.Instance.MyAccount.Identity.UserName)){
-						n.nameLabel.color = Color.magenta;
+						entry.nameLabel.color = Color.magenta;
 					}
 					// The "#" format gives an empty string for 0, so a zero score shows blank.
-					n.rankLabel.text = e.Rank.ToString("#");
-					n.scoreLabel.text = e.Score.ToString("#.##");
+					entry.rankLabel.text = e.Rank.ToString("#");
+					entry.scoreLabel.text = e.Score.ToString("#.##");
 				}
 				grid.gameObject.SetActive(true);		
 				grid.repositionNow = true;
@@ -120,13 +120,13 @@ public class LeaderboardManager : MonoBehaviour {
 
 				foreach(AgoraGames.Hydra.Models.LeaderboardEntry e in entries){
 					GameObject o = NGUITools.AddChild(grid.gameObject, LeaderboardEntryPrefab);
-					LeaderboardEntryController n = o.GetComponent<LeaderboardEntryController>();
-					n.nameLabel.text = e.Profile.Account.Identity.UserName;
+					LeaderboardEntryController entry = o.GetComponent<LeaderboardEntryController>();
+					entry.nameLabel.text = e.Profile.Account.Identity.UserName;
 					if(e.Profile.Account.Identity.UserName.Equals(AgoraGames.Hydra.Client.Instance.MyAccount.Identity.UserName)){
-						n.nameLabel.color = Color.magenta;
+						entry.nameLabel.color = Color.magenta;
 					}
-					n.rankLabel.text = e.Rank.ToString("#");
-					n.scoreLabel.text = e.Score.ToString("#.##");
+					entry.rankLabel.text = e.Rank.ToString("#");
+					entry.scoreLabel.text = e.Score.ToString("#.##");
 				}
 				grid.gameObject.SetActive(true);		
 				grid.repositionNow = true;
@@ -149,13 +149,13 @@ public class LeaderboardManager : MonoBehaviour {
 
 				foreach(AgoraGames.Hydra.Models.LeaderboardEntry e in entries){
 					GameObject o = NGUITools.AddChild(grid.gameObject, LeaderboardEntryPrefab);
-					LeaderboardEntryController n = o.GetComponent<LeaderboardEntryController>();
-					n.nameLabel.text = e.Profile.Account.Identity.UserName;
+					LeaderboardEntryController entry = o.GetComponent<LeaderboardEntryController>();
+					entry.nameLabel.text = e.Profile.Account.Identity.UserName;
 					if(e.Profile.Account.Identity.UserName.Equals(AgoraGames.Hydra.Client.Instance.MyAccount.Identity.UserName)){
-						n.nameLabel.color = Color.magenta;
+						entry.nameLabel.color = Color.magenta;
 					}
-					n.rankLabel.text = e.Rank.ToString("#");
-					n.scoreLabel.text = e.Score.ToString("#.##");
+					entry.rankLabel.text = e.Rank.ToString("#");
+					entry.scoreLabel.text = e.Score.ToString("#.##");
 				}
 				grid.gameObject.SetActive(true);		
 				grid.repositionNow = true;

@@ -363,10 +363,10 @@ public class PunsNetworkManager : Photon.PunBehaviour
 	}
 	
 	[RPC]
-	private void HydraMatchToJoin(string myParameter)
+	private void HydraMatchToJoin(string matchId)
 	{
 		CancelInvoke("FireTick");
-		Client.Instance.Match.Load(myParameter, (AgoraGames.Hydra.Models.Match match, Request req) => {
+		Client.Instance.Match.Load(matchId, (AgoraGames.Hydra.Models.Match match, Request req) => {
 			
 			if (req.HasError()) {
 				Debug.LogError("Failed Load Match: " + req.ErrorMessage);
@@ -406,7 +406,7 @@ public class PunsNetworkManager : Photon.PunBehaviour
 	{
 	}
 	
-	private void GotEventMessagePacket(Byte[] streamStuff)
+	private void GotEventMessagePacket(Byte[] packet)
 	{
 		if (networkMatch == null)
 		{
@@ -420,14 +420,14 @@ public class PunsNetworkManager : Photon.PunBehaviour
 
 		BinaryFormatter bf=new BinaryFormatter(); 
 		
-		MemoryStream ms=new MemoryStream(streamStuff);
+		MemoryStream ms=new MemoryStream(packet);
 		
 		EventMessage eventMessage = (EventMessage)bf.Deserialize(ms);
 
 		ms = null;
 		bf = null;
 
-		if (streamStuff == null)
+		if (packet == null)
 		{
 			Util.Log("PUNS: No Data");
 			return;
@@ -448,6 +448,6 @@ public class PunsNetworkManager : Photon.PunBehaviour
 			networkMatch.PunsMessage(eventMessage);
 		}
 
-		streamStuff = null;
+		packet = null;
 	}
 }

@@ -214,7 +214,7 @@ namespace NNetworkMatch
             OnByteMessage(data);
         }
 
-        private void OnByteMessage(byte[] data, int typeC = 0, EventMessage msg = null)
+        private void OnByteMessage(byte[] data, int connectionType = 0, EventMessage msg = null)
         {
             // deserialize
             EventMessage message = null;
@@ -249,13 +249,13 @@ namespace NNetworkMatch
             }
             catch
             {
-                Debug.LogError("Message Type Error - Not Event Message Type: " + typeC);
+                Debug.LogError("Message Type Error - Not Event Message Type: " + connectionType);
                 return;
             }
             
             if (message.GetType() != typeof(NGridBuilding.BuildingStateMessage))
             {
-                if (typeC == 2)
+                if (connectionType == 2)
                 {
                     NUtilities.Util.Log("PUNS: Received message {0} {1}", message.NetworkOrder, message);
                     if (!networkTypeLabel.text.Equals("Puns - R"))
@@ -263,7 +263,7 @@ namespace NNetworkMatch
                         networkTypeLabel.text = "Puns - R";
                     }
                 }
-                else if(typeC == 1)
+                else if(connectionType == 1)
                 {
                     NUtilities.Util.Log("Peer: Received message {0} {1}", message.NetworkOrder, message);
                     if (!networkTypeLabel.text.Equals("P2P - R"))
