@@ -94,14 +94,14 @@ public class CameraFollow : MonoBehaviour
                 {
                     minimap.SetActive(true);
 
-                    Ray ray2 = cam.ScreenPointToRay(Input.mousePosition);
-                    RaycastHit hit2;
-                    if (Physics.Raycast(ray2, out hit2))
+                    Ray ray = cam.ScreenPointToRay(Input.mousePosition);
+                    RaycastHit hit;
+                    if (Physics.Raycast(ray, out hit))
                     {
-                        if (hit2.transform.tag != "UI")
+                        if (hit.transform.tag != "UI")
                         {
                             // Only x and y follow; z stays at -10.
-                            this.transform.position = new Vector3(hit2.point.x, hit2.point.y, -10);
+                            this.transform.position = new Vector3(hit.point.x, hit.point.y, -10);
                         }
                     }
                 }
@@ -113,12 +113,12 @@ public class CameraFollow : MonoBehaviour
 
                     // The ray only checks that the drag object is not over a UI-tagged hit; the
                     // camera still moves to the object, not the hit point.
-                    Ray ray2 = cam.ScreenPointToRay(screenPos);
-                    RaycastHit hit2;
-                    if (Physics.Raycast(ray2, out hit2))
+                    Ray ray = cam.ScreenPointToRay(screenPos);
+                    RaycastHit hit;
+                    if (Physics.Raycast(ray, out hit))
                     {
                         
-                        if (hit2.transform.tag != "UI")
+                        if (hit.transform.tag != "UI")
                         {
                             if (Screen.width == 960 || Screen.width == 480 || Screen.width == 1136 || Screen.width == 1334 || Screen.width == 1920)
                             {

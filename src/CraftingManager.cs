@@ -39,7 +39,7 @@ public class CraftingManager : MonoBehaviour {
 	private GameObject prevHighlight = null;
 	private bool isProcessingCraftRequest = false;
 	
-	private int startSec = 0;
+	private int secondsSpent = 0;
 	
 	public static bool justCrafted = false;
 	public static bool otherPopupShowing = false;
@@ -49,7 +49,7 @@ public class CraftingManager : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 		lastCategory= "building";
-		startSec=0;
+		secondsSpent=0;
 		// Static fields keep their values across scene loads, so they are reset here.
 		alreadyInit = false;
 		otherPopupShowing = false;
@@ -79,7 +79,7 @@ public class CraftingManager : MonoBehaviour {
 	}
 	
 	void MoreSeconds() {
-		startSec+=1;
+		secondsSpent+=1;
 		Invoke ("MoreSeconds", 1.0f);
 	}
 	
@@ -96,7 +96,7 @@ public class CraftingManager : MonoBehaviour {
 		
 		Dictionary<string, string> eventParams = new Dictionary<string, string>();
 		
-		eventParams.Add("Seconds_Spent", startSec.ToString());
+		eventParams.Add("Seconds_Spent", secondsSpent.ToString());
 		FlurryAnalytics.Instance().LogEvent("Crafting_Time", eventParams);
 		
 		NSceneLoader.SceneLoader.Instance.LoadScene ("Build");
@@ -141,12 +141,12 @@ public class CraftingManager : MonoBehaviour {
 			mainItemBuildTime.text = answer;
 			recipeMakesLabel.text = model.craftingQuantity.ToString();
 			
-			int i2=0;
+			int reqIndex=0;
 			bool canCraft = true;
 			foreach(CraftingResources crKey in model.craftingRequirements.Keys) {
 				// mainItemResourcesReq needs at least as many entries as the item has
 				// requirements, or this index goes out of range.
-				GameObject mainResource = mainItemResourcesReq[i2];
+				GameObject mainResource = mainItemResourcesReq[reqIndex];
 				mainResource.SetActive(true);
 				mainResource.GetComponentInChildren<UILabel>().text = model.craftingRequirements[crKey].ToString();
 				mainResource.GetComponent<UISprite>().spriteName = GameDataManager.Instance().craftingResourcesDictionary[crKey].imageSpriteName;
@@ -161,13 +161,13 @@ public class CraftingManager : MonoBehaviour {
 					mainResource.GetComponent<UISprite>().alpha = 1.0f;
 				}
 				
-				i2+=1;
+				reqIndex+=1;
 			}
 			// Hides the entries left over. For example, 2 requirements and 4 entries hide entries
 			// 2 and 3.
-			for(int clearI=i2; clearI<mainItemResourcesReq.Count; clearI++) {
+			for(int clearI=reqIndex; clearI<mainItemResourcesReq.Count; clearI++) {
 				mainItemResourcesReq[clearI].SetActive(false);
-				i2+=1;
+				reqIndex+=1;
 			}
 			
 			

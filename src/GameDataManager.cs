@@ -141,18 +141,18 @@ public class GameDataManager : MonoBehaviour {
 	public string GetUniqueID()
 	{
 		//Get and save userid
-		string tempId = "ID";
+		string idKey = "ID";
 		string id = string.Empty;
 		// The ID is made once and saved, so it stays the same across launches until the player
 		// prefs are cleared.
-		if(PlayerPrefs.HasKey(tempId))
+		if(PlayerPrefs.HasKey(idKey))
 		{
-			id = PlayerPrefs.GetString(tempId);
+			id = PlayerPrefs.GetString(idKey);
 		}
 		else
 		{
 			id = Guid.NewGuid().ToString ();
-			PlayerPrefs.SetString(tempId,id);
+			PlayerPrefs.SetString(idKey,id);
 			PlayerPrefs.Save();
 		}
 		return id;
@@ -304,19 +304,19 @@ public class GameDataManager : MonoBehaviour {
 		Dictionary<object,object> weightedDict = GetSubDictionary(mainDict, "DailyRewards");
 		foreach(string category in weightedDict.Keys){
 			//cast this object to a dictionary
-			Dictionary<object,object> weight = GetSubDictionary(weightedDict, category);
+			Dictionary<object,object> rewardEntry = GetSubDictionary(weightedDict, category);
 			int weighting = 0;
 			int qty = 0;
-			foreach(string key in weight.Keys)
+			foreach(string key in rewardEntry.Keys)
 			{
 				if(key.Equals("weight"))
 				{
-					weighting = int.Parse(GetValueFromDict(weight,key));
+					weighting = int.Parse(GetValueFromDict(rewardEntry,key));
 				}
 
 				if(key.Equals("qty"))
 				{
-					qty= int.Parse(GetValueFromDict(weight,key));
+					qty= int.Parse(GetValueFromDict(rewardEntry,key));
 				}
 			}
 
@@ -385,8 +385,8 @@ public class GameDataManager : MonoBehaviour {
 		if(!craftingResourcesDictionary.ContainsKey(CraftingResources.LargeCrystals))
 		{
 			Debug.LogError("No Large Crystals Found");
-			ResourceModel smallCrystals = ResourceModel.CreateNewItem("LargeCrystals",.005F);
-			craftingResourcesDictionary.Add(CraftingResources.LargeCrystals,smallCrystals);
+			ResourceModel largeCrystals = ResourceModel.CreateNewItem("LargeCrystals",.005F);
+			craftingResourcesDictionary.Add(CraftingResources.LargeCrystals,largeCrystals);
 		}
 		//End - Added Crystal Lottery
 

@@ -72,11 +72,11 @@ public class LevelManager : MonoBehaviour {
 			levelUpThisGame = true;
 			return;
 		}
-		string locKey = LocalizationController.Instance().LocalizedString("LOC_KEY_RankUp");
+		string rankUpText = LocalizationController.Instance().LocalizedString("LOC_KEY_RankUp");
 		// The localized text must contain the "<LEVEL_RANK>" placeholder, or the rank number does
 		// not appear.
-		locKey = locKey.Replace("<LEVEL_RANK>", rank.ToString());
-		BBPopUpManager.Instance.ShowMessage(locKey, null, null, false, true, "rankup", -1f);
+		rankUpText = rankUpText.Replace("<LEVEL_RANK>", rank.ToString());
+		BBPopUpManager.Instance.ShowMessage(rankUpText, null, null, false, true, "rankup", -1f);
 
 		Dictionary<string, string> properties = new Dictionary<string, string>();
 		properties.Add("Level", rank.ToString());
@@ -154,9 +154,9 @@ public class LevelManager : MonoBehaviour {
 	/// experience at rank 2 gives 100/350, about 0.29.
 	/// </summary>
 	public static float GetProgressToNextLevel(){
-		int ML = PlayerPrefs.GetInt( "PlayerExperience", 0 );
-		int L = GetExpToNextLevel();
-		float rtn = (float)ML / (float)L;
+		int totalExp = PlayerPrefs.GetInt( "PlayerExperience", 0 );
+		int nextLevelExp = GetExpToNextLevel();
+		float rtn = (float)totalExp / (float)nextLevelExp;
 
 		// At rank 30 GetExpToNextLevel returns 0, so the ratio would divide by zero; this check
 		// returns 1 instead.

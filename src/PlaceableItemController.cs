@@ -46,10 +46,10 @@ public class PlaceableItemController : MonoBehaviour {
 		}
 	}
 	
-	public void SetToItem(ItemModel model, PlaceableItems i, bool bgB = false, CraftingManager cm = null)
+	public void SetToItem(ItemModel model, PlaceableItems i, bool useBackgroundA = false, CraftingManager cm = null)
 	{
 		cManger = cm;
-		SetBackgroundA(bgB);
+		SetBackgroundA(useBackgroundA);
 		itemType = i;
 		category = model.category;
 		nameLabel.text = DetermineName(model);

@@ -3,11 +3,11 @@ public class RewardModel
     public RewardItems itemType;
     public int qty;
 
-    public static RewardModel CreateNewItem(RewardItems i, int q)
+    public static RewardModel CreateNewItem(RewardItems itemType, int quantity)
     {
-        RewardModel r = new RewardModel();
-        r.itemType = i;
-        r.qty = q;
-        return r;
+        RewardModel reward = new RewardModel();
+        reward.itemType = itemType;
+        reward.qty = quantity;
+        return reward;
     }
 }

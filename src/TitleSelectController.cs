@@ -17,7 +17,7 @@ public class TitleSelectController : MonoBehaviour {
 	void Start () {
 
 
-		PopulateStuff();
+		PopulateTitles();
 	}
 
 	/// <summary>
@@ -45,7 +45,7 @@ public class TitleSelectController : MonoBehaviour {
 		}
 	}
 
-	private void PopulateStuff(){
+	private void PopulateTitles(){
 
 		foreach(Transform child in grid.transform){
 			Destroy(child.gameObject);

@@ -45,15 +45,15 @@ public class CodexBody : MonoBehaviour
     /// </summary>
     public void AddSection( string sectionText )
     {
-        GameObject tempObject = Instantiate( codexSectionPrefab ) as GameObject;
-        tempObject.transform.parent = gameObject.transform;
+        GameObject section = Instantiate( codexSectionPrefab ) as GameObject;
+        section.transform.parent = gameObject.transform;
 
-        tempObject.transform.localScale = Vector3.one;
+        section.transform.localScale = Vector3.one;
 
-        tempObject.GetComponent< UILabel >().text = sectionText;
+        section.GetComponent< UILabel >().text = sectionText;
 
         float bodyTop = this.GetComponent< UIPanel >().height;
-        float sectionHeight = tempObject.GetComponent< UIWidget >().height;
+        float sectionHeight = section.GetComponent< UIWidget >().height;
 
         // With a panel height of 600 and a section height of 100, dif is 250, which puts the first
         // section's top edge at the top of the panel.
@@ -68,9 +68,9 @@ public class CodexBody : MonoBehaviour
             total += codexSections[ i ].GetComponent< UIWidget >().height + margin;
         }
         
-        tempObject.transform.localPosition = new Vector3( 92, dif - total, 0 );
+        section.transform.localPosition = new Vector3( 92, dif - total, 0 );
 
-        codexSections.Add( tempObject );
+        codexSections.Add( section );
     }
 }
 

@@ -23,15 +23,15 @@ public class CodexScreen : MonoBehaviour
         
        foreach( KeyValuePair< string, string > kvp in GameDataManager.Instance().codexDictionary )
        {
-           GameObject tempObject = ( Instantiate( categoryPrefab ) as Transform ).gameObject;
-           tempObject.transform.parent = categoryParent.transform;            
-           tempObject.transform.localScale = Vector3.one;
+           GameObject categoryObject = ( Instantiate( categoryPrefab ) as Transform ).gameObject;
+           categoryObject.transform.parent = categoryParent.transform;            
+           categoryObject.transform.localScale = Vector3.one;
 
-           CodexCategoryButton codexCategoryButton = tempObject.GetComponent< CodexCategoryButton >();
+           CodexCategoryButton codexCategoryButton = categoryObject.GetComponent< CodexCategoryButton >();
            codexCategoryButton.Body = body;
            codexCategoryButton.Order = i++;
 
-           tempObject.GetComponent< UILabel >().text = kvp.Key;
+           categoryObject.GetComponent< UILabel >().text = kvp.Key;
            body.AddSection( kvp.Value );           
        }
        NSceneLoader.SceneLoader.Instance.AnimateOut( 0.0f );

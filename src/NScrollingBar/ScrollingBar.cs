@@ -22,7 +22,7 @@ namespace NScrollingBar
 			Vector3 mousePosition = Util.GetMousePositionOnTransform(gameObject.transform);
 
 			UIWidget widget = GetComponent<UIWidget>();
-			Vector3 currentCamera = UICamera.currentCamera.transform.localPosition;
+			Vector3 cameraPosition = UICamera.currentCamera.transform.localPosition;
 
 			int inputCount = touchOverride == -1 ? Input.touchCount : touchOverride;
 
@@ -33,17 +33,17 @@ namespace NScrollingBar
 				&& mousePosition.y <= widget.height/2) 
 			{
 
-				if (currentCamera.x > minX) {
-					currentCamera.x -= scrollRate * Time.deltaTime;
+				if (cameraPosition.x > minX) {
+					cameraPosition.x -= scrollRate * Time.deltaTime;
 				}
 			}
 			else if (inputCount == 0) {
-				if (currentCamera.x < maxX ) {
-					currentCamera.x += scrollRate	 * Time.deltaTime;
+				if (cameraPosition.x < maxX ) {
+					cameraPosition.x += scrollRate	 * Time.deltaTime;
 				}
 			}
 			
-			UICamera.currentCamera.transform.localPosition = currentCamera;
+			UICamera.currentCamera.transform.localPosition = cameraPosition;
 		}
 	}
 		

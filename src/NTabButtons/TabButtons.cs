@@ -34,15 +34,15 @@ namespace NTabButtons {
         /// and is hidden, with its art shown in its place instead.
         /// </summary>
         void PlaceButtons() {
-            UIWidget _parent = gameObject.GetComponent<UIWidget>();
+            UIWidget widget = gameObject.GetComponent<UIWidget>();
 		    
-            if( _parent ) {
+            if( widget ) {
 				// With four tabs the unselected ones take 3 full slots and the selected one takes
 				// a half slot, so 3.5 slots span the whole width.
-				float slotWidth = _parent.width/3.5f; //3.5 accounts for upside down u shaped layout 
+				float slotWidth = widget.width/3.5f; //3.5 accounts for upside down u shaped layout 
                 // Starts at the left edge, since NGUI widget positions are measured from the
                 // centre.
-                float currX = -(_parent.width/2.0f);
+                float currX = -(widget.width/2.0f);
                 for(int ctr = 0; ctr < buttons.Count; ctr++) {
 	                
 					Vector3 newPos = buttons[ctr].gameObject.transform.localPosition;

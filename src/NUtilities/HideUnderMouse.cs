@@ -14,11 +14,11 @@ namespace NUtilities
 			{
 				Vector3 position = Util.GetMousePositionOnTransform(mouseOverArea.gameObject.transform, null);
 				
-				float width = mouseOverArea.width / 2;
-				float height = mouseOverArea.height / 2;
+				float halfWidth = mouseOverArea.width / 2;
+				float halfHeight = mouseOverArea.height / 2;
 				
 				// Assumes the widget is centred on its transform origin.
-				if(position.x >= -width && position.x <= width && position.y >= -height && position.y <= height)
+				if(position.x >= -halfWidth && position.x <= halfWidth && position.y >= -halfHeight && position.y <= halfHeight)
 				{
 					mouseOverArea.gameObject.SetActive(false);
 				}

@@ -314,21 +314,21 @@ namespace NUtilities
         /// <summary>
         /// Coroutine that fades the given sprite out from its current alpha to transparent.
         /// </summary>
-        /// <param name="go">The sprite to fade out</param>
+        /// <param name="fadeSprite">The sprite to fade out</param>
         /// <param name="speed">The alpha lost per second</param>
-        public static IEnumerator FadeOut(UISprite go, float speed = 1.5f)
+        public static IEnumerator FadeOut(UISprite fadeSprite, float speed = 1.5f)
         {
             // This starts from the sprite's current alpha. At speed 1.5, alpha 1 reaches 0 in
             // about 0.67 s. The last step can go below 0, so the final call sets exactly 0. speed
             // must be positive.
-            float alpha = go.color.a;
+            float alpha = fadeSprite.color.a;
             while (alpha > 0f)
             {
-                SetAlpha(go, alpha);
+                SetAlpha(fadeSprite, alpha);
                 alpha -= Time.deltaTime * speed;
                 yield return null;
             }
-            SetAlpha(go, 0f);
+            SetAlpha(fadeSprite, 0f);
         }
 
         /// <summary>
@@ -607,13 +607,13 @@ namespace NUtilities
             // times are -2 and 2. Both roots are returned, including negative or past ones, and a
             // zero discriminant gives the same root twice.
             float time = -initialXVel / xAccel;
-            float squareThing = (Mathf.Pow(initialXVel, 2) + 2 * xAccel * dx);
-            if(squareThing < 0)
+            float discriminant = (Mathf.Pow(initialXVel, 2) + 2 * xAccel * dx);
+            if(discriminant < 0)
             {
                 // no real roots, so the shot misses
                 return new float[0];
             }
-            float timePart2 = Mathf.Sqrt(squareThing) / xAccel;
+            float timePart2 = Mathf.Sqrt(discriminant) / xAccel;
             return new float[]{ time - timePart2, time + timePart2 };
         }
 
