@@ -134,11 +134,10 @@ public class CraftingManager : MonoBehaviour {
 			// craftingDuration is in minutes and is shown as hours:minutes.seconds. For example,
 			// 90.5 becomes 01:30.30.
 			System.TimeSpan t = System.TimeSpan.FromMinutes(model.craftingDuration);
-			string answer = string.Format("{0:D2}:{1:D2}.{2:D2}",
+			mainItemBuildTime.text = string.Format("{0:D2}:{1:D2}.{2:D2}",
 				t.Hours, 
 				t.Minutes, 
 				t.Seconds);
-			mainItemBuildTime.text = answer;
 			recipeMakesLabel.text = model.craftingQuantity.ToString();
 			
 			int reqIndex=0;

@@ -100,7 +100,6 @@ public class CraftingSlotController : MonoBehaviour {
 	
 	string GetTimeRemaining()
 	{
-		string retVal = "";
 		TimeSpan ts = slotModel.completionTime.Subtract(now);
 		if (ts.Seconds <= 0 && ts.Minutes <= 0 && ts.Hours <= 0)
 		{
@@ -123,8 +122,7 @@ public class CraftingSlotController : MonoBehaviour {
 		}
 		
 		
-		retVal =  string.Format("{0:D2}:{1:D2}:{2:D2}", ts.Hours, ts.Minutes, ts.Seconds);
-		return retVal;
+		return string.Format("{0:D2}:{1:D2}:{2:D2}", ts.Hours, ts.Minutes, ts.Seconds);
 	}
 	
 	void OnClick()

@@ -8,7 +8,6 @@ public class CraftingSlotModel {
 	
 	public static CraftingSlotModel CreateNewItem(string sName, string itemN, string craftTime)
 	{
-		CraftingSlotModel itemModel = new CraftingSlotModel{slotName = sName, itemInSlot = GameDataManager.GetEnumForResource(itemN), completionTime = DateTime.Parse(craftTime) };
-		return itemModel;
+		return new CraftingSlotModel{slotName = sName, itemInSlot = GameDataManager.GetEnumForResource(itemN), completionTime = DateTime.Parse(craftTime) };
 	}
 }

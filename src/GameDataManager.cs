@@ -426,8 +426,7 @@ public class GameDataManager : MonoBehaviour {
 	public static Dictionary<object, object> GetSubDictionary(Dictionary<object,object> temp, string subItem){
 		// A missing section throws KeyNotFoundException. A section that is not a dictionary comes
 		// back null, and callers that walk its Keys then throw.
-		var categoryDictionary = temp[subItem];
-		return GetDict<object,object>(categoryDictionary);
+		return GetDict<object,object>(temp[subItem]);
 	}
 	
 	public static Dictionary<TKey, TValue> GetDict<TKey, TValue>(object obj)

@@ -136,8 +136,7 @@ public class PlaceableItemController : MonoBehaviour {
 			highlight.SetActive(true);
 			cManger.SetMainItemView(itemType, highlight);
 			
-			string iAction = "Crafting_" + itemType.ToString() + "_Selected";	
-			FlurryAnalytics.Instance().LogEvent(iAction);
+			FlurryAnalytics.Instance().LogEvent("Crafting_" + itemType.ToString() + "_Selected");
 			
 			if (PlayerPrefs.GetInt("TutorialCraftStepFinished", 0) == 1 && nameLabel.text == "Copper")
 				TutorialManager.Instance.Done();

@@ -736,9 +736,7 @@ public class TrophyManager : MonoBehaviour
 
     private int GetTrophyIndex(TrophyType type, string otherTypeName = null)
     {
-        var index = 0;
-
-        return index;
+        return 0;
     }
 
 }

@@ -33,9 +33,7 @@ namespace NAimingAngleVisualization
 			
 			if (angle)
 			{
-				Quaternion rot = aimingHandle.transform.localRotation;
-				
-				Vector3 euler = rot.eulerAngles;
+				Vector3 euler = aimingHandle.transform.localRotation.eulerAngles;
 				
 				euler.z = angle.Angle;
 				

@@ -60,8 +60,6 @@ public class BlockDisguise : NListeningComponent.ListeningComponent {
     /// on, showing the real block.
     /// </summary>
     private void OnDamageBlock(object sender, NEventSystem.EventMessage message) {
-        NSharedVisualization.SharedVisualization vis = GetComponent<NSharedVisualization.SharedVisualization>();
-        Transform visT = GetComponent<NSharedVisualization.SharedVisualization>().Visualization;
         GameObject visual = GetComponent<NSharedVisualization.SharedVisualization>().Visualization.gameObject;
         if (visual.GetComponent<UISprite>()) {
             visual.GetComponent<UISprite>().enabled = false;

@@ -119,8 +119,7 @@ public class PlayerHealthRecord
         // than being added twice.
         for(int i = 0; i < otherPlayerRecord.Records.Count; i++)
         {
-            HealthRecord record = otherPlayerRecord.Records[i];
-            SetRecord(record, gameTime);
+            SetRecord(otherPlayerRecord.Records[i], gameTime);
         }
     }
 

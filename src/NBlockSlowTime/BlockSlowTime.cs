@@ -75,13 +75,12 @@ namespace NBlockSlowTime
 					{
 						// Each block's current recharge time is stored in its action.
 						float chargeTime = blocks[i].Item1.RechargeTime;
-						bool r = message.Remote;
 						CSSoundManager.Sounds soundToUse = sound;
 						if (i > 0) 
 						{
 							soundToUse = CSSoundManager.Sounds.NONE;
 						}
-						ChargeEffectAction action = new ChargeEffectAction(targetFire.Time, targetFire.Time + duration, blocks[i].Item1, blocks[i].Item2, chargeTime, effectPrefab, buildingObj, centerPosition, r, soundToUse);
+						ChargeEffectAction action = new ChargeEffectAction(targetFire.Time, targetFire.Time + duration, blocks[i].Item1, blocks[i].Item2, chargeTime, effectPrefab, buildingObj, centerPosition, message.Remote, soundToUse);
 						actions.Add(action);
 						blocks[i].Item1.GetComponent<GridBlock>().AddNullableAction(action, blocks[i].Item2);
 					}
@@ -109,7 +108,7 @@ namespace NBlockSlowTime
 					BlockCharge blockCharge = GetComponent<BlockCharge>();
 					if (blockCharge && blockCharge.RechargeTime > 0.0f) 
 					{
-						BlockChargeAction chargeAction = new BlockChargeAction(blockCharge, targetFire.PrepareTime, targetFire.PrepareTime + blockCharge.RechargeTime, message.Remote);
+						new BlockChargeAction(blockCharge, targetFire.PrepareTime, targetFire.PrepareTime + blockCharge.RechargeTime, message.Remote);
 					}
 				}
 			}

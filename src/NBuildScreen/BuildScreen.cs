@@ -187,8 +187,7 @@ namespace NBuildScreen
                 daily.transform.localScale = Vector3.one;
                 daily.transform.localPosition = Vector3.zero;
 
-                DailyRewardController drc = daily.GetComponent<DailyRewardController>();
-                drc.Init();
+                daily.GetComponent<DailyRewardController>().Init();
             }
         }
 

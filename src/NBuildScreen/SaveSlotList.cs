@@ -137,8 +137,7 @@ namespace NBuildScreen {
 			}
 
 			for( int i = 0; i < saveSlotList.Count; i++ ) {
-				SaveSlot slot = saveSlotList[i].GetComponent<SaveSlot>();
-				slot.TurnOffOverlays();
+				saveSlotList[i].GetComponent<SaveSlot>().TurnOffOverlays();
 			}
 		}
 

@@ -270,8 +270,7 @@ namespace NCompletionPopup {
         /// The label array must follow the enum order starting at 1.
         /// </summary>
         int CraftingResourceToInt(CraftingResources resource) {
-            int resourceId = (int)resource - 1;
-            return resourceId;
+            return (int)resource - 1;
         }
         #endregion
           

@@ -340,8 +340,7 @@ namespace NEventSystem
 
         public void Fire(object sender, int eventType)
         {
-            EventMessage message = new EventMessage(eventType);
-            Fire(sender, message);
+            Fire(sender, new EventMessage(eventType));
         }
 
         public void Fire(object sender, EEventType eventType)

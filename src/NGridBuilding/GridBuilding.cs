@@ -511,9 +511,7 @@ namespace NGridBuilding
         /// </summary>
         public EBlockPlaceStatus PlaceBlock(GridBlock block, int x, int y, bool validate)
         {
-			bool fits = DoesFit(block.Dimensions, x, y);
-
-			if (!fits)
+			if (!DoesFit(block.Dimensions, x, y))
 			{
 				return EBlockPlaceStatus.DOESNT_FIT;
 			}
@@ -678,9 +676,7 @@ namespace NGridBuilding
 
             int blockId = grid[x, y];
 
-            bool success = RemoveBlock(blockId);
-
-            return success;
+            return RemoveBlock(blockId);
         }
 
         /// <summary>

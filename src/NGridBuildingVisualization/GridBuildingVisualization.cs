@@ -797,8 +797,7 @@ public class GridBuildingVisualization : MonoBehaviour {
         float halfTotalLength = totalLength / 2.0f;
         float offset = pos + halfTotalLength;
         float positionInBetweenLines = ( offset * dimension / totalLength );
-        int totalBlocksFit = Mathf.RoundToInt( positionInBetweenLines );
-        return totalBlocksFit;
+        return Mathf.RoundToInt( positionInBetweenLines );
     }
 
     // Returns the nearest grid line to given x position

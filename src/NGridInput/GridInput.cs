@@ -57,7 +57,6 @@ namespace NGridInput
         /// </summary>
         private Int2DRange CalculateGridSelection(bool singleBlock = false)
         {
-            Int2DRange selection;
             IntVector2 badIndex = new IntVector2(-1, -1);
 
             GridBuildingVisualization buildingVis = GetComponent<GridBuildingVisualization>();
@@ -91,9 +90,7 @@ namespace NGridInput
             int gridMaxY = gridHitY + height;
 
             // Stop is inclusive, so a 1x1 selection has Start equal to Stop.
-            selection = new Int2DRange(new IntVector2(gridHitX, gridHitY), new IntVector2(gridMaxX - 1, gridMaxY - 1));
-            
-            return selection;
+            return new Int2DRange(new IntVector2(gridHitX, gridHitY), new IntVector2(gridMaxX - 1, gridMaxY - 1));
         }
         
         /// <summary>

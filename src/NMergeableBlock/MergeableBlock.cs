@@ -57,9 +57,7 @@ namespace NMergeableBlock
             // becomes a no-op.
             if (damageState == null) return null;
  
-            UISprite spriteRenderer = damageState.Pristine;
-            
-            return spriteRenderer;
+            return damageState.Pristine;
         }
 
         public void AddCompanion(MergeableBlock block)

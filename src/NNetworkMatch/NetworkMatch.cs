@@ -1516,8 +1516,7 @@ namespace NNetworkMatch
             {
                 if (sentMessages.ContainsKey(i))
                 {
-                    EventMessage messageToSend = sentMessages[i];
-                    SendNetworkMessage(messageToSend);
+                    SendNetworkMessage(sentMessages[i]);
                 }
 
                 yield return null;

@@ -75,9 +75,7 @@ namespace NPracticeScreen
             tower.SetActive(false);
             tower.SetActive(true);
 
-            Transform[] transforms = tower.GetComponentsInChildren<Transform>(true);
-
-            foreach (Transform tran in transforms)
+            foreach (Transform tran in tower.GetComponentsInChildren<Transform>(true))
             {
                 // Every child, inactive ones included, goes to the Default layer so this scene's
                 // cameras render it.

@@ -603,9 +603,7 @@ namespace NSharedVisualization
         /// </summary>
         private IEnumerator PrepFireSeq(float delay, int framesPerSecond)
         {
-            float timeDelay = delay;
-
-            yield return new WaitForSeconds(timeDelay);
+            yield return new WaitForSeconds(delay);
 
             this.fireAnim.gameObject.GetComponent<UISpriteAnimation>().framesPerSecond = framesPerSecond;
             this.fireAnim.gameObject.GetComponent<UISpriteAnimation>().Reset();

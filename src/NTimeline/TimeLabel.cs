@@ -19,8 +19,7 @@ namespace NTimeline {
 			// Hours, minutes and seconds are shown, so 3725.4 seconds reads 01:02:05; the
 			// milliseconds argument is never printed.
 			var time = System.TimeSpan.FromSeconds(timeline.CurrentTime);
-            string str = string.Format("{0:D2}:{1:D2}:{2:D2}", time.Hours, time.Minutes, time.Seconds, time.Milliseconds);
-            label.text = str;
+            label.text = string.Format("{0:D2}:{1:D2}:{2:D2}", time.Hours, time.Minutes, time.Seconds, time.Milliseconds);
 		}
 	}
 }

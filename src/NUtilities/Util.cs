@@ -442,10 +442,7 @@ namespace NUtilities
             // Multiplying by lossyScale.z turns the summed local depth into a world distance.
             mousePos.z = zPos * transform.lossyScale.z;
 
-            Vector3 mouseScreenPos = camera.ScreenToWorldPoint(mousePos);
-
-
-            return transform.InverseTransformPoint(mouseScreenPos);
+            return transform.InverseTransformPoint(camera.ScreenToWorldPoint(mousePos));
         }
 
         /// <summary>

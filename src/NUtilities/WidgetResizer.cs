@@ -59,8 +59,7 @@ namespace NUtilities
                 // position. positions must not be null.
                 if (sizeLevelIndex < positions.Count)
                 {
-                    Vector3 pos = positions[sizeLevelIndex];
-                    targetWidget.transform.localPosition = pos;
+                    targetWidget.transform.localPosition = positions[sizeLevelIndex];
                 }
             }
             else
