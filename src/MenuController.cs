@@ -14,7 +14,7 @@ public class MenuController : MonoBehaviour
 	public GameObject dailyScreen;
 	public GameObject friendScreen;
 	public GameObject trophyScreen;
-	private bool apiRetried;
+	private bool profileRequestRetried;
 
 	void Start()
 	{
@@ -115,11 +115,11 @@ public class MenuController : MonoBehaviour
 		if (result.Error != null)
 		{
 			Debug.LogError(result.Text);
-			if (apiRetried)
+			if (profileRequestRetried)
 			{
 				return;
 			}
-			apiRetried = true;
+			profileRequestRetried = true;
 			FB.API("/me?fields=id,first_name,friends.limit(500).fields(first_name,id,installed),apprequests",
 			       Facebook.HttpMethod.GET, APICallback);
 			// Let's just try again

@@ -65,8 +65,6 @@ namespace NBuildingSaver
 			buildingMessage = new BuildingMessage(building.GetTypeIdGrid(), building.GetCoreDisguise());
 			
 			BinaryFormatter formatter = new BinaryFormatter();	
-			// Truncation lets a reused stream hold only the latest save.
-			stream.SetLength(0);			
 			formatter.Serialize(stream, buildingMessage);
 			stream.Close();
 			stream = null;
