@@ -122,6 +122,7 @@ public class PeerNetworkManager : MonoBehaviour
             try
             {
                 BinaryFormatter binaryFormatter = new BinaryFormatter();
+                binaryFormatter.Binder = new EventMessageBinder();
                 MemoryStream memStream = new MemoryStream(data);
                 if(memStream == null)
                 {

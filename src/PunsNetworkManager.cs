@@ -419,6 +419,7 @@ public class PunsNetworkManager : Photon.PunBehaviour
 		}
 
 		BinaryFormatter bf=new BinaryFormatter(); 
+		bf.Binder = new EventMessageBinder();
 		
 		MemoryStream ms=new MemoryStream(packet);
 		

@@ -225,6 +225,7 @@ namespace NNetworkMatch
             else
             {
                 BinaryFormatter formatter = new BinaryFormatter();
+                formatter.Binder = new EventMessageBinder();
                 MemoryStream memstream = new MemoryStream(data);
                 message = (EventMessage)formatter.Deserialize(memstream);
                 memstream = null;
