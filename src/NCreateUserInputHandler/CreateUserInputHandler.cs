@@ -18,10 +18,14 @@ namespace NCreateUserInputHandler {
 		private Action													creationCallback;
 		private int														attempts;
 		private int														maxBase = 900000;
+		private int														creationRun;
 
 		public void CreateUser(Action callback = null) {
 
 			account = NNetworkAccount.NetworkAccount.Instance;
+			// A reply to a run that a later run has replaced (the timeout, a retry) is dropped, so
+			// one account is made and saved.
+			int run = ++creationRun;
 			// After a clash the counter resets and the upper bound gains a digit, so 900000
 			// becomes 9000000, up to the largest int.
 			if (attempts >= 1 && attempts <= 3) {
@@ -49,6 +53,7 @@ namespace NCreateUserInputHandler {
 			Debug.LogError ("Starting Create User Sequence");
 			AgoraGames.Hydra.Client.Instance.Account.CheckUsername(tempUser,
 				(AgoraGames.Hydra.Services.CheckUsernameResponse response, AgoraGames.Hydra.Request request2) => {
+					if (run != creationRun) return;
 
 					// Restarts the timeout so account creation gets its own full 10 seconds.
 					StopCoroutine ("RetryAccountCreation");
@@ -63,6 +68,7 @@ namespace NCreateUserInputHandler {
 
 						account.CreateAccount(tempUser, tempPass, createSuccess => {
 							Debug.Log ("CreateAccount Returned Result");
+							if (run != creationRun) return;
 
 							// If we get the account and everything is A-OK, start the account setup process
 							if (createSuccess && eventSystem) {

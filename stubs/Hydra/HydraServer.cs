@@ -73,6 +73,7 @@ namespace AgoraGames.Hydra
 		internal static void Forget()
 		{
 			store = null;
+			Latency = 0;
 			waiting.Clear();
 			sent.Clear();
 			liveMatches.Clear();
@@ -85,10 +86,13 @@ namespace AgoraGames.Hydra
 			return (Data.NextId++).ToString("x8");
 		}
 
-		// Runs the server's work and hands the answer to the caller on a later frame.
+		/// <summary>Seconds the server takes to answer a request made from now on; a test may set it.</summary>
+		public static float Latency;
+
+		// Runs the server's work and hands the answer to the caller on a later frame, Latency seconds on.
 		internal static void Answer(Func<Request> work, Client.HydraRequestHandler done)
 		{
-			EngineHost.Post(() =>
+			EngineHost.After(Latency, () =>
 			{
 				Request r = work();
 				if (!r.HasError()) Save();

@@ -98,6 +98,24 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AGuestNameCheckAnsweredAfterTheTimeoutStillMakesOneAccount()
+		{
+			EngineHost.LoadScene("StartUp");
+			Assert.True(EngineHost.RunUntil(() => Application.loadedLevelName == "Login", 5));
+			EngineHost.RunFrames(1);
+			CreateUserInputHandler create = GameObject.Find("LoginScreen").GetComponent<CreateUserInputHandler>();
+			int created = 0;
+			// The first name check is answered after 12 s, when the 10 s timeout has started over.
+			HydraServer.Latency = 12;
+			create.CreateUser(() => created++);
+			HydraServer.Latency = 0;
+			EngineHost.RunSeconds(20);
+			Assert.Equal(1, created);
+			Assert.Equal(PlayerPrefs.GetString("SavedUsername"), NetworkAccount.Instance.Username);
+			Assert.Empty(EngineHost.Exceptions);
+		}
+
+		[Fact]
 		public void J20_CraftAnItemAndCollectIt()
 		{
 			// On a low-memory device, whose slots come from their own prefab.
