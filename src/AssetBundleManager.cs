@@ -98,9 +98,12 @@ public class AssetBundleManager : MonoBehaviour {
 
         downloadingString = LocalizationController.Instance().LocalizedString("LOC_KEY_Downloading");
 
-        // With an empty list the routine ends here and AssetsDownloaded stays false.
+        // With an empty list (none listed, or the list could not be had) there is nothing to
+        // download: the routine ends here as done and goes on to Login.
         if (AssetBundlingConstants.assetBundleNames.Length <= 0)
         {
+            AssetsDownloaded = true;
+            NSceneLoader.SceneLoader.Instance.LoadScene("Login");
             yield break;
         }
 

@@ -181,6 +181,13 @@ namespace Game.Tests
 				}
 				Assert.Equal(2, cdn.Hits.Count(h => h == "/d/bg_castle.unity3d"));
 				Assert.Equal(3, cdn.Hits.Count(h => h == "/d/gone.unity3d"));
+
+				// A list that can't be had downloads nothing, and the start goes on to Login.
+				cdn.Files.TryRemove("/d/assetsAvailable.php", out _);
+				Restart();
+				DownloadScene();
+				Assert.True(RunUntilAnswered(() => Application.loadedLevelName == "Login"));
+				Assert.True(manager.AssetsDownloaded);
 			}
 			Assert.Empty(EngineHost.Exceptions);
 		}
