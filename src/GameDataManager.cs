@@ -324,7 +324,7 @@ public class GameDataManager : MonoBehaviour {
 			{
 				// Each pass adds one copy of the reward, so a higher weight puts more copies in
 				// the bucket. Categories whose name holds neither reward name add nothing.
-				for(int i = 0; i <= weighting ; i ++)
+				for(int i = 0; i < weighting ; i ++)
 				{
 					if(category.Contains(RewardItems.Crystal.ToString()))
 					{

@@ -206,9 +206,9 @@ namespace Game.Tests
 			Assert.Equal(120, data.placeableItemsDictionary[PlaceableItems.Stone].hp);
 			Assert.Equal(10, data.craftingResourcesDictionary.Count);
 			Assert.Equal("03", data.craftingResourcesDictionary[CraftingResources.Stone].sort);
-			// Weights 3, 1 and 5 put 4, 2 and 6 copies of their rewards in the bucket.
-			Assert.Equal(12, data.rewardBucket.Count);
-			Assert.Equal(6, data.rewardBucket.FindAll(r => r.itemType == RewardItems.Crystal).Count);
+			// Weights 3, 1 and 5 put 3, 1 and 5 copies of their rewards in the bucket.
+			Assert.Equal(9, data.rewardBucket.Count);
+			Assert.Equal(4, data.rewardBucket.FindAll(r => r.itemType == RewardItems.Crystal).Count);
 			Assert.Equal(1, data.serverMsgCount);
 			Assert.StartsWith("Welcome", data.serverMsg);
 			Assert.Equal(new List<int> { 50, 100, 200, 400 }, data.eloDistribution);
