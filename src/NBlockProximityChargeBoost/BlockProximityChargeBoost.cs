@@ -43,8 +43,9 @@ public class BlockProximityChargeBoost : ListeningComponent
     {
         // The range is read before boost is reset, so the scan uses the range from the last
         // calculation, and the result can lag by one recalculation.
+        int lastRange = Range;
         CalculateBoostRange();
-        ApplyBoost();
+        ApplyBoost(lastRange);
 
         Util.Log ("OnBoostRecalculate. Boost Points: {0}  Range: {1}  BoostFactor: {2}",boost,Range,BoostFactor );
     }
@@ -72,13 +73,21 @@ public class BlockProximityChargeBoost : ListeningComponent
         }
     }
 
-    void ApplyBoost()
+    void ApplyBoost(int lastRange)
     {
         GameObject building = gameObject.transform.parent.gameObject;
         GridBuilding gridBuilding = building.GetComponent<GridBuilding>();
 
         // Uses the new range, which may be wider than the one used for the scan.
         System.Collections.Generic.List<GridBlock> blocks = gridBuilding.GetSurroundingBlocks(GetComponent<GridBlock>(),Range);
+
+        // Blocks that a shrunken range leaves out lose the boost they were given.
+        foreach( GridBlock block in gridBuilding.GetSurroundingBlocks(GetComponent<GridBlock>(),lastRange) )
+        {
+            NBlockCharge.BlockCharge charge = block.GetComponent<NBlockCharge.BlockCharge>();
+            if( charge && !blocks.Contains(block) )
+                charge.Boost = 0;
+        }
 
         for( int i = 0; i < blocks.Count; i++ ) 
         {
