@@ -52,8 +52,8 @@ namespace NNetworkMatch {
         #region Matchmaking
 
         /// <summary>
-        /// On a submit error this calls itself again straight away with no delay or retry limit, so
-        /// a lasting error keeps resubmitting. The suppressMessages flag is never read.
+        /// On a submit error the request is submitted again 5 seconds later. The suppressMessages
+        /// flag is never read.
         /// </summary>
         public void StartMatchmaking(bool suppressMessages = false) {
             Debug.Log("<<<<<<<<<<<<< Attempt to match make...");
@@ -65,7 +65,7 @@ namespace NNetworkMatch {
                 if (request.HasError()) {
                     Debug.LogError("Matchmaking Error::::");
                     Debug.LogError(request.HydraErrorCode);
-                    StartMatchmaking(true);
+                    StartCoroutine(RetryMatchmaking());
                 } else {
                     // Storing the request is what starts the polling in Update; a null request
                     // here leaves Update idle.
@@ -78,6 +78,12 @@ namespace NNetworkMatch {
             });
         }
         
+        IEnumerator RetryMatchmaking()
+        {
+            yield return new WaitForSeconds(5f);
+            StartMatchmaking(true);
+        }
+
         private void MatchmakingTick(MatchMakingRequest mmRequest)
         {
             EventSystem.GlobalFire(this, EEventType.MATCHMAKING_TICK);
